@@ -1,0 +1,16 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class MusicClipNameHolder : MonoBehaviour
+{
+	public string musicClipName;
+
+	public MusicClipNameHolder()
+	{
+	}
+
+	public virtual void Main()
+	{
+	}
+}

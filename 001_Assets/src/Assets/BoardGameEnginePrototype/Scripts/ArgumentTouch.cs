@@ -1,0 +1,7 @@
+[System.Serializable]
+public class ArgumentTouch : System.Object
+{
+    public ArtificialTouch touch;
+
+    public UnityEngine.Vector2 delta;
+}

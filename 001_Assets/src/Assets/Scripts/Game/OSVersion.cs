@@ -1,0 +1,29 @@
+using UnityEngine;
+
+public static partial class OSVersion  {
+
+	// For determining the OS versions. Used in for example video showing cross-platform
+	public static float GetIOSVersion (string iOSVerName){
+		
+		float num = -1.0f;
+		int integralPart = -1;
+		
+		
+		
+		string numStr = string.Empty;
+		for (int i = 0; i < iOSVerName.Length; i++){
+			if(isNumber(iOSVerName[i])){
+				
+				numStr += iOSVerName[i];
+				
+				num = (float) System.Convert.ToDouble(numStr);
+				
+				return num;
+			}
+			
+		}
+		
+		
+		return num;
+	}
+}

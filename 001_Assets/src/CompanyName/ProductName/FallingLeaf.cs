@@ -1,0 +1,120 @@
+using UnityEngine;
+using System.Collections;
+
+[System.Serializable]
+public class FallingLeaf : MonoBehaviour{
+	
+	public float fallingSpeed = 2;
+	
+	public float pivotRotationSpeed = 250;
+	public float leafRotationSpeed = 250;
+	
+	public Transform pivotTransform;
+	public Transform leafTransform;
+	
+	private float tweenedValue;
+	
+	private Renderer leafRenderer;
+	
+	public virtual void Start(){
+		leafTransform = this.pivotTransform.GetChild(0);
+		leafRenderer = leafTransform.gameObject.GetComponent<Renderer>();
+
+		var y = (Camera.main.transform.position.z) - 70;
+		var initPos = transform.position;
+		initPos.z = y;
+		transform.position = initPos;
+		
+		var a = Random.Range(0, 4) * 0.25f;
+		var b = leafRenderer.material.mainTextureOffset;
+		b.y = a;
+		leafRenderer.material.mainTextureOffset = b;
+
+		this.gameObject.hideFlags = HideFlags.HideInHierarchy;
+	}
+	
+	public virtual void RandomTextureOffset(){
+		leafRenderer = leafTransform.gameObject.GetComponent<Renderer>();
+		var a = 0.25f;
+		var b = leafRenderer.material.mainTextureScale;
+		b.y = a;
+		leafRenderer.material.mainTextureScale = b;
+		var c = Random.Range(0, 4) * 0.25f;
+		var d = leafRenderer.material.mainTextureOffset;
+		d.y = c;
+		leafRenderer.material.mainTextureOffset = d;
+	}
+	
+	private int fallID = 0;
+	public virtual IEnumerator fallFrom(Vector3 startPosition)
+	{	
+		fallID++;
+		var internalID = fallID;
+		
+		RandomTextureOffset();
+		
+		transform.position = startPosition;
+				
+		var f = 1.0f;
+		var startColor = leafRenderer.material.color;
+		startColor.a = f;
+		leafRenderer.material.color = startColor;
+		
+		fallingSpeed = Random.Range(fallingSpeed-0.6f, fallingSpeed+0.6f);
+		
+		StartCoroutine(tweenValue(3.5f, 1, 2));
+		
+		pivotTransform.Rotate(new Vector3(0,Random.Range(0f,360f),0));
+		leafTransform.Rotate(new Vector3(Random.Range(0f,360f),0,0));
+		while((transform.position.y > 0.5f) && (fallID == internalID)){
+			var position = transform.position;
+			position.y -= Time.deltaTime * fallingSpeed;
+			transform.position = position;
+			
+			pivotTransform.Rotate(new Vector3(0,pivotRotationSpeed*tweenedValue,0) * Time.deltaTime);
+			leafTransform.Rotate(new Vector3(leafRotationSpeed*tweenedValue,0,0) * Time.deltaTime);
+			yield return null;
+		}
+		
+		if(fallID != internalID) yield break;
+		
+		var time = Time.deltaTime;
+			
+		var startAngle = leafTransform.localEulerAngles.x;
+		var deltaAngle = Mathf.DeltaAngle(startAngle, 0);
+		var duration = 0.5f / fallingSpeed;
+		
+		StartCoroutine(tweenValue(1, 0, duration));
+		while((time < duration) && (fallID == internalID)){
+			var landingPosition = transform.position;
+			landingPosition.y = Tween.Linear(time, 0.5f, -0.5f, duration);
+			transform.position = landingPosition;
+			pivotTransform.Rotate(new Vector3(0,pivotRotationSpeed*tweenedValue,0) * Time.deltaTime);
+			f = Tween.QuadOut(time, startAngle, deltaAngle, duration);
+			var angles = leafTransform.localEulerAngles;
+			angles.x = f;
+			leafTransform.localEulerAngles = angles;
+			time += Time.deltaTime;
+			yield return null;
+		}
+		
+		if(fallID != internalID) yield break;
+
+		var finalPosition = transform.position;
+		finalPosition.y = 0;
+		transform.position = finalPosition;
+		var finalAngles = leafTransform.localEulerAngles;
+		finalAngles.x = 0;
+		leafTransform.localEulerAngles = finalAngles;
+	}
+	
+	public virtual IEnumerator tweenValue(float startValue, float targetValue, float duration){
+		var changeInValue = targetValue - startValue;
+		var time = Time.deltaTime;
+		while (time < duration) {
+			tweenedValue = Tween.QuadOut(time, startValue, changeInValue, duration);
+			time += Time.deltaTime;
+			yield return null;
+		}
+	}
+}

@@ -1,0 +1,22 @@
+using UnityEngine;
+
+[System.Serializable]
+public class NoInternetDialogueIAP : MonoBehaviour
+{
+  public TextMesh noInternetMessageTextGO;
+  
+  public virtual void Start()
+  {
+    noInternetMessageTextGO.text = "インターネットに せつぞくできません。\nあとで もういちど おためしください。";
+  }
+  
+  public virtual void fadeTapped()
+  {
+    UnityEngine.Object.Destroy( ((Component) ((Component) this).gameObject.transform.parent).gameObject );
+  }
+  
+  public virtual void blueBGTapped()
+  {
+    UnityEngine.Object.Destroy( ((Component) ((Component) this).gameObject.transform.parent).gameObject );
+  }
+}

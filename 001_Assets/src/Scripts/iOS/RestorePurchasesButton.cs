@@ -1,0 +1,15 @@
+using UnityEngine;
+using System;
+
+[Serializable]
+public class RestorePurchasesButton : MonoBehaviour
+{
+	private GameObject iapMenu;
+
+	public virtual void Start() {
+		Transform topParent = ObjectFinding.FindTopParent(((Component)this).transform);
+		iapMenu = ((Component)topParent).gameObject;
+	}
+
+	public virtual void onClick() { iapMenu.SendMessage("restorePurchasesButtonClicked"); }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+[System.Serializable]
+public enum GateInstructionType {
+	Left,
+	Up,
+	Right,
+	Down,
+	None,
+}

@@ -1,0 +1,68 @@
+using UnityEngine;
+
+[System.Serializable]
+public class SnapToObject : MonoBehaviour
+{
+	public Transform snapTransform;
+
+	public string snapAnimationName;
+
+	public bool addSnapTransformOnAwake;
+
+	public SnapToObject()
+	{
+		addSnapTransformOnAwake = true;
+	}
+
+	public virtual void Start()
+	{
+		if (addSnapTransformOnAwake)
+		{
+			addSnapTransform();
+		}
+	}
+
+	public virtual void addSnapTransform()
+	{
+		GameObject snapPointObj = null;
+		if (snapTransform == null)
+		{
+			snapPointObj = ObjectFinding.FindInChildren(gameObject, "SnapToPoint");
+			if (snapPointObj != null)
+			{
+				snapTransform = snapPointObj.transform;
+			}
+		}
+		if (snapTransform != null)
+		{
+			object component = GameObject.FindWithTag("Caterpillar").GetComponent(typeof(CaterpillarAI));
+			((CaterpillarAI)component).addSnapTransform(snapTransform, snapAnimationName);
+		}
+		else
+		{
+			Debug.LogError("This 'Snap-To' Object is not set up corectly!");
+		}
+	}
+
+	public virtual void removeSnapTransform()
+	{
+		GameObject snapPointObj = null;
+		if (snapTransform == null)
+		{
+			snapPointObj = ObjectFinding.FindInChildren(gameObject, "SnapToPoint");
+			if (snapPointObj != null)
+			{
+				snapTransform = snapPointObj.transform;
+			}
+		}
+		if (snapTransform != null)
+		{
+			object component = GameObject.FindWithTag("Caterpillar").GetComponent(typeof(CaterpillarAI));
+			((CaterpillarAI)component).removeSnapTransform(snapTransform);
+		}
+		else
+		{
+			Debug.LogError("This 'Snap-To' Object is not set up corectly!");
+		}
+	}
+}

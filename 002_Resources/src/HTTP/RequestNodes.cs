@@ -1,0 +1,7 @@
+using System.Xml.Serialization;
+using UnityEngine;
+
+namespace HTTP {
+	public enum RequestState { Waiting, Reading, Done }
+
+} // HTTP namespace
