@@ -3,31 +3,6 @@ using UnityEngine;
 
 public partial class CaterpillarAI : MonoBehaviour
 {
-	IEnumerator lookAround()
-	{
-		if (objectOfInterest != null || currentActivity == "DND" || currentActivity == "Sleeping" || currentActivity == "LayingInBed" || currentActivity == "HangingOnVine" || currentActivity == "FloatingOnBaloons")
-			yield break;
-		lookID = lookID + 1;
-		int lookingID = lookID;
-		float count = 0;
-		float waitTimeLook = Random.Range(2.5f, 4.5f);
-		while (count < waitTimeLook && lookID == lookingID) { //Looking at the camera first
-			smoothLookAt(Camera.main.transform.position);
-			count += Time.deltaTime;
-			yield return null;
-		}
-		while (lookID == lookingID && objectOfInterest == null) { //Then looking around the camera at random points
-			waitTimeLook = Random.Range(0.5f, 4.5f);
-			count = 0;
-			Vector3 lookPoint = new Vector3(Camera.main.transform.position.x + Random.Range(-10f, 10f), Camera.main.transform.position.y + Random.Range(-10f, 5f), Camera.main.transform.position.z);
-			while (count < waitTimeLook && lookID == lookingID) {
-				smoothLookAt(lookPoint);
-				count += Time.deltaTime;
-				yield return null;
-			}
-			yield return null;
-		}
-	}
 
 	IEnumerator crawlTo() {
 		if((currentActivity == "Nothing" || currentActivity == "Sitting" || currentActivity == "NavigatingOnFloor" || currentActivity == "Dancing" || currentActivity == "FloatingOnBaloons") && !isOnScreen) {
@@ -75,102 +50,6 @@ public partial class CaterpillarAI : MonoBehaviour
 					checkForNextActivity();
 			} else {
 				StartCoroutine(floatOnBaloonsTo(walkPoint));
-			}
-		}
-	}
-	
-	IEnumerator chaseBall() {
-		if(currentActivity != "DND" && currentActivity != "Sleeping" && currentActivity != "LayingInBed" && currentActivity != "HangingOnVine" && currentActivity != "SittingOnChair" && currentActivity != "FloatingOnLeaf" && currentActivity != "IceSkating" && currentActivity != "WalkingToFood" && currentActivity != "RotatingToFood" && currentActivity != "Eating" && currentActivity != "FloatingOnBaloons") {
-			activityChange("ChasingBall");
-			chaseBallID = chaseBallID + 1;
-			int ballID = chaseBallID;
-			GameObject ball = GameObject.FindWithTag("Ball");
-			float waitTimeForball = 0;
-			GameObject data = GameObject.FindGameObjectWithTag("GameData");
-			float lastTimeKickedBall = Time.time;
-			Rigidbody ballBody = ball.GetComponent<Rigidbody>();
-			while(chaseBallID == ballID) {
-				Vector3 ballPos = ball.transform.position;
-				ballPos.y=0;
-				runToPoint(ballPos);
-				if((headTransform.position-ball.transform.position).sqrMagnitude < 4) {
-					caterpillarAnimation.CrossFade("HitTheBall",0.1f);
-					yield return new WaitForSeconds(0.1f);
-					if (chaseBallID != ballID)
-						yield break;
-					Vector3 posI = (ball.transform.position - transform.position).normalized;
-					posI.y = 0.9f;
-					posI.x *= 2f;
-					posI.z *= 2f;
-					Vector3 objectDir = transform.TransformDirection(Vector3.forward);
-					if(Vector3.Angle(objectDir, posI) < 90) {
-						posI = objectDir * posI.magnitude;
-						posI += Vector3.up*1.25f;
-					}
-					ballBody.AddForce(posI*300);
-					if (Time.time - lastTimeKickedBall > 1) {
-						ball.SendMessage("doKickSound");
-						data.SendMessage("caterpillarHadFun");
-					}
-					lastTimeKickedBall = Time.time;
-					caterpillarAnimation.CrossFade("Walk");
-				}
-				waitTimeForball = waitTimeForball + 0.2f;
-				if(waitTimeForball > 2) {
-					waitTimeForball = 0;
-					data.SendMessage("gainWeight",-0.05f);
-				}
-				yield return new WaitForSeconds(0.2f);
-			}
-		}
-	}
-
-	IEnumerator chaseBubbles() {
-		if(currentActivity != "DND" && currentActivity != "Sleeping" && currentActivity != "LayingInBed" && currentActivity != "FloatingOnLeaf" && currentActivity != "IceSkating" && currentActivity != "SittingOnChair") {
-			objectOfInterest = null;
-			if (currentActivity != "HangingOnVine" && currentActivity != "FloatingOnBaloons") {
-				activityChange("ChasingBubbles");
-				chaseBubblesID = chaseBubblesID + 1;
-				int bubbleID = chaseBubblesID;
-				GameObject bubble = pickSomeBubble();
-				
-				while(chaseBubblesID == bubbleID && bubble != null) {
-					StartCoroutine(lookAtObjectOfInterest(bubble.transform));
-					if (bubble.transform.position.y < 6) {
-						Vector3 workPos = new Vector3(bubble.transform.position.x,0,bubble.transform.position.z);
-						if((workPos-transform.position).sqrMagnitude > 1) {
-							Vector3 workDiff = (transform.position - workPos).normalized*1; // Ensure minimum sqrMagnitude distance to bubble.
-							workPos += workDiff;
-						}
-						runToPoint(workPos);
-						while(!walkToDestinationReached && chaseBubblesID == bubbleID && bubble.transform.position.z > -7) {
-							yield return null;
-						}
-						if (walkToDestinationReached && bubbleID == chaseBubblesID && bubble.transform.position.z > -7) {
-							caterpillarAnimation["JumpToSit"].time = 0;
-							caterpillarAnimation.CrossFade("JumpToSit",0);
-							yield return new WaitForSeconds(0.67f);
-							if (chaseBubblesID != bubbleID)
-								yield break;
-							if (bubble.transform.position.y < 3) {
-								bubble.SendMessage("burst");
-								GameObject.FindGameObjectWithTag("GameData").SendMessage("caterpillarHadFun");
-							} else {
-								yield return new WaitForSeconds(0.5f);
-								if (chaseBubblesID != bubbleID)
-									yield break;
-							}
-						}
-						bubble = pickSomeBubble();
-					} else {
-						caterpillarAnimation.CrossFade("Sit");
-						yield return new WaitForSeconds(1f);
-					}
-				}
-				if(bubble == null) {
-					objectOfInterest = null;
-					StartCoroutine(sit());
-				}
 			}
 		}
 	}

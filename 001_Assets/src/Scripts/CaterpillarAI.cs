@@ -468,3 +468,15 @@ public partial class CaterpillarAI : MonoBehaviour
 		return false;
 	}
 }
+
+public static class Vector3Extensions
+{
+	//copy of the vector with only the named components replaced, e.g. transform.eulerAngles.Change(y:90)
+	public static Vector3 Change (this Vector3 vector, float? x = null, float? y = null, float? z = null)
+	{
+		if (x.HasValue) vector.x = x.Value;
+		if (y.HasValue) vector.y = y.Value;
+		if (z.HasValue) vector.z = z.Value;
+		return vector;
+	}
+}

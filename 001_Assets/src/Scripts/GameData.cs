@@ -9,6 +9,7 @@ public class GameData : MonoBehaviour
 	[NonSerialized]
 	public static int day = 0;
 	public int daysToMetamorph = 5;
+	public string PlayerName = "";
 	[NonSerialized]
 	public static bool hatched = false;
 	public bool gardenAreaIntroduced = false;

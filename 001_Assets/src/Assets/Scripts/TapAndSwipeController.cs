@@ -163,28 +163,28 @@ public class TapAndSwipeController : MonoBehaviour {
 						if (Input.GetTouch(i).phase == TouchPhase.Ended) {
 							activeTouches[id] = false;
 							
-							argumentTouches[i].touch.deltaPosition = Input.GetTouch(i).deltaPosition;
-							argumentTouches[i].touch.fingerId = Input.GetTouch(i).fingerId;
-							argumentTouches[i].touch.phase = Input.GetTouch(i).phase;
-							argumentTouches[i].touch.position = Input.GetTouch(i).position;
+							argumentTouches[id].touch.deltaPosition = Input.GetTouch(i).deltaPosition;
+							argumentTouches[id].touch.fingerId = Input.GetTouch(i).fingerId;
+							argumentTouches[id].touch.phase = Input.GetTouch(i).phase;
+							argumentTouches[id].touch.position = Input.GetTouch(i).position;
 							
 							if ( draggedGOs[id] != null ) {
-								draggedGOs[id].SendMessage("OnFingerUp", argumentTouches[i]);
+								draggedGOs[id].SendMessage("OnFingerUp", argumentTouches[id]);
 								if (hintEngineScript != null)
 									hintEngineScript.goTapped(null);
 								Ray ray = cam.ScreenPointToRay(Input.GetTouch(i).position);
 								if ( Physics.Raycast(ray, out hit) && hit.transform.gameObject == draggedGOs[id] )
-									draggedGOs[id].SendMessage("OnFingerUpAsButton", argumentTouches[i],SendMessageOptions.DontRequireReceiver);
+									draggedGOs[id].SendMessage("OnFingerUpAsButton", argumentTouches[id],SendMessageOptions.DontRequireReceiver);
 							}
 							
 							if ( isEveryDraggedGONullOrException() && !setTappedButtonToNull ){
 								Debug.LogWarning("TouchGestureEnd sent!");
-								gameObject.SendMessage("TouchGestureEnd", argumentTouches[i]);
+								gameObject.SendMessage("TouchGestureEnd", argumentTouches[id]);
 							}
 							
 							if ( fingerOverGOs[id]!= null ) {
 								argumentTouches[id].delta = fingerDeltaPositions[id];
-								fingerOverGOs[id].SendMessage("OnFingerOverPassed", argumentTouches[i],SendMessageOptions.DontRequireReceiver);
+								fingerOverGOs[id].SendMessage("OnFingerOverPassed", argumentTouches[id],SendMessageOptions.DontRequireReceiver);
 							}
 							
 							draggedGOs[id] = null;

@@ -4,4 +4,6 @@ public class ArgumentTouch : System.Object
     public ArtificialTouch touch;
 
     public UnityEngine.Vector2 delta;
+
+    public bool touching;
 }

@@ -172,97 +172,6 @@ public partial class @CaterpillarAI : MonoBehaviour {
 		AnalyticsSender.Instance.SendEvent(@event);
 	}
 	
-	public virtual IEnumerator<WaitForSeconds> hatch (){
-		caterpillarAnimation.Play("Hatch");
-		iTween.MoveTo(gameObject,Vector3.zero,0.66f);
-		iTween.ScaleTo(gameObject,Vector3.one,0.66f);
-		yield return new WaitForSeconds(1.1f);
-		caterpillarAnimation.CrossFade("ArchIdle",0.5f);
-		yield return new WaitForSeconds(0.45f);
-		caterpillarAnimation.CrossFade("Sit",0.8f);
-		yield return new WaitForSeconds(0.4f);
-		StartCoroutine(occasionalBlink());
-		navMeshAgent.enabled = true;
-		StartCoroutine(sit());
-	}
-	
-	public virtual IEnumerator<object> tappedOnFloor ( Vector3 tapWorldPosition, bool displayCursor, bool cameraFollow   ){
-		if ( @currentActivity == "Sleeping"  )
-		{
-			yield break;
-		}
-		if ( @currentActivity == "Eating"  )
-		{
-			yield break;
-		}
-		if ( @currentActivity == "DND"  )
-		{
-			yield break;
-		}
-		if ( @currentActivity == "HangingOnVine"  )
-		{
-			yield break;
-		}
-		if ( @currentActivity == "SittingOnChair"  )
-		{
-			yield break;
-		}
-		if ( @currentActivity == "FloatingOnBaloons"  )
-		{
-			yield break;
-		}
-		if ( displayCursor )
-		{
-			Vector3 temp = tapWorldPosition;
-			temp.y = 0;
-			if ( temp != cursor.transform.position )
-			{
-				cursor.transform.position = temp;
-				cursorAnimation["CursorAnim"].time = 0;
-				cursorAnimation.Play();
-			}
-		}
-		if ( @currentActivity == "IceSkating"  )
-		{
-			walkToPoint(tapWorldPosition);
-			yield break;
-		}
-		if ( @currentActivity == "FloatingOnLeaf"  )
-		{
-			walkToPoint(tapWorldPosition);
-			yield break;
-		}
-		if ( (!((( bool )navMeshAgent.enabled)) && !((( bool )isInBed))) )
-		{
-			yield break;
-		}
-		if (!((( bool )isInBed)))
-		{
-			activityChange("NavigatingOnFloor");
-		}
-		walkToPoint(tapWorldPosition);
-		if ( cameraFollow )
-		{
-			print("Sending followCaterpillar msg from here!!!!");
-			Camera.main.SendMessage("followCaterpillar");
-		}
-		int tempTapVariable = @tappedOnFloorID;
-		while ((!((( bool )walkToDestinationReached)) && tempTapVariable == @tappedOnFloorID))
-		{
-			yield return null;
-		}
-		if ( tempTapVariable != @tappedOnFloorID  )
-		{
-			yield break;
-		}
-		if ( walkToDestinationReached )
-		{
-			checkForNextActivity();
-			Camera.main.SendMessage("stopFollowingCaterpillar");
-		}
-		yield break;
-	}
-	
 	public virtual IEnumerator<WaitForSeconds> eatFood ( GameObject nearestFood   ){
 		activityChange("WalkingToFood");
 		int tempTapVariable = @eatID;
@@ -380,29 +289,6 @@ public partial class @CaterpillarAI : MonoBehaviour {
 			nearestFood.SendMessage("stopWiggle");
 			gameObject.SendMessage("stopSwallowingPeriodically");
 		}
-	}
-	
-	public virtual IEnumerator<object> sit (){
-		activityChange("Sitting");
-		sitID++;
-		int tempTapVariable = @sitID;
-		caterpillarAnimation.CrossFade("Sit",0.2f);
-		float angleFrom = transform.localEulerAngles.y;
-		transform.LookAt(Camera.main.transform);
-		float angleTo = transform.localEulerAngles.y;
-		transform.localEulerAngles = new Vector3(0,angleFrom,0);
-		angleTo = Mathf.DeltaAngle(angleFrom,angleTo);
-		angleTo -= Mathf.Sign(angleTo) * 30;
-		float time = Time.deltaTime;
-		float duration = 0.2f;
-		while ((time < duration && tempTapVariable == @sitID)){
-			float currentYAngle = ( float )Tween.Linear(time, angleFrom, angleTo, duration);
-			transform.localEulerAngles = new Vector3(transform.localEulerAngles.x,currentYAngle,transform.localEulerAngles.z);
-			time += Time.deltaTime;
-			yield return null;
-		}
-		StartCoroutine(lookAround());
-		GameObject.FindGameObjectWithTag("GameData").SendMessage("caterpillarSat");
 	}
 	
 	public virtual IEnumerator<object> moveToPoint ( Vector3 target, string walkOrRun   ){

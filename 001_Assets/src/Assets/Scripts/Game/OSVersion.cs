@@ -26,4 +26,8 @@ public static partial class OSVersion  {
 		
 		return num;
 	}
+
+	private static bool isNumber (char c){
+		return char.IsDigit(c);
+	}
 }

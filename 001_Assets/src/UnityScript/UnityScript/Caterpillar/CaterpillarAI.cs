@@ -8,8 +8,125 @@ public partial class CaterpillarAI : MonoBehaviour
 {
 	internal sealed partial class ev : Boo.Lang.GenericGenerator<object>
 	{
+		internal ArgumentTouch argumentTouch;
+
+		internal CaterpillarAI caterpillar;
+
+		public ev(ArgumentTouch argumentTouch, CaterpillarAI self_)
+		{
+			this.argumentTouch = argumentTouch;
+			this.caterpillar = self_;
+		}
+
+		public override IEnumerator<object> GetEnumerator()
+		{
+			return new CaterpillarAI.ev.ew(this.argumentTouch, this.caterpillar);
+		}
+
 		internal sealed partial class ew : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
 		{
+			internal float atr;
+
+			internal float ats;
+
+			internal bool att;
+
+			internal GameObject atu;
+
+			internal bool atv;
+
+			internal GameObject atw;
+
+			internal Collider atx;
+
+			internal float aty;
+
+			internal float atz;
+
+			internal float aua;
+
+			internal float aub;
+
+			internal Ray auc;
+
+			internal RaycastHit aud;
+
+			internal int aue;
+
+			internal Vector3 auf;
+
+			internal Vector2 aug;
+
+			internal float auh;
+
+			internal float aui;
+
+			internal Vector3 auj;
+
+			internal float auk;
+
+			internal float aul;
+
+			internal float aum;
+
+			internal float aun;
+
+			internal float auo;
+
+			internal int aup;
+
+			internal int auq;
+
+			internal int aur;
+
+			internal Vector2 aus;
+
+			internal Vector3 aut;
+
+			internal bool auu;
+
+			internal Vector3 auv;
+
+			internal Vector3 auw;
+
+			internal float aux;
+
+			internal float auy;
+
+			internal GameMusic auz;
+
+			internal float ava;
+
+			internal Vector3 avb;
+
+			internal float avc;
+
+			internal Vector3 avd;
+
+			internal float ave;
+
+			internal Vector3 avf;
+
+			internal float avg;
+
+			internal Vector3 avh;
+
+			internal float avi;
+
+			internal Vector3 avj;
+
+			internal float avk;
+
+			internal Vector3 avl;
+
+			internal float avm;
+
+			internal Vector3 avn;
+
+			internal ArgumentTouch avo;
+
+			internal CaterpillarAI avp;
+
 			public ew(ArgumentTouch argumentTouch, CaterpillarAI self_)
 			{
 				this.avo = argumentTouch;

@@ -204,7 +204,7 @@ public class Vine : MonoBehaviour
 		float MaxAngle = 140f;
 		float MinAngle = 160f;
 		int sign = (int)z;
-		for (int i = 1; i < UnityScript.Lang.Extensions.get_length((Array)chain); i++)
+		for (int i = 1; i < UnityScript.Lang.Extensions.get_length((System.Array)chain); i++)
 		{
 			float angle = (float)sign * Tween.Linear(lidAngleProgress, MinAngle, MaxAngle - MinAngle, 1f);
 			Vector3 eulerAngles = chain[i].transform.localEulerAngles;
@@ -243,7 +243,7 @@ public class Vine : MonoBehaviour
 
 	public virtual void collapseHierarchy()
 	{
-		for (int i = 1; i < UnityScript.Lang.Extensions.get_length((Array)chain); i++)
+		for (int i = 1; i < UnityScript.Lang.Extensions.get_length((System.Array)chain); i++)
 		{
 			chain[i].transform.parent = chain[i - 1].transform;
 			HingeJoint2D hingeJoint = (HingeJoint2D)chain[i].GetComponent(typeof(HingeJoint2D));
@@ -260,7 +260,7 @@ public class Vine : MonoBehaviour
 		collapseToAngleID++;
 		int internalID = collapseToAngleID;
 		collapseHierarchy();
-		int linkCount = UnityScript.Lang.Extensions.get_length((Array)chain);
+		int linkCount = UnityScript.Lang.Extensions.get_length((System.Array)chain);
 		for (int i = 1; i < linkCount; i++)
 		{
 			chain[i].GetComponent<Rigidbody2D>().isKinematic = true;
@@ -305,7 +305,7 @@ public class Vine : MonoBehaviour
 	{
 		collapseToAngleID++;
 		draggingFrom = DraggingFrom.Ceiling;
-		for (int i = 1; i < UnityScript.Lang.Extensions.get_length((Array)chain); i++)
+		for (int i = 1; i < UnityScript.Lang.Extensions.get_length((System.Array)chain); i++)
 		{
 			chain[i].transform.parent = base.transform;
 			chain[i].GetComponent<Rigidbody2D>().isKinematic = false;

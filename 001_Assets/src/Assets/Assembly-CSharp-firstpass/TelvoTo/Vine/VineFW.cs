@@ -27,7 +27,7 @@ public class VineFW : MonoBehaviour
 		float MaxAngle = 140f;
 		float MinAngle = 160f;
 		int sign = (int)z;
-		for (int i = 1; i < UnityScript.Lang.Extensions.get_length((Array)chain); i++)
+		for (int i = 1; i < UnityScript.Lang.Extensions.get_length((System.Array)chain); i++)
 		{
 			float angle = (float)sign * Tween.Linear(lidAngleProgress, MinAngle, MaxAngle - MinAngle, 1f);
 			Vector3 eulerAngles = chain[i].transform.localEulerAngles;

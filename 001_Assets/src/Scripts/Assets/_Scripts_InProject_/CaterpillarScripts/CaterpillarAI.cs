@@ -48,6 +48,7 @@ public partial class CaterpillarAI : MonoBehaviour
     int eatID;
     int sitID;
     int walkToPointID;
+    int walkOrRunID;
     public bool walkToDestinationReached = false;
     bool isSnappedToPoint = false;
 
@@ -595,6 +596,85 @@ public partial class CaterpillarAI : MonoBehaviour
         }
 
         yield return null;
+    }
+
+    //paces the current walk: walking and running share the "Walk" clip, a run plays it faster (as moveToPoint does)
+    //and the navMeshAgent moves at that same speed; the clip takes over once the caterpillar actually moves
+    public virtual IEnumerator walkOrRun(string walkOrRun)
+    {
+        walkOrRunID++;
+        int internalID = walkOrRunID;
+        int currentWalkToPointID = walkToPointID;
+
+        float speed = walkSpeed;
+        if (walkOrRun == "Run") speed = runSpeed;
+        caterpillarAnimation["Walk"].speed = speed;
+        navMeshAgent.speed = speed;
+
+        bool wasBackingUp = caterpillarAnimation["WalkLeft"].enabled || caterpillarAnimation["WalkRight"].enabled;
+        yield return null;
+        //walkToPoint backs up right after starting this (WalkLeft/WalkRight for 0.3 seconds), let that play out first
+        if (!wasBackingUp && (caterpillarAnimation["WalkLeft"].enabled || caterpillarAnimation["WalkRight"].enabled))
+            yield return new WaitForSeconds(0.3f);
+
+        Vector3 lastPosition = transform.position;
+        bool walking = false;
+        while (internalID == walkOrRunID && currentWalkToPointID == walkToPointID && !walkToDestinationReached)
+        {
+            if (!walking && transform.position != lastPosition)
+            {
+                caterpillarAnimation.CrossFade("Walk", 0.2f);
+                walking = true;
+            }
+            lastPosition = transform.position;
+            yield return null;
+        }
+
+        //walk is over: back to walking pace, unless another walkOrRun has taken over
+        if (internalID == walkOrRunID)
+        {
+            caterpillarAnimation["Walk"].speed = walkSpeed;
+            navMeshAgent.speed = walkSpeed;
+        }
+    }
+
+    //settle on the snap point (see addSnapTransform) the walk ended at, the way dropping the caterpillar onto one does
+    public virtual void snap()
+    {
+        int nearestIndex = -1;
+        float smallestDist = Mathf.Infinity;
+        for (int i = 0; i < snapTransforms.Length; i++)
+        {
+            float dist = (transform.position - snapTransforms[i].position).sqrMagnitude;
+            if (dist < smallestDist)
+            {
+                nearestIndex = i;
+                smallestDist = dist;
+            }
+        }
+
+        //a walk ends within endWalkZone of its target; no snap point there, so just sit down
+        if (nearestIndex < 0 || smallestDist > endWalkZone * endWalkZone)
+        {
+            caterpillarAnimation.CrossFade("SitDown", 0.5f);
+            return;
+        }
+
+        transform.position = snapTransforms[nearestIndex].position;
+        transform.eulerAngles = snapTransforms[nearestIndex].eulerAngles;
+        caterpillarAnimation.CrossFade(snapAnimationNames[nearestIndex], 0.5f);
+        snapTransforms[nearestIndex].SendMessage("caterpillarSnappedOn");
+    }
+
+    //the point the camera looks at (CameraScript.lookAtTarget)
+    Transform cameraTargetTransform
+    {
+        get
+        {
+            CameraScript cameraScript = Camera.main.GetComponent<CameraScript>();
+            if (cameraScript == null) return null;
+            return cameraScript.lookAtTarget;
+        }
     }
 
 

@@ -7,4 +7,6 @@ public enum GateInstructionType {
 	Right,
 	Down,
 	None,
+	Invalid,
+	GateFailure,
 }

@@ -1,7 +1,0 @@
-using UnityEngine;
-
-[System.Serializable]
-public enum ToyBoxState {
-	Closed,
-	Open,
-}

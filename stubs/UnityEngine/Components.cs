@@ -1,0 +1,314 @@
+// Stand-in for UnityEngine's sound, drawing, particle, light, animation and UI classes: they only hold their values (plain replacement of the engine; only the members the game calls).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    // ---- drawing ----
+    public class Material : Object, ICloneableAsset
+    {
+        Dictionary<string, Color> _colors = new Dictionary<string, Color>();
+        Dictionary<string, float> _floats = new Dictionary<string, float>();
+        Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
+        Dictionary<string, Vector2> _offsets = new Dictionary<string, Vector2>();
+        Dictionary<string, Vector2> _scales = new Dictionary<string, Vector2>();
+        public Material() { }
+        public Material(Material source)
+        {
+            name = source.name;
+            _colors = new Dictionary<string, Color>(source._colors); _floats = new Dictionary<string, float>(source._floats);
+            _textures = new Dictionary<string, Texture>(source._textures); _offsets = new Dictionary<string, Vector2>(source._offsets); _scales = new Dictionary<string, Vector2>(source._scales);
+        }
+        Object ICloneableAsset.CloneAsset() => new Material(this);
+        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
+        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
+        public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
+        public void SetColor(string name, Color value) => _colors[name] = value;
+        public Color GetColor(string name) => _colors.TryGetValue(name, out var v) ? v : Color.white;
+        public void SetFloat(string name, float value) => _floats[name] = value;
+        public float GetFloat(string name) => _floats.TryGetValue(name, out var v) ? v : 0f;
+        public void SetTexture(string name, Texture value) => _textures[name] = value;
+        public Texture GetTexture(string name) => _textures.TryGetValue(name, out var v) ? v : null;
+        public void SetTextureOffset(string name, Vector2 value) => _offsets[name] = value;
+        public Vector2 GetTextureOffset(string name) => _offsets.TryGetValue(name, out var v) ? v : Vector2.zero;
+        public void SetTextureScale(string name, Vector2 value) => _scales[name] = value;
+        public Vector2 GetTextureScale(string name) => _scales.TryGetValue(name, out var v) ? v : Vector2.one;
+    }
+
+    public class Sprite : Object { }
+
+    public class RectOffset
+    {
+        public int left { get; set; }
+        public int right { get; set; }
+        public int top { get; set; }
+        public int bottom { get; set; }
+        public RectOffset() { }
+        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
+    }
+
+    public static class RectTransformUtility
+    {
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        {
+            Ray ray = cam != null ? cam.ScreenPointToRay(screenPoint) : new Ray(new Vector3(screenPoint.x, screenPoint.y, -100f), Vector3.forward);
+            Vector3 normal = rect.rotation * Vector3.back;
+            float denom = Vector3.Dot(ray.direction, normal);
+            if (Math.Abs(denom) < 1e-6f) return false;
+            float distance = Vector3.Dot(rect.position - ray.origin, normal) / denom;
+            return distance >= 0f && rect.rect.Contains(rect.InverseTransformPoint(ray.GetPoint(distance)));
+        }
+    }
+
+    public class Renderer : Component
+    {
+        Material _material;
+        Bounds? _bounds;
+        public bool enabled { get; set; } = true;
+        public Material material { get => _material ??= new Material(); set => _material = value; }
+        public Bounds bounds { get => _bounds ?? new Bounds(transform.position, transform.lossyScale); set => _bounds = value; }
+        public string sortingLayerName { get; set; } = "Default";
+        public int sortingOrder { get; set; }
+    }
+
+    public class MeshRenderer : Renderer { }
+
+    public class TextMesh : Component
+    {
+        public string text { get; set; } = "";
+    }
+
+    public class Light : Behaviour
+    {
+        public Color color { get; set; } = Color.white;
+        public float range { get; set; } = 10f;
+    }
+
+    // ---- legacy GUI layer ----
+    public class GUIText : Behaviour
+    {
+        public string text { get; set; } = "";
+    }
+
+    public class GUITexture : Behaviour
+    {
+        public Texture texture { get; set; }
+        public Color color { get; set; } = new Color(0.5f, 0.5f, 0.5f, 0.5f);
+        public Rect pixelInset { get; set; }
+        public bool HitTest(Vector3 screenPosition)
+        {
+            if (!isActiveAndEnabled) return false;
+            Vector3 p = transform.position, s = transform.localScale;
+            Rect inset = pixelInset;
+            return new Rect(p.x * Screen.width + inset.x, p.y * Screen.height + inset.y, s.x * Screen.width + inset.width, s.y * Screen.height + inset.height).Contains(screenPosition);
+        }
+    }
+
+    public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
+
+    public static class Handheld
+    {
+        public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode) => true;
+    }
+
+    public static class Gizmos
+    {
+        public static void DrawIcon(Vector3 center, string name, bool allowScaling) { }
+    }
+
+    // ---- particles ----
+    public class ParticleSystem : Component
+    {
+        public float emissionRate { get; set; } = 10f;
+        public bool enableEmission { get; set; } = true;
+        public float startLifetime { get; set; } = 5f;
+        public void Emit(int count) { }
+    }
+
+    public class ParticleEmitter : Component
+    {
+        public void Simulate(float deltaTime) { }
+    }
+
+    // ---- sound ----
+    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+
+    public class AudioClip : Object
+    {
+        public float length { get; set; }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        bool _playing, _seeked;
+        float _startTime, _startPos, _pos, _oneShotEnd = float.NegativeInfinity;
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public float spatialBlend { get; set; }
+        public float dopplerLevel { get; set; } = 1f;
+        public float minDistance { get; set; } = 1f;
+        public float maxDistance { get; set; } = 500f;
+        public AudioRolloffMode rolloffMode { get; set; }
+        float Length => clip != null ? clip.length : 0f;
+        float Elapsed => _startPos + (Time.time - _startTime);
+        bool Running => _playing && clip != null && (loop || Elapsed < Length);
+        public bool isPlaying => Running || Time.time < _oneShotEnd;
+        public float time
+        {
+            get => Running ? (loop && Length > 0f ? Elapsed % Length : Elapsed) : _pos;
+            set { if (Running) { _startPos = value; _startTime = Time.time; _seeked = true; } else { _pos = value; } }
+        }
+        public void Play() { _startPos = Running ? (_seeked ? time : 0f) : _pos; _pos = 0f; _seeked = false; _startTime = Time.time; _playing = true; }
+        public void Stop() { _playing = _seeked = false; _pos = 0f; _oneShotEnd = float.NegativeInfinity; }
+        public void Pause() { if (Running) _pos = time; _playing = false; }
+        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
+        public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip != null) _oneShotEnd = Math.Max(_oneShotEnd, Time.time + clip.length); }
+        public void GetOutputData(float[] samples, int channel) => Array.Clear(samples, 0, samples.Length);
+        void OnEnable() { if (playOnAwake && clip != null) Play(); }
+        void OnDisable() => Stop();
+    }
+
+    // ---- legacy animation ----
+    public class AnimationState
+    {
+        float _time, _startTime, _speed = 1f;
+        bool _enabled;
+        internal Animation owner;
+        public string name { get; set; }
+        public float length { get; set; } = 1f;
+        public int layer { get; set; }
+        public float weight { get; set; }
+        public bool enabled { get => _enabled; set { if (value != _enabled) { _time = time; _startTime = Time.time; _enabled = value; } } }
+        public float speed { get => _speed; set { _time = time; _startTime = Time.time; _speed = value; } }
+        public float time { get => _enabled ? _time + (Time.time - _startTime) * _speed : _time; set { _time = value; _startTime = Time.time; } }
+        public float normalizedTime { get => length > 0f ? time / length : 0f; set => time = value * length; }
+        internal bool isPlaying => _enabled && time < length;
+        internal AnimationState CopyFor(Animation a) { var c = (AnimationState)MemberwiseClone(); c.owner = a; return c; }
+    }
+
+    public class Animation : Behaviour
+    {
+        List<AnimationState> _states = new List<AnimationState>();
+        List<AnimationState> States { get { for (int i = 0; i < _states.Count; i++) if (_states[i].owner != this) _states[i] = _states[i].CopyFor(this); return _states; } }
+        public AnimationState this[string name]
+        {
+            get
+            {
+                foreach (var s in States) if (s.name == name) return s;
+                var state = new AnimationState { name = name, owner = this };
+                _states.Add(state);
+                return state;
+            }
+        }
+        public bool Play() => States.Count > 0 && Play(_states[0].name);
+        public bool Play(string animation)
+        {
+            var state = this[animation];
+            foreach (var s in _states) if (s != state && s.layer == state.layer) { s.enabled = false; s.time = 0f; }
+            if (!state.isPlaying) { if (state.enabled) state.time = 0f; state.enabled = true; }
+            state.weight = 1f;
+            return true;
+        }
+        public void CrossFade(string animation) => Play(animation);
+        public void CrossFade(string animation, float fadeLength) => Play(animation);
+        public void Blend(string animation, float targetWeight, float fadeLength)
+        {
+            var state = this[animation];
+            if (targetWeight > 0f && !state.isPlaying) { if (state.enabled) state.time = 0f; state.enabled = true; }
+            state.weight = targetWeight;
+        }
+        public void Stop() { foreach (var s in States) { s.enabled = false; s.time = 0f; } }
+        public void Stop(string name) { var s = this[name]; s.enabled = false; s.time = 0f; }
+        public void Sample() { }
+    }
+}
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    [Serializable] public class UnityEvent
+    {
+        readonly List<UnityAction> _listeners = new List<UnityAction>();
+        internal T CopyAs<T>() where T : UnityEvent, new() { var c = new T(); c._listeners.AddRange(_listeners); return c; }
+        public void AddListener(UnityAction call) => _listeners.Add(call);
+        public void RemoveAllListeners() => _listeners.Clear();
+        public void Invoke() { foreach (var l in _listeners.ToArray()) l(); }
+    }
+
+    [Serializable] public class UnityEvent<T0>
+    {
+        readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
+        public void AddListener(UnityAction<T0> call) => _listeners.Add(call);
+        public void RemoveAllListeners() => _listeners.Clear();
+        public void Invoke(T0 arg0) { foreach (var l in _listeners.ToArray()) l(arg0); }
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class EventSystem : MonoBehaviour
+    {
+        public static EventSystem current { get; set; }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public class Graphic : MonoBehaviour
+    {
+        Material _material;
+        public Color color { get; set; } = Color.white;
+        public Material material { get => _material ??= new Material(); set => _material = value; }
+        public RectTransform rectTransform => transform as RectTransform ?? GetComponent<RectTransform>();
+    }
+
+    public class Image : Graphic
+    {
+        public Sprite sprite { get; set; }
+    }
+
+    public class RawImage : Graphic
+    {
+        public Texture texture { get; set; }
+    }
+
+    public class Text : Graphic
+    {
+        public string text { get; set; } = "";
+    }
+
+    public class Button : MonoBehaviour
+    {
+        public class ButtonClickedEvent : UnityEngine.Events.UnityEvent { }
+        ButtonClickedEvent _onClick = new ButtonClickedEvent();
+        int _onClickOwner;
+        public Button() { _onClickOwner = GetInstanceID(); }
+        public ButtonClickedEvent onClick
+        {
+            get { if (_onClickOwner != GetInstanceID()) { _onClick = _onClick.CopyAs<ButtonClickedEvent>(); _onClickOwner = GetInstanceID(); } return _onClick; }
+            set { _onClick = value; _onClickOwner = GetInstanceID(); }
+        }
+    }
+
+    public class ScrollRect : MonoBehaviour
+    {
+        public float horizontalNormalizedPosition { get; set; }
+    }
+
+    public class LayoutElement : MonoBehaviour
+    {
+        public bool ignoreLayout { get; set; }
+    }
+
+    public class HorizontalLayoutGroup : MonoBehaviour
+    {
+        public float spacing { get; set; }
+        public RectOffset padding { get; set; } = new RectOffset();
+    }
+}

@@ -1,0 +1,558 @@
+// Stand-in for UnityEngine's input, screen, application, PlayerPrefs, Resources, cameras, colliders and raycasts,
+// textures, meshes, bodies and debug output (plain replacement of the engine; only the members the game calls).
+// Cameras and raycasts compute for real; bodies only hold their values.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
+
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public struct Touch
+    {
+        public int fingerId;
+        public Vector2 position, deltaPosition;
+        public TouchPhase phase;
+        public int tapCount;
+        public float deltaTime;
+    }
+    public enum KeyCode { None, Escape = 27, Space = 32, Mouse0 = 323 }
+
+    public static class Input
+    {
+        internal static Touch[] touchList = new Touch[0];
+        internal static bool mouseHeld, mouseHeldLastFrame;
+        internal static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
+        static Vector3 lastMouse, mouseDelta;
+        public static Vector3 mousePosition;
+        public static Vector3 acceleration;
+        internal static void ResetState() { touchList = new Touch[0]; mouseHeld = mouseHeldLastFrame = false; keysHeld.Clear(); mousePosition = lastMouse = mouseDelta = acceleration = Vector3.zero; }
+        internal static void BeginFrame()
+        {
+            mouseHeldLastFrame = pressedBefore; pressedBefore = mouseHeld;
+            mouseDelta = mousePosition - lastMouse; lastMouse = mousePosition;
+        }
+        static bool pressedBefore;
+        public static int touchCount { get { return touchList.Length; } }
+        public static Touch GetTouch(int index) { return touchList[index]; }
+        public static Touch[] touches { get { return (Touch[])touchList.Clone(); } }
+        public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
+        public static bool GetMouseButtonDown(int button) { return button == 0 && mouseHeld && !mouseHeldLastFrame; }
+        public static bool GetMouseButtonUp(int button) { return button == 0 && !mouseHeld && mouseHeldLastFrame; }
+        public static bool GetButton(string name) { return name == "Fire1" && GetMouseButton(0); }
+        public static bool GetButtonDown(string name) { return name == "Fire1" && GetMouseButtonDown(0); }
+        public static bool GetButtonUp(string name) { return name == "Fire1" && GetMouseButtonUp(0); }
+        public static float GetAxis(string name) { return name == "Mouse X" ? mouseDelta.x * 0.1f : name == "Mouse Y" ? mouseDelta.y * 0.1f : 0f; }
+        public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return keysHeld.Contains(key); }
+        public static bool anyKey { get { return keysHeld.Count > 0 || mouseHeld || touchList.Length > 0; } }
+    }
+
+    public static class Screen
+    {
+        public static int width = 1024, height = 768;
+    }
+
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+    public static class Application
+    {
+        public static int loadedLevel { get; internal set; }
+        public static string loadedLevelName { get; internal set; } = "";
+        public static string persistentDataPath { get; internal set; } = Path.Combine(Path.GetTempPath(), "unity-standin");
+        public static NetworkReachability internetReachability { get; internal set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static int targetFrameRate = -1;
+        public static bool quitRequested { get; private set; }
+        public static string openedURL { get; internal set; }
+        public static void LoadLevel(string name) { EngineHost.RequestLevel(name); }
+        public static void LoadLevel(int index) { EngineHost.RequestLevel(index); }
+        public static void Quit() { quitRequested = true; }
+        public static void OpenURL(string url) { openedURL = url; }
+    }
+
+    public static class Debug
+    {
+        public static void Log(object message) { EngineHost.Log("", message); }
+        public static void LogWarning(object message) { EngineHost.Log("", "Warning: " + message); }
+        public static void Log(object message, Object context) { Log(message); }
+        public static void LogError(object message) { EngineHost.Log("Error: ", message); }
+        public static void LogException(Exception exception) { EngineHost.Log("Exception: ", exception); }
+        public static void DrawRay(Vector3 start, Vector3 dir) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0) { }
+    }
+
+    /// <summary>Kept as plain text lines (key, type, value) in PlayerPrefs.txt under Application.persistentDataPath.</summary>
+    public static class PlayerPrefs
+    {
+        static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); } }
+        internal static void Reload()
+        {
+            values.Clear();
+            if (!File.Exists(FilePath)) return;
+            foreach (string line in File.ReadAllLines(FilePath))
+            {
+                string[] p = line.Split('\t');
+                if (p.Length < 3) continue;
+                string v = Uri.UnescapeDataString(p[2]);
+                values[Uri.UnescapeDataString(p[0])] = p[1] == "int" ? int.Parse(v, CultureInfo.InvariantCulture) : p[1] == "float" ? float.Parse(v, CultureInfo.InvariantCulture) : (object)v;
+            }
+        }
+        public static void Save()
+        {
+            Directory.CreateDirectory(Application.persistentDataPath);
+            File.WriteAllLines(FilePath, values.Select(kv => Uri.EscapeDataString(kv.Key) + "\t" + (kv.Value is int ? "int" : kv.Value is float ? "float" : "string") + "\t"
+                + Uri.EscapeDataString(Convert.ToString(kv.Value, CultureInfo.InvariantCulture))));
+        }
+        static void Set(string key, object value) { values[key] = value; Save(); }
+        public static int GetInt(string key, int defaultValue = 0) { return values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
+        public static void SetInt(string key, int value) { Set(key, value); }
+        public static float GetFloat(string key, float defaultValue = 0) { return values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
+        public static void SetFloat(string key, float value) { Set(key, value); }
+        public static string GetString(string key, string defaultValue = "") { return values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
+        public static void SetString(string key, string value) { Set(key, value); }
+        public static bool HasKey(string key) { return values.ContainsKey(key); }
+        public static void DeleteKey(string key) { values.Remove(key); Save(); }
+        public static void DeleteAll() { values.Clear(); Save(); }
+    }
+
+    public class TextAsset : Object
+    {
+        public byte[] bytes { get; }
+        public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
+        public TextAsset(byte[] bytes) { this.bytes = bytes; }
+    }
+
+    public class ResourceRequest : AsyncOperation { public Object asset { get; internal set; } }
+
+    /// <summary>Prefabs the host registers, and text and image files under the project's Resources folders.</summary>
+    public static class Resources
+    {
+        public static readonly List<string> folders = new List<string>();
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+        public static Object Load(string path, Type type)
+        {
+            if (EngineHost.prefabs.TryGetValue(path, out Object prefab)) return type.IsInstanceOfType(prefab) ? prefab : null;
+            foreach (string folder in folders)
+            {
+                string dir = Path.GetDirectoryName(Path.Combine(folder, path)), file = Path.GetFileName(path);
+                if (!Directory.Exists(dir)) continue;
+                foreach (string f in Directory.GetFiles(dir, file + ".*"))
+                {
+                    string ext = Path.GetExtension(f).ToLowerInvariant();
+                    Object asset = ext == ".png" || ext == ".jpg" ? (Object)LoadTexture(f) : ext == ".meta" ? null : new TextAsset(File.ReadAllBytes(f));
+                    if (asset != null && type.IsInstanceOfType(asset)) { asset.name = file; return asset; }
+                }
+            }
+            return null;
+        }
+        static Texture2D LoadTexture(string file) { var t = new Texture2D(2, 2); t.LoadImage(File.ReadAllBytes(file)); return t; }
+        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
+        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
+        public static ResourceRequest LoadAsync(string path, Type type) { return new ResourceRequest { asset = Load(path, type) }; }
+        public static void UnloadAsset(Object asset) { }
+        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
+    }
+
+    public struct LayerMask
+    {
+        static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
+        public int value;
+        public static implicit operator int(LayerMask m) { return m.value; }
+        public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
+        /// <summary>Names past Unity's built-in layers get the next free index, as a project's tag manager would give them.</summary>
+        public static int NameToLayer(string name)
+        {
+            int i = names.IndexOf(name);
+            if (i < 0) { names.Add(name); i = names.Count - 1; }
+            return i;
+        }
+        public static string LayerToName(int layer) { return layer < names.Count ? names[layer] : ""; }
+        public static int GetMask(params string[] layerNames) { return layerNames.Aggregate(0, (m, n) => m | 1 << NameToLayer(n)); }
+    }
+
+    public class Camera : Behaviour
+    {
+        public float fieldOfView = 60f, orthographicSize = 5f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
+        public bool orthographic;
+        public Color backgroundColor;
+        public int cullingMask = -1;
+        public Rect rect = new Rect(0, 0, 1, 1);
+        public static Camera main { get { return EngineHost.Objects.Where(g => g.tag == "MainCamera" && g.activeInHierarchy).Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled); } }
+        public int pixelWidth { get { return (int)(Screen.width * rect.width); } }
+        public int pixelHeight { get { return (int)(Screen.height * rect.height); } }
+        public float aspect { get { return pixelHeight == 0 ? 1 : (float)pixelWidth / pixelHeight; } }
+        Vector2 HalfExtent(float depth)
+        {
+            float h = orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * depth;
+            return new Vector2(h * aspect, h);
+        }
+        Vector3 ToWorld(Vector3 local) { return transform.position + transform.rotation * local; }
+        Vector3 ToLocal(Vector3 world) { return Quaternion.Inverse(transform.rotation) * (world - transform.position); }
+        public Vector3 ViewportToWorldPoint(Vector3 v)
+        {
+            Vector2 h = HalfExtent(v.z);
+            return ToWorld(new Vector3((v.x * 2 - 1) * h.x, (v.y * 2 - 1) * h.y, v.z));
+        }
+        public Vector3 WorldToViewportPoint(Vector3 p)
+        {
+            Vector3 l = ToLocal(p);
+            Vector2 h = HalfExtent(l.z);
+            return new Vector3((h.x == 0 ? 0 : l.x / h.x) * 0.5f + 0.5f, (h.y == 0 ? 0 : l.y / h.y) * 0.5f + 0.5f, l.z);
+        }
+        public Vector3 ScreenToViewportPoint(Vector3 s) { return new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z); }
+        public Vector3 ViewportToScreenPoint(Vector3 v) { return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z); }
+        public Vector3 ScreenToWorldPoint(Vector3 s) { return ViewportToWorldPoint(ScreenToViewportPoint(s)); }
+        public Vector3 WorldToScreenPoint(Vector3 p) { return ViewportToScreenPoint(WorldToViewportPoint(p)); }
+        public Ray ViewportPointToRay(Vector3 v)
+        {
+            Vector3 near = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane));
+            Vector3 far = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane + 1));
+            return new Ray(near, far - near);
+        }
+        public Ray ScreenPointToRay(Vector3 s) { return ViewportPointToRay(ScreenToViewportPoint(s)); }
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point, normal;
+        public float distance;
+        public Vector2 textureCoord;
+        public Collider collider { get; internal set; }
+        public Transform transform { get { return collider?.transform; } }
+        public Rigidbody rigidbody { get { return collider?.GetComponent<Rigidbody>(); } }
+    }
+
+    public abstract class Collider : Component
+    {
+        public bool enabled = true, isTrigger;
+        public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+        internal abstract bool LocalRaycast(Vector3 origin, Vector3 dir, out float t, out Vector3 normal, out Vector2 uv);
+        /// <summary>Casts in the collider's own space (scale included) and maps the hit back to the world.</summary>
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = default;
+            Vector3 o = transform.InverseTransformPoint(ray.origin);
+            Vector3 d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
+            if (!LocalRaycast(o, d, out float t, out Vector3 n, out Vector2 uv) || t < 0) return false;
+            Vector3 p = transform.TransformPoint(o + d * t);
+            float dist = Vector3.Distance(ray.origin, p);
+            if (dist > maxDistance) return false;
+            hitInfo = new RaycastHit { point = p, distance = dist, normal = transform.TransformDirection(n).normalized, textureCoord = uv, collider = this };
+            return true;
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center, size = Vector3.one;
+        internal override bool LocalRaycast(Vector3 o, Vector3 d, out float t, out Vector3 normal, out Vector2 uv)
+        {
+            float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity; normal = Vector3.zero; uv = Vector2.zero; t = 0;
+            for (int a = 0; a < 3; a++)
+            {
+                float lo = center[a] - size[a] / 2, hi = center[a] + size[a] / 2;
+                if (Mathf.Abs(d[a]) < 1e-9f) { if (o[a] < lo || o[a] > hi) return false; continue; }
+                float t1 = (lo - o[a]) / d[a], t2 = (hi - o[a]) / d[a];
+                float sign = -1;
+                if (t1 > t2) { float s = t1; t1 = t2; t2 = s; sign = 1; }
+                if (t1 > tmin) { tmin = t1; normal = Vector3.zero; normal[a] = sign; }
+                tmax = Mathf.Min(tmax, t2);
+                if (tmin > tmax) return false;
+            }
+            if (tmin < 0) return false;
+            t = tmin;
+            return true;
+        }
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f;
+        internal override bool LocalRaycast(Vector3 o, Vector3 d, out float t, out Vector3 normal, out Vector2 uv)
+        {
+            uv = Vector2.zero; normal = Vector3.zero; t = 0;
+            Vector3 oc = o - center;
+            float a = Vector3.Dot(d, d), b = 2 * Vector3.Dot(oc, d), c = Vector3.Dot(oc, oc) - radius * radius;
+            float disc = b * b - 4 * a * c;
+            if (disc < 0 || c < 0) return false;
+            t = (-b - Mathf.Sqrt(disc)) / (2 * a);
+            if (t < 0) return false;
+            normal = (o + d * t - center).normalized;
+            return true;
+        }
+    }
+
+    public class CapsuleCollider : SphereCollider { public float height = 2f; public int direction = 1; }
+
+    public class MeshCollider : Collider
+    {
+        public Mesh sharedMesh;
+        internal override bool LocalRaycast(Vector3 o, Vector3 d, out float t, out Vector3 normal, out Vector2 uv)
+        {
+            t = float.PositiveInfinity; normal = Vector3.zero; uv = Vector2.zero;
+            Mesh m = sharedMesh ?? GetComponent<MeshFilter>()?.sharedMesh;
+            if (m == null) return false;
+            Vector3[] v = m.vertices; int[] tri = m.triangles; Vector2[] uvs = m.uv;
+            for (int i = 0; i + 2 < tri.Length; i += 3)
+            {
+                Vector3 a = v[tri[i]], e1 = v[tri[i + 1]] - a, e2 = v[tri[i + 2]] - a;
+                Vector3 p = Vector3.Cross(d, e2);
+                float det = Vector3.Dot(e1, p);
+                if (Mathf.Abs(det) < 1e-12f) continue;
+                Vector3 s = o - a;
+                float bu = Vector3.Dot(s, p) / det;
+                if (bu < 0 || bu > 1) continue;
+                Vector3 q = Vector3.Cross(s, e1);
+                float bv = Vector3.Dot(d, q) / det;
+                if (bv < 0 || bu + bv > 1) continue;
+                float tt = Vector3.Dot(e2, q) / det;
+                if (tt < 0 || tt >= t) continue;
+                t = tt; normal = Vector3.Cross(e1, e2).normalized;
+                if (Vector3.Dot(normal, d) > 0) normal = -normal;
+                if (uvs != null && uvs.Length == v.Length)
+                    uv = uvs[tri[i]] * (1 - bu - bv) + uvs[tri[i + 1]] * bu + uvs[tri[i + 2]] * bv;
+            }
+            return !float.IsPositiveInfinity(t);
+        }
+    }
+
+    public static class Physics
+    {
+        public const int DefaultRaycastLayers = ~(1 << 2);
+        static readonly HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>();
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers); }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            hitInfo = default;
+            bool any = false;
+            foreach (GameObject go in EngineHost.Objects)
+            {
+                if (!go.activeInHierarchy || (layerMask & (1 << go.layer)) == 0) continue;
+                foreach (Collider c in go.GetComponents<Collider>())
+                    if (c.enabled && c.Raycast(ray, out RaycastHit h, maxDistance) && (!any || h.distance < hitInfo.distance)) { hitInfo = h; any = true; }
+            }
+            return any;
+        }
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return Raycast(new Ray(origin, direction), out _, maxDistance, layerMask); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity) { return Raycast(new Ray(origin, direction), out hitInfo, maxDistance); }
+        public static void IgnoreCollision(Collider a, Collider b, bool ignore = true) { if (ignore) ignored.Add((a, b)); else ignored.Remove((a, b)); }
+    }
+
+    public class ContactPoint { public Vector3 point, normal; }
+    /// <summary>Handed to OnCollisionEnter by whoever does the engine's part (a test sends it; this stand-in simulates no contacts).</summary>
+    public class Collision
+    {
+        public Collider collider;
+        public Vector3 relativeVelocity;
+        public ContactPoint[] contacts = new ContactPoint[0];
+        public GameObject gameObject { get { return collider?.gameObject; } }
+        public Transform transform { get { return collider?.transform; } }
+    }
+
+    public enum RigidbodyConstraints { None = 0, FreezeAll = 126 }
+    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity, angularVelocity;
+        public bool isKinematic, useGravity = true;
+        public float mass = 1, drag, angularDrag = 0.05f;
+        public RigidbodyConstraints constraints;
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { velocity += mode == ForceMode.Impulse || mode == ForceMode.VelocityChange ? force / (mode == ForceMode.Impulse ? mass : 1) : force * Time.fixedDeltaTime / (mode == ForceMode.Force ? mass : 1); }
+        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { angularVelocity += torque; }
+        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { AddTorque(torque, mode); }
+        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) { AddForce(force, mode); }
+        public void Sleep() { velocity = angularVelocity = Vector3.zero; }
+        public void WakeUp() { }
+    }
+    public static class Physics2D { public static Vector2 gravity = new Vector2(0, -9.81f); }
+    public class Collider2D : Component { public bool enabled = true; }
+    public class HingeJoint2D : Component { public Vector2 anchor, connectedAnchor; public Rigidbody2D connectedBody; }
+    public class Rigidbody2D : Component
+    {
+        public bool isKinematic, simulated = true;
+        public Vector2 velocity;
+        public float gravityScale = 1, angularVelocity;
+    }
+
+    public class Mesh : Object, ICloneableAsset
+    {
+        public Vector3[] vertices = new Vector3[0];
+        public int[] triangles = new int[0];
+        public Vector2[] uv = new Vector2[0];
+        public void RecalculateBounds() { }
+        public void RecalculateNormals() { }
+        Object ICloneableAsset.CloneAsset() { return new Mesh { vertices = (Vector3[])vertices.Clone(), triangles = (int[])triangles.Clone(), uv = (Vector2[])uv.Clone(), name = name }; }
+    }
+    public class MeshFilter : Component
+    {
+        Mesh own;
+        public Mesh sharedMesh;
+        public Mesh mesh { get { if (own == null) own = sharedMesh == null ? new Mesh() : (Mesh)((ICloneableAsset)sharedMesh).CloneAsset(); sharedMesh = own; return own; } set { own = sharedMesh = value; } }
+    }
+
+    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureWrapMode { Repeat, Clamp }
+    public enum FilterMode { Point, Bilinear, Trilinear }
+    public class Texture : Object
+    {
+        public virtual int width { get; protected set; }
+        public virtual int height { get; protected set; }
+        public TextureWrapMode wrapMode;
+        public FilterMode filterMode = FilterMode.Bilinear;
+    }
+    /// <summary>Holds its pixels for real; PNG goes through StbImageSharp and StbImageWriteSharp.</summary>
+    public class Texture2D : Texture
+    {
+        Color[] pixels;
+        public TextureFormat format { get; private set; }
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap) { Init(width, height); this.format = format; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) : this(width, height, format, mipmap) { }
+        void Init(int w, int h) { width = w; height = h; pixels = new Color[w * h]; }
+        public Color GetPixel(int x, int y) { x = Mathf.Clamp(x, 0, width - 1); y = Mathf.Clamp(y, 0, height - 1); return pixels[y * width + x]; }
+        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
+        public Color[] GetPixels(int miplevel = 0) { return (Color[])pixels.Clone(); }
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            var r = new Color[blockWidth * blockHeight];
+            for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) r[j * blockWidth + i] = pixels[(y + j) * width + x + i];
+            return r;
+        }
+        public void SetPixels(Color[] colors, int miplevel = 0) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
+        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors, int miplevel = 0)
+        {
+            for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) pixels[(y + j) * width + x + i] = colors[j * blockWidth + i];
+        }
+        public bool Resize(int w, int h) { Init(w, h); return true; }
+        public bool Resize(int w, int h, TextureFormat f, bool mipmap) { format = f; return Resize(w, h); }
+        public void Apply() { }
+        public void Apply(bool updateMipmaps) { }
+        public bool LoadImage(byte[] data)
+        {
+            try
+            {
+                var img = StbImageSharp.ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha);
+                Init(img.Width, img.Height);
+                for (int y = 0; y < height; y++)
+                    for (int x = 0; x < width; x++)
+                    {
+                        int s = ((height - 1 - y) * width + x) * 4;
+                        pixels[y * width + x] = new Color(img.Data[s] / 255f, img.Data[s + 1] / 255f, img.Data[s + 2] / 255f, img.Data[s + 3] / 255f);
+                    }
+                return true;
+            }
+            catch (Exception) { return false; }
+        }
+        public byte[] EncodeToPNG()
+        {
+            var data = new byte[width * height * 4];
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
+                {
+                    Color c = pixels[y * width + x];
+                    int d = ((height - 1 - y) * width + x) * 4;
+                    data[d] = (byte)Mathf.RoundToInt(Mathf.Clamp01(c.r) * 255); data[d + 1] = (byte)Mathf.RoundToInt(Mathf.Clamp01(c.g) * 255);
+                    data[d + 2] = (byte)Mathf.RoundToInt(Mathf.Clamp01(c.b) * 255); data[d + 3] = (byte)Mathf.RoundToInt(Mathf.Clamp01(c.a) * 255);
+                }
+            using (var ms = new MemoryStream())
+            {
+                new StbImageWriteSharp.ImageWriter().WritePng(data, width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, ms);
+                return ms.ToArray();
+            }
+        }
+    }
+    public static class ImageConversion
+    {
+        public static byte[] EncodeToPNG(Texture2D tex) { return tex.EncodeToPNG(); }
+        public static bool LoadImage(Texture2D tex, byte[] data) { return tex.LoadImage(data); }
+    }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public struct Scene { public string name; public int buildIndex; }
+    public static class SceneManager
+    {
+        public static void LoadScene(string name) { Application.LoadLevel(name); }
+        public static void LoadScene(int index) { Application.LoadLevel(index); }
+        public static Scene GetActiveScene() { return new Scene { name = Application.loadedLevelName, buildIndex = Application.loadedLevel }; }
+    }
+}
+
+namespace UnityEngine.AI
+{
+    public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
+    public class NavMeshPath
+    {
+        public Vector3[] corners = new Vector3[0];
+        public NavMeshPathStatus status = NavMeshPathStatus.PathInvalid;
+    }
+    public struct NavMeshHit { public Vector3 position; public bool hit; public float distance; }
+    /// <summary>The walkable area is everywhere: a path is the straight line to its end.</summary>
+    public static class NavMesh
+    {
+        public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
+        {
+            hit = new NavMeshHit { position = sourcePosition, hit = true };
+            return true;
+        }
+        public static bool CalculatePath(Vector3 source, Vector3 target, int areaMask, NavMeshPath path)
+        {
+            path.corners = new[] { source, target };
+            path.status = NavMeshPathStatus.PathComplete;
+            return true;
+        }
+    }
+    public class NavMeshObstacle : Behaviour { public bool carving; public Vector3 size = Vector3.one, center; public float radius = 0.5f, height = 1f; }
+    /// <summary>Moves straight to its destination at its speed, turning towards where it goes.</summary>
+    public class NavMeshAgent : Behaviour
+    {
+        static NavMeshAgent()
+        {
+            EngineHost.NavMeshTick += () =>
+            {
+                foreach (NavMeshAgent a in Object.FindObjectsOfType<NavMeshAgent>()) a.Move(Time.deltaTime);
+            };
+        }
+        Vector3 target;
+        bool stopped;
+        public float speed = 3.5f, angularSpeed = 120f, acceleration = 8f, stoppingDistance, radius = 0.5f, height = 2f, baseOffset;
+        public bool updateRotation = true, updatePosition = true, autoBraking = true;
+        public Vector3 velocity { get; set; }
+        public bool hasPath { get; private set; }
+        public bool pathPending { get { return false; } }
+        public bool isStopped { get { return stopped; } set { stopped = value; if (value) velocity = Vector3.zero; } }
+        public Vector3 destination { get { return hasPath ? target : transform.position; } set { SetDestination(value); } }
+        public float remainingDistance { get { return hasPath ? Vector3.Distance(Flat(transform.position), Flat(target)) : 0f; } }
+        public NavMeshPath path { get { var p = new NavMeshPath(); CalculatePath(target, p); return p; } }
+        static Vector3 Flat(Vector3 v) { return new Vector3(v.x, 0, v.z); }
+        public bool SetDestination(Vector3 dest) { target = dest; hasPath = true; stopped = false; return true; }
+        public bool CalculatePath(Vector3 targetPosition, NavMeshPath p) { return NavMesh.CalculatePath(transform.position, targetPosition, -1, p); }
+        public void Stop() { isStopped = true; }
+        public void Resume() { stopped = false; }
+        public void ResetPath() { hasPath = false; velocity = Vector3.zero; }
+        public bool Warp(Vector3 position) { transform.position = position; hasPath = false; return true; }
+        void Move(float dt)
+        {
+            if (!hasPath || stopped || !enabled) { velocity = Vector3.zero; return; }
+            Vector3 to = Flat(target) - Flat(transform.position);
+            float dist = to.magnitude;
+            if (dist <= Mathf.Max(stoppingDistance, 1e-4f)) { velocity = Vector3.zero; if (dist <= 1e-4f) hasPath = false; return; }
+            float step = Mathf.Min(speed * dt, dist);
+            Vector3 move = to / dist * step;
+            velocity = dt > 0 ? move / dt : Vector3.zero;
+            if (updatePosition) transform.position += move;
+            if (updateRotation) transform.rotation = Quaternion.LookRotation(to);
+        }
+    }
+}

@@ -1,0 +1,135 @@
+// Jobs A1-A4: input, camera, the start of a day, walking to a tapped point.
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>A test's own receiver, put on a scene object to see what TapAndSwipeController sends it.</summary>
+    public class MessageRecorder : MonoBehaviour
+    {
+        public readonly List<string> received = new List<string>();
+        public ArgumentTouch lastTouch;
+        void OnFingerDown(ArgumentTouch t) { received.Add("OnFingerDown"); lastTouch = t; }
+        void OnFingerDrag(ArgumentTouch t) { received.Add("OnFingerDrag"); }
+        void OnFingerUp(ArgumentTouch t) { received.Add("OnFingerUp"); lastTouch = t; }
+        void OnFingerUpAsButton() { received.Add("OnFingerUpAsButton"); }
+        void TouchGestureStart(ArgumentTouch t) { received.Add("TouchGestureStart"); }
+        void TouchGestureEnd(ArgumentTouch t) { received.Add("TouchGestureEnd"); }
+    }
+
+    public class CoreTests : Scene
+    {
+        [Fact]
+        public void A1_TouchAndMouseReachTheWorld()
+        {
+            StartGame(("LastDayCompleted", 1));
+            var box = new GameObject("Probe", typeof(BoxCollider), typeof(MessageRecorder));
+            box.transform.position = new Vector3(-20, 1, -4);
+            var probe = box.GetComponent<MessageRecorder>();
+            Vector3 screen = ScreenOf(box.transform.position);
+
+            Click(screen);
+            Assert.Equal("OnFingerDown", probe.received[0]);
+            Assert.Contains("OnFingerDrag", probe.received);
+            Assert.Equal(new[] { "OnFingerUp", "OnFingerUpAsButton" }, probe.received.GetRange(probe.received.Count - 2, 2));
+            Assert.Equal(screen.x, probe.lastTouch.touch.position.x, 2);
+            Assert.True((probe.lastTouch.touch.worldPosition - box.transform.position).magnitude < 0.9f);
+
+            var camera = Camera.main.gameObject.AddComponent<MessageRecorder>();
+            Click(new Vector3(5, Screen.height - 5, 0));
+            Assert.Contains("TouchGestureStart", camera.received);
+            Assert.Contains("TouchGestureEnd", camera.received);
+
+            probe.received.Clear();
+            Camera.main.SendMessage("enableInput", false);
+            Click(screen);
+            Assert.Empty(probe.received);
+        }
+
+        [Fact]
+        public void A1_TouchEndedReachesTheObjectOfItsOwnFinger()
+        {
+            StartGame(("LastDayCompleted", 1));
+            var box = new GameObject("Probe", typeof(BoxCollider), typeof(MessageRecorder));
+            box.transform.position = new Vector3(-20, 1, -4);
+            var probe = box.GetComponent<MessageRecorder>();
+            Vector2 on = ScreenOf(box.transform.position), off = new Vector2(5, Screen.height - 5);
+            // Finger 1 goes down on the probe while finger 0 touches the sky; finger 0 lifts first.
+            EngineHost.SetTouches(new Touch { fingerId = 0, position = off, phase = TouchPhase.Began }, new Touch { fingerId = 1, position = on, phase = TouchPhase.Began });
+            EngineHost.Step();
+            EngineHost.SetTouches(new Touch { fingerId = 0, position = off, phase = TouchPhase.Ended }, new Touch { fingerId = 1, position = on, phase = TouchPhase.Stationary });
+            EngineHost.Step();
+            EngineHost.SetTouches(new Touch { fingerId = 1, position = on, phase = TouchPhase.Ended });
+            EngineHost.Step();
+            EngineHost.SetTouches();
+            Assert.Equal("OnFingerUp", probe.received[probe.received.Count - 2]);
+            Assert.Equal(1, probe.lastTouch.touch.fingerId);
+            Assert.Equal(TouchPhase.Ended, probe.lastTouch.touch.phase);
+        }
+
+        [Fact]
+        public void A2_SwipeTheCameraBetweenAreas()
+        {
+            StartGame();
+            Assert.Equal("CameraSnapPoint-Feeding", CameraScript.currentSnapPointName);
+            float y = Screen.height * 0.6f;
+            Example.Program.Drag(700, y, 400, y, 20);
+            EngineHost.Run(3f);
+            Assert.Equal("CameraSnapPoint-Garden", CameraScript.currentSnapPointName);
+            Assert.Equal(20f, Camera.main.transform.position.x, 1);
+
+            // A short slow drag settles back to where it was.
+            Example.Program.Drag(500, y, 540, y, 60);
+            EngineHost.Run(3f);
+            Assert.Equal("CameraSnapPoint-Garden", CameraScript.currentSnapPointName);
+
+            // showNewArea flies to another area.
+            Camera.main.SendMessage("showNewArea", GameObject.Find("CameraSnapPoint-Sleep"));
+            EngineHost.Run(6f);
+            Assert.Equal(-20f, Camera.main.transform.position.x, 1);
+        }
+
+        [Fact]
+        public void A3_StartADay()
+        {
+            StartGame();
+            Assert.Equal("Main", Application.loadedLevelName);
+            Assert.Equal(0, GameData.day);
+            Assert.NotNull(GameObject.Find("HatchScene"));
+            Assert.Equal("DND", CaterpillarAI.currentActivity);
+
+            StartGame(("LastDayCompleted", 3), ("Hatched", 1));
+            Assert.Equal("Main", Application.loadedLevelName);
+            Assert.Equal(3, GameData.day);
+            Assert.True(GameData.hatched);
+            Assert.Null(GameObject.Find("HatchScene"));
+            var gameData = GameObject.FindWithTag("GameData").GetComponent<GameData>();
+            Assert.Equal(gameData.dailyStartingWeight[3], Caterpillar.GetComponent<CaterpillarBody>().weight);
+            Assert.Equal("Sleeping", CaterpillarAI.currentActivity);
+        }
+
+        [Fact]
+        public void A4_WalkToATappedPoint()
+        {
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            WakeUp();
+            // The first tap takes it out of bed, the second walks it over the floor.
+            foreach (Vector3 target in new[] { new Vector3(-15, 0, -2), new Vector3(-19, 0, -4) })
+            {
+                Click(ScreenOf(target));
+                System.Func<float> distance = () => new Vector2(Caterpillar.transform.position.x - target.x, Caterpillar.transform.position.z - target.z).magnitude;
+                Assert.True(EngineHost.RunUntil(() => distance() < 0.6f && CaterpillarAI.currentActivity == "Sitting", 20f),
+                    CaterpillarAI.currentActivity + " at " + Caterpillar.transform.position);
+            }
+        }
+
+        /// <summary>Drags the leaf off the sleeping caterpillar, as the child does in the morning.</summary>
+        void WakeUp()
+        {
+            Vector3 leaf = ScreenOf(GameObject.Find("TreeTrunkBed-Leaf").transform.position);
+            Example.Program.Drag(leaf.x, leaf.y, leaf.x + 300, leaf.y - 150, 20);
+            EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "Sitting", 15f);
+        }
+    }
+}
