@@ -8,7 +8,7 @@ using UnityEngine.AI;
 
 namespace Example
 {
-    public static class Levels
+    public static partial class Levels
     {
         /// <summary>The project's folder (the one with Game.csproj), found from the running program upwards.</summary>
         public static string ProjectRoot()
@@ -29,7 +29,18 @@ namespace Example
                 if (!dir.Contains(Path.DirectorySeparatorChar + "bin") && !dir.Contains(Path.DirectorySeparatorChar + "obj")) Resources.folders.Add(dir);
             EngineHost.RegisterLevel("_LoadingScene", LoadingLevel);
             EngineHost.RegisterLevel("Main", MainLevel);
+            RegisterMoreLevels();
         }
+
+        // Each area of the game joins its objects in its own file (Levels.<Area>.cs).
+        static partial void RegisterMoreLevels();
+        static partial void LifeArea();
+        static partial void FoodArea();
+        static partial void GardenArea();
+        static partial void ToysArea();
+        static partial void PaintAndMusicArea();
+        static partial void ShopArea();
+        static partial void BookshelfArea();
 
         /// <summary>Starts the game as the player would: the loading scene first.</summary>
         public static void Start(string dataPath)
@@ -198,6 +209,14 @@ namespace Example
             Prefab("ToyBox", "IAPObjects/ToyBox");
             Prefab("Leaf-Boat-WF", "IAPObjects/Leaf-Boat-WF");
             Prefab("Leaf-Boat-Master", "IAPObjects/Leaf-Boat-Master");
+
+            LifeArea();
+            FoodArea();
+            GardenArea();
+            ToysArea();
+            PaintAndMusicArea();
+            ShopArea();
+            BookshelfArea();
         }
     }
 }
