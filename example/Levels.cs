@@ -183,6 +183,8 @@ namespace Example
             gd.mixedFruitBoxPrefab = Prefab("MixedFruitBox");
             Prefab("PicnicBasket", "IAPObjects/PicnicBasket");
 
+            Obj("AnalyticsSender", Vector3.zero, null, null, typeof(AnalyticsSender));
+
             // The shop's content beside the store's billing plug-in.
             Obj("IAPManager", Vector3.zero, null, null, typeof(IAPManager));
             GameObject iap = Obj("IAPContentManager", Vector3.zero, null, null, typeof(AudioSource), typeof(IAPContentManager));

@@ -487,6 +487,7 @@ namespace UnityEngine
         /// <summary>Clears the whole engine: scene, levels, prefabs, time, input, screen. PlayerPrefs are kept in their file.</summary>
         public static void Reset()
         {
+            foreach (GameObject go in scene) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
             scene.Clear(); destroyQueue.Clear(); levels.Clear(); prefabs.Clear(); pendingAwake.Clear(); errors.Clear(); log.Clear();
             building = 0; pendingLevel = null;
             Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = Time.timeSinceLevelLoad = Time.fixedTime = 0;
