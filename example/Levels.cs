@@ -27,6 +27,7 @@ namespace Example
             Resources.folders.Clear();
             foreach (string dir in Directory.GetDirectories(root, "Resources", SearchOption.AllDirectories))
                 if (!dir.Contains(Path.DirectorySeparatorChar + "bin") && !dir.Contains(Path.DirectorySeparatorChar + "obj")) Resources.folders.Add(dir);
+            EngineHost.RegisterLevel("Splash", SplashLevel);
             EngineHost.RegisterLevel("_LoadingScene", LoadingLevel);
             EngineHost.RegisterLevel("Main", MainLevel);
             RegisterMoreLevels();
@@ -42,11 +43,11 @@ namespace Example
         static partial void ShopArea();
         static partial void BookshelfArea();
 
-        /// <summary>Starts the game as the player would: the loading scene first.</summary>
+        /// <summary>Starts the game as the player would: the splash first, then the loading scene.</summary>
         public static void Start(string dataPath)
         {
             Register(dataPath);
-            EngineHost.LoadLevel("_LoadingScene");
+            EngineHost.LoadLevel("Splash");
         }
 
         public static GameObject Obj(string name, Vector3 position, Transform parent = null, string tag = null, params Type[] components)
@@ -177,7 +178,8 @@ namespace Example
             gd.fruitsOnTree = new GameObject[0];
             gd.blackFadeTexture = new Texture2D(1, 1); gd.whiteFadeTexture = new Texture2D(1, 1);
             gd.hatchScene = Prefab("HatchScene");
-            gd.butterflyPrefab = Prefab("Butterfly");
+            gd.butterflyPrefab = Prefab("Butterfly", null, typeof(Animation), typeof(ButterflyFlyAround));
+            gd.butterflyPrefab.GetComponent<ButterflyFlyAround>().rightWorldEdge = 120;
             gd.plumFruitBoxPrefab = Prefab("PlumFruitBox");
             gd.orangeFruitBoxPrefab = Prefab("OrangeFruitBox");
             gd.mixedFruitBoxPrefab = Prefab("MixedFruitBox");

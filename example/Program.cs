@@ -1,4 +1,4 @@
-// The start: loads "_LoadingScene", steps frames, feeds the mouse clicks and drags given on the command line
+// The start: loads the splash (then "_LoadingScene"), steps frames, feeds the mouse clicks and drags given on the command line
 // (screen points, 1024x768) and prints what the game did.
 //   dotnet run --project example -- --data DIR [--click X,Y] [--drag X1,Y1,X2,Y2] [--wait SECONDS] ...
 using System;
@@ -17,7 +17,7 @@ namespace Example
             for (int i = 0; i + 1 < args.Length; i++) if (args[i] == "--data") data = args[i + 1];
             Levels.Start(data);
             Report("started");
-            EngineHost.Run(4f);
+            EngineHost.Run(9f);
             Report("settled");
             for (int i = 0; i + 1 < args.Length; i++)
             {

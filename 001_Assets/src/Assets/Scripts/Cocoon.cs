@@ -78,6 +78,7 @@ public class Cocoon : MonoBehaviour {
 			StartCoroutine(doDragHints());
 		}else{
 			//Hatch
+			dragHintsID++;
 			hatch();
 			PlayerPrefs.SetInt("LastDayCompleted",0);
 			int butteriflyiesBred = PlayerPrefs.GetInt("ButterflyiesBred",0);
@@ -90,6 +91,7 @@ public class Cocoon : MonoBehaviour {
 	}
 
 	public void hatch(){
+		GetComponent<Collider>().enabled = false;
 		butterfly.transform.parent = null;
 		butterfly.SendMessage("hatch");
 		var script = gameObject;

@@ -28,6 +28,7 @@ public class BedLeafCocconScene : MonoBehaviour
 	
 	public virtual void Start()
 	{
+		startingFromCovered = true;
 	}
 	
 	private int dropLeafID;
@@ -50,7 +51,9 @@ public class BedLeafCocconScene : MonoBehaviour
 		dragOffset = originalPos - transform.position;
 		dragOffset.y += 0.25f;
 		transform.position = originalPos;
-		GameObject.Find("Cocoon").SendMessage("leafPutOff");
+		if (startingFromCovered)
+			GameObject.Find("Cocoon").SendMessage("leafPutOff");
+		startingFromCovered = false;
 	}
 	
 	public virtual void OnFingerDrag(ArgumentTouch argumentTouch)
