@@ -109,7 +109,8 @@ namespace UnityEngine
 
     public static class Handheld
     {
-        public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode) => true;
+        public static string playedMovie { get; internal set; }
+        public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode) { playedMovie = path; return true; }
     }
 
     public static class Gizmos

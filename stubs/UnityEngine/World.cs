@@ -68,7 +68,7 @@ namespace UnityEngine
         public static string persistentDataPath { get; internal set; } = Path.Combine(Path.GetTempPath(), "unity-standin");
         public static NetworkReachability internetReachability { get; internal set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate = -1;
-        public static bool quitRequested { get; private set; }
+        public static bool quitRequested { get; internal set; }
         public static string openedURL { get; internal set; }
         public static void LoadLevel(string name) { EngineHost.RequestLevel(name); }
         public static void LoadLevel(int index) { EngineHost.RequestLevel(index); }

@@ -80,8 +80,8 @@ public class GameData : MonoBehaviour
 	public GameObject butterflyPrefab;
 	[NonSerialized]
 	public static bool muteMusic = false;
-	public UICornerButton menuButton;
-	public UICornerButton iapUIButton;
+	public CornerUIButton menuButton;
+	public CornerUIButton iapUIButton;
 	[NonSerialized]
 	public static int daysProgressedThisSession = 0;
 	bool checkingForAreaIntroduce;
@@ -170,9 +170,9 @@ public class GameData : MonoBehaviour
 		}
 		if (day >= 1 || butterflyiesBred > 0 || hatched) {
 			if(menuButton != null)
-				menuButton.appear ();
+				StartCoroutine (menuButton.appear ());
 			if(iapUIButton != null && !IAPContentManager.IAPsUnlocked())
-				iapUIButton.appear ();
+				StartCoroutine (iapUIButton.appear ());
 		}
 		if (day >= 1) {
 			Camera.main.SendMessage ("startFrom", sleepingCameraSnapPoint);
@@ -200,9 +200,9 @@ public class GameData : MonoBehaviour
 	{
 		foodProgressBar.SendMessage ("slideIn", 0.0f);
 		if (menuButton != null)
-			menuButton.appear ();
+			StartCoroutine (menuButton.appear ());
 		if (iapUIButton != null && !IAPContentManager.IAPsUnlocked())
-			iapUIButton.appear ();
+			StartCoroutine (iapUIButton.appear ());
 		funProgressBar.SendMessage ("slideIn", 0.0f);
 		if(PlayerPrefs.GetInt("Hatched", 0) == 1)
 			yield return new WaitForSeconds(2);
@@ -349,9 +349,9 @@ public class GameData : MonoBehaviour
 		foodProgressBar.SendMessage ("slideIn", 1.5f);
 		funProgressBar.SendMessage ("slideIn", 1.5f);
 		if(menuButton != null)
-			menuButton.appear ();
+			StartCoroutine (menuButton.appear ());
 		if (iapUIButton != null && !IAPContentManager.IAPsUnlocked())
-			iapUIButton.appear ();
+			StartCoroutine (iapUIButton.appear ());
 	}
 	// Let the game know that the toy box lid was opened.
 	public void toyBoxLidOpened ()

@@ -38,7 +38,7 @@ public class Navigation : MonoBehaviour
       leftMaxPos = rightMaxPos;
   }
   
-  public virtual void OnFingerDown( UIArgumentTouch argumentTouch )
+  public virtual void OnFingerDown( ArgumentTouch argumentTouch )
   {
     flickMotionID++;
     ((Component) this).GetComponent<Collider>().enabled = false;
@@ -51,7 +51,7 @@ public class Navigation : MonoBehaviour
     initLocalPos = transform.localPosition;
   }
   
-  public virtual void OnFingerDrag( UIArgumentTouch argumentTouch )
+  public virtual void OnFingerDrag( ArgumentTouch argumentTouch )
   {
     screenDelta = argumentTouch.touch.position - initTouchScreenPosition;
     worldDelta.x = screenDelta.x / ((float) Screen.width) * screenWorldWidth;
@@ -72,7 +72,7 @@ public class Navigation : MonoBehaviour
     }
   }
   
-  public virtual void OnFingerUp( UIArgumentTouch argumentTouch )
+  public virtual void OnFingerUp( ArgumentTouch argumentTouch )
   {
     ((Component) this).GetComponent<Collider>().enabled = true;
     if (Time.time - initTouchTime > 0.3f || !(Mathf.Abs( screenDelta.x / ((float) Screen.width) ) <= 0.02f))

@@ -173,7 +173,8 @@ public class NewIAPParentGate : MonoBehaviour
     if ((UnityEngine.Object) iapContentManagerGO != (UnityEngine.Object) null)
       iapContentManagerGO.SendMessage( "initiatePurchaseProcess", iapItem );
     IAPMenu iapMenu = (IAPMenu) FindObjectOfType( typeof(IAPMenu) );
-    iapMenu.fadeTapped();
+    if (iapMenu != null)
+      iapMenu.fadeTapped();
     UnityEngine.Object.Destroy( ((Component) this).gameObject );
   }
   

@@ -72,7 +72,7 @@ public class IAPContentManager : MonoBehaviour
 
 	public IAPMenuButton balloonPanel;
 
-	public UICornerButton iapUIButton;
+	public CornerUIButton iapUIButton;
 
 	private bool isLoadingBoat;
 
@@ -181,17 +181,21 @@ public class IAPContentManager : MonoBehaviour
 		{
 			loadBoat();
 		}
+		loadGarden();
+		loadTreasureIsland(treasureIslandPrefabNames);
 	}
 
 	private void LoadWireFrameIAPContent()
 	{
-		loadWireframeToyBox();
-		loadPaintArea(paintAreaWireframeNames);
-		loadWireframeMusicSection();
+		if (PlayerPrefs.GetInt("ToyboxPurchased", 0) == 1) loadToyBox(); else loadWireframeToyBox();
+		loadPaintArea(PlayerPrefs.GetInt("PaintSectionPurchased", 0) == 1 ? paintAreaPrefabNames : paintAreaWireframeNames);
+		if (PlayerPrefs.GetInt("MusicSectionPurchased", 0) == 1) loadMusicSection(); else loadWireframeMusicSection();
 		if (isLoadingBoat)
 		{
-			loadWireframeBoat();
+			if (PlayerPrefs.GetInt("BoatPurchased", 0) == 1) loadBoat(); else loadWireframeBoat();
 		}
+		if (PlayerPrefs.GetInt("GardenSectionPurchased", 0) == 1) loadGarden(); else loadWireframeGarden();
+		loadTreasureIsland(PlayerPrefs.GetInt("TreasureIslandPurchased", 0) == 1 ? treasureIslandPrefabNames : treasureIslandWireframesNames);
 	}
 
 	public static bool IAPsUnlocked()

@@ -9,13 +9,16 @@ public class CornerUIButton : MonoBehaviour {
 	private float buttonHeight;
 	private int punchID;
 
+	public void Awake(){
+		guitexture = GetComponent<GUITexture>();
+	}
+
 	public void Start(){
 		buttonHeight = 0.1042f * Screen.height;
 		if(Screen.height < 650){
 			buttonHeight *= 1.75f;
 		}
 		float buttonOffset = buttonHeight * 0.16f;
-		guitexture = GetComponent<GUITexture>();
 		guitexture.pixelInset = new Rect(-buttonHeight - buttonOffset - posIndex * (buttonHeight + buttonOffset * 0.5f), -buttonHeight - buttonOffset * 0.5f,
 			 buttonHeight,buttonHeight);
 		Color color = guitexture.color;

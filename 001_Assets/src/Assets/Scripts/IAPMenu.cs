@@ -97,7 +97,7 @@ public class IAPMenu : MonoBehaviour
 		if(IAPManager.Instance.IsInitialized())
 		{
 			if (IAPManager.Instance.IsProductPurchased("BuyAll"))
-				StartCoroutine(iapContentManager.unlockAll());
+				iapContentManager.StartCoroutine(iapContentManager.unlockAll());
 			else
 			{
 				iapButtonClicked(iapContentManager.buyAllOption);

@@ -125,6 +125,8 @@ public class TapAndSwipeController : MonoBehaviour {
 	public virtual void  Update (){
 		if (inputEnabled) {
 			int id;
+			if (Input.GetKeyDown(KeyCode.Escape) && exitConfirmDialogue != null)
+				exitConfirmDialogue.SetActive(true);
 			
 			if ( !mouseControl ) {
 				for ( i = 0;i< Input.touchCount; i++ ){

@@ -77,7 +77,7 @@ public class RoundedBlueSquare : MonoBehaviour
 		bool hasIcon = iconGO != null;
 		if (hasIcon)  {
 			iconGO.transform.localScale = iconSize * 0.16666667f * cameraSize * 2;
-			bool isBuyAllIcon = iconGO.GetComponent<Renderer>().material.mainTexture != null && iconGO.GetComponent<Renderer>().material.mainTexture.name == "IAP_BuyAll";
+			bool isBuyAllIcon = iconGO.GetComponent<Renderer>().material.mainTexture != null && iconGO.GetComponent<Renderer>().material.mainTexture.name == "BuyAll";
 			if (isBuyAllIcon)
 				iconGO.transform.localScale = iconGO.transform.localScale * 1.25f;
 		}

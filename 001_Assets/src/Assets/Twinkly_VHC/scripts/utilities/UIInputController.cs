@@ -17,12 +17,12 @@ public class UIInputController : MonoBehaviour
 	GameObject[] draggedGOs;
 	GameObject[] fingerOverGOs;
 	Vector2[] fingerDeltaPositions;
-	UIArgumentTouch[] argumentTouches;
+	ArgumentTouch[] argumentTouches;
 	int i;
 
 	int layerMask;//For raycasting only ui objects
 
-	UIArgumentTouch mouseArgumentTouch;
+	ArgumentTouch mouseArgumentTouch;
 	bool mouseControl = false;
 
 	GameObject mouseDragGO;
@@ -48,17 +48,17 @@ public class UIInputController : MonoBehaviour
 		fingerDeltaPositions = new Vector2[supportedTouches];
 
 
-		argumentTouches = new UIArgumentTouch[supportedTouches];
+		argumentTouches = new ArgumentTouch[supportedTouches];
 
 		//Generación de UIArgumentTouches, que son parámetros para enviar en los métodos
 		//de los GameObjects de interfaz puedan utilizar intercambiablemente tanto el ratón como los toques en tablets.
 		//Este ratón jamás será usado en dispositivos real, en los que sólo se podrán soportar touches
-		mouseArgumentTouch = new UIArgumentTouch();		
-		mouseArgumentTouch.touch = new UIArtificialTouch();
+		mouseArgumentTouch = new ArgumentTouch();		
+		mouseArgumentTouch.touch = new ArtificialTouch();
 
 		for(int i=0;i<supportedTouches;i++){
-			argumentTouches[i] = new UIArgumentTouch();
-			argumentTouches[i].touch = new UIArtificialTouch();
+			argumentTouches[i] = new ArgumentTouch();
+			argumentTouches[i].touch = new ArtificialTouch();
 		}
 
 

@@ -42,7 +42,7 @@ public class ParentGateIAP : MonoBehaviour {
 			roll = Random.Range(0, 4);
 		}
 
-		if (iapName == "IAP_BuyAll") {
+		if (iapName == "BuyAll") {
 			instructionsTextGO.text = "To buy all \n ";
 		} else {
 			instructionsTextGO.text = "To buy this feature \n ";
@@ -118,11 +118,10 @@ public class ParentGateIAP : MonoBehaviour {
 	public virtual void gatePassedSuccessfuly() {
 		if (Application.internetReachability != NetworkReachability.ReachableViaLocalAreaNetwork) {
 			GameObject dialog = (GameObject) Instantiate(noInternetPrefab);
-			dialog.transform.parent = transform.parent;
 			dialog.transform.localPosition = new Vector3(0, 0, 5);
 		} else
 		{
-			GameObject.Find("IAPContentManager").SendMessage("initiatePurchase", iapName);
+			GameObject.Find("IAPContentManager").SendMessage("initiatePurchaseProcess", new IAPElement { iapName = iapName });
 		}
 
 		Camera.main.SendMessage("enableInput", true);
