@@ -491,7 +491,7 @@ namespace UnityEngine
             building = 0; pendingLevel = null;
             Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = Time.timeSinceLevelLoad = Time.fixedTime = 0;
             Time.timeScale = 1; Time.frameCount = 0;
-            Application.loadedLevel = 0; Application.loadedLevelName = ""; Application.openedURL = null; Application.quitRequested = false; Handheld.playedMovie = null;
+            Application.loadedLevel = 0; Application.loadedLevelName = ""; Application.openedURL = null; Application.quitRequested = false; Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; Handheld.playedMovie = null;
             Input.ResetState(); Screen.width = 1024; Screen.height = 768;
             PlayerPrefs.Reload();
         }

@@ -197,5 +197,222 @@ namespace Game.Tests
             Assert.NotNull(Clone("ToyBox"));
             Assert.True(IAPContentManager.IAPsUnlocked());
         }
+            /// <summary>Clicks a point of the old dialogue layer, seen through its own camera.</summary>
+        static void ClickOn(Camera dialogueCamera, Vector3 world) { Click(dialogueCamera.WorldToScreenPoint(world)); EngineHost.Run(0.2f); }
+
+        static MainMenu OpenMainMenu() { Click(MenuCorner); EngineHost.Run(0.5f); return Find<MainMenu>(); }
+
+        [Fact]
+        public void S5_MainMenu()
+        {
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            MainMenu menu = OpenMainMenu();
+            Assert.NotNull(menu);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.False(TapAndSwipeController.inputEnabled);
+            Assert.Equal("More from us", menu.moreFromText.text);
+            Camera cam = menu.GetComponent<Camera>();
+            Transform strip = menu.transform.Find("Strip");
+
+            // Mute: the music stops and the choice is kept; unmuting asks to check the device's own switch.
+            AudioSource music = Camera.main.GetComponent<GameMusic>().activeAudioSourceGO.GetComponent<AudioSource>();
+            ClickOn(cam, strip.Find("MuteButton").position);
+            Assert.True(GameData.muteMusic);
+            Assert.Equal(1, PlayerPrefs.GetInt("MuteMusic", 0));
+            Assert.False(music.isPlaying);
+            Assert.Equal("MuteOn", strip.Find("MuteButton").GetComponent<Renderer>().material.mainTexture.name);
+            ClickOn(cam, strip.Find("MuteButton").position);
+            Assert.False(GameData.muteMusic);
+            Assert.Equal(0, PlayerPrefs.GetInt("MuteMusic", 1));
+            Assert.False(menu.mainPanel.gameObject.activeSelf);
+            Assert.Equal("Check that your device is not on silent.", menu.GetComponentInChildren<CheckYourMuteSettings>().dialogueText.text);
+
+            ClickOn(cam, strip.Find("VideoButton").position);
+            Assert.Equal("VHCTutorialVideoAndroid.mp4", Handheld.playedMovie);
+
+            menu.bookShelfButtonTapped();
+            Assert.Equal(menu.canvas, Clone("BookShelfPanel").transform.parent);
+
+            menu.fadeTapped();
+            Assert.Equal(1f, Time.timeScale);
+            Assert.True(TapAndSwipeController.inputEnabled);
+
+            // The back key asks before leaving: "no" goes back to the game, "yes" quits.
+            EngineHost.SetKey(KeyCode.Escape, true);
+            EngineHost.Step();
+            EngineHost.SetKey(KeyCode.Escape, false);
+            EngineHost.Step();
+            var exit = Find<ExitDialogue>();
+            Assert.Equal("Do you want to leave the game?", exit.promptText.text);
+            Assert.Equal(0f, Time.timeScale);
+            exit.fadeTapped();
+            Assert.Null(Find<ExitDialogue>());
+            Assert.True(TapAndSwipeController.inputEnabled);
+            EngineHost.SetKey(KeyCode.Escape, true);
+            EngineHost.Step();
+            EngineHost.SetKey(KeyCode.Escape, false);
+            Find<ExitDialogue>().yesTapped();
+            EngineHost.Run(0.2f);
+            Assert.True(Application.quitRequested);
+        }
+
+        [Fact]
+        public void S6_OldDialogueLayer()
+        {
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            MainMenu menu = OpenMainMenu();
+            Camera cam = menu.GetComponent<Camera>();
+            Transform strip = menu.transform.Find("Strip");
+            var probe = menu.gameObject.AddComponent<MessageRecorder>();
+
+            // The strip scrolls as far as its last item and no further, and a tap off it ends the gesture.
+            Vector3 from = cam.WorldToScreenPoint(strip.Find("VideoButton").position);
+            Example.Program.Drag(from.x, from.y, from.x - 600, from.y, 20);
+            EngineHost.Run(2f);
+            float viewWidth = 2f * cam.orthographicSize * Screen.width / Screen.height;
+            Assert.Equal(-(22f - viewWidth), strip.localPosition.x, 2);
+            Example.Program.Drag(from.x, from.y, from.x + 900, from.y, 20);
+            EngineHost.Run(2f);
+            Assert.Equal(0f, strip.localPosition.x, 2);
+            ClickOn(cam, strip.position + new Vector3(0, 3, 0));
+            Assert.Contains("TouchGestureEnd", probe.received);
+
+            // A buy button opens the old parent gate, which closes the menu; a tap on the square asks again.
+            ClickOn(cam, strip.Find("BuyBuyAll").position);
+            EngineHost.Run(0.5f);
+            Assert.False(menu.gameObject.activeSelf);
+            var gate = Find<ParentGateIAP>();
+            Assert.StartsWith("To buy all", gate.instructionsTextGO.text);
+            Assert.False(TapAndSwipeController.inputEnabled);
+            Camera gateCam = gate.transform.parent.GetComponent<Camera>();
+            Transform square = gate.transform.Find("RoundedBlueSquare");
+            Assert.True((new Vector3(9, 5.5f, 0.1f * square.localScale.z) - Vector3.Scale(square.GetComponent<BoxCollider>().size, square.localScale)).magnitude < 1e-3f);
+            int rolled = ParentGateIAP.lastRoll;
+            EngineHost.Run(0.6f);
+            ClickOn(gateCam, square.position);
+            Assert.NotEqual(rolled, ParentGateIAP.lastRoll);
+
+            // The swipe asked for goes to the store, which refuses; the gate's camera goes, and the game's input comes back.
+            Swipe(Asked(gate.instructionsTextGO.text));
+            EngineHost.Run(0.2f);
+            Assert.Null(Find<ParentGateIAP>());
+            Assert.True(Find<PurchaseFailed>() != null);
+            Assert.True(TapAndSwipeController.inputEnabled);
+
+            // Without a network the gate shows the old no-internet message, which a tap on its fade closes.
+            Find<PurchaseFailed>().fadeTapped();
+            EngineHost.SetInternet(NetworkReachability.ReachableViaCarrierDataNetwork);
+            menu = OpenMainMenu();
+            Example.Program.Drag(from.x, from.y, from.x - 600, from.y, 20);
+            EngineHost.Run(2f);
+            ClickOn(menu.GetComponent<Camera>(), menu.transform.Find("Strip").Find("BuyToybox").position);
+            EngineHost.Run(0.6f);
+            gate = Find<ParentGateIAP>();
+            Assert.StartsWith("To buy this feature", gate.instructionsTextGO.text);
+            Swipe(Asked(gate.instructionsTextGO.text));
+            var message = Find<NoInternetDialogueIAP>();
+            Assert.NotNull(message);
+            Assert.Null(Find<PurchaseFailed>());
+            EngineHost.Run(0.6f);
+            ClickOn(message.transform.parent.GetComponent<Camera>(), message.transform.position + new Vector3(8, 0, 0));
+            EngineHost.Run(0.2f);
+            Assert.Null(Find<NoInternetDialogueIAP>());
+            Assert.True(TapAndSwipeController.inputEnabled);
+        }
+            [Fact]
+        public void ItemsBoughtAloneLoadFullAtStart()
+        {
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1), ("ToyboxPurchased", 1), ("BoatPurchased", 1), ("GardenSectionPurchased", 1));
+            Assert.False(IAPContentManager.IAPsUnlocked());
+            Assert.NotNull(Clone("ToyBox"));
+            Assert.Null(Clone("ToyBoxWireframe"));
+            Assert.NotNull(Clone("Leaf-Boat-Master"));
+            Assert.Null(Clone("Leaf-Boat-WF"));
+            Assert.True(GameObject.Find("CameraSnapPoint-WaterA").activeSelf);
+            Assert.NotNull(Clone("FlowerPotsIAP"));
+            Assert.Equal("Button", GameObject.Find("IAPUIButton").tag);
+            Assert.True(Find<IAPContentManager>().iapItems[0].purchased);
+        }
+
+        [Theory]
+        [InlineData(0.1f, 0f, 0.1f, 0f)]   // too short
+        [InlineData(0.3f, 0.2f, 0.3f, 0.2f)] // not straight
+        [InlineData(0.3f, 0f, -0.3f, 0f)]  // the fingers part
+        public void GateRefusesSwipesThatAreNotTheAskedOne(float x1, float y1, float x2, float y2)
+        {
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            Panel(OpenShop(), "BuyAllPanel").SendMessage("onClick");
+            EngineHost.Run(0.5f);
+            Vector2 asked = Asked(GateText()).normalized * Screen.height;
+            Vector2 across = new Vector2(-asked.y, asked.x);
+            Swipe(asked * x1 + across * y1, asked * x2 + across * y2);
+            Assert.NotNull(Find<NewIAPParentGate>());
+            Assert.Null(Find<PurchaseFailed>());
+            Assert.DoesNotContain(EngineHost.log, l => l.StartsWith("Buying Item"));
+        }
+
+        [Fact]
+        public void GateTapsWobbleOnThePanelAndCloseOffIt()
+        {
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            Panel(OpenShop(), "BuyAllPanel").SendMessage("onClick");
+            EngineHost.Run(0.5f);
+            var gate = Find<NewIAPParentGate>();
+            Tap(new Vector2(560, 384));
+            EngineHost.Step();
+            Assert.NotEqual(0f, gate.panelRectTransform.anchoredPosition.x);
+            EngineHost.Run(1f);
+            Assert.Equal(0f, gate.panelRectTransform.anchoredPosition.x);
+            Tap(new Vector2(100, 100));
+            Assert.Null(Find<NewIAPParentGate>());
+            Assert.NotNull(Find<IAPMenu>());
+        }
+
+        [Fact]
+        public void NoNetworkOrAPurchaseUnderWayStopsTheStore()
+        {
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            EngineHost.SetInternet(NetworkReachability.NotReachable);
+            Panel(OpenShop(), "BuyAllPanel").SendMessage("onClick");
+            EngineHost.Run(0.5f);
+            Swipe(Asked(GateText()));
+            Assert.Equal("No internet connection. Please try again later.", Find<NoInternet>().noInternetMessageText.text);
+            Assert.Null(Find<PurchaseFailed>());
+            Assert.DoesNotContain(EngineHost.log, l => l.StartsWith("Buying Item"));
+
+            // While the store is still answering, the menu warns instead of opening another gate.
+            Find<NoInternet>().fadeTapped();
+            IAPContentManager.purchaseInProgress = true;
+            try
+            {
+                IAPMenu menu = OpenShop();
+                Panel(menu, "BuyAllPanel").SendMessage("onClick");
+                EngineHost.Run(0.5f);
+                Assert.Null(Find<NewIAPParentGate>());
+                Assert.Equal("Purchase in progress...", Find<PurchaseInProgressMessage>().text.text);
+                Tap(new Vector2(100, 100));
+                Assert.Null(Find<PurchaseInProgressMessage>());
+            }
+            finally { IAPContentManager.purchaseInProgress = false; }
+        }
+
+        [Fact]
+        public void AMenuOpenedByAFingerClosesOnlyAfterItsOwnPress()
+        {
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            EngineHost.SetTouches(new Touch { fingerId = 0, position = ShopCorner, phase = TouchPhase.Began });
+            EngineHost.Step();
+            EngineHost.SetTouches(new Touch { fingerId = 0, position = ShopCorner, phase = TouchPhase.Ended });
+            EngineHost.Step();
+            EngineHost.SetTouches();
+            IAPMenu menu = Find<IAPMenu>();
+            Assert.Equal(0, menu.pointerDowns);
+            menu.fadeTapped();
+            Assert.True(menu.gameObject.activeSelf);
+            menu.DetectPointerDown();
+            menu.fadeTapped();
+            Assert.False(menu.gameObject.activeSelf);
+            Assert.Equal(1f, Time.timeScale);
+        }
     }
 }
