@@ -101,14 +101,14 @@ namespace Example
             Obj("MetaBallCamera", new Vector3(0, 0, -50));
             Obj("TexturePlaneCamera", new Vector3(0, 0, -50), null, null, typeof(Camera)).GetComponent<Camera>().enabled = false;
 
-            GameObject sleepSnap = SnapPoint("CameraSnapPoint-Sleep", -20, true);
+            GameObject sleepSnap = SnapPoint("CameraSnapPoint-Sleeping", -20, true);
             GameObject feedingSnap = SnapPoint("CameraSnapPoint-Feeding", 0, true);
             GameObject gardenSnap = SnapPoint("CameraSnapPoint-Garden", 20, true);
             GameObject playSnap = SnapPoint("CameraSnapPoint-Play", 40, false);
             GameObject waterSnapA = SnapPoint("CameraSnapPoint-WaterA", 60, false);
             GameObject waterSnapB = SnapPoint("CameraSnapPoint-WaterB", 80, false);
-            GameObject paintSnap = SnapPoint("CameraSnapPoint-Paint", -40, false);
-            GameObject musicSnap = SnapPoint("CameraSnapPoint-Music", -60, false);
+            GameObject paintSnap = SnapPoint("CameraSnapPoint-Paint", -40, true);
+            GameObject musicSnap = SnapPoint("CameraSnapPoint-Music", -60, true);
             GameObject treasureSnap = SnapPoint("CameraSnapPoint-Treasure", 100, false);
 
             // The interface camera with the food and fun bars and the fade.

@@ -170,6 +170,7 @@ public class MusicShape : MonoBehaviour
 	public virtual void pushToHole()
 	{
 		inTheHole = true;
+		gameObject.tag = "Untagged";
 		hole.gameObject.tag = "Untagged";
 		musicAreaControllerScript.shapeInserted(gameObject);
 		transform.parent = hole;
@@ -197,6 +198,7 @@ public class MusicShape : MonoBehaviour
 	public virtual void putOnTop()
 	{
 		onOtherTop = true;
+		gameObject.tag = "Untagged";
 		otherShapeTop.gameObject.tag = "Untagged";
 		musicAreaControllerScript.shapePutOnTop(otherShapeTop.parent.gameObject, gameObject);
 		transform.parent = otherShapeTop;

@@ -453,20 +453,22 @@ namespace UnityEngine
             }
             catch (Exception) { return false; }
         }
+        /// <summary>An RGB24 texture has no alpha: its PNG is RGB.</summary>
         public byte[] EncodeToPNG()
         {
-            var data = new byte[width * height * 4];
+            int n = format == TextureFormat.RGB24 ? 3 : 4;
+            var data = new byte[width * height * n];
             for (int y = 0; y < height; y++)
                 for (int x = 0; x < width; x++)
                 {
                     Color c = pixels[y * width + x];
-                    int d = ((height - 1 - y) * width + x) * 4;
+                    int d = ((height - 1 - y) * width + x) * n;
                     data[d] = (byte)Mathf.RoundToInt(Mathf.Clamp01(c.r) * 255); data[d + 1] = (byte)Mathf.RoundToInt(Mathf.Clamp01(c.g) * 255);
-                    data[d + 2] = (byte)Mathf.RoundToInt(Mathf.Clamp01(c.b) * 255); data[d + 3] = (byte)Mathf.RoundToInt(Mathf.Clamp01(c.a) * 255);
+                    data[d + 2] = (byte)Mathf.RoundToInt(Mathf.Clamp01(c.b) * 255); if (n == 4) data[d + 3] = (byte)Mathf.RoundToInt(Mathf.Clamp01(c.a) * 255);
                 }
             using (var ms = new MemoryStream())
             {
-                new StbImageWriteSharp.ImageWriter().WritePng(data, width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, ms);
+                new StbImageWriteSharp.ImageWriter().WritePng(data, width, height, n == 3 ? StbImageWriteSharp.ColorComponents.RedGreenBlue : StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, ms);
                 return ms.ToArray();
             }
         }

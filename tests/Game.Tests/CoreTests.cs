@@ -85,7 +85,7 @@ namespace Game.Tests
             Assert.Equal("CameraSnapPoint-Garden", CameraScript.currentSnapPointName);
 
             // showNewArea flies to another area.
-            Camera.main.SendMessage("showNewArea", GameObject.Find("CameraSnapPoint-Sleep"));
+            Camera.main.SendMessage("showNewArea", GameObject.Find("CameraSnapPoint-Sleeping"));
             EngineHost.Run(6f);
             Assert.Equal(-20f, Camera.main.transform.position.x, 1);
         }

@@ -244,7 +244,7 @@ public class MusicArea : MonoBehaviour
 			shapeIndex = indexOf(shapeGO, wireframeShapes);
 		}
 		float syncSampleID = clockWorkAudioSource.time + 0.5f;
-		sumOfActiveShapes += shapeIndex;
+		sumOfActiveShapes += 1 << shapeIndex;
 		audioSources[shapeIndex].time = syncSampleID;
 		audioSources[shapeIndex].Play();
 		if (activeHoles >= 3)
@@ -289,7 +289,7 @@ public class MusicArea : MonoBehaviour
 		{
 			index = indexOf(shapeGO, wireframeShapes);
 		}
-		sumOfActiveShapes -= index;
+		sumOfActiveShapes -= 1 << index;
 		audioSources[index].Stop();
 		aSource.Stop();
 		GameObject.FindGameObjectWithTag("Caterpillar").SendMessage("stopDance");

@@ -208,7 +208,7 @@ public class Hints : MonoBehaviour
 		}
 	
 		
-		while (PlayerPrefs.GetInt("PaintSectionPurchased", 0) == 0)
+		while (PlayerPrefs.GetInt("PaintSectionUnlocked", 0) == 0)
 		{
 			yield return new WaitForSeconds(3f);
 		}
@@ -409,7 +409,7 @@ public class Hints : MonoBehaviour
 				yield return new WaitForSeconds(1.1f);
 			}
 
-			StartCoroutine(hintEngineScript.drawDragHint(pointA.transform.position, pointB.transform.position, pointB));
+			StartCoroutine(hintEngineScript.drawDragHint(pointA.transform.position, pointB.transform.position, GameObject.FindGameObjectWithTag("ToyBox")));
 			
 			yield return new WaitForSeconds(8f);
 		}
