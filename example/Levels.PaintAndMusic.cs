@@ -29,10 +29,11 @@ namespace Example
             hints.hintEngineScript = engine;
             hints.gameDataScript = gd;
 
-            // Paint area (around CameraSnapPoint-Paint): easel with the canvas, the picture and the brushes, a bucket, a chair.
+            // Paint area (around CameraSnapPoint-Paint; Hints.paintHint points at the chair, (-129, 0, -4.19), and the canvas):
+            // the easel with the canvas, the picture and the brushes, a bucket, the chair.
             var splats = new[] { Blob(96, 88, 3f), Blob(128, 112, 2f), Blob(112, 112, 4f), Blob(80, 72, 2.5f) };
             var prints = new[] { Blob(24, 32, 2f), Blob(28, 28, 1.5f) };
-            Vector3 paint = new Vector3(-40, 0, 3);
+            Vector3 paint = new Vector3(-128, 0, 1);
             GameObject easel = Obj("PaintSection-Easel", paint);
             PaintingCanvas canvas = Canvas(easel.transform, splats, prints, true);
             GameObject picture = Obj("EaselPicture", new Vector3(4.2f, 2.5f, 0), easel.transform, null, typeof(MeshRenderer), typeof(BoxCollider), typeof(Easel));
@@ -41,7 +42,7 @@ namespace Example
             canvas.fingerSmudgingBrush = Obj("PaintBrush1", new Vector3(-3.6f, 1.2f, -1), easel.transform, null, typeof(MeshRenderer));
             Obj("PaintBrush2", new Vector3(-3.2f, 1.2f, -1), easel.transform, null, typeof(MeshRenderer));
             EngineHost.Prefab(easel, "IAPObjects/PaintSection-Easel");
-            Vector3 bucket = paint + new Vector3(-3.5f, 0.4f, -5), chair = paint + new Vector3(0, 0, -4);
+            Vector3 bucket = paint + new Vector3(-3.5f, 0.4f, -5), chair = new Vector3(-129, 0, -4.19f);
             Prefab("PaintSection-PaintBucket1-Red", "IAPObjects/PaintSection-PaintBucket1-Red", typeof(MeshRenderer), typeof(BoxCollider)).transform.position = bucket;
             GameObject seat = Obj("PaintSection-Chair", chair, null, null, typeof(MeshRenderer), typeof(SnapToObject), typeof(SnapToObjectActions));
             seat.GetComponent<SnapToObject>().snapTransform = Obj("SnapToPoint", new Vector3(0, 0.6f, 0), seat.transform).transform;

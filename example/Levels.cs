@@ -107,7 +107,7 @@ namespace Example
             GameObject playSnap = SnapPoint("CameraSnapPoint-Play", 40, false);
             GameObject waterSnapA = SnapPoint("CameraSnapPoint-WaterA", 60, false);
             GameObject waterSnapB = SnapPoint("CameraSnapPoint-WaterB", 80, false);
-            GameObject paintSnap = SnapPoint("CameraSnapPoint-Paint", -40, true);
+            GameObject paintSnap = SnapPoint("CameraSnapPoint-Paint", -128, true);
             GameObject musicSnap = SnapPoint("CameraSnapPoint-Music", -60, true);
             GameObject treasureSnap = SnapPoint("CameraSnapPoint-Treasure", 100, false);
 

@@ -70,7 +70,7 @@ namespace Game.Tests
             EngineHost.Run(2f);
             HashSet<int> red = Painted(CanvasTexture, Color.red);
             Assert.Contains(splats, s => Under(s, uv, LastWetness(90, 120, 1, 0)).SetEquals(red));
-            Assert.Equal(1, PlayerPrefs.GetInt("NewSplatMade"));
+            Assert.True(PaintingCanvas.newSplatMade);
 
             // No paint left on the finger's load: a tap on dry canvas leaves a fingerprint in the same colour.
             Vector2 uv2 = TapCanvas(new Vector2(0.8f, 0.4f));
@@ -211,6 +211,66 @@ namespace Game.Tests
             // A shape put on its partner in a hole plays with it.
             DragShape("MusicShape-CubeB", Find("MusicShape-CubeA").transform.Find("TopSnap").position);
             Assert.Equal(4, PlayingLoops());
+        }
+
+        static AudioSource Music { get { return Camera.main.transform.Find("AudioSourceGO").GetComponent<AudioSource>(); } }
+
+        static void Swipe(float from, float to)
+        {
+            Example.Program.Drag(from, Screen.height * 0.6f, to, Screen.height * 0.6f, 20);
+            EngineHost.Run(4f);
+        }
+
+        [Fact]
+        public void M4_BackgroundMusicFollowsTheArea()
+        {
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            EngineHost.Run(1f);
+            Assert.Equal("Sleep_musicLoop", Music.clip.name);
+            Assert.True(Music.isPlaying);
+            Assert.Equal(0.3f, Music.volume, 3);
+
+            // The music area has its own music: the background fades out and pauses there, and comes back outside it.
+            Swipe(300, 700);
+            Assert.Equal("CameraSnapPoint-Music", CameraScript.currentSnapPointName);
+            EngineHost.Run(3f);
+            Assert.False(Music.isPlaying);
+            Assert.Equal(0f, Music.volume);
+            Swipe(700, 300);
+            Assert.Equal("CameraSnapPoint-Sleeping", CameraScript.currentSnapPointName);
+            Assert.True(Music.isPlaying);
+            Assert.Equal(0.3f, Music.volume, 3);
+
+            // Another track fades in while the old one fades out and goes.
+            AudioSource sleep = Music;
+            Camera.main.SendMessage("playWaterMusic", 1f);
+            EngineHost.Step();
+            Assert.Equal("Water", Music.clip.name);
+            Assert.Equal("AudioSourceGO(FadingOut)", sleep.gameObject.name);
+            EngineHost.Run(1.5f);
+            Assert.True(sleep == null);
+            Assert.Equal(0.3f, Music.volume, 3);
+            Assert.Single(Camera.main.transform.Cast<Transform>(), t => t.name.StartsWith("AudioSourceGO"));
+        }
+
+        [Fact]
+        public void M4_SameTrackGoesOnAndMutedMusicStaysSilent()
+        {
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            AudioSource sleep = Music;
+            Camera.main.SendMessage("playSleepMusic", 1f);
+            EngineHost.Run(1f);
+            Assert.Same(sleep, Music);
+            Assert.True(sleep.isPlaying);
+
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1), ("MuteMusic", 1));
+            Assert.Equal("Sleep_musicLoop", Music.clip.name);
+            Assert.False(Music.isPlaying);
+            // Unmuted (as the mute button does), it plays at its volume.
+            GameData.muteMusic = false;
+            Camera.main.SendMessage("musicSettingsChanged");
+            Assert.True(Music.isPlaying);
+            Assert.Equal(0.3f, Music.volume, 3);
         }
     }
 }
