@@ -20,7 +20,7 @@ namespace Example
             engine.dotPrefab = Prefab("HintDot", null, typeof(MeshRenderer));
             engine.dotPool = new GameObject[24];
             engine.dotDensity = 3f;
-            GameObject hand = Obj("HintHand", new Vector3(0, 0, -30), uiCam.transform, null, typeof(MeshRenderer));
+            GameObject hand = Obj("HintHand", new Vector3(0, 0, 70), uiCam.transform, null, typeof(MeshRenderer));   // parked at z -30
             engine.handIconTransform = hand.transform;
             engine.handIconRenderer = hand.GetComponent<MeshRenderer>();
             engine.hintTapCircleAnimation = Obj("HintTapCircle", Vector3.zero, hand.transform, null, typeof(Animation)).GetComponent<Animation>();

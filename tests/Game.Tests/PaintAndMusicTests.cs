@@ -82,6 +82,53 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void M1_SlowDevicesPaintTheSameSplatClippedAtTheEdge()
+        {
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            var teaser = CanvasGO.GetComponent<PaintingCanvas>().splatTextures[3];
+            Assert.True(Under(teaser, new Vector2(0.9f, 0.5f), 0.04f).SetEquals(Painted(CanvasTexture, Color.red)));
+            Buy("PaintSection");
+            // At 30 frames a second the canvas groups the splat's pixels by wetness (OptimizePainting).
+            EngineHost.Run(1f, 1f / 30f);
+            Vector2 uv = TapCanvas(new Vector2(0.985f, 0.02f));
+            EngineHost.Run(4f, 1f / 30f);
+            Assert.Contains(EngineHost.log, l => l.Contains("Making optimized splat"));
+            HashSet<int> red = Painted(CanvasTexture, Color.red);
+            Assert.Contains(CanvasGO.GetComponent<PaintingCanvas>().splatTextures, s => Under(s, uv, LastWetness(89, 120, 1, 0)).SetEquals(red));
+            Assert.Contains(1023, red.Select(i => i % 1024));
+            Assert.Contains(0, red.Select(i => i / 1024));
+        }
+
+        [Fact]
+        public void M1_FingerprintsFadeUntilTheFingerDipsInWetPaint()
+        {
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            Buy("PaintSection");
+            var canvas = CanvasGO.GetComponent<PaintingCanvas>();
+            Vector2 splat = TapCanvas(new Vector2(0.5f, 0.5f));
+            EngineHost.Run(2f);
+            System.Func<Vector2, int, bool> print = (at, nth) =>
+            {
+                var before = Painted(CanvasTexture, Color.red);
+                Vector2 uv = TapCanvas(at);
+                EngineHost.Run(1f);
+                var fresh = Painted(CanvasTexture, Color.red);
+                fresh.ExceptWith(before);
+                float intensity = 1f;
+                for (int i = 0; i < nth; i++) intensity -= 0.2f;
+                return canvas.fingerPrintTextures.Any(f => Under(f, uv, LastWetness(40, 40, 0.2f, 1 - intensity)).SetEquals(fresh));
+            };
+            Assert.True(print(new Vector2(0.1f, 0.2f), 1));
+            Assert.True(print(new Vector2(0.1f, 0.8f), 2));
+            // A tap on the wet splat takes up its paint instead of printing: the next print is a full one again.
+            var before2 = Painted(CanvasTexture, Color.red);
+            TapCanvas(splat);
+            EngineHost.Run(1f);
+            Assert.True(before2.SetEquals(Painted(CanvasTexture, Color.red)));
+            Assert.True(print(new Vector2(0.9f, 0.8f), 1));
+        }
+
+        [Fact]
         public void M2_SaveThePaintingOnTheEasel()
         {
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
@@ -217,7 +264,7 @@ namespace Game.Tests
 
         static void Swipe(float from, float to)
         {
-            Example.Program.Drag(from, Screen.height * 0.6f, to, Screen.height * 0.6f, 20);
+            Example.Program.Drag(from, Screen.height * 0.9f, to, Screen.height * 0.9f, 20);
             EngineHost.Run(4f);
         }
 
@@ -271,6 +318,54 @@ namespace Game.Tests
             Camera.main.SendMessage("musicSettingsChanged");
             Assert.True(Music.isPlaying);
             Assert.Equal(0.3f, Music.volume, 3);
+        }
+
+        /// <summary>A hint's hand is parked at z -30 when no hint is drawn.</summary>
+        static bool HintShown { get { return Mathf.Abs(GameObject.Find("HintHand").transform.position.z + 30f) > 0.01f; } }
+
+        [Fact]
+        public void M5_SleepHintShowsTheWayToBed()
+        {
+            StartGame(("Hatched", 1));
+            var gameData = GameObject.Find("GameData");
+            for (int i = 0; i < 3; i++) gameData.SendMessage("foodEaten", Vector3.zero);
+            for (int i = 0; i < 2; i++) gameData.SendMessage("caterpillarHadFun");
+            Assert.True(GameData.caterpillarIsReadyToSleep);
+            // The sleeping area is shown with input held off, then the hint draws the way from the caterpillar to the bed.
+            Assert.True(EngineHost.RunUntil(() => CameraScript.currentSnapPointName == "CameraSnapPoint-Sleeping", 6f));
+            Assert.False(TapAndSwipeController.inputEnabled);
+            Assert.True(EngineHost.RunUntil(() => TapAndSwipeController.inputEnabled, 5f));
+            Assert.True(EngineHost.RunUntil(() => HintShown, 10f));
+            EngineHost.Run(1f);
+            Assert.True(HintShown);
+            // Touching the caterpillar ends the drawing at once.
+            EngineHost.SetMouse(ScreenOf(Caterpillar.transform.position + Vector3.up * 0.3f), true);
+            EngineHost.Step(); EngineHost.Step();
+            Assert.False(HintShown);
+            EngineHost.SetMouse(Vector3.zero, false);
+            EngineHost.Step();
+        }
+
+        [Fact]
+        public void M5_PaintHintWaitsForThePaintAreaAndShowsTheBucket()
+        {
+            PaintingCanvas.newSplatMade = false;   // as at a fresh launch
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            EngineHost.Run(4f);
+            Assert.False(HintShown);
+            Buy("PaintSection");
+            Assert.True(EngineHost.RunUntil(() => HintShown, 5f));
+            Assert.Empty(EngineHost.errors.Where(e => e.StartsWith("Exception")));
+            // Pressing the bucket ends the drawing; outside the paint area no more hints come.
+            GameObject bucket = GameObject.Find("PaintSection-PaintBucket1-Red(Clone)");
+            EngineHost.SetMouse(ScreenOf(bucket.transform.position), true);
+            EngineHost.Step(); EngineHost.Step();
+            Assert.False(HintShown);
+            EngineHost.SetMouse(Vector3.zero, false);
+            EngineHost.Step();
+            Swipe(700, 300);
+            Assert.NotEqual("CameraSnapPoint-Paint", CameraScript.currentSnapPointName);
+            Assert.False(EngineHost.RunUntil(() => HintShown, 10f));
         }
     }
 }
