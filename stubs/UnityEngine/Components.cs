@@ -232,18 +232,33 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
-    [Serializable] public class UnityEvent
+    /// <summary>An event copied with its object: listeners on the original's components call the copy's (as inspector wiring does).</summary>
+    internal interface IRemappableEvent { object Remap(Func<object, object> map); }
+
+    [Serializable] public class UnityEvent : IRemappableEvent
     {
         readonly List<UnityAction> _listeners = new List<UnityAction>();
         internal T CopyAs<T>() where T : UnityEvent, new() { var c = new T(); c._listeners.AddRange(_listeners); return c; }
+        object IRemappableEvent.Remap(Func<object, object> map)
+        {
+            var c = (UnityEvent)Activator.CreateInstance(GetType(), true);
+            foreach (var l in _listeners) c._listeners.Add(l.Target == null ? l : (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), map(l.Target), l.Method));
+            return c;
+        }
         public void AddListener(UnityAction call) => _listeners.Add(call);
         public void RemoveAllListeners() => _listeners.Clear();
         public void Invoke() { foreach (var l in _listeners.ToArray()) l(); }
     }
 
-    [Serializable] public class UnityEvent<T0>
+    [Serializable] public class UnityEvent<T0> : IRemappableEvent
     {
         readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
+        object IRemappableEvent.Remap(Func<object, object> map)
+        {
+            var c = (UnityEvent<T0>)Activator.CreateInstance(GetType(), true);
+            foreach (var l in _listeners) c._listeners.Add(l.Target == null ? l : (UnityAction<T0>)Delegate.CreateDelegate(typeof(UnityAction<T0>), map(l.Target), l.Method));
+            return c;
+        }
         public void AddListener(UnityAction<T0> call) => _listeners.Add(call);
         public void RemoveAllListeners() => _listeners.Clear();
         public void Invoke(T0 arg0) { foreach (var l in _listeners.ToArray()) l(arg0); }

@@ -484,9 +484,11 @@ namespace UnityEngine
         public static readonly List<string> log = new List<string>();
         public static bool echo;
 
-        /// <summary>Clears the whole engine: scene, levels, prefabs, time, input, screen. PlayerPrefs are kept in their file.</summary>
+        /// <summary>Clears the whole engine: scene, levels, prefabs, time, input, screen. PlayerPrefs are kept in their file.
+        /// The old run's objects are gone (== null), as at the program's end.</summary>
         public static void Reset()
         {
+            foreach (GameObject go in scene) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
             scene.Clear(); destroyQueue.Clear(); levels.Clear(); prefabs.Clear(); pendingAwake.Clear(); errors.Clear(); log.Clear();
             building = 0; pendingLevel = null;
             Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = Time.timeSinceLevelLoad = Time.fixedTime = 0;
@@ -838,6 +840,7 @@ namespace UnityEngine
                 object v = f.GetValue(obj);
                 if (v == null) continue;
                 if (map.TryGetValue(v, out object m)) f.SetValue(obj, m);
+                else if (v is Events.IRemappableEvent ev) f.SetValue(obj, ev.Remap(o => map.TryGetValue(o, out object mo) ? mo : o));
                 else if (v is Array arr && arr.Rank == 1)
                     for (int i = 0; i < arr.Length; i++) { object e = arr.GetValue(i); if (e != null && map.TryGetValue(e, out object me)) arr.SetValue(me, i); }
                 else if (v is IList list && v.GetType().IsGenericType)

@@ -267,7 +267,7 @@ public class ElmeRoResourceManager : MonoBehaviour
             yield return null;
         }
 
-        StartCoroutine(MoveTempToLocal(remoteItems, remoteETags));
+        yield return StartCoroutine(MoveTempToLocal(remoteItems, remoteETags));
 
         if (!string.IsNullOrEmpty(remoteItemsETag))
         {
@@ -702,7 +702,7 @@ public class ElmeRoTextureResourceRequestWithFallback : ElmeRoTextureRequest
     public ElmeRoTextureResourceRequestWithFallback(string resourcePath, string defaultResourcePath, ElmeRo.AssetSize desiredSize)
     {
         _currentAssetSize = desiredSize;
-        _shouldRequestDefaultOnFail = false;
+        _shouldRequestDefaultOnFail = true;
         _filePath = resourcePath;
         _defaultFilePath = defaultResourcePath;
 
