@@ -224,6 +224,12 @@ namespace Example
             PaintAndMusicArea();
             ShopArea();
             BookshelfArea();
+            if (mainMenuPrefab != null && BookshelfPanel != null)
+            {
+                var mainMenu = mainMenuPrefab.GetComponent<MainMenu>();
+                mainMenu.bookShelfPanelPrefab = BookshelfPanel;
+                mainMenu.canvas.gameObject.AddComponent<CanvasController>();
+            }
         }
     }
 }

@@ -231,7 +231,7 @@ namespace Game.Tests
             Assert.Equal("VHCTutorialVideoAndroid.mp4", Handheld.playedMovie);
 
             menu.bookShelfButtonTapped();
-            Assert.Equal(menu.canvas, Clone("BookShelfPanel").transform.parent);
+            Assert.Equal(menu.canvas, Clone("BookshelfPanel").transform.parent);
 
             menu.fadeTapped();
             Assert.Equal(1f, Time.timeScale);
