@@ -68,6 +68,7 @@ namespace Example
         static void LoadingLevel()
         {
             GameObject cam = Obj("LoadingCamera", Vector3.zero, null, "MainCamera", typeof(Camera), typeof(LoadingScene));
+            Obj("AnalyticsSender", Vector3.zero, null, null, typeof(AnalyticsSender));
         }
 
         static GameObject SnapPoint(string name, float x, bool active)
@@ -124,7 +125,7 @@ namespace Example
             floor.GetComponent<BoxCollider>().size = new Vector3(300, 0.1f, 60);
             GameObject liftPlane = Obj("LiftProjectionPlane", new Vector3(0, 1.5f, 0), null, "LiftProjectionPlane", typeof(BoxCollider));
             liftPlane.layer = LayerMask.NameToLayer("LiftProjectionPlane");
-            liftPlane.GetComponent<BoxCollider>().size = new Vector3(300, 0.01f, 60);
+            liftPlane.GetComponent<BoxCollider>().size = new Vector3(300, 60, 0.01f);
             liftPlane.GetComponent<BoxCollider>().enabled = false;
             GameObject bed = Obj("TreeTrunkBed", new Vector3(-20, 0, 3), null, "Bed", typeof(BoxCollider), typeof(TreeTrunkBed));
             bed.GetComponent<BoxCollider>().size = new Vector3(4, 1, 3);
@@ -144,7 +145,7 @@ namespace Example
 
             // The caterpillar.
             GameObject caterpillar = Obj("Caterpillar", Vector3.zero, null, "Caterpillar",
-                typeof(Animation), typeof(SphereCollider), typeof(NavMeshAgent), typeof(CaterpillarAI), typeof(CaterpillarBody));
+                typeof(Animation), typeof(AudioSource), typeof(SphereCollider), typeof(NavMeshAgent), typeof(CaterpillarAI), typeof(CaterpillarBody));
             GameObject rootBone = Obj("Root", Vector3.zero, caterpillar.transform);
             Obj("HeadHead", new Vector3(0, 0.5f, 0.8f), rootBone.transform);
             Obj("Floatng-HeadHead", new Vector3(0, 0.5f, 0.8f), caterpillar.transform);
@@ -152,8 +153,8 @@ namespace Example
             for (int i = 0; i < segments.Length; i++) segments[i] = Obj("Segment" + i, new Vector3(0, 0.3f, 0.6f - i * 0.3f), caterpillar.transform).transform;
             caterpillar.GetComponent<CaterpillarBody>().segments = segments;
             caterpillar.GetComponent<CaterpillarBody>().shadowRenderers = new Renderer[0];
-            caterpillar.GetComponent<CaterpillarBody>().earChainL = new Transform[0];
-            caterpillar.GetComponent<CaterpillarBody>().earChainR = new Transform[0];
+            caterpillar.GetComponent<CaterpillarBody>().earChainL = new[] { "EarL1", "EarL2", "EarL3" }.Select(n => Obj(n, Vector3.zero, segments[0]).transform).ToArray();
+            caterpillar.GetComponent<CaterpillarBody>().earChainR = new[] { "EarR1", "EarR2", "EarR3" }.Select(n => Obj(n, Vector3.zero, segments[0]).transform).ToArray();
             caterpillar.GetComponent<NavMeshAgent>().speed = 2;
             caterpillar.GetComponent<CaterpillarAI>().closedEyeMeshRenderer = Obj("ClosedEyes", Vector3.zero, caterpillar.transform, null, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
             caterpillar.GetComponent<CaterpillarAI>().floorColliders = new Collider[] { floor.GetComponent<BoxCollider>() };
@@ -176,7 +177,6 @@ namespace Example
             gd.foodProgressBar = foodBar; gd.funProgressBar = funBar;
             gd.fruitsOnTree = new GameObject[0];
             gd.blackFadeTexture = new Texture2D(1, 1); gd.whiteFadeTexture = new Texture2D(1, 1);
-            gd.hatchScene = Prefab("HatchScene");
             gd.butterflyPrefab = Prefab("Butterfly");
             gd.plumFruitBoxPrefab = Prefab("PlumFruitBox");
             gd.orangeFruitBoxPrefab = Prefab("OrangeFruitBox");

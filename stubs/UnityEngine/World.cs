@@ -542,6 +542,7 @@ namespace UnityEngine.AI
         public void Resume() { stopped = false; }
         public void ResetPath() { hasPath = false; velocity = Vector3.zero; }
         public bool Warp(Vector3 position) { transform.position = position; hasPath = false; return true; }
+        void OnDisable() { ResetPath(); } // switched off, the agent leaves the crowd and forgets its path
         void Move(float dt)
         {
             if (!hasPath || stopped || !enabled) { velocity = Vector3.zero; return; }

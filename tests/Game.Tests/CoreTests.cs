@@ -71,7 +71,7 @@ namespace Game.Tests
         [Fact]
         public void A2_SwipeTheCameraBetweenAreas()
         {
-            StartGame();
+            StartGame(("Hatched", 1)); // the egg holds the camera until it hatches
             Assert.Equal("CameraSnapPoint-Feeding", CameraScript.currentSnapPointName);
             float y = Screen.height * 0.6f;
             Example.Program.Drag(700, y, 400, y, 20);

@@ -1071,7 +1071,7 @@ public partial class CaterpillarAI : MonoBehaviour
 		if (!(pullDistance < 6f))
 		{
 			((Component)this).transform.eulerAngles = ((Component)this).transform.eulerAngles = new Vector3(0, ((Component)this).transform.eulerAngles.y, ((Component)this).transform.eulerAngles.z);
-			StartCoroutine(regularLift(argumentTouch));
+			StartCoroutine(new ev(argumentTouch, this).GetEnumerator());
 		}
 	}
 }

@@ -130,6 +130,7 @@ public class GameData : MonoBehaviour
 		if (day == 0)
 		   for (int i = 0; i < Mathf.Clamp(butterflyiesBred, 0, 20); i++)
 				addButterfly ();
+		currentWeight = dailyStartingWeight [day];
 		caterpillar.SendMessage ("setWeight", dailyStartingWeight [day]);
 		caterpillarIsReadyToSleep = false;
 		loadFruitOnTrees ();
@@ -198,12 +199,12 @@ public class GameData : MonoBehaviour
 	// Introduce feeding mechanic.
 	public IEnumerator introduceFeeding ()
 	{
-		foodProgressBar.SendMessage ("slideIn", 0.0f);
+		foodProgressBar.SendMessage ("slideIn", (object)0.0f);
 		if (menuButton != null)
 			menuButton.appear ();
 		if (iapUIButton != null && !IAPContentManager.IAPsUnlocked())
 			iapUIButton.appear ();
-		funProgressBar.SendMessage ("slideIn", 0.0f);
+		funProgressBar.SendMessage ("slideIn", (object)0.0f);
 		if(PlayerPrefs.GetInt("Hatched", 0) == 1)
 			yield return new WaitForSeconds(2);
 		PlayerPrefs.SetInt ("Hatched", 1);
@@ -227,6 +228,24 @@ public class GameData : MonoBehaviour
 		checkingForAreaIntroduce = false;
 	}
 	
+	// Show the sleeping area once the caterpillar is ready to sleep on the first day (sent by the watering can).
+	public IEnumerator introduceSleepingArea ()
+	{
+		if (sleepAreaIntroduced || checkingForAreaIntroduce)
+			yield break;
+		checkingForAreaIntroduce = true;
+		sleepAreaIntroduced = true;
+		PlayerPrefs.SetInt ("SleepAreaIntroduced", 1);
+		sleepingCameraSnapPoint.SetActive (sleepAreaIntroduced);
+		Camera.main.SendMessage ("updateCameraSnapPoints");
+		Camera.main.SendMessage ("enableInput", false);
+		yield return new WaitForSeconds (2);
+		Camera.main.SendMessage ("showNewArea", sleepingCameraSnapPoint);
+		yield return new WaitForSeconds (4);
+		Camera.main.SendMessage ("enableInput", true);
+		checkingForAreaIntroduce = false;
+	}
+
 	public void checkForPlayAreaIntroduce ()
 	{
 		if(checkingForAreaIntroduce)
@@ -380,6 +399,19 @@ public class GameData : MonoBehaviour
 			yield return new WaitForSeconds (1);
 		}
 	}
+	// Draw hints showing to put the leaf over the caterpillar lying in bed on the first day.
+	public IEnumerator checkForLeafHint ()
+	{
+		if (day > 0 || butterflyiesBred > 0 || !caterpillarIsReadyToSleep)
+			yield break;
+		HintsEngine hintEngineScript = (HintsEngine)GameObject.Find ("UICamera").GetComponent(typeof(HintsEngine));
+		GameObject leaf = GameObject.Find ("TreeTrunkBed-Leaf");
+		while (CaterpillarAI.currentActivity == "LayingInBed") {
+			if (CaterpillarAI.isOnScreen)
+				StartCoroutine (hintEngineScript.drawDragHint (leaf.transform.position + Vector3.up * 0.5f, caterpillar.transform.position, leaf));
+			yield return new WaitForSeconds (8);
+		}
+	}
 	// Draw hints showing the caterpillar to open the toy box.
 	public IEnumerator toyBoxHint ()
 	{
@@ -473,6 +505,7 @@ public class GameData : MonoBehaviour
 		gainWeight (0.1f);
 		foodPosition += Vector3.up;
 		// Do those food related stuff.
+		foodParticles.SendMessage ("burstAtPosition", foodPosition);
 		foodProgressBar.SendMessage ("pop");
 		foodProgressBar.SendMessage ("animateToProgress", tmpFoodSatisfaction);
 		checkIfReadyToSleep ();
@@ -524,7 +557,7 @@ public class GameData : MonoBehaviour
 	{
 		daysProgressedThisSession++;
 		Camera.main.SendMessage ("enableInput", false);
-		foodProgressBar.SendMessage ("slideOut", 0.0f);
+		foodProgressBar.SendMessage ("slideOut", (object)0.0f);
 		funProgressBar.SendMessage ("slideOut", 0.2f);
 		day++;
 		PlayerPrefs.SetInt ("LastDayCompleted", day);

@@ -171,7 +171,7 @@ public partial class CaterpillarAI : MonoBehaviour
         if (currentActivity == "HangingOnVine")
             StartCoroutine(dragSwing(argumentTouch));
         else
-            StartCoroutine(regularLift(argumentTouch));
+            StartCoroutine(new ev(argumentTouch, this).GetEnumerator());
     }
 
     public virtual void tappedOnFloor(Vector3 tapWorldPosition)
@@ -289,13 +289,15 @@ public partial class CaterpillarAI : MonoBehaviour
         if (currentActivity == "FloatingOnBaloons") return;
         if (isInBed) return;
 
+        navMeshAgent.enabled = true; //on the floor again: a finished walk leaves the agent off, and food is only found with it on
+
         if (GameObject.FindWithTag("Food") != null)
         {
             GameObject nearestFood = getNearestObjectWithTag("Food", true);
 
             if (nearestFood != null)
             {
-                StartCoroutine(eat(nearestFood));
+                StartCoroutine(eatFood(nearestFood));
                 print("foundFood, eating");     //debug
                 return;
             }
@@ -572,7 +574,7 @@ public partial class CaterpillarAI : MonoBehaviour
             if (currentActivity == "NavigatingPath1") activityChange("FinishedNavigatingPath1");
 
             //if we're not already doing the finish navigation animation
-            if (!navigatingToBed && currentActivity != "FloatingOnLeaf" && currentActivity != "FinishedNavigatingPath")
+            if (currentActivity != "NavigatingToBed" && currentActivity != "WalkingToFood" && currentActivity != "FloatingOnLeaf" && currentActivity != "FinishedNavigatingPath")
             {
                 print("currenActivity here: " + currentActivity);
                 UnityEngine.AI.NavMeshHit hit;
