@@ -13,7 +13,6 @@ namespace Example
             GameObject uiCam = GameObject.Find("UICamera");
             var gd = GameObject.Find("GameData").GetComponent<GameData>();
             var icm = GameObject.Find("IAPContentManager").GetComponent<IAPContentManager>();
-            Obj("AnalyticsSender", Vector3.zero, null, null, typeof(AnalyticsSender));
 
             // The hints: HintsEngine draws on the interface camera, Hints runs the onboarding hints.
             var engine = uiCam.AddComponent<HintsEngine>();
