@@ -29,6 +29,7 @@ namespace Example
             GameObject crown = Obj("Crown", new Vector3(0, 4, 0), tree.transform);
             Vector3[] branches = { new Vector3(-2, 0.2f, -0.5f), new Vector3(-1.2f, -0.6f, -0.8f), new Vector3(-0.3f, 0.5f, -1), new Vector3(0.6f, -0.4f, -0.9f),
                 new Vector3(1.5f, 0.3f, -0.6f), new Vector3(2.1f, -0.5f, -0.3f), new Vector3(0.2f, 1.2f, -0.5f) };
+            treeScript.branchWeights = new float[branches.Length];   // one weight per branch until a grabbed fruit sets them
             for (int i = 0; i < branches.Length; i++)
             {
                 GameObject branch = Obj("Koruna" + i, branches[i], crown.transform, null, typeof(MeshRenderer));
@@ -40,7 +41,7 @@ namespace Example
             }
 
             // The palm: bent by its coconuts, which fall between two marks on the floor.
-            GameObject palm = Obj("Palm", new Vector3(8, 0, 5), null, null, typeof(AudioSource), typeof(BendingTree));
+            GameObject palm = Obj("Palm", new Vector3(4, 0, 5), null, null, typeof(AudioSource), typeof(BendingTree));
             var bending = palm.GetComponent<BendingTree>();
             bending.fruitPickSound = FoodClip("CoconutPick");
             bending.bendSound = FoodClip("PalmBend");
@@ -48,8 +49,8 @@ namespace Example
             Transform segment = palm.transform;
             for (int i = 0; i < bending.segments.Length; i++)
                 segment = bending.segments[i] = Obj("Palm-Segment" + i, new Vector3(0, i == 0 ? 0 : 1.5f, 0), segment, null, typeof(MeshRenderer)).transform;
-            var restrictions = new[] { Obj("CoconutRestriction-Left", new Vector3(4.5f, 0, -1.2f)).transform, Obj("CoconutRestriction-Right", new Vector3(10.5f, 0, -2.4f)).transform };
-            Vector3[] coconuts = { new Vector3(-0.9f, -0.4f, -0.4f), new Vector3(0.9f, -0.4f, -0.4f), new Vector3(0, -0.7f, -0.6f) };
+            var restrictions = new[] { Obj("CoconutRestriction-Left", new Vector3(1, 0, -1.2f)).transform, Obj("CoconutRestriction-Right", new Vector3(7, 0, -2.4f)).transform };
+            Vector3[] coconuts = { new Vector3(-0.6f, -0.3f, -0.3f), new Vector3(0.6f, -0.3f, -0.3f), new Vector3(0, -1, -0.6f) };
             for (int i = 0; i < coconuts.Length; i++)
             {
                 GameObject coconut = FoodPiece("Coconut" + i, coconuts[i], segment, "FruitOnTree", typeof(FoodOnBendingTree));
