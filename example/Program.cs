@@ -53,7 +53,7 @@ namespace Example
                 what + ":", Application.loadedLevelName, GameData.day, CaterpillarAI.currentActivity,
                 caterpillar == null ? "-" : caterpillar.transform.position.ToString(), Camera.main == null ? "-" : Camera.main.transform.position.ToString(),
                 CameraScript.currentSnapPointName));
-            foreach (string e in EngineHost.errors.Distinct().Where(e => e.StartsWith("Exception"))) Console.WriteLine("  " + e.Split('\n')[0]);
+            foreach (string e in EngineHost.errors.Distinct().Where(e => e.StartsWith("Exception"))) Console.WriteLine("  " + string.Join(" ", e.Split('\n').Take(2)));
             EngineHost.errors.Clear();
         }
     }

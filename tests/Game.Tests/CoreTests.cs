@@ -114,14 +114,17 @@ namespace Game.Tests
         {
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
             WakeUp();
-            // The first tap takes it out of bed, the second walks it over the floor.
-            foreach (Vector3 target in new[] { new Vector3(-15, 0, -2), new Vector3(-19, 0, -4) })
-            {
-                Click(ScreenOf(target));
-                System.Func<float> distance = () => new Vector2(Caterpillar.transform.position.x - target.x, Caterpillar.transform.position.z - target.z).magnitude;
-                Assert.True(EngineHost.RunUntil(() => distance() < 0.6f && CaterpillarAI.currentActivity == "Sitting", 20f),
-                    CaterpillarAI.currentActivity + " at " + Caterpillar.transform.position);
-            }
+            // The tap takes it off the bed, then it walks over the floor until it is within endWalkZone of the point.
+            Vector3 target = new Vector3(-12, 0, -3);
+            Click(ScreenOf(target));
+            Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "NavigatingOnFloor", 5f), CaterpillarAI.currentActivity);
+            Vector3 start = Caterpillar.transform.position;
+            Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "Sitting", 20f), CaterpillarAI.currentActivity);
+            Vector3 at = Caterpillar.transform.position;
+            Assert.True(Vector3.Distance(start, at) > 2f, "walked from " + start + " to " + at);
+            Assert.InRange(new Vector2(at.x - target.x, at.z - target.z).magnitude, 2.5f, 3.1f);
+            EngineHost.Run(1f);
+            Assert.Equal(at, Caterpillar.transform.position);
         }
 
         /// <summary>Drags the leaf off the sleeping caterpillar, as the child does in the morning.</summary>

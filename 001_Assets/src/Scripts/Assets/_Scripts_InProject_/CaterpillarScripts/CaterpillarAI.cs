@@ -405,6 +405,12 @@ public partial class CaterpillarAI : MonoBehaviour
 
     public virtual IEnumerator walkToPoint(Vector3 target, String walkOrRun)
     {
+        if (isInBed) //climb off the bed first, it walks on from there (as moveToPoint did)
+        {
+            StartCoroutine(climbOffBedThentapOnFloor(target));
+            yield break;
+        }
+
         walkToDestinationReached = false;
         isSnappedToPoint = false;
         walkToPointID++;
