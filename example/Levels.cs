@@ -24,9 +24,9 @@ namespace Example
             EngineHost.Reset();
             EngineHost.SetDataPath(dataPath);
             string root = ProjectRoot();
-            Resources.folders.Clear();
+            EngineHost.resourceFolders.Clear();
             foreach (string dir in Directory.GetDirectories(root, "Resources", SearchOption.AllDirectories))
-                if (!dir.Contains(Path.DirectorySeparatorChar + "bin") && !dir.Contains(Path.DirectorySeparatorChar + "obj")) Resources.folders.Add(dir);
+                if (!dir.Contains(Path.DirectorySeparatorChar + "bin") && !dir.Contains(Path.DirectorySeparatorChar + "obj")) EngineHost.resourceFolders.Add(dir);
             EngineHost.RegisterLevel("Splash", SplashLevel);
             EngineHost.RegisterLevel("_LoadingScene", LoadingLevel);
             EngineHost.RegisterLevel("Main", MainLevel);

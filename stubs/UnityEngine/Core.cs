@@ -481,6 +481,8 @@ namespace UnityEngine
         static int building;
         static object pendingLevel;
         public static readonly List<string> errors = new List<string>();
+        /// <summary>The project's Resources folders, where Resources.Load finds text and PNG files.</summary>
+        public static readonly List<string> resourceFolders = new List<string>();
         public static readonly List<string> log = new List<string>();
         public static bool echo;
 

@@ -134,13 +134,12 @@ namespace UnityEngine
     /// <summary>Prefabs the host registers, and text and image files under the project's Resources folders.</summary>
     public static class Resources
     {
-        public static readonly List<string> folders = new List<string>();
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
         public static Object Load(string path, Type type)
         {
             if (EngineHost.prefabs.TryGetValue(path, out Object prefab)) return type.IsInstanceOfType(prefab) ? prefab : null;
-            foreach (string folder in folders)
+            foreach (string folder in EngineHost.resourceFolders)
             {
                 string dir = Path.GetDirectoryName(Path.Combine(folder, path)), file = Path.GetFileName(path);
                 if (!Directory.Exists(dir)) continue;
