@@ -13,7 +13,7 @@ namespace Example
         static partial void FoodArea()
         {
             var gd = GameObject.FindWithTag("GameData").GetComponent<GameData>();
-            var fruitsOnTree = new GameObject[10];
+            var fruitsOnTree = new GameObject[10];   // GameData keeps ten fruit states by index: the tree's seven, the palm's three
 
             // The fruit tree in the feeding area: its crown's "Koruna" branches bend after a dragged fruit.
             GameObject tree = Obj("FruitTree", new Vector3(-6, 0, 4), null, null, typeof(AudioSource), typeof(FruitTree));
