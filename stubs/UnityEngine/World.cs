@@ -514,7 +514,7 @@ namespace UnityEngine.AI
         }
     }
     public class NavMeshObstacle : Behaviour { public bool carving; public Vector3 size = Vector3.one, center; public float radius = 0.5f, height = 1f; }
-    /// <summary>Moves straight to its destination at its speed, turning towards where it goes.</summary>
+    /// <summary>Moves straight to its destination at its speed, turning towards where it goes; disabled, it loses its path (as Unity's does).</summary>
     public class NavMeshAgent : Behaviour
     {
         static NavMeshAgent()
@@ -542,6 +542,7 @@ namespace UnityEngine.AI
         public void Resume() { stopped = false; }
         public void ResetPath() { hasPath = false; velocity = Vector3.zero; }
         public bool Warp(Vector3 position) { transform.position = position; hasPath = false; return true; }
+        void OnDisable() { ResetPath(); }
         void Move(float dt)
         {
             if (!hasPath || stopped || !enabled) { velocity = Vector3.zero; return; }

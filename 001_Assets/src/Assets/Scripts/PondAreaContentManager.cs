@@ -78,11 +78,11 @@ public class PondAreaContentManager : MonoBehaviour {
 	
 	public GameObject getEmptyFlySnapPoint (){
 		int snapPointIndex = Random.Range(0, occupiedSnapPoints.Length);
+		if(snapPointIndex >= snapPoints.Length) return null;
 		for(int i = 50; occupiedSnapPoints[snapPointIndex] && i > 0; i--) {
 			snapPointIndex = Random.Range(0, occupiedSnapPoints.Length);
 		}
 		
-		if(snapPointIndex >= snapPoints.Length) return null;
 		return snapPoints[snapPointIndex];
 	}
 	

@@ -20,7 +20,7 @@ public class DragonFly : MonoBehaviour
 	private int rotateToID = 0;
 	private int fadeID = 0;
 	
-	public virtual void Start ()
+	public virtual void Awake ()
 	{
 		GameObject waterBaseAndIsland = GameObject.Find("WaterbaseAndIsland");
 		anim = GetComponent<Animation>();
@@ -39,8 +39,6 @@ public class DragonFly : MonoBehaviour
 		
 		pondAreaContentManagerScript = 
 			GameObject.Find("WaterbaseAndIsland").GetComponent(typeof(PondAreaContentManager)) as PondAreaContentManager;
-		
-		initialize();
 	}
 	
 	// Initializes a fly - e. g. if it was just dizmantled from a treasure box
@@ -110,7 +108,7 @@ public class DragonFly : MonoBehaviour
 		
 		time = 0;
 		
-		gameObject.SendMessage("autoLightOn", PondAreaContentManager.firefliesAmount);
+		gameObject.SendMessage("autoLightOn", PondAreaContentManager.firefliesAmount, SendMessageOptions.DontRequireReceiver);
 		
 		while(time < (1.5f))
 		{

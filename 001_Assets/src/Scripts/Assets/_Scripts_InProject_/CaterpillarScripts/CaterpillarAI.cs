@@ -203,13 +203,13 @@ public partial class CaterpillarAI : MonoBehaviour
 
         if (currentActivity == "IceSkating")
         {
-            walkToPoint(tapWorldPosition);
+            StartCoroutine(((SkateAgent)FindObjectOfType(typeof(SkateAgent))).skateToPoint(tapWorldPosition));
             yield break;
         }
 
         if (currentActivity == "FloatingOnLeaf")
         {
-            walkToPoint(tapWorldPosition);
+            leafBoat.SendMessage("floatToPoint", tapWorldPosition);
             yield break;
         }
 
@@ -470,7 +470,7 @@ public partial class CaterpillarAI : MonoBehaviour
         {
             if (currentActivity == "IceSkating")
             {
-                skateAgent = GameObject.FindGameObjectWithTag("SkateAgent");
+                skateAgent = GameObject.FindGameObjectWithTag("LeafBoat");
                 UnityEngine.AI.NavMeshAgent agentC = (UnityEngine.AI.NavMeshAgent)skateAgent.GetComponent(typeof(UnityEngine.AI.NavMeshAgent));
                 agentC.enabled = true;
                 UnityEngine.AI.NavMeshHit hit;
@@ -572,7 +572,7 @@ public partial class CaterpillarAI : MonoBehaviour
             if (currentActivity == "NavigatingPath1") activityChange("FinishedNavigatingPath1");
 
             //if we're not already doing the finish navigation animation
-            if (!navigatingToBed && currentActivity != "FloatingOnLeaf" && currentActivity != "FinishedNavigatingPath")
+            if (!navigatingToBed && currentActivity != "FloatingOnLeaf" && currentActivity != "FinishedNavigatingPath" && currentActivity != "NavigatingToBoat" && currentActivity != "NavigatingToSkate")
             {
                 print("currenActivity here: " + currentActivity);
                 UnityEngine.AI.NavMeshHit hit;
