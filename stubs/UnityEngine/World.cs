@@ -515,7 +515,7 @@ namespace UnityEngine.AI
         }
     }
     public class NavMeshObstacle : Behaviour { public bool carving; public Vector3 size = Vector3.one, center; public float radius = 0.5f, height = 1f; }
-    /// <summary>Moves straight to its destination at its speed, turning towards where it goes.</summary>
+    /// <summary>Moves straight to its destination at its speed, turning towards where it goes; disabled, it loses its path (as Unity's does).</summary>
     public class NavMeshAgent : Behaviour
     {
         static NavMeshAgent()
