@@ -107,8 +107,8 @@ namespace Example
             GameObject feedingSnap = SnapPoint("CameraSnapPoint-Feeding", 0, true);
             GameObject gardenSnap = SnapPoint("CameraSnapPoint-Garden", 20, true);
             GameObject playSnap = SnapPoint("CameraSnapPoint-Play", 40, false);
-            GameObject waterSnapA = SnapPoint("CameraSnapPoint-WaterA", 60, false);
-            GameObject waterSnapB = SnapPoint("CameraSnapPoint-WaterB", 80, false);
+            GameObject waterSnapA = SnapPoint("CameraSnapPoint-Water-a", 60, false);
+            GameObject waterSnapB = SnapPoint("CameraSnapPoint-Water-b", 80, false);
             GameObject paintSnap = SnapPoint("CameraSnapPoint-Paint", -128, true);
             GameObject musicSnap = SnapPoint("CameraSnapPoint-Music", -60, true);
             GameObject treasureSnap = SnapPoint("CameraSnapPoint-Treasure", 100, false);

@@ -116,7 +116,7 @@ namespace Game.Tests
         public void G3_Water()
         {
             StartGame(("LastDayCompleted", 0), ("Hatched", 1));
-            ViewFrom("CameraSnapPoint-WaterB");
+            ViewFrom("CameraSnapPoint-Water-b");
             Material waterbase = GameObject.Find("WaterbaseAndIsland").GetComponent<Renderer>().material;
             Material waves = GameObject.Find("Waves").GetComponent<Renderer>().material;
             Mesh strip = GameObject.Find("WaterStrip").GetComponent<MeshFilter>().mesh;
@@ -142,7 +142,7 @@ namespace Game.Tests
         public void G4_LeafBoat()
         {
             StartGame(("LastDayCompleted", 0), ("Hatched", 1), ("BoatPurchased", 1));
-            ViewFrom("CameraSnapPoint-WaterA");
+            ViewFrom("CameraSnapPoint-Water-a");
             GameObject boat = Clone("Leaf-Boat-Master");
             Tap(boat.transform.position);
             Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "FloatingOnLeaf", 45f), CaterpillarAI.currentActivity);

@@ -82,7 +82,7 @@ namespace Game.Tests
             Assert.NotNull(Clone("Leaf-Boat-Master"));
             Assert.NotNull(Clone("FlowerPotsIAP"));
             Assert.Null(Clone("ToyBoxWireframe"));
-            Assert.True(GameObject.Find("CameraSnapPoint-WaterA").activeSelf);
+            Assert.True(GameObject.Find("CameraSnapPoint-Water-a").activeSelf);
             Assert.NotEqual("Button", GameObject.Find("IAPUIButton").tag);
         }
 
@@ -109,7 +109,7 @@ namespace Game.Tests
             Assert.True(TapAndSwipeController.inputEnabled);
 
             // A tap on the boat's wireframe opens the shop at the boat's picture.
-            Camera.main.SendMessage("showNewArea", GameObject.Find("CameraSnapPoint-WaterB"));
+            Camera.main.SendMessage("showNewArea", GameObject.Find("CameraSnapPoint-Water-b"));
             EngineHost.Run(3f);
             Click(ScreenOf(Clone("Leaf-Boat-WF").transform.position));
             EngineHost.Run(0.5f);
@@ -154,7 +154,7 @@ namespace Game.Tests
             var visited = new System.Collections.Generic.HashSet<string>();
             Assert.True(EngineHost.RunUntil(() => { visited.Add(CameraScript.currentSnapPointName); return Items.All(Purchased) && !Find<CameraScript>().animatedByOtherScript; }, 60f));
             Assert.True(Purchased("BuyAll"));
-            Assert.Subset(visited, new System.Collections.Generic.HashSet<string> { "CameraSnapPoint-Play", "CameraSnapPoint-Paint", "CameraSnapPoint-WaterB", "CameraSnapPoint-Treasure" });
+            Assert.Subset(visited, new System.Collections.Generic.HashSet<string> { "CameraSnapPoint-Play", "CameraSnapPoint-Paint", "CameraSnapPoint-Water-b", "CameraSnapPoint-Treasure" });
             EngineHost.Run(2f);
             Assert.NotNull(Clone("ToyBox"));
             Assert.NotNull(Clone("Leaf-Boat-Master"));
@@ -328,7 +328,7 @@ namespace Game.Tests
             Assert.Null(Clone("ToyBoxWireframe"));
             Assert.NotNull(Clone("Leaf-Boat-Master"));
             Assert.Null(Clone("Leaf-Boat-WF"));
-            Assert.True(GameObject.Find("CameraSnapPoint-WaterA").activeSelf);
+            Assert.True(GameObject.Find("CameraSnapPoint-Water-a").activeSelf);
             Assert.NotNull(Clone("FlowerPotsIAP"));
             Assert.Equal("Button", GameObject.Find("IAPUIButton").tag);
             Assert.True(Find<IAPContentManager>().iapItems[0].purchased);
