@@ -128,8 +128,8 @@ namespace Example
             Prefab("PotWireFrame", "IAPObjects/PotWireFrame", typeof(MeshRenderer));
             icm.potPlaceHolders = placeHolders.Select((p, i) => Obj("PotPlaceHolder-" + (i + 1), p).transform).ToArray();
 
-            // The pond: its base and surface (the fish's and the flies' area), its reeds and the island's edges. No docks ("Respawn"):
-            // the caterpillar's walk out of bed reads that tag too (findClosestShoreDropOffPos); the boat lands where it is sent.
+            // The pond: its base and surface (the fish's and the flies' area), its reeds, the island's edges and the docks
+            // ("Respawn") the boat lands at when a shore is tapped.
             bool winter = SeasonSwitcher.selectedSeason == SeasonSwitcher.Season.Winter;
             GameObject pond = Obj("WaterbaseAndIsland", new Vector3(70, 0, 6.5f), null, null, typeof(MeshRenderer), typeof(Waterbase), typeof(AudioSource), typeof(PondAreaContentManager));
             GardenRenderer("FishSpawnMesh", new Vector3(0, 0, 1), pond.transform, GardenGrid(4, 2, 20, 8));
@@ -138,6 +138,7 @@ namespace Example
             pondContent.foodNames = new[] { "ChestApple" };
             pondContent.itemAppearSound = GardenClip("ItemAppear");
             foreach (float x in new[] { 52.5f, 87.5f }) Obj("Reed", new Vector3(x, 1.5f, 0), null, "DragonflySnap");
+            foreach (float x in new[] { 62f, 78f }) Obj("Dock", new Vector3(x, 0, -2f), null, "Respawn");
             Obj("FoodDropRestriction-Island1", new Vector3(64, 0, -2.5f));
             Obj("FoodDropRestriction-Island2", new Vector3(68.5f, 0, -3.8f));
             var waterStrips = new[] { -0.5f, 0.5f }.Select(z => GardenRenderer("WaterStrip", new Vector3(70, 0, z), null, GardenGrid(56, 1, 40, 1))).ToArray();

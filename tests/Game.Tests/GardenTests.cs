@@ -159,7 +159,7 @@ namespace Game.Tests
             Assert.Equal("FloatingOnLeaf", CaterpillarAI.currentActivity);
 
             // ...and boards off at the shore.
-            var shore = new Vector3(70, 0, -5);
+            var shore = new Vector3(65, 0, -5);
             Tap(shore);
             Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "Sitting", 15f), CaterpillarAI.currentActivity);
             Assert.Null(Caterpillar.transform.parent);
