@@ -125,7 +125,7 @@ namespace Example
             floor.GetComponent<BoxCollider>().size = new Vector3(300, 0.1f, 60);
             GameObject liftPlane = Obj("LiftProjectionPlane", new Vector3(0, 1.5f, 0), null, "LiftProjectionPlane", typeof(BoxCollider));
             liftPlane.layer = LayerMask.NameToLayer("LiftProjectionPlane");
-            liftPlane.GetComponent<BoxCollider>().size = new Vector3(300, 0.01f, 60);
+            liftPlane.GetComponent<BoxCollider>().size = new Vector3(300, 60, 0.01f);
             liftPlane.GetComponent<BoxCollider>().enabled = false;
             GameObject bed = Obj("TreeTrunkBed", new Vector3(-20, 0, 3), null, "Bed", typeof(BoxCollider), typeof(TreeTrunkBed));
             bed.GetComponent<BoxCollider>().size = new Vector3(4, 1, 3);
@@ -217,9 +217,9 @@ namespace Example
             LifeArea();
             FoodArea();
             GardenArea();
-            ToysArea();
             PaintAndMusicArea();
             ShopArea();
+            ToysArea(); // after the shop: the balloon stall keeps a copy of the shop's menu
             BookshelfArea();
         }
     }

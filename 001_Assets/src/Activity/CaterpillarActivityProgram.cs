@@ -121,7 +121,9 @@ public partial class CaterpillarAI : MonoBehaviour
 		{
 			Vector3 ballCoordinates = ball.transform.position;
 			ballCoordinates.y = 0;
-			runToPoint(ballCoordinates);
+			navMeshAgent.enabled = true;
+			navMeshAgent.speed = runSpeed;
+			navMeshAgent.destination = ballCoordinates;
 			if (!((headTransform.position - ball.transform.position).sqrMagnitude >= 4f))
 			{
 				caterpillarAnimation.CrossFade("HitTheBall", 0.1f);
@@ -158,6 +160,7 @@ public partial class CaterpillarAI : MonoBehaviour
 			}
 			yield return new WaitForSeconds(0.2f);
 		}
+		navMeshAgent.enabled = false;
 	}
 
 	public virtual void ballOffScreen()
@@ -744,6 +747,28 @@ public partial class CaterpillarAI : MonoBehaviour
 			return;
 		}
 		StartCoroutine(sit());
+	}
+
+	public virtual IEnumerator robotOnTheFloor()
+	{
+		if (currentActivity == "DND" || currentActivity == "Sleeping" || currentActivity == "LayingInBed" || currentActivity == "HangingOnVine" || currentActivity == "SittingOnChair" || currentActivity == "FloatingOnLeaf" || currentActivity == "IceSkating" || currentActivity == "WalkingToFood" || currentActivity == "RotatingToFood" || currentActivity == "Eating" || currentActivity == "FloatingOnBaloons")
+		{
+			yield break;
+		}
+		activityChange("ChasingRobot");
+		chaseRobotID++;
+		int internalID = chaseRobotID;
+		GameObject robot = GameObject.FindGameObjectWithTag("Robot");
+		while (chaseRobotID == internalID && currentActivity == "ChasingRobot")
+		{
+			Vector3 robotCoordinates = robot.transform.position;
+			robotCoordinates.y = 0;
+			navMeshAgent.enabled = true;
+			navMeshAgent.speed = runSpeed;
+			navMeshAgent.destination = robotCoordinates;
+			yield return new WaitForSeconds(0.2f);
+		}
+		navMeshAgent.enabled = false;
 	}
 
 	public virtual void vinePickedUp(GameObject lastChainOfVine)

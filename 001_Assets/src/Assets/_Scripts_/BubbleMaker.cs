@@ -185,7 +185,7 @@ private Rigidbody rigidb;
 		}
 		
 		GameObject[] bubbleListArray = bubbleList.ToBuiltin(typeof(GameObject)) as GameObject[];
-		caterpillar.SendMessage("poolBubbles", bubbles);
+		caterpillar.SendMessage("poolBubbles", bubbleListArray);
 		
 	}
 

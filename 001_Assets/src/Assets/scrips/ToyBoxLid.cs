@@ -57,7 +57,7 @@ public class ToyBoxLid : MonoBehaviour
             fingerAngle *= -1;
 
             float lidAngle = (-initFingerAngle + fingerAngle) + initLidAngle;
-            lidAngle = Mathf.Clamp(fingerAngle, -110, 0);
+            lidAngle = Mathf.Clamp(lidAngle, -110, 0);
             humanLidYAngle = lidAngle;
             
             Debug.Log(humanLidYAngle);

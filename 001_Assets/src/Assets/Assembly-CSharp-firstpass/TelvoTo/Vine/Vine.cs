@@ -73,7 +73,7 @@ public class Vine : MonoBehaviour
 			return;
 		}
 		z = positionInToyBox.z - Camera.main.transform.position.z;
-		caterpillar.SendMessage("vinePickedUp");
+		caterpillar.SendMessage("vinePickedUp", chain[6]);
 		tapTime = Time.time;
 		isPastSnapDistance = false;
 		dragBackToBoxCalled = false;

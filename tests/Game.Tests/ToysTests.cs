@@ -1,0 +1,484 @@
+// Jobs P1-P7: the toy box and its lid, the ball, the bubbles, the robot, the ladybug, the vine and the balloons; then the
+// rules they rest on. The engine's physics only holds values: where a body would fall, swing or bump, the test does it.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ToysTests : Scene
+    {
+        static GameObject Find(string name) { return GameObject.Find(name); }
+        static GameData Data { get { return GameObject.FindWithTag("GameData").GetComponent<GameData>(); } }
+        static ToyBoxLid Lid { get { return GameObject.FindWithTag("ToyBox").GetComponent<ToyBoxLid>(); } }
+        static string Activity { get { return CaterpillarAI.currentActivity; } }
+
+        /// <summary>Starts the day awake (hatched) with the given prefs and swipes the camera over to the play area.</summary>
+        void StartAtPlay(params (string, int)[] prefs)
+        {
+            StartGame(new[] { ("Hatched", 1) }.Concat(prefs).ToArray());
+            SwipeToPlay();
+        }
+
+        static void SwipeToPlay()
+        {
+            float y = Screen.height * 0.6f;
+            for (int i = 0; i < 4 && CameraScript.currentSnapPointName != "CameraSnapPoint-Play"; i++)
+            {
+                float dir = Camera.main.transform.position.x < 40 ? -1 : 1;
+                Example.Program.Drag(550 - dir * 150, y, 550 + dir * 150, y, 20);
+                EngineHost.Run(3f);
+            }
+            Assert.Equal("CameraSnapPoint-Play", CameraScript.currentSnapPointName);
+        }
+
+        /// <summary>Presses on a world point and drags to a screen point.</summary>
+        static void DragTo(Vector3 from, Vector2 to, int frames = 20)
+        {
+            Vector3 s = ScreenOf(from);
+            Example.Program.Drag(s.x, s.y, to.x, to.y, frames);
+        }
+
+        /// <summary>Presses at the first screen point, moves through the others and lets go at the last.</summary>
+        static void Wave(params Vector2[] points)
+        {
+            for (int i = 0; i < points.Length; i++)
+                for (int f = i == 0 ? 20 : 1; f <= 20; f++)
+                {
+                    EngineHost.SetMouse(i == 0 ? points[0] : Vector2.Lerp(points[i - 1], points[i], f / 20f), true);
+                    EngineHost.Step();
+                }
+            EngineHost.SetMouse(points[points.Length - 1], false);
+            EngineHost.Step();
+        }
+
+        /// <summary>Whether a tap on that point reaches the object, nothing else being in front of it.</summary>
+        static bool Seen(GameObject go, Vector3 point)
+        {
+            return Physics.Raycast(Camera.main.ScreenPointToRay(ScreenOf(point)), out RaycastHit hit) && hit.collider.gameObject == go;
+        }
+
+        static Vector2 Offset(Vector3 world, float dx, float dy) { Vector3 s = ScreenOf(world); return new Vector2(s.x + dx, s.y + dy); }
+
+        static void NoFaults() { Assert.DoesNotContain(EngineHost.errors, e => e.StartsWith("Exception")); }
+
+        /// <summary>A tap on the floor of the play area walks the caterpillar over from the feeding area.</summary>
+        static void CallOver()
+        {
+            Click(ScreenOf(new Vector3(37, 0, -1)));
+            Assert.True(EngineHost.RunUntil(() => Activity == "Sitting" && Caterpillar.transform.position.x > 33, 30f));
+            SwipeToPlay();
+        }
+
+        static void OpenLid()
+        {
+            Click(ScreenOf(Lid.transform.TransformPoint(new Vector3(0, 0.1f, 1))));
+            EngineHost.Run(1.5f);
+            Assert.Equal(ToyBoxState.Open, Lid.toyBoxState);
+        }
+
+        /// <summary>Two fingers swipe the way the parent gate asks, as a parent reads its instruction.</summary>
+        static void PassParentGate()
+        {
+            string text = Object.FindObjectOfType<NewIAPParentGate>().instructionTextField.text.ToLowerInvariant();
+            float d = Screen.height * 0.3f;
+            Vector2 move = text.Contains("left") ? new Vector2(-d, 0) : text.Contains("right") ? new Vector2(d, 0) : text.Contains("up") ? new Vector2(0, d) : new Vector2(0, -d);
+            Vector2 a = new Vector2(400, 380), b = new Vector2(600, 380);
+            for (int f = 0; f <= 11; f++)
+            {
+                TouchPhase phase = f == 0 ? TouchPhase.Began : f == 11 ? TouchPhase.Ended : TouchPhase.Moved;
+                Vector2 m = move * Mathf.Min(f, 10) / 10;
+                EngineHost.SetTouches(new Touch { fingerId = 0, position = a + m, phase = phase }, new Touch { fingerId = 1, position = b + m, phase = phase });
+                EngineHost.Step();
+            }
+            EngineHost.SetTouches();
+            EngineHost.Run(0.2f);
+        }
+
+        [Fact]
+        public void P1_ToyBoxLid()
+        {
+            // Unpaid, the box stands as a wireframe; a tap on it opens the shop, and the store (told to) sells it.
+            StartAtPlay();
+            GameObject wireframe = Find("ToyBoxWireframe(Clone)");
+            Assert.NotNull(wireframe);
+            Assert.Null(Find("ToyBox(Clone)"));
+            IAPManager.TestApprovePurchases(true);
+            Click(ScreenOf(wireframe.transform.position));
+            EngineHost.Run(0.5f);
+            Object.FindObjectOfType<IAPMenu>().contentPanel.Find("BuyAllPanel").SendMessage("onClick");
+            EngineHost.Run(0.5f);
+            PassParentGate();
+            Assert.True(EngineHost.RunUntil(() => PlayerPrefs.GetInt("ToyboxPurchased", 0) == 1 && Find("ToyBox(Clone)") != null, 30f));
+            EngineHost.RunUntil(() => PlayerPrefs.GetInt("PicnicBasketPurchased", 0) == 1 && !Object.FindObjectOfType<CameraScript>().animatedByOtherScript, 60f);
+            EngineHost.Run(2f);
+            Assert.Null(Find("ToyBoxWireframe(Clone)"));
+            SwipeToPlay();
+
+            // The lid is dragged from its front round to the side: it opens from where it was taken, the toys rise with it.
+            Transform maker = Find("BubbleMaker").transform, ball = Find("Ball").transform;
+            Vector3 makerPressedIn = maker.position;
+            Vector3 hinge = ScreenOf(Lid.transform.position);
+            Vector3 front = ScreenOf(Lid.transform.TransformPoint(new Vector3(0, 0.1f, 1)));
+            Example.Program.Drag(front.x, front.y, hinge.x + 140, hinge.y + 10, 30);
+            EngineHost.Run(1.5f);
+            Assert.Equal(ToyBoxState.Open, Lid.toyBoxState);
+            Assert.True(Quaternion.Angle(Quaternion.Euler(-110, 0, 0), Lid.transform.localRotation) < 1);
+            Assert.True(maker.position.y > makerPressedIn.y + 0.4f);
+            Assert.Equal(1, PlayerPrefs.GetInt("ToyBoxOpenFiguredOut", 0));
+
+            // Pushed back down, it shuts and the toys sink into the box.
+            Vector3 top = ScreenOf(Lid.transform.TransformPoint(new Vector3(0, 0.1f, 1)));
+            Example.Program.Drag(top.x, top.y, hinge.x + 140, hinge.y - 40, 30);
+            EngineHost.Run(1.5f);
+            Assert.Equal(ToyBoxState.Closed, Lid.toyBoxState);
+            Assert.Equal(makerPressedIn.y, maker.position.y, 2);
+            Assert.Equal(Find("BallPressedIn").transform.position.y, ball.position.y, 2);
+            NoFaults();
+        }
+
+        [Fact]
+        public void P2_Ball()
+        {
+            StartAtPlay(("ToyboxPurchased", 1));
+            OpenLid();
+            GameObject ball = Find("Ball");
+            Vector3 inBox = ball.transform.position;
+            DragTo(inBox, Offset(inBox, -200, -150));
+            Assert.Equal("ChasingBall", Activity);
+            Vector3 thrown = ball.GetComponent<Rigidbody>().velocity;
+            Assert.NotEqual(Vector3.zero, thrown);
+
+            // The caterpillar runs over from the feeding area and kicks it: the ball is hit and that was fun.
+            Assert.True(EngineHost.RunUntil(() => Data.funHadToday > 0, 30f));
+            Assert.NotEqual(thrown, ball.GetComponent<Rigidbody>().velocity);
+            Assert.True((Caterpillar.transform.position - new Vector3(ball.transform.position.x, 0, ball.transform.position.z)).magnitude < 2.5f);
+
+            // Back into the box: the game is over and the caterpillar sits.
+            Assert.True(EngineHost.RunUntil(() => Seen(ball, ball.transform.position), 5f));
+            DragTo(ball.transform.position, ScreenOf(inBox));
+            EngineHost.Run(0.5f);
+            Assert.Equal(inBox, ball.transform.position);
+            Assert.Equal("Sitting", Activity);
+            float fun = Data.funHadToday;
+            EngineHost.Run(3f);
+            Assert.Equal(fun, Data.funHadToday);
+            NoFaults();
+        }
+
+        [Fact]
+        public void P3_Bubbles()
+        {
+            StartAtPlay(("ToyboxPurchased", 1));
+            OpenLid();
+            CallOver();
+            GameObject maker = Find("BubbleMaker");
+            GameObject[] bubbles = GameObject.FindGameObjectsWithTag("Bubble");
+            Assert.Equal(100, bubbles.Length);
+
+            // Waved over the caterpillar, it blows bubbles; left in the air, the caterpillar chases and bursts them.
+            Vector3 s = ScreenOf(maker.transform.position), c = ScreenOf(Caterpillar.transform.position);
+            Vector2 high = new Vector2(c.x, Screen.height * 0.72f), left = high - new Vector2(250, 0), right = high + new Vector2(250, 0);
+            Wave(s, high, left, right, left, right, high);
+            Assert.Equal("ChasingBubbles", Activity);
+            Assert.True(EngineHost.RunUntil(() => Data.funHadToday > 0, 30f));
+
+            // A tap bursts a bubble: it goes out of sight, and the burst shows where it was.
+            Wave(high, left, right, high);
+            GameObject bubble = bubbles.First(b => b.transform.position.z > -7 && b.transform.position.y > 1 && Seen(b, b.transform.position));
+            Vector3 at = bubble.transform.position;
+            Click(ScreenOf(at));
+            Assert.True(bubble.transform.position.z < Camera.main.transform.position.z);
+            Assert.True((Find("BubbleBurst").transform.position - at).magnitude < 0.5f);
+            NoFaults();
+        }
+
+        [Fact]
+        public void P4_Robot()
+        {
+            StartAtPlay(("ToyboxPurchased", 1));
+            OpenLid();
+            GameObject robot = Find("AndroidRobot");
+            Vector3 inBox = robot.transform.position;
+
+            // Taken out and let go over the floor, it falls, walks and turns; the caterpillar runs after it.
+            DragTo(inBox, Offset(inBox, 150, -60));
+            Assert.Equal("ChasingRobot", Activity);
+            EngineHost.Run(1f);
+            Assert.Equal(0f, robot.transform.position.y, 3);
+            Assert.True(robot.GetComponent<AndroidRobot>().isWalking);
+            Vector3 landed = robot.transform.position;
+            float heading = robot.transform.eulerAngles.y;
+            EngineHost.Run(0.5f);
+            Assert.True((robot.transform.position - landed).magnitude > 0.3f);
+            Assert.True(EngineHost.RunUntil(() => Mathf.Abs(Mathf.DeltaAngle(heading, robot.transform.eulerAngles.y)) > 10, 6f));
+            Assert.True(EngineHost.RunUntil(() => (Caterpillar.transform.position - robot.transform.position).magnitude < 1, 20f));
+
+            // Back into the box (where it can be seen and grabbed): it stops there, and the caterpillar sits.
+            Assert.True(EngineHost.RunUntil(() => Seen(robot, robot.transform.position + Vector3.up * 0.7f), 10f));
+            DragTo(robot.transform.position + Vector3.up * 0.7f, ScreenOf(inBox));
+            EngineHost.Run(0.5f);
+            Assert.Equal(inBox, robot.transform.position);
+            Assert.False(robot.GetComponent<AndroidRobot>().isWalking);
+            Assert.Equal("Sitting", Activity);
+            NoFaults();
+        }
+
+        [Fact]
+        public void P5_LadyBug()
+        {
+            StartAtPlay(("ToyboxPurchased", 1));
+            OpenLid();
+            CallOver();
+            GameObject bug = Find("LadyBug");
+            Vector3 inBox = bug.transform.position;
+            DragTo(inBox, Offset(inBox, -250, -80));
+            EngineHost.Run(1f);
+            Assert.Equal(0f, bug.transform.position.y, 3);
+            Vector3 landed = bug.transform.position;
+            EngineHost.Run(1f);
+            Assert.True((bug.transform.position - landed).magnitude > 1);
+
+            // The engine reports the bump into the caterpillar: it jumps away, turns to the bug, and that was fun.
+            Find("LadyBugBody").SendMessage("OnCollisionEnter", new Collision { collider = Caterpillar.GetComponent<Collider>() });
+            Assert.Equal("BeingHitByLadyBug", Activity);
+            Assert.True(EngineHost.RunUntil(() => Data.funHadToday > 0, 20f));
+            Assert.Equal(bug.transform, Caterpillar.GetComponent<CaterpillarAI>().objectOfInterest);
+
+            // When the bug has run down, the caterpillar goes to check on it, and its poke sets it off again.
+            Assert.True(EngineHost.RunUntil(() => Activity == "CheckingOnLadyBug", 30f));
+            Assert.True(EngineHost.RunUntil(() => Activity == "Sitting", 20f));
+            Vector3 poked = bug.transform.position;
+            EngineHost.Run(1.5f);
+            Assert.True((bug.transform.position - poked).magnitude > 1);
+            NoFaults();
+        }
+
+        /// <summary>The engine's 2-D physics: the vine's links hang straight down from its top.</summary>
+        static void Hang(Vine vine)
+        {
+            for (int i = 1; i < vine.chain.Length; i++)
+            {
+                vine.chain[i].transform.position = vine.chain[0].transform.position + Vector3.down * i;
+                vine.chain[i].transform.rotation = Quaternion.identity;
+            }
+        }
+
+        [Fact]
+        public void P6_Vine()
+        {
+            StartAtPlay(("ToyboxPurchased", 1));
+            OpenLid();
+            Vine vine = Find("Vine").GetComponent<Vine>();
+            Transform snap = Find("VineSnapToObject").transform;
+            var caterpillar = Caterpillar.GetComponent<CaterpillarAI>();
+            Assert.DoesNotContain(snap, caterpillar.snapTransforms);
+
+            // Pulled up out of the box, it snaps to the ceiling and hangs there: the caterpillar can be put on it.
+            Vector3 s = ScreenOf(vine.transform.position);
+            Example.Program.Drag(s.x, s.y, s.x, s.y + 250, 20);
+            EngineHost.Run(1f);
+            Assert.Equal(Find("VineCeiling").transform.position, vine.transform.position);
+            Assert.Contains(snap, caterpillar.snapTransforms);
+            Assert.Equal(vine.chain[6].transform, caterpillar.objectOfInterest);
+
+            // The chain hangs straight down (the engine's 2-D physics); the caterpillar is dropped on its snap point as the lift does.
+            Hang(vine);
+            Caterpillar.transform.position = snap.position;
+            snap.SendMessage("caterpillarSnappedOn");
+            Assert.Equal("HangingOnVine", Activity);
+            Assert.Equal(snap, Caterpillar.transform.parent);
+            Assert.True(Caterpillar.transform.position.y < 5);
+
+            // Swung up to the side by a finger, it swings back down through the bottom (the engine again): that was fun.
+            Vector3 c = ScreenOf(Caterpillar.transform.position + Vector3.up * 0.3f);
+            Example.Program.Drag(c.x, c.y, c.x + 200, c.y + 60, 20);
+            EngineHost.Run(1.5f);
+            Assert.True(Caterpillar.transform.position.y > 5, Caterpillar.transform.position.ToString());
+            Hang(vine);
+            EngineHost.Run(0.2f);
+            Assert.Equal(1f, Data.funHadToday);
+            NoFaults();
+        }
+
+        [Fact]
+        public void P7_Balloons()
+        {
+            StartAtPlay();
+            GameObject stall = GameObject.FindWithTag("BaloonStall");
+            Assert.Same(stall, Find("BaloonStall"));
+
+            // Each tap on the stall brings the caterpillar over and offers a free balloon in the shop's menu.
+            for (int n = 1; n <= 3; n++)
+            {
+                Click(ScreenOf(stall.transform.position + Vector3.up * 1.5f));
+                Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<IAPMenu>() != null, 30f), Activity);
+                EngineHost.Run(0.5f);
+                Assert.Equal(0f, Time.timeScale);
+                IAPMenuButton free = Object.FindObjectOfType<IAPMenu>().contentPanel.Find("BalloonPanel").GetComponent<IAPMenuButton>();
+                Assert.Equal("FREE", free.price.text);
+                free.SendMessage("onClick");
+                Assert.Null(Object.FindObjectOfType<IAPMenu>());
+                EngineHost.Run(1.5f);
+                Assert.Equal(n, stall.GetComponent<BaloonStall>().baloons.Length);
+            }
+
+            // Three lift the caterpillar.
+            Assert.Equal("FloatingOnBaloons", Activity);
+            EngineHost.Run(4f);
+            Assert.True(Caterpillar.transform.position.y > 2);
+
+            // A tap pops one; the caterpillar comes down with the other two and sits.
+            GameObject baloon = stall.GetComponent<BaloonStall>().baloons[1];
+            Click(ScreenOf(baloon.GetComponent<Baloon>().baloonTransform.position));
+            EngineHost.Run(0.5f);
+            Assert.True(baloon == null);
+            Assert.Equal(2, stall.GetComponent<BaloonStall>().baloons.Length);
+            Assert.True(EngineHost.RunUntil(() => Activity == "Sitting", 20f), Activity);
+            Assert.Equal(0f, Caterpillar.transform.position.y, 1);
+            NoFaults();
+        }
+
+        [Theory]
+        [InlineData(-70f, ToyBoxState.Closed)] // let go twenty degrees open, it falls shut
+        [InlineData(-20f, ToyBoxState.Open)]   // seventy degrees open, it swings right open
+        public void LidOpensOncePastThirtyDegrees(float fingerAngle, ToyBoxState settles)
+        {
+            StartAtPlay(("ToyboxPurchased", 1));
+            Vector3 hinge = ScreenOf(Lid.transform.position), front = ScreenOf(Lid.transform.TransformPoint(new Vector3(0, 0.1f, 1)));
+            float a = fingerAngle * Mathf.Deg2Rad;
+            Example.Program.Drag(front.x, front.y, hinge.x + 100 * Mathf.Cos(a), hinge.y + 100 * Mathf.Sin(a), 30);
+            EngineHost.Run(1.5f);
+            Assert.Equal(settles, Lid.toyBoxState);
+        }
+
+        [Fact]
+        public void LockedBoxLidLiftsOnlyTheWireframeToys()
+        {
+            StartAtPlay();
+            Transform maker = Find("BubbleMakerWF").transform, link = Find("VineFW").GetComponent<VineFW>().chain[1].transform;
+            float pressedIn = maker.position.y;
+            OpenLid();
+            Assert.True(maker.position.y > pressedIn + 0.4f);
+            Assert.Equal(140f, link.localEulerAngles.z, 1);
+            Assert.Null(Object.FindObjectOfType<IAPMenu>());
+            Click(ScreenOf(Lid.transform.TransformPoint(new Vector3(0, 0.1f, 1))));
+            EngineHost.Run(1.5f);
+            Assert.Equal(ToyBoxState.Closed, Lid.toyBoxState);
+            Assert.Equal(pressedIn, maker.position.y, 2);
+            Assert.Equal(160f, link.localEulerAngles.z, 1);
+        }
+
+        [Fact]
+        public void BallLostOffScreenComesBackAndTheChaseStops()
+        {
+            StartAtPlay(("ToyboxPurchased", 1));
+            OpenLid();
+            GameObject ball = Find("Ball");
+            DragTo(ball.transform.position, Offset(ball.transform.position, -400, -150));
+            Assert.Equal("ChasingBall", Activity);
+            float lostAt = ball.transform.position.x;
+            ball.SendMessage("OnBecameInvisible"); // the engine: it flew out of sight
+            Assert.Equal(new Vector3(Mathf.Clamp(lostAt, 34, 46), 1, 2.5f), ball.transform.position);
+            Assert.Equal(Vector3.zero, ball.GetComponent<Rigidbody>().velocity);
+            Assert.Equal("Sitting", Activity);
+            EngineHost.Run(0.5f);
+            Vector3 sat = Caterpillar.transform.position;
+            EngineHost.Run(2f);
+            Assert.Equal(sat, Caterpillar.transform.position);
+        }
+
+        [Fact]
+        public void AFewBubblesAreNotChased()
+        {
+            // The caterpillar watches every fourth bubble of the pool: the first three blown are not among them.
+            StartAtPlay(("ToyboxPurchased", 1));
+            OpenLid();
+            GameObject maker = Find("BubbleMaker");
+            DragTo(maker.transform.position, Offset(maker.transform.position, 0, 200));
+            int blown = GameObject.FindGameObjectsWithTag("Bubble").Count(b => b.transform.position.z > -20);
+            Assert.InRange(blown, 1, 3);
+            Assert.Equal("Sitting", Activity);
+        }
+
+        [Fact]
+        public void BumpedRobotIsPushedOffTalksAndRunsDown()
+        {
+            StartAtPlay(("ToyboxPurchased", 1));
+            OpenLid();
+            GameObject robot = Find("AndroidRobot");
+            DragTo(robot.transform.position, Offset(robot.transform.position, 150, -60));
+            EngineHost.Run(1f);
+            var script = robot.GetComponent<AndroidRobot>();
+            var hit = new Collision { collider = Caterpillar.GetComponent<Collider>(), contacts = new[] { new ContactPoint { point = robot.transform.position, normal = Vector3.back } } };
+            robot.SendMessage("OnCollisionEnter", hit);
+            Assert.False(script.isWalking);
+            Assert.Equal(RigidbodyConstraints.None, robot.GetComponent<Rigidbody>().constraints);
+            Assert.True(script.voicesAS.isPlaying);
+            Vector3 stopped = robot.transform.position;
+            EngineHost.Run(3.5f);
+            Assert.Equal(stopped, robot.transform.position);
+            Assert.True(robot.GetComponent<AudioSource>().volume < 0.1f);
+            Assert.False(robot.GetComponent<Animation>()["AndroidRobotWalk-Legs"].enabled);
+        }
+
+        [Fact]
+        public void OnlyTheCaterpillarMakesTheLadyBugBump()
+        {
+            StartAtPlay(("ToyboxPurchased", 1));
+            OpenLid();
+            GameObject bug = Find("LadyBug"), body = Find("LadyBugBody");
+            var caterpillarHit = new Collision { collider = Caterpillar.GetComponent<Collider>() };
+            body.SendMessage("OnCollisionEnter", caterpillarHit);
+            Assert.Equal("Sitting", Activity); // still in the box: it crawls nowhere and bumps nothing
+
+            DragTo(bug.transform.position, Offset(bug.transform.position, -250, -80));
+            EngineHost.Run(1.5f);
+            body.SendMessage("OnCollisionEnter", new Collision { collider = Find("Floor").GetComponent<Collider>() });
+            Assert.Equal("Sitting", Activity);
+            body.SendMessage("OnCollisionEnter", caterpillarHit);
+            Assert.Equal("BeingHitByLadyBug", Activity);
+        }
+
+        [Fact]
+        public void VineGoesBackIntoTheBoxUnlessPulledUpFarEnough()
+        {
+            StartAtPlay(("ToyboxPurchased", 1));
+            OpenLid();
+            Vine vine = Find("Vine").GetComponent<Vine>();
+            Transform snap = Find("VineSnapToObject").transform;
+            var caterpillar = Caterpillar.GetComponent<CaterpillarAI>();
+            Vector3 inBox = vine.transform.position, s = ScreenOf(inBox);
+            Example.Program.Drag(s.x, s.y, s.x, s.y + 100, 20);
+            EngineHost.Run(0.5f);
+            Assert.Equal(inBox, vine.transform.position);
+            Assert.Null(caterpillar.objectOfInterest);
+            Assert.DoesNotContain(snap, caterpillar.snapTransforms);
+
+            // From the ceiling, pulled down low enough, it goes back too and the caterpillar can no longer hang on it.
+            Example.Program.Drag(s.x, s.y, s.x, s.y + 250, 20);
+            EngineHost.Run(1f);
+            Assert.Contains(snap, caterpillar.snapTransforms);
+            Hang(vine);
+            DragTo(vine.chain[3].transform.position, new Vector2(s.x, Screen.height * 0.5f));
+            EngineHost.Run(0.5f);
+            Assert.Equal(inBox, vine.transform.position);
+            Assert.DoesNotContain(snap, caterpillar.snapTransforms);
+        }
+
+        [Fact]
+        public void WithEverythingBoughtTheStallHandsBalloonsOverAtMostThree()
+        {
+            StartAtPlay(("BuyAllPurchased", 1));
+            var stall = Find("BaloonStall").GetComponent<BaloonStall>();
+            for (int n = 1; n <= 4; n++)
+            {
+                Click(ScreenOf(stall.transform.position + Vector3.up * 1.5f));
+                EngineHost.RunUntil(() => stall.baloons.Length == n, 30f);
+                Assert.Null(Object.FindObjectOfType<IAPMenu>());
+                Assert.Equal(Mathf.Min(n, 3), stall.baloons.Length);
+            }
+            Assert.Equal("FloatingOnBaloons", Activity);
+        }
+    }
+}
