@@ -243,7 +243,7 @@ namespace Game.Tests
             Find("LadyBugBody").SendMessage("OnCollisionEnter", new Collision { collider = Caterpillar.GetComponent<Collider>() });
             Assert.Equal("BeingHitByLadyBug", Activity);
             Assert.True(EngineHost.RunUntil(() => Data.funHadToday > 0, 20f));
-            Assert.Equal(bug.transform, Caterpillar.GetComponent<CaterpillarAI>().objectOfInterest);
+            Assert.Same(bug.transform, Caterpillar.GetComponent<CaterpillarAI>().objectOfInterest);
 
             // When the bug has run down, the caterpillar goes to check on it, and its poke sets it off again.
             Assert.True(EngineHost.RunUntil(() => Activity == "CheckingOnLadyBug", 30f));
@@ -272,22 +272,22 @@ namespace Game.Tests
             Vine vine = Find("Vine").GetComponent<Vine>();
             Transform snap = Find("VineSnapToObject").transform;
             var caterpillar = Caterpillar.GetComponent<CaterpillarAI>();
-            Assert.DoesNotContain(snap, caterpillar.snapTransforms);
+            Assert.False(caterpillar.snapTransforms.Contains(snap));
 
             // Pulled up out of the box, it snaps to the ceiling and hangs there: the caterpillar can be put on it.
             Vector3 s = ScreenOf(vine.transform.position);
             Example.Program.Drag(s.x, s.y, s.x, s.y + 250, 20);
             EngineHost.Run(1f);
             Assert.Equal(Find("VineCeiling").transform.position, vine.transform.position);
-            Assert.Contains(snap, caterpillar.snapTransforms);
-            Assert.Equal(vine.chain[6].transform, caterpillar.objectOfInterest);
+            Assert.True(caterpillar.snapTransforms.Contains(snap));
+            Assert.Same(vine.chain[6].transform, caterpillar.objectOfInterest);
 
             // The chain hangs straight down (the engine's 2-D physics); the caterpillar is dropped on its snap point as the lift does.
             Hang(vine);
             Caterpillar.transform.position = snap.position;
             snap.SendMessage("caterpillarSnappedOn");
             Assert.Equal("HangingOnVine", Activity);
-            Assert.Equal(snap, Caterpillar.transform.parent);
+            Assert.Same(snap, Caterpillar.transform.parent);
             Assert.True(Caterpillar.transform.position.y < 5);
 
             // Swung up to the side by a finger, it swings back down through the bottom (the engine again): that was fun.
@@ -453,17 +453,17 @@ namespace Game.Tests
             EngineHost.Run(0.5f);
             Assert.Equal(inBox, vine.transform.position);
             Assert.Null(caterpillar.objectOfInterest);
-            Assert.DoesNotContain(snap, caterpillar.snapTransforms);
+            Assert.False(caterpillar.snapTransforms.Contains(snap));
 
             // From the ceiling, pulled down low enough, it goes back too and the caterpillar can no longer hang on it.
             Example.Program.Drag(s.x, s.y, s.x, s.y + 250, 20);
             EngineHost.Run(1f);
-            Assert.Contains(snap, caterpillar.snapTransforms);
+            Assert.True(caterpillar.snapTransforms.Contains(snap));
             Hang(vine);
             DragTo(vine.chain[3].transform.position, new Vector2(s.x, Screen.height * 0.5f));
             EngineHost.Run(0.5f);
             Assert.Equal(inBox, vine.transform.position);
-            Assert.DoesNotContain(snap, caterpillar.snapTransforms);
+            Assert.False(caterpillar.snapTransforms.Contains(snap));
         }
 
         [Fact]
