@@ -218,9 +218,9 @@ namespace Example
             LifeArea();
             FoodArea();
             GardenArea();
-            ToysArea();
             PaintAndMusicArea();
             ShopArea();
+            ToysArea(); // after the shop: the balloon stall keeps a copy of the shop's menu
             BookshelfArea();
             if (mainMenuPrefab != null && BookshelfPanel != null)
             {
