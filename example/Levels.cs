@@ -208,10 +208,7 @@ namespace Example
             icm.purchaseFailedGO = Obj("PurchaseFailed", Vector3.zero); icm.purchaseFailedGO.SetActive(false);
             icm.potPlaceHolders = new Transform[0];
             Prefab("ToyBoxWireframe", "IAPObjects/ToyBoxWireframe");
-            GameObject toyBox = Prefab("ToyBox", "IAPObjects/ToyBox");
-            Obj("ToyBoxLid", new Vector3(0, 1, 0), toyBox.transform, "ToyBox");
-            Obj("ToyboxHintA", new Vector3(39, 1, 2));
-            Obj("ToyboxHintB", new Vector3(41, 2, 2));
+            Prefab("ToyBox", "IAPObjects/ToyBox");
             Prefab("Leaf-Boat-WF", "IAPObjects/Leaf-Boat-WF");
             Prefab("Leaf-Boat-Master", "IAPObjects/Leaf-Boat-Master");
 
