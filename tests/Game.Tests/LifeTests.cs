@@ -138,7 +138,7 @@ namespace Game.Tests
         {
             StartGame(("Hatched", 1));
             Ready();
-            Camera.main.SendMessage("showNewArea", GameObject.Find("CameraSnapPoint-Sleep"));
+            Camera.main.SendMessage("showNewArea", GameObject.Find("CameraSnapPoint-Sleeping"));
             EngineHost.Run(6f);
             Click(ScreenOf(GameObject.FindWithTag("Bed").transform.position));
             Assert.True(EngineHost.RunUntil(() => Activity == "LayingInBed", 20f), Activity);
@@ -246,7 +246,7 @@ namespace Game.Tests
         {
             StartGame(("Hatched", 1));
             for (int i = 0; i < 3; i++) Data.SendMessage("foodEaten", Vector3.zero);
-            Camera.main.SendMessage("showNewArea", GameObject.Find("CameraSnapPoint-Sleep"));
+            Camera.main.SendMessage("showNewArea", GameObject.Find("CameraSnapPoint-Sleeping"));
             EngineHost.Run(6f);
             Click(ScreenOf(GameObject.FindWithTag("Bed").transform.position));
             Assert.True(EngineHost.RunUntil(() => Wobbling("FunProgressBar"), 20f));

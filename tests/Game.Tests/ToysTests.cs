@@ -282,11 +282,11 @@ namespace Game.Tests
             Assert.True(caterpillar.snapTransforms.Contains(snap));
             Assert.Same(vine.chain[6].transform, caterpillar.objectOfInterest);
 
-            // The chain hangs straight down (the engine's 2-D physics); the caterpillar is dropped on its snap point as the lift does.
+            // The chain hangs straight down (the engine's 2-D physics); the caterpillar is lifted and dropped on its snap point.
             Hang(vine);
-            Caterpillar.transform.position = snap.position;
-            snap.SendMessage("caterpillarSnappedOn");
-            Assert.Equal("HangingOnVine", Activity);
+            Vector3 from = ScreenOf(Caterpillar.transform.position + Vector3.up * 0.3f), to = ScreenOf(snap.position);
+            Example.Program.Drag(from.x, from.y, to.x + 20, to.y + 10, 40);
+            Assert.True(EngineHost.RunUntil(() => Activity == "HangingOnVine", 3f), Activity);
             Assert.Same(snap, Caterpillar.transform.parent);
             Assert.True(Caterpillar.transform.position.y < 5);
 
