@@ -111,8 +111,8 @@ namespace UnityEngine
                 rt.gameObject = this; rt.localPosition = transform.localPosition; rt.localRotation = transform.localRotation; rt.localScale = transform.localScale;
                 Transform old = transform, p = old.parent;
                 components[components.IndexOf(old)] = rt; SetTransform(rt);
-                foreach (Transform child in old.children.ToArray()) { child.SetParentRawPublic(rt); }
-                if (p != null) { p.children[p.children.IndexOf(old)] = rt; rt.SetParentRawPublic(p, false); }
+                foreach (Transform child in old.children.ToArray()) { child.SetParentRaw(rt); }
+                if (p != null) { p.children[p.children.IndexOf(old)] = rt; rt.SetParentRaw(p, false); }
                 return rt;
             }
             var c = (Component)Activator.CreateInstance(type, true);
@@ -359,7 +359,7 @@ namespace UnityEngine
             }
             if (wasActive != gameObject.activeInHierarchy) EngineHost.ActiveChanged(gameObject, !wasActive);
         }
-        internal void SetParentRawPublic(Transform p, bool addChild = true) { parentValue = p; if (addChild) p?.children.Add(this); }
+        internal void SetParentRaw(Transform p, bool addChild = true) { parentValue = p; if (addChild) p?.children.Add(this); }
         static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
         public Transform root { get { Transform t = this; while (t.parentValue != null) t = t.parentValue; return t; } }
         public int childCount { get { return children.Count; } }
@@ -797,22 +797,17 @@ namespace UnityEngine
                 var cc = (Component)Activator.CreateInstance(c.GetType(), true);
                 CopyFields(c, cc);
                 cc.gameObject = go;
-                if (cc is Transform t) { t.children.Clear(); go.SetTransform(t); SetParentRaw(t, null); }
+                if (cc is Transform t) { t.children.Clear(); go.SetTransform(t); t.SetParentRaw(null); }
                 go.components.Add(cc);
                 map[c] = cc;
             }
             foreach (Transform child in src.transform.children)
             {
                 GameObject cgo = CloneTree(child.gameObject, map);
-                SetParentRaw(cgo.transform, go.transform);
+                cgo.transform.SetParentRaw(go.transform);
             }
             foreach (Component cc in go.components) ComponentAdded(cc);
             return go;
-        }
-        static void SetParentRaw(Transform t, Transform p)
-        {
-            typeof(Transform).GetField("parentValue", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(t, p);
-            p?.children.Add(t);
         }
         static IEnumerable<FieldInfo> AllFields(Type t)
         {

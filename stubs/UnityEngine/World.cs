@@ -29,13 +29,15 @@ namespace UnityEngine
         internal static Touch[] touchList = new Touch[0];
         internal static bool mouseHeld, mouseHeldLastFrame;
         internal static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> keysLastFrame = new HashSet<KeyCode>(), keysBefore = new HashSet<KeyCode>();
         static Vector3 lastMouse, mouseDelta;
         public static Vector3 mousePosition;
         public static Vector3 acceleration;
-        internal static void ResetState() { touchList = new Touch[0]; mouseHeld = mouseHeldLastFrame = false; keysHeld.Clear(); mousePosition = lastMouse = mouseDelta = acceleration = Vector3.zero; }
+        internal static void ResetState() { touchList = new Touch[0]; mouseHeld = mouseHeldLastFrame = pressedBefore = false; keysHeld.Clear(); keysLastFrame.Clear(); keysBefore.Clear(); mousePosition = lastMouse = mouseDelta = acceleration = Vector3.zero; }
         internal static void BeginFrame()
         {
             mouseHeldLastFrame = pressedBefore; pressedBefore = mouseHeld;
+            keysLastFrame.Clear(); keysLastFrame.UnionWith(keysBefore); keysBefore.Clear(); keysBefore.UnionWith(keysHeld);
             mouseDelta = mousePosition - lastMouse; lastMouse = mousePosition;
         }
         static bool pressedBefore;
@@ -49,8 +51,7 @@ namespace UnityEngine
         public static bool GetButtonDown(string name) { return name == "Fire1" && GetMouseButtonDown(0); }
         public static bool GetButtonUp(string name) { return name == "Fire1" && GetMouseButtonUp(0); }
         public static float GetAxis(string name) { return name == "Mouse X" ? mouseDelta.x * 0.1f : name == "Mouse Y" ? mouseDelta.y * 0.1f : 0f; }
-        public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return keysHeld.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return keysHeld.Contains(key) && !keysLastFrame.Contains(key); }
         public static bool anyKey { get { return keysHeld.Count > 0 || mouseHeld || touchList.Length > 0; } }
     }
 
