@@ -18,8 +18,8 @@ namespace Example
             // The fruit tree in the feeding area: its crown's "Koruna" branches bend after a dragged fruit.
             GameObject tree = Obj("FruitTree", new Vector3(-6, 0, 4), null, null, typeof(AudioSource), typeof(FruitTree));
             var treeScript = tree.GetComponent<FruitTree>();
-            treeScript.pickSounds = new[] { FoodClip("FruitPick1"), FoodClip("FruitPick2") };
-            treeScript.shakeSound = FoodClip("TreeShake");
+            treeScript.pickSounds = new[] { Clip("FruitPick1", 0.5f), Clip("FruitPick2", 0.5f) };
+            treeScript.shakeSound = Clip("TreeShake", 0.5f);
             treeScript.leaf = Obj("FallingLeaf", Vector3.zero, null, null, typeof(FallingLeaf));
             GameObject pivot = Obj("Pivot", Vector3.zero, treeScript.leaf.transform);
             Obj("Leaf", Vector3.zero, pivot.transform, null, typeof(MeshRenderer));
@@ -43,8 +43,8 @@ namespace Example
             // The palm: bent by its coconuts, which fall between two marks on the floor.
             GameObject palm = Obj("Palm", new Vector3(4, 0, 5), null, null, typeof(AudioSource), typeof(BendingTree));
             var bending = palm.GetComponent<BendingTree>();
-            bending.fruitPickSound = FoodClip("CoconutPick");
-            bending.bendSound = FoodClip("PalmBend");
+            bending.fruitPickSound = Clip("CoconutPick", 0.5f);
+            bending.bendSound = Clip("PalmBend", 0.5f);
             bending.segments = new Transform[4];
             Transform segment = palm.transform;
             for (int i = 0; i < bending.segments.Length; i++)
@@ -84,8 +84,8 @@ namespace Example
             picnic.junkFoodSpawner = Obj("JunkFoodSpawner", new Vector3(0, 1.2f, 0), basket.transform).transform;
             picnic.junkFoodNames = new[] { "JunkFood-Donut", "JunkFood-Cupcake", "JunkFood-Lollipop" };
             foreach (string name in picnic.junkFoodNames) EngineHost.Prefab(FoodPiece(name, Vector3.zero, null, null, typeof(JunkFood)), "IAPObjects/" + name);
-            picnic.noRoomForSpawnSound = FoodClip("NoRoom");
-            picnic.picnicBasketSpawnSounds = new[] { FoodClip("Spawn1"), FoodClip("Spawn2") };
+            picnic.noRoomForSpawnSound = Clip("NoRoom", 0.5f);
+            picnic.picnicBasketSpawnSounds = new[] { Clip("Spawn1", 0.5f), Clip("Spawn2", 0.5f) };
             EngineHost.Prefab(basket, "IAPObjects/PicnicBasket");
 
             // The strawberry plant in the garden: its pot is a watering can target; the plucked berry is a prefab.
@@ -106,12 +106,10 @@ namespace Example
             strawberryPlant.strawberry.GetComponent<SphereCollider>().enabled = false;
             strawberryPlant.strawberry.GetComponent<StrawberryOnPlant>().parentPlant = plant;
             strawberryPlant.strawberryPrefab = EngineHost.Prefab(FoodPiece("Strawberry", Vector3.zero, null, null, typeof(Strawberry)));
-            strawberryPlant.pluckSound = FoodClip("StrawberryPluck");
-            strawberryPlant.growSound = FoodClip("StrawberryGrow");
-            strawberryPlant.punchSound = FoodClip("StrawberryPunch");
+            strawberryPlant.pluckSound = Clip("StrawberryPluck", 0.5f);
+            strawberryPlant.growSound = Clip("StrawberryGrow", 0.5f);
+            strawberryPlant.punchSound = Clip("StrawberryPunch", 0.5f);
         }
-
-        static AudioClip FoodClip(string name) { return new AudioClip { name = name, length = 0.5f }; }
 
         /// <summary>A piece of food: mesh (and the bitten one), collider, the nav obstacle it raises on the floor, a shadow.</summary>
         static GameObject FoodPiece(string name, Vector3 position, Transform parent, string tag, params Type[] more)

@@ -10,8 +10,6 @@ namespace Example
 {
     public static partial class Levels
     {
-        static AudioClip GardenClip(string name) { return new AudioClip { name = name, length = 1 }; }
-
         /// <summary>A flat grid mesh of the given size with its triangles (the pond's surface, the water strips).</summary>
         static Mesh GardenGrid(int columns, int rows, float width, float depth)
         {
@@ -55,7 +53,7 @@ namespace Example
             seed.AddComponent<AudioSource>();
             var script = seed.AddComponent<Seed>();
             script.flowerType = flowerType;
-            script.plantSound = GardenClip("PlantSeed");
+            script.plantSound = Clip("PlantSeed", 1);
             GameObject shadow = GardenRenderer("SeedShadow", Vector3.zero, seed.transform);
             shadow.AddComponent<ShadowGeneric>().maxStrength = 1;
             script.shadow = shadow.transform;
@@ -66,7 +64,7 @@ namespace Example
         {
             GameObject flower = Obj(type, Vector3.zero, null, "Flower", typeof(AudioSource), typeof(Flower2));
             var script = flower.GetComponent<Flower2>();
-            script.growSound = GardenClip("FlowerGrow");
+            script.growSound = Clip("FlowerGrow", 1);
             script.segments = new Transform[6];
             Transform parent = flower.transform;
             for (int i = 0; i < script.segments.Length; i++)
@@ -82,7 +80,7 @@ namespace Example
             script.localPosInTreasureChest = new Vector3(0, 0.2f, 0);
             script.scaleInTreasureChest = 0.5f;
             fly.GetComponent<BoxCollider>().enabled = false;
-            fly.GetComponent<AudioSource>().clip = GardenClip("DragonflyWings");
+            fly.GetComponent<AudioSource>().clip = Clip("DragonflyWings", 1);
             if (!firefly) return EngineHost.Prefab(fly, "IAPObjects/" + name);
             var light = fly.AddComponent<FireflyLight>();
             light.lightTransform = GardenRenderer("Light", new Vector3(0, 0, -0.2f), fly.transform).transform;
@@ -90,7 +88,7 @@ namespace Example
             light.lightTextures = Enumerable.Range(1, 3).Select(i => new Texture2D(1, 1) { name = "FireflyLight" + i }).ToArray();
             light.buttTextures = Enumerable.Range(1, 3).Select(i => new Texture2D(1, 1) { name = "FireflyButt" + i }).ToArray();
             light.buttOffTexture = new Texture2D(1, 1) { name = "FireflyButtOff" };
-            light.click1 = GardenClip("Click1"); light.click2 = GardenClip("Click2");
+            light.click1 = Clip("Click1", 1); light.click2 = Clip("Click2", 1);
             return EngineHost.Prefab(fly, "IAPObjects/" + name);
         }
 
@@ -102,9 +100,9 @@ namespace Example
             // The watering can GameData finds by name, with its water jet.
             GameObject can = GameObject.Find("WateringCan");
             can.AddComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
-            can.AddComponent<AudioSource>().clip = GardenClip("WateringLoop");
+            can.AddComponent<AudioSource>().clip = Clip("WateringLoop", 1);
             var wateringCan = can.AddComponent<WateringCan>();
-            wateringCan.pickUpSound = GardenClip("CanPickUp"); wateringCan.endSound = GardenClip("WateringEnd");
+            wateringCan.pickUpSound = Clip("CanPickUp", 1); wateringCan.endSound = Clip("WateringEnd", 1);
             GameObject jet = Obj("WaterJet", new Vector3(0.8f, 1, 0), can.transform, null, typeof(ParticleSystem));
             wateringCan.waterParticleSystem = jet.GetComponent<ParticleSystem>();
             wateringCan.waterParticleSystemTransform = jet.transform;
@@ -136,7 +134,7 @@ namespace Example
             var pondContent = pond.GetComponent<PondAreaContentManager>();
             pondContent.surpriseSequence = new[] { "Dragonfly", "RandomFood", "Firefly", "Firefly", "Firefly" };
             pondContent.foodNames = new[] { "ChestApple" };
-            pondContent.itemAppearSound = GardenClip("ItemAppear");
+            pondContent.itemAppearSound = Clip("ItemAppear", 1);
             foreach (float x in new[] { 52.5f, 87.5f }) Obj("Reed", new Vector3(x, 1.5f, 0), null, "DragonflySnap");
             foreach (float x in new[] { 62f, 78f }) Obj("Dock", new Vector3(x, 0, -2f), null, "Respawn");
             Obj("FoodDropRestriction-Island1", new Vector3(64, 0, -2.5f));
@@ -171,15 +169,15 @@ namespace Example
                 GameObject splash = Obj("WaterSplash", new Vector3(70, 0, -30), null, null, typeof(Animation), typeof(AudioSource), typeof(MeshRenderer), typeof(ParticleSystem), typeof(WaterSplash));
                 var splashScript = splash.GetComponent<WaterSplash>();
                 splashScript.splashRenderer = splash.GetComponent<MeshRenderer>(); splashScript.splashParticles = splash.GetComponent<ParticleSystem>();
-                splashScript.splashSound = GardenClip("Splash");
+                splashScript.splashSound = Clip("Splash", 1);
                 splash.GetComponent<Animation>()["Splash"].length = 0.8f;
                 GameObject fish = Obj("Fish", new Vector3(70, -3, 6), null, null, typeof(Animation), typeof(AudioSource), typeof(BoxCollider), typeof(Fish));
                 fish.GetComponent<BoxCollider>().size = new Vector3(0.6f, 0.6f, 1.4f);
                 var fishScript = fish.GetComponent<Fish>();
                 fishScript.fishRenderer = GardenRenderer("FishBody", Vector3.zero, fish.transform).GetComponent<MeshRenderer>();
                 fishScript.splash = splash;
-                fishScript.splashOutSound = GardenClip("FishSplashOut");
-                fishScript.juggleSounds = new[] { GardenClip("FishJuggle1"), GardenClip("FishJuggle2") };
+                fishScript.splashOutSound = Clip("FishSplashOut", 1);
+                fishScript.juggleSounds = new[] { Clip("FishJuggle1", 1), Clip("FishJuggle2", 1) };
             }
 
             // The leaf boat the shop loads when it is bought: it floats, sails with its agent and leaves ripples and a wake.
@@ -193,7 +191,7 @@ namespace Example
             var leafBoat = boat.GetComponent<LeafBoat>();
             leafBoat.sale = GardenRenderer("Leaf", Vector3.zero, floatOnWater.xGimbal).transform;
             leafBoat.snapPosition = Obj("SnapPosition", new Vector3(0, 0.2f, 0), floatOnWater.xGimbal).transform;
-            leafBoat.swooshInWaterSounds = new[] { GardenClip("Swoosh1"), GardenClip("Swoosh2") };
+            leafBoat.swooshInWaterSounds = new[] { Clip("Swoosh1", 1), Clip("Swoosh2", 1) };
             boat.GetComponent<RippleGenerator>().ripplePrefab = ripple;
             EngineHost.Prefab(boat, "IAPObjects/Leaf-Boat-Master");
 
@@ -209,8 +207,8 @@ namespace Example
             spadeScript.shadow = GardenRenderer("SpadeShadow", new Vector3(70.4f, 0.01f, -1), island.transform);
             spadeScript.whiteParticleSystem = Obj("WhiteDust", new Vector3(70.4f, 0, -1.75f), island.transform, null, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
             spadeScript.brownParticleSystem = Obj("BrownDust", new Vector3(70.4f, 0, -1.75f), island.transform, null, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-            spadeScript.digSounds = Enumerable.Range(1, 3).Select(i => GardenClip("Dig" + i)).ToArray();
-            spadeScript.chestThudSound = GardenClip("ChestThud"); spadeScript.chestPopSound = GardenClip("ChestPop");
+            spadeScript.digSounds = Enumerable.Range(1, 3).Select(i => Clip("Dig" + i, 1)).ToArray();
+            spadeScript.chestThudSound = Clip("ChestThud", 1); spadeScript.chestPopSound = Clip("ChestPop", 1);
             GameObject chest = Obj("TreasureChest", new Vector3(70.416f, -1.203f, -1.753f), island.transform, null, typeof(TreasureChest));
             chest.transform.localScale = new Vector3(2.59f, 4, 2.59f);
             GardenRenderer("Shadow", Vector3.zero, chest.transform);
@@ -218,7 +216,7 @@ namespace Example
             lid.GetComponent<BoxCollider>().center = new Vector3(0, 0.05f, -0.25f);
             lid.GetComponent<BoxCollider>().size = new Vector3(0.5f, 0.1f, 0.5f);
             lid.GetComponent<BoxCollider>().enabled = false;
-            lid.GetComponent<TreasureChestLid>().openSound = GardenClip("LidOpen"); lid.GetComponent<TreasureChestLid>().closeSound = GardenClip("LidClose");
+            lid.GetComponent<TreasureChestLid>().openSound = Clip("LidOpen", 1); lid.GetComponent<TreasureChestLid>().closeSound = Clip("LidClose", 1);
             spadeScript.treasureChestTransform = chest.transform;
             EngineHost.Prefab(island, "IAPObjects/TreasureIsland");
             GameObject wireframe = Prefab("TreasureIslandWF", "IAPObjects/TreasureIslandWF", typeof(BoxCollider), typeof(WireframeTap));

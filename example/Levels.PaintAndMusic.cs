@@ -43,9 +43,8 @@ namespace Example
             EngineHost.Prefab(easel, "IAPObjects/PaintSection-Easel");
             Vector3 bucket = paint + new Vector3(-3.5f, 0.4f, -5), chair = new Vector3(-129, 0, -4.19f);
             Prefab("PaintSection-PaintBucket1-Red", "IAPObjects/PaintSection-PaintBucket1-Red", typeof(MeshRenderer), typeof(BoxCollider)).transform.position = bucket;
-            GameObject seat = Obj("PaintSection-Chair", chair, null, null, typeof(MeshRenderer), typeof(SnapToObject), typeof(SnapToObjectActions));
-            seat.GetComponent<SnapToObject>().snapTransform = Obj("SnapToPoint", new Vector3(0, 0.6f, 0), seat.transform).transform;
-            seat.GetComponent<SnapToObjectActions>().messageToSend = "caterpillarDraggedOnChair";
+            GameObject seat = Obj("PaintSection-Chair", chair, null, null, typeof(MeshRenderer));
+            SnapToPoint(seat, new Vector3(0, 0.6f, 0), "caterpillarDraggedOnChair");
             EngineHost.Prefab(seat, "IAPObjects/PaintSection-Chair");
             // Locked: the same pieces as wireframes that open the shop; the canvas shows its teaser splat.
             GameObject easelWF = Wireframe("PaintSection-Easel-WF", paint, new Vector3(6, 4, 0.5f), 1);

@@ -66,6 +66,9 @@ namespace Example
             return EngineHost.Prefab(Obj(name, Vector3.zero, null, null, components), resourcesPath);
         }
 
+        /// <summary>A placeholder sound: a name and a length.</summary>
+        public static AudioClip Clip(string name, float length) { return new AudioClip { name = name, length = length }; }
+
         static void LoadingLevel()
         {
             GameObject cam = Obj("LoadingCamera", Vector3.zero, null, "MainCamera", typeof(Camera), typeof(LoadingScene));
