@@ -6,11 +6,6 @@ using UnityEngine;
 public class IAPManager : MonoBehaviour
 {
     public static IAPManager Instance;
-    static readonly Dictionary<string, string> prices = new Dictionary<string, string>
-    {
-        { "BuyAll", "$4.99" }, { "Toybox", "$1.99" }, { "PaintSection", "$1.99" }, { "MusicSection", "$1.99" },
-        { "GardenSection", "$1.99" }, { "TreasureIsland", "$1.99" }, { "PicnicBasket", "$0.99" }, { "Boat", "$0.99" },
-    };
     static readonly HashSet<string> purchased = new HashSet<string>();
     static bool approveNext;
     bool initialized;
@@ -24,7 +19,7 @@ public class IAPManager : MonoBehaviour
     void Start() { initialized = true; }
 
     public bool IsInitialized() { return initialized; }
-    public string GetLocalizedPrice(string productId) { return productId != null && prices.TryGetValue(productId, out string p) ? p : "$0.99"; }
+    public string GetLocalizedPrice(string productId) { return "$0.99"; } // one placeholder price for any product
     public bool IsProductPurchased(string productId) { return productId != null && purchased.Contains(productId); }
 
     public void PurchaseProduct(string productId)

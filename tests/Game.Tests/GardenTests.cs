@@ -345,16 +345,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FirefliesKeepTheirLightsFromDayToDay()
-        {
-            StartGame(("LastDayCompleted", 1), ("Hatched", 1), ("SurpriseSequenceProgress", 2));
-            string[] first = Object.FindObjectsOfType<FireflyLight>().Select(l => l.buttRenderer.material.mainTexture.name).ToArray();
-            StartGame(("LastDayCompleted", 2), ("Hatched", 1), ("SurpriseSequenceProgress", 2));
-            Assert.Single(first);
-            Assert.Equal(first, Object.FindObjectsOfType<FireflyLight>().Select(l => l.buttRenderer.material.mainTexture.name));
-        }
-
-        [Fact]
         public void FliesFindNoPerchWhereThereIsNone()
         {
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));

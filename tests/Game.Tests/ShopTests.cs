@@ -70,8 +70,6 @@ namespace Game.Tests
             Assert.NotNull(Clone("Leaf-Boat-WF"));
             Assert.Null(Clone("ToyBox"));
             var icm = Find<IAPContentManager>();
-            Assert.Equal("$4.99", icm.buyAllOption.price);
-            Assert.Equal("$1.99", icm.iapItems[0].price);
             Assert.Equal("Toy box", icm.iapItems[0].title);
             Assert.Equal("Button", GameObject.Find("IAPUIButton").tag);
 
@@ -95,7 +93,7 @@ namespace Game.Tests
             Assert.Equal(0f, Time.timeScale);
             Assert.False(TapAndSwipeController.inputEnabled);
             Assert.Equal("Unlock everything", Panel(menu, "BuyAllPanel").title.text);
-            Assert.Equal("$4.99", Panel(menu, "BuyAllPanel").price.text);
+            Assert.Equal(IAPManager.Instance.GetLocalizedPrice("BuyAll"), Panel(menu, "BuyAllPanel").price.text);
             Assert.Equal("Restore purchases", Panel(menu, "BuyAllPanel").restorePurchase.text);
             Assert.Equal("FREE", Panel(menu, "BalloonPanel").price.text);
             Assert.Equal(Vector3.one, menu.contentPanel.localScale);

@@ -224,7 +224,7 @@ public class GameData : MonoBehaviour
 		Camera.main.SendMessage ("showNewArea", gardenCameraSnapPoint);
 		yield return new WaitForSeconds(4);
 		Camera.main.SendMessage ("enableInput", true);
-		funProgressBar.SendMessage ("slideIn", 0.0f);
+		funProgressBar.SendMessage ("slideIn", (object)0.0f);
 		checkingForAreaIntroduce = false;
 	}
 	

@@ -80,7 +80,7 @@ public class FireflyLight : MonoBehaviour
 	
 	public virtual void autoLightOn(int firefliesAmountDummy)
 	{
-		firefliesAmount = (firefliesAmountDummy%3)+1;
+		firefliesAmount = (firefliesAmount%3)+1;
 		pointer = (firefliesAmount-1) * 2;
 		if(pointer < 0) pointer = 0;
 		
