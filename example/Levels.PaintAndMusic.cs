@@ -1,6 +1,7 @@
 // The paint and music areas, the hints and the analytics relay in "Main". The paint area is paid content:
 // IAPContentManager loads the wireframes or the full prefabs from Resources "IAPObjects/<name>"; the music area
-// lays itself out locked or unlocked (MusicArea). Missing art: plain objects, blob textures, named clips.
+// lays itself out locked or unlocked (MusicArea). In winter the Christmas lights hang along the world.
+// Missing art: plain objects, blob textures, named clips.
 using UnityEngine;
 
 namespace Example
@@ -42,7 +43,9 @@ namespace Example
             Obj("PaintBrush2", new Vector3(-3.2f, 1.2f, -1), easel.transform, null, typeof(MeshRenderer));
             EngineHost.Prefab(easel, "IAPObjects/PaintSection-Easel");
             Vector3 bucket = paint + new Vector3(-3.5f, 0.4f, -5), chair = new Vector3(-129, 0, -4.19f);
-            Prefab("PaintSection-PaintBucket1-Red", "IAPObjects/PaintSection-PaintBucket1-Red", typeof(MeshRenderer), typeof(BoxCollider)).transform.position = bucket;
+            GameObject redBucket = Prefab("PaintSection-PaintBucket1-Red", "IAPObjects/PaintSection-PaintBucket1-Red", typeof(MeshRenderer), typeof(BoxCollider), typeof(PaintBucket));
+            redBucket.transform.position = bucket;
+            redBucket.GetComponent<PaintBucket>().paintColor = Color.red;
             GameObject seat = Obj("PaintSection-Chair", chair, null, null, typeof(MeshRenderer));
             SnapToPoint(seat, new Vector3(0, 0.6f, 0), "caterpillarDraggedOnChair");
             EngineHost.Prefab(seat, "IAPObjects/PaintSection-Chair");
@@ -85,6 +88,18 @@ namespace Example
             {
                 music.wireframeShapesNames[i] = "MusicShape-WF" + i;
                 EngineHost.Prefab(Wireframe(music.wireframeShapesNames[i], Vector3.zero, Vector3.one, 2), "IAPObjects/" + music.wireframeShapesNames[i]);
+            }
+
+            // Winter: a string of Christmas lights along the back of the world; their halos flicker on the music's beat.
+            if (SeasonSwitcher.selectedSeason == SeasonSwitcher.Season.Winter)
+            {
+                var lights = Obj("ChristmasLights", new Vector3(0, 5, 9), null, null, typeof(ChristmasLights)).GetComponent<ChristmasLights>();
+                lights.christmasMusic = Clip("ChristmasMusic", 60);
+                lights.redColor = Color.red; lights.greenColor = Color.green; lights.yellowColor = Color.yellow; lights.turqColor = new Color(0.25f, 0.88f, 0.82f);
+                string[] colours = { "Red", "Green", "Yellow", "Turq" };
+                lights.halos = new GameObject[24];
+                for (int i = 0; i < lights.halos.Length; i++)
+                    lights.halos[i] = Obj(colours[i % 4], new Vector3(-130 + i * 10, (i % 2) * 0.4f, 0), lights.transform, null, typeof(Light), typeof(Halo));
             }
         }
 

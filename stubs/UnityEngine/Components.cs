@@ -85,6 +85,8 @@ namespace UnityEngine
         public float range { get; set; } = 10f;
     }
 
+    public class Halo : Behaviour { }
+
     // ---- legacy GUI layer ----
     public class GUIText : Behaviour
     {

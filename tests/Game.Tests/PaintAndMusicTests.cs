@@ -21,13 +21,30 @@ namespace Game.Tests
         static GameObject CanvasGO { get { return GameObject.FindWithTag("Canvas"); } }
         static Texture2D CanvasTexture { get { return (Texture2D)CanvasGO.GetComponent<Renderer>().material.mainTexture; } }
 
-        /// <summary>Taps the canvas near a texture coordinate (the quad is 5 x 2.5 units); returns the one the tap hits.</summary>
-        static Vector2 TapCanvas(Vector2 uv)
+        /// <summary>The screen point of the canvas near a texture coordinate (the quad is 5 x 2.5 units) and the one a touch there hits.</summary>
+        static Vector3 CanvasScreen(Vector2 uv, out Vector2 hitUV)
         {
             Vector3 screen = ScreenOf(CanvasGO.transform.TransformPoint(new Vector3((uv.x - 0.5f) * 5f, (uv.y - 0.5f) * 2.5f, 0)));
             CanvasGO.GetComponent<Collider>().Raycast(Camera.main.ScreenPointToRay(screen), out RaycastHit hit, 100f);
-            Click(screen);
-            return hit.textureCoord;
+            hitUV = hit.textureCoord;
+            return screen;
+        }
+
+        /// <summary>Taps the canvas near a texture coordinate; returns the one the tap hits.</summary>
+        static Vector2 TapCanvas(Vector2 uv)
+        {
+            Click(CanvasScreen(uv, out Vector2 hit));
+            return hit;
+        }
+
+        static GameObject Bucket { get { return GameObject.Find("PaintSection-PaintBucket1-Red(Clone)"); } }
+
+        /// <summary>Drags from the red paint bucket onto the canvas near a texture coordinate; returns the one the drop hits.</summary>
+        static Vector2 DragBucketTo(Vector2 uv)
+        {
+            Vector3 from = ScreenOf(Bucket.transform.position), to = CanvasScreen(uv, out Vector2 hit);
+            Example.Program.Drag(from.x, from.y, to.x, to.y, 20);
+            return hit;
         }
 
         /// <summary>The canvas pixels a splat texture paints at uv once dry: those under its pixels with any paint left.</summary>
@@ -79,6 +96,26 @@ namespace Game.Tests
             fresh.ExceptWith(red);
             Assert.Contains(CanvasGO.GetComponent<PaintingCanvas>().fingerPrintTextures, f => Under(f, uv2, LastWetness(40, 40, 0.2f, 1 - (1f - 0.2f))).SetEquals(fresh));
             Assert.Equal(2, PaintingCanvas.splatCount);
+        }
+
+        [Fact]
+        public void M1_DragsFromTheBucketPaintSplatsInItsColour()
+        {
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            Buy("PaintSection");
+            var splats = CanvasGO.GetComponent<PaintingCanvas>().splatTextures;
+            // Each drag from the bucket loads the paint again: two splats, where the drags let go.
+            Vector2 left = DragBucketTo(new Vector2(0.25f, 0.5f));
+            EngineHost.Run(2f);
+            Vector2 right = DragBucketTo(new Vector2(0.75f, 0.5f));
+            EngineHost.Run(2f);
+            Click(ScreenOf(GameObject.Find("EaselPicture").transform.position));
+            EngineHost.Run(2f);
+            var png = new Texture2D(1, 1);
+            Assert.True(png.LoadImage(File.ReadAllBytes(Path.Combine(data, "PaintingSection", "MyVeryHungryMasterpiece.png"))));
+            HashSet<int> red = Painted(png, Color.red);
+            Assert.Contains(splats, s => Under(s, left, LastWetness(90, 120, 1, 0)).SetEquals(red.Where(i => i % 1024 < 512)));
+            Assert.Contains(splats, s => Under(s, right, LastWetness(90, 120, 1, 0)).SetEquals(red.Where(i => i % 1024 >= 512)));
         }
 
         [Fact]
@@ -301,6 +338,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void M4_TheMusicComesBackAfterAFlyInOutOfTheMusicArea()
+        {
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            Swipe(300, 700);
+            EngineHost.Run(3f);
+            Assert.False(Music.isPlaying);
+            Buy("PaintSection");
+            Assert.Equal("CameraSnapPoint-Paint", CameraScript.currentSnapPointName);
+            EngineHost.Run(3f);
+            Assert.True(Music.isPlaying);
+            Assert.Equal(0.3f, Music.volume, 3);
+        }
+
+        [Fact]
         public void M4_SameTrackGoesOnAndMutedMusicStaysSilent()
         {
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
@@ -322,6 +373,9 @@ namespace Game.Tests
 
         /// <summary>A hint's hand is parked at z -30 when no hint is drawn.</summary>
         static bool HintShown { get { return Mathf.Abs(GameObject.Find("HintHand").transform.position.z + 30f) > 0.01f; } }
+
+        /// <summary>A drag hint's dots too (tap hints have none).</summary>
+        static bool DragHintShown { get { return EngineHost.Objects.Any(g => g.name == "HintDot(Clone)" && Mathf.Abs(g.transform.position.z + 30f) > 0.01f); } }
 
         [Fact]
         public void M5_SleepHintShowsTheWayToBed()
@@ -366,6 +420,19 @@ namespace Game.Tests
             Swipe(700, 300);
             Assert.NotEqual("CameraSnapPoint-Paint", CameraScript.currentSnapPointName);
             Assert.False(EngineHost.RunUntil(() => HintShown, 10f));
+        }
+
+        [Fact]
+        public void M5_PaintHintEndsOnceTheChildHasPainted()
+        {
+            PaintingCanvas.newSplatMade = false; PaintingCanvas.colorPicked = false;   // as at a fresh launch
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            Buy("PaintSection");
+            Assert.True(EngineHost.RunUntil(() => DragHintShown, 5f));
+            // The bucket wiggles with the hint.
+            Assert.True(EngineHost.RunUntil(() => Bucket.transform.localEulerAngles != Vector3.zero, 2f));
+            DragBucketTo(new Vector2(0.5f, 0.5f));
+            Assert.False(EngineHost.RunUntil(() => DragHintShown, 10f));
         }
     }
 }

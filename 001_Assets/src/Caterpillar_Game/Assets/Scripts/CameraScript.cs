@@ -339,6 +339,9 @@ public class CameraScript : MonoBehaviour
 		if(targetSnapPoint.name == "CameraSnapPoint-Music"){
 			gameObject.SendMessage("cameraAndMusicArea",true);
 		}
+		else{
+			gameObject.SendMessage("cameraAndMusicArea",false);
+		}
 		
 		GameObject.FindWithTag("Caterpillar").SendMessage("cameraDragged");
 
