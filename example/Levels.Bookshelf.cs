@@ -41,19 +41,30 @@ namespace Example
             return Obj(name, Vector3.zero, parent, null, typeof(RectTransform), typeof(T)).GetComponent<T>();
         }
 
+        /// <summary>Anchors an element to its parent's corners (min and max): it spans that part of its parent.</summary>
+        static T Anchor<T>(T element, Vector2 min, Vector2 max) where T : Component
+        {
+            var rect = (RectTransform)element.transform;
+            rect.anchorMin = min;
+            rect.anchorMax = max;
+            return element;
+        }
+
         static GameObject ShelfPanel()
         {
             // A shelf item: its button, the product's picture and the strap (Free/Sale) over it.
             var item = UI<ElmeRoUIItem>("BookshelfItem", null);
             item.button = item.gameObject.AddComponent<Button>();
-            item.productImage = UI<RawImage>("ProductImage", item.transform);
+            item.productImage = Anchor(UI<RawImage>("ProductImage", item.transform), Vector2.zero, Vector2.one);
             item.strapImage = UI<RawImage>("Strap", item.transform);
             item.strapImage.gameObject.SetActive(false);
             EngineHost.Prefab(item.gameObject);
 
             // The dialogue shown when the store can't be reached: the game's own NoInternet.
-            var noConnection = UI<NoInternet>("NoConnectionDialogue", null);
-            noConnection.panel = Obj("Panel", Vector3.zero, noConnection.transform, null, typeof(RectTransform)).transform;
+            var noConnection = Anchor(UI<NoInternet>("NoConnectionDialogue", null), Vector2.zero, Vector2.one);
+            Fade(noConnection.transform, noConnection.fadeTapped);
+            noConnection.panel = UI<Image>("Panel", noConnection.transform).transform;
+            ((RectTransform)noConnection.panel).sizeDelta = new Vector2(400, 200);
             noConnection.noInternetMessageText = UI<Text>("Message", noConnection.panel);
             EngineHost.Prefab(noConnection.gameObject);
 
@@ -63,22 +74,26 @@ namespace Example
             ui.noConnectionDialogue = noConnection.gameObject;
             var rt = (RectTransform)ui.transform;
             rt.sizeDelta = new Vector2(Screen.width, Screen.height);
-            Set(ui, "faderImage", UI<Image>("Fader", rt));
-            RectTransform shelf = Obj("Shelf", Vector3.zero, rt, null, typeof(RectTransform)).GetComponent<RectTransform>();
+            // The fader and the shelf span the screen's width, the shelf at its foot; the books stand in the scroll view's height.
+            Set(ui, "faderImage", Anchor(UI<Image>("Fader", rt), Vector2.zero, Vector2.one));
+            RectTransform shelf = Anchor(Obj("Shelf", Vector3.zero, rt, null, typeof(RectTransform)).GetComponent<RectTransform>(), Vector2.zero, Vector2.right);
             Set(ui, "shelfRect", shelf);
-            Set(ui, "shelfBGRawImage", UI<RawImage>("ShelfBG", shelf));
-            var scroll = UI<ScrollRect>("ScrollView", shelf);
+            Set(ui, "shelfBGRawImage", Anchor(UI<RawImage>("ShelfBG", shelf), Vector2.zero, Vector2.one));
+            var scroll = Anchor(UI<ScrollRect>("ScrollView", shelf), new Vector2(0, 0.5f), new Vector2(1, 0.5f));
+            ((RectTransform)scroll.transform).sizeDelta = new Vector2(0, 180);
             Set(ui, "scrollRect", scroll);
-            var content = UI<HorizontalLayoutGroup>("Content", scroll.transform);
+            var content = Anchor(UI<HorizontalLayoutGroup>("Content", scroll.transform), new Vector2(0.5f, 0), new Vector2(0.5f, 1));
             content.spacing = 20;
             content.padding = new RectOffset(30, 30, 0, 0);
             Set(ui, "scrollContentRect", content.transform);
-            ui.CloseButton = UI<Button>("CloseButton", rt);
-            ui.CloseButton.onClick.AddListener(ui.Close);
+            RectTransform close = Rect("CloseButton", rt, -452, 304, 80, 80);
+            ui.CloseButton = OnClick(close, ui.Close).GetComponent<Button>();
 
-            // The parents' gate: two-finger swipe in the direction it asks; the product's icon beside the instruction.
-            var gate = ui.swipeGate = UI<SwipeGate>("SwipeGate", rt);
-            gate.panelRectTransform = Obj("Panel", Vector3.zero, gate.transform, null, typeof(RectTransform)).GetComponent<RectTransform>();
+            // The parents' gate: two-finger swipe in the direction it asks; the product's icon beside the instruction; a tap on
+            // its fade (the whole screen) gives up.
+            var gate = ui.swipeGate = Anchor(UI<SwipeGate>("SwipeGate", rt), Vector2.zero, Vector2.one);
+            Fade(gate.transform, gate.FadeTapped);
+            gate.panelRectTransform = UI<Image>("Panel", gate.transform).rectTransform;
             gate.panelRectTransform.sizeDelta = new Vector2(500, 300);
             gate.headerText = UI<Text>("Header", gate.panelRectTransform);
             gate.instructionText = UI<Text>("Instruction", gate.panelRectTransform);

@@ -1,8 +1,13 @@
 // The shop and the menus of "Main": the corner buttons, the shop menu (IAPMenu) with its parent gate and messages, the
 // main menu (whose old dialogue layer holds the mute, video and buy buttons on a strip), the exit dialogue and the
 // wireframes' taps. Menus and dialogues are prefabs the game instantiates; missing art is a blank placeholder.
+// The interface's panels stand on screen-space canvases, their buttons wired as the scenes' inspector does (onClick,
+// and an EventTrigger's PointerDown where a menu counts presses).
 using System;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Example
@@ -22,6 +27,30 @@ namespace Example
         }
 
         static Text Label(string name, Transform parent) { return Rect(name, parent, 0, 0, 100, 20, typeof(Text)).GetComponent<Text>(); }
+
+        /// <summary>A screen-space canvas over the whole screen (overlay; with a camera, before that camera).</summary>
+        static RectTransform CanvasRect(string name, Transform parent, Camera camera, params Type[] components)
+        {
+            RectTransform rect = Rect(name, parent, 0, 0, 1024, 768, components);
+            rect.gameObject.AddComponent<Canvas>().worldCamera = camera;
+            return rect;
+        }
+
+        /// <summary>A button's hook-up: its graphic (an Image unless it has one) and the call its onClick makes.</summary>
+        static RectTransform OnClick(RectTransform rect, UnityAction call)
+        {
+            if (rect.GetComponent<Graphic>() == null) rect.gameObject.AddComponent<Image>();
+            rect.gameObject.AddComponent<Button>().onClick.AddListener(call);
+            return rect;
+        }
+
+        /// <summary>A panel's fade over the whole screen behind it: a tap calls tapped; a press calls pointerDown (an EventTrigger).</summary>
+        static Image Fade(Transform parent, UnityAction tapped, UnityAction pointerDown = null)
+        {
+            RectTransform fade = OnClick(Rect("Fade", parent, 0, 0, 1024, 768), tapped);
+            if (pointerDown != null) fade.gameObject.AddComponent<EventTrigger>().pointerDown.AddListener(pointerDown);
+            return fade.GetComponent<Image>();
+        }
 
         /// <summary>A prefab under a Resources path, unless another area registered a real one there.</summary>
         static GameObject Blank(string name, string path, params Type[] components)
@@ -57,7 +86,9 @@ namespace Example
             GameObject cam = DialogueCamera(name);
             dialogue = Obj("Dialogue", new Vector3(0, 0, 5), cam.transform, null, script);
             Quad("Fade", dialogue.transform, new Vector3(0, 0, 1), new Vector3(40, 30, 1), true, typeof(UIFade));
-            Quad("RoundedBlueSquare", dialogue.transform, Vector3.zero, Vector3.one, true, typeof(RoundedBlueSquare));
+            GameObject square = Quad("RoundedBlueSquare", dialogue.transform, Vector3.zero, Vector3.one, true, typeof(RoundedBlueSquare));
+            // Its mesh is a small grid: its Start moves the outer rows and columns out to its size.
+            square.GetComponent<MeshFilter>().sharedMesh = new Mesh { vertices = Enumerable.Range(0, 9).Select(i => new Vector3(i % 3 * 0.5f - 0.5f, i / 3 * 0.5f - 0.5f, 0)).ToArray() };
             return cam;
         }
 
@@ -74,6 +105,7 @@ namespace Example
         {
             RectTransform panel = Rect(name, parent, 0, y, 500, 150, typeof(IAPMenuButton));
             var button = panel.GetComponent<IAPMenuButton>();
+            OnClick(panel, button.onClick);
             button.iapMenu = menu;
             button.title = Label("Title", panel);
             button.price = Label("Price", panel);
@@ -108,22 +140,29 @@ namespace Example
             }
             foreach (string name in new[] { "ToyBoxFake", "FlowerPotFake", "FlowerPotsIAP" }) Blank(name, "IAPObjects/" + name);
 
-            // The shop's messages in the scene: no internet, purchase failed.
-            icm.noInternetGO.AddComponent<NoInternet>();
-            icm.noInternetGO.GetComponent<NoInternet>().panel = Rect("Panel", icm.noInternetGO.transform, 0, 0, 400, 200);
-            icm.noInternetGO.GetComponent<NoInternet>().noInternetMessageText = Label("Message", icm.noInternetGO.transform);
-            icm.purchaseFailedGO.AddComponent<PurchaseFailed>();
-            icm.purchaseFailedGO.GetComponent<PurchaseFailed>().panel = Rect("Panel", icm.purchaseFailedGO.transform, 0, 0, 400, 200);
-            icm.purchaseFailedGO.GetComponent<PurchaseFailed>().purchaseFailedText = Label("Message", icm.purchaseFailedGO.transform);
+            // The shop's messages in the scene, each on its own canvas: no internet, purchase failed; a tap on the fade closes them.
+            foreach (GameObject message in new[] { icm.noInternetGO, icm.purchaseFailedGO })
+            {
+                message.AddComponent<RectTransform>().sizeDelta = new Vector2(1024, 768);
+                message.AddComponent<Canvas>();
+            }
+            var offline = icm.noInternetGO.AddComponent<NoInternet>();
+            Fade(offline.transform, offline.fadeTapped);
+            offline.panel = Rect("Panel", offline.transform, 0, 0, 400, 200, typeof(Image));
+            offline.noInternetMessageText = Label("Message", offline.panel);
+            var failed = icm.purchaseFailedGO.AddComponent<PurchaseFailed>();
+            Fade(failed.transform, failed.fadeTapped);
+            failed.panel = Rect("Panel", failed.transform, 0, 0, 400, 200, typeof(Image));
+            failed.purchaseFailedText = Label("Message", failed.panel);
 
-            // The parent gate the shop opens: an overlay canvas in screen pixels.
-            GameObject gate = Obj("IAPParentGate", new Vector3(512, 384, 0), null, null, typeof(NewIAPParentGate));
+            // The parent gate the shop opens: an overlay canvas; a tap on its panel wobbles it, one on its fade closes it.
+            GameObject gate = CanvasRect("IAPParentGate", null, null, typeof(NewIAPParentGate)).gameObject;
             var gateScript = gate.GetComponent<NewIAPParentGate>();
-            gateScript.panelRectTransform = Rect("Panel", gate.transform, 0, 0, 600, 400);
+            gateScript.fade = Fade(gate.transform, gateScript.fadeTapped);
+            gateScript.panelRectTransform = OnClick(Rect("Panel", gate.transform, 0, 0, 600, 400), gateScript.panelTapped);
             gateScript.iconImage = Rect("Icon", gateScript.panelRectTransform, 0, 80, 100, 100, typeof(Image)).GetComponent<Image>();
             gateScript.instructionTextField = Label("Instruction", gateScript.panelRectTransform);
             gateScript.titleAndPriceTextField = Label("TitleAndPrice", gateScript.panelRectTransform);
-            gateScript.fade = Rect("Fade", gate.transform, 0, 0, 1024, 768, typeof(Image)).GetComponent<Image>();
             EngineHost.Prefab(gate);
 
             // The shop menu: the buy-all and balloon panels, restore purchases, and the purchase-in-progress warning.
@@ -133,21 +172,22 @@ namespace Example
             breadCrumb.GetComponent<BreadCrumb>().image = breadCrumb.GetComponent<Image>();
             breadCrumb.GetComponent<BreadCrumb>().normalSprite = new Sprite { name = "BreadCrumb" };
             breadCrumb.GetComponent<BreadCrumb>().activeSprite = new Sprite { name = "BreadCrumbActive" };
-            GameObject shop = Obj("IAPMenu", new Vector3(0, -2000, 0), null, "UIDialogueCamera", typeof(Camera), typeof(IAPMenu));
+            GameObject shop = CanvasRect("IAPMenu", null, null, typeof(IAPMenu)).gameObject;
             var menu = shop.GetComponent<IAPMenu>();
-            menu.fadeImage = Rect("Fade", shop.transform, 0, 0, 1024, 768, typeof(Image)).GetComponent<Image>();
+            menu.fadeImage = Fade(shop.transform, menu.fadeTapped, menu.DetectPointerDown);
             menu.contentPanel = Rect("ContentPanel", shop.transform, 0, 0, 600, 400);
             icm.buyAllPanel = MenuButton("BuyAllPanel", menu.contentPanel, shop, 80, plainText, bulletPoints, breadCrumb);
             icm.buyAllPanel.imageNames = new[] { "Toybox", "PaintSection", "MusicSection", "Boat", "GardenSection", "TreasureIsland", "PicnicBasket" };
             icm.buyAllPanel.restorePurchase = Label("RestorePurchasesText", icm.buyAllPanel.buttonPanel);
-            Rect("RestorePurchases", icm.buyAllPanel.buttonPanel, 0, 0, 200, 30, typeof(RestorePurchasesButton));
+            RectTransform restore = Rect("RestorePurchases", icm.buyAllPanel.buttonPanel, 0, 0, 200, 30, typeof(RestorePurchasesButton));
+            OnClick(restore, restore.GetComponent<RestorePurchasesButton>().onClick);
             icm.balloonPanel = MenuButton("BalloonPanel", menu.contentPanel, shop, -80, plainText, bulletPoints, breadCrumb);
             menu.parentGatePrefab = gate;
             RectTransform warning = Rect("PurchaseInProgress", shop.transform, 0, 0, 1024, 768, typeof(PurchaseInProgressMessage));
             var warningScript = warning.GetComponent<PurchaseInProgressMessage>();
-            warningScript.panelRectTransform = Rect("Panel", warning, 0, 0, 400, 200);
+            warningScript.fade = OnClick(warning, warningScript.fadeTapped).GetComponent<Image>();
+            warningScript.panelRectTransform = OnClick(Rect("Panel", warning, 0, 0, 400, 200), warningScript.panelTapped);
             warningScript.text = Label("Text", warningScript.panelRectTransform);
-            warningScript.fade = warning.gameObject.AddComponent<Image>();
             warning.gameObject.SetActive(false);
             menu.purchaseInProgressWarning = warning.gameObject;
             EngineHost.Prefab(shop);
@@ -165,13 +205,18 @@ namespace Example
             EngineHost.Prefab(oldGate);
             Obj("IAPDialoguesPrefabsHolder", Vector3.zero, null, null, typeof(IAPDialoguesPrefabsHolder)).GetComponent<IAPDialoguesPrefabsHolder>().parentGatePrefab = oldGate;
 
-            // The main menu: its canvas, and the old layer's strip of buttons (mute, video, buy) under its camera.
+            // The main menu: its canvas before its camera (the fade over the screen above the strip, the panel with the bookshelf,
+            // mute and close buttons), and the old layer's strip of buttons (mute, video, buy) under its camera.
             GameObject main = DialogueCamera("MainMenu", typeof(MainMenu), typeof(NavigationCamera));
             var mainMenu = main.GetComponent<MainMenu>();
-            mainMenu.canvas = Rect("Canvas", main.transform, 0, 0, 1024, 768);
-            mainMenu.mainPanel = Rect("MainPanel", mainMenu.canvas, 0, 0, 600, 400);
-            mainMenu.fadeImage = Rect("Fade", mainMenu.canvas, 0, 0, 1024, 768, typeof(Image)).GetComponent<Image>();
-            mainMenu.muteButton = Rect("MuteButton", mainMenu.mainPanel, 200, 150, 60, 60, typeof(RawImage)).GetComponent<RawImage>();
+            mainMenu.canvas = CanvasRect("Canvas", main.transform, main.GetComponent<Camera>());
+            mainMenu.fadeImage = Fade(mainMenu.canvas, mainMenu.fadeTapped, mainMenu.DetectPointerDown);
+            mainMenu.fadeImage.rectTransform.localPosition = new Vector3(0, 120, 0);
+            mainMenu.fadeImage.rectTransform.sizeDelta = new Vector2(1024, 528);
+            mainMenu.mainPanel = Rect("MainPanel", mainMenu.canvas, 0, 0, 600, 400, typeof(Image));
+            OnClick(Rect("BookshelfButton", mainMenu.mainPanel, -200, 150, 120, 60), mainMenu.bookShelfButtonTapped);
+            OnClick(Rect("CloseButton", mainMenu.mainPanel, 270, 170, 40, 40), mainMenu.fadeTapped);
+            mainMenu.muteButton = OnClick(Rect("MuteButton", mainMenu.mainPanel, 200, 150, 60, 60, typeof(RawImage)), mainMenu.muteButtonTapped).GetComponent<RawImage>();
             mainMenu.muteOnTexture = new Texture2D(1, 1) { name = "MuteOn" }; mainMenu.muteOffTexture = new Texture2D(1, 1) { name = "MuteOff" };
             mainMenu.moreFromText = Label("MoreFrom", mainMenu.mainPanel); mainMenu.moreFromShadow = Label("MoreFromShadow", mainMenu.mainPanel);
             mainMenu.priveTecLogo = Rect("Logo", mainMenu.mainPanel, 0, 28, 100, 40, typeof(RawImage)).GetComponent<RawImage>();
@@ -206,13 +251,14 @@ namespace Example
             // The corner buttons (the shop's and the main menu's) and the exit dialogue the back key opens.
             gd.iapUIButton = icm.iapUIButton = CornerButton("IAPUIButton", 0, shop).GetComponent<CornerUIButton>();
             gd.menuButton = CornerButton("MenuUIButton", 1, mainMenuPrefab).GetComponent<CornerUIButton>();
-            GameObject exit = Obj("ExitDialogue", Vector3.zero, null, null, typeof(ExitDialogue));
+            // Its "yes" quits; "no" and the fade go back to the game.
+            GameObject exit = CanvasRect("ExitDialogue", null, null, typeof(ExitDialogue)).gameObject;
             var exitDialogue = exit.GetComponent<ExitDialogue>();
-            exitDialogue.mainPanel = Rect("MainPanel", exit.transform, 0, 0, 400, 200);
-            exitDialogue.fadeImage = Rect("Fade", exit.transform, 0, 0, 1024, 768, typeof(Image)).GetComponent<Image>();
+            exitDialogue.fadeImage = Fade(exit.transform, exitDialogue.fadeTapped, exitDialogue.DetectPointerDown);
+            exitDialogue.mainPanel = Rect("MainPanel", exit.transform, 0, 0, 400, 200, typeof(Image));
             exitDialogue.promptText = Label("Prompt", exitDialogue.mainPanel);
-            exitDialogue.yesText = Label("Yes", exitDialogue.mainPanel);
-            exitDialogue.noText = Label("No", exitDialogue.mainPanel);
+            exitDialogue.yesText = Label("Yes", OnClick(Rect("YesButton", exitDialogue.mainPanel, -100, -60, 120, 50), exitDialogue.yesTapped));
+            exitDialogue.noText = Label("No", OnClick(Rect("NoButton", exitDialogue.mainPanel, 100, -60, 120, 50), exitDialogue.fadeTapped));
             exit.SetActive(false);
             controller.exitConfirmDialogue = exit;
         }

@@ -188,7 +188,8 @@ namespace Example
             gd.mixedFruitBoxPrefab = Prefab("MixedFruitBox");
             Prefab("PicnicBasket", "IAPObjects/PicnicBasket");
 
-            // The shop's content beside the store's billing plug-in.
+            // The interface's event system; the shop's content beside the store's billing plug-in.
+            Obj("EventSystem", Vector3.zero, null, null, typeof(UnityEngine.EventSystems.EventSystem));
             Obj("IAPManager", Vector3.zero, null, null, typeof(IAPManager));
             GameObject iap = Obj("IAPContentManager", Vector3.zero, null, null, typeof(AudioSource), typeof(IAPContentManager));
             var icm = iap.GetComponent<IAPContentManager>();
@@ -226,6 +227,9 @@ namespace Example
             {
                 var mainMenu = mainMenuPrefab.GetComponent<MainMenu>();
                 mainMenu.bookShelfPanelPrefab = BookshelfPanel;
+                // The panel was made on the menu's canvas and is saved where that canvas stands (MainMenu parents it keeping its place).
+                Canvas canvas = mainMenu.canvas.GetComponent<Canvas>();
+                BookshelfPanel.transform.position = canvas.worldCamera.transform.position + canvas.worldCamera.transform.forward * canvas.planeDistance;
                 mainMenu.canvas.gameObject.AddComponent<CanvasController>();
             }
         }

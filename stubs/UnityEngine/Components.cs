@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's sound, drawing, particle, light, animation and UI classes: they only hold their values (plain replacement of the engine; only the members the game calls).
+// Stand-in for UnityEngine's sound, drawing, particle, light, animation and UI classes: they only hold their values (plain replacement of the engine; only the members the game calls),
+// except the interface's canvases, event system and horizontal layout, which place and deliver taps for real.
 using System;
 using System.Collections.Generic;
 
@@ -58,6 +59,25 @@ namespace UnityEngine
             if (Math.Abs(denom) < 1e-6f) return false;
             float distance = Vector3.Dot(rect.position - ray.origin, normal) / denom;
             return distance >= 0f && rect.rect.Contains(rect.InverseTransformPoint(ray.GetPoint(distance)));
+        }
+    }
+
+    /// <summary>A screen-space canvas: the engine lays its RectTransform over the whole screen in pixels, at the screen's own
+    /// points (no camera: overlay) or planeDistance before its camera, scaled to that camera's view.</summary>
+    public class Canvas : Behaviour
+    {
+        public Camera worldCamera;
+        public float planeDistance = 100f;
+        internal void Place()
+        {
+            if (!(transform is RectTransform rt)) return;
+            Camera cam = worldCamera;
+            float scale = cam == null ? 1f : 2f * (cam.orthographic ? cam.orthographicSize : planeDistance * Mathf.Tan(cam.fieldOfView * 0.5f * Mathf.Deg2Rad)) / Screen.height;
+            rt.sizeDelta = new Vector2(Screen.width, Screen.height);
+            rt.rotation = cam == null ? Quaternion.identity : cam.transform.rotation;
+            rt.position = cam == null ? new Vector3(Screen.width / 2f, Screen.height / 2f, 0) : cam.transform.position + cam.transform.forward * planeDistance;
+            Vector3 ps = rt.parent != null ? rt.parent.lossyScale : Vector3.one;
+            rt.localScale = new Vector3(scale / ps.x, scale / ps.y, scale / ps.z);
         }
     }
 
@@ -268,9 +288,52 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.EventSystems
 {
+    /// <summary>Takes each pointer (the touches, else the mouse) to the interface, as Unity's does with its standalone input
+    /// module, before the scripts' Update: the topmost graphic under a press gets the press (its first object upwards
+    /// with a Button or an EventTrigger; the trigger's pointerDown calls run), and a release over the same object clicks its
+    /// Buttons.</summary>
     public class EventSystem : MonoBehaviour
     {
         public static EventSystem current { get; set; }
+        readonly Dictionary<int, GameObject> pressed = new Dictionary<int, GameObject>();
+        void OnEnable() { current = this; }
+        internal void Process()
+        {
+            if (Input.touchCount > 0) foreach (Touch t in Input.touches) Pointer(t.fingerId, t.position, t.phase == TouchPhase.Began, t.phase == TouchPhase.Ended);
+            else Pointer(-1, Input.mousePosition, Input.GetMouseButtonDown(0), Input.GetMouseButtonUp(0));
+        }
+        void Pointer(int id, Vector2 at, bool down, bool up)
+        {
+            if (down)
+            {
+                GameObject target = pressed[id] = Handler(Raycast(at));
+                if (target != null) foreach (EventTrigger t in target.GetComponents<EventTrigger>()) t.pointerDown.Invoke();
+            }
+            if (up && pressed.Remove(id, out GameObject press) && press != null && press == Handler(Raycast(at)))
+                foreach (UI.Button b in press.GetComponents<UI.Button>()) if (b.isActiveAndEnabled) b.onClick.Invoke();
+        }
+        static GameObject Handler(GameObject hit)
+        {
+            for (Transform t = hit != null ? hit.transform : null; t != null; t = t.parent)
+                if (t.GetComponent<UI.Button>() != null || t.GetComponent<EventTrigger>() != null) return t.gameObject;
+            return null;
+        }
+        /// <summary>The last drawn (hierarchy order; later canvases over earlier ones) active graphic (each a raycast target) holding the point.</summary>
+        static GameObject Raycast(Vector2 at)
+        {
+            GameObject top = null;
+            foreach (Canvas canvas in Object.FindObjectsOfType<Canvas>())
+                if (RectTransformUtility.RectangleContainsScreenPoint((RectTransform)canvas.transform, at, canvas.worldCamera))
+                    foreach (UI.Graphic g in canvas.GetComponentsInChildren<UI.Graphic>())
+                        if (g.enabled && g.rectTransform != null && RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, at, canvas.worldCamera)) top = g.gameObject;
+            return top;
+        }
+    }
+
+    /// <summary>Unity's EventTrigger as the scenes use it: the calls of its PointerDown entry (wired in the inspector).</summary>
+    public class EventTrigger : MonoBehaviour
+    {
+        public Events.UnityEvent pointerDown = new Events.UnityEvent();
     }
 }
 
@@ -322,9 +385,24 @@ namespace UnityEngine.UI
         public bool ignoreLayout { get; set; }
     }
 
+    /// <summary>Lays its active children side by side from its left edge after the padding, with the spacing between them,
+    /// at their own widths and its own height (the children's heights forced to expand), as the canvas updates each frame.</summary>
     public class HorizontalLayoutGroup : MonoBehaviour
     {
         public float spacing { get; set; }
         public RectOffset padding { get; set; } = new RectOffset();
+        void LateUpdate()
+        {
+            Rect area = ((RectTransform)transform).rect;
+            float x = area.xMin + padding.left;
+            foreach (Transform t in transform)
+            {
+                if (!(t is RectTransform child) || !child.gameObject.activeSelf) continue;
+                child.sizeDelta = new Vector2(child.sizeDelta.x, area.height - padding.top - padding.bottom);
+                Rect r = child.rect;
+                child.localPosition = new Vector3(x - r.xMin, area.yMax - padding.top - r.yMax, child.localPosition.z);
+                x += r.width + spacing;
+            }
+        }
     }
 }

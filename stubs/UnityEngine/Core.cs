@@ -459,7 +459,15 @@ namespace UnityEngine
         public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
         public Vector2 sizeDelta, pivot = new Vector2(0.5f, 0.5f), anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 offsetMin, offsetMax;
-        public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
+        /// <summary>Its size: sizeDelta, plus the part of the parent's size its anchors span (a stretched element follows its parent).</summary>
+        public Rect rect
+        {
+            get
+            {
+                Vector2 size = sizeDelta + (parent is RectTransform p ? Vector2.Scale(anchorMax - anchorMin, p.rect.size) : Vector2.zero);
+                return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
+            }
+        }
     }
 
     public static class Time
@@ -532,6 +540,9 @@ namespace UnityEngine
                 ForEachCoroutine(c => c.Resume(Coroutine.Phase.Fixed));
                 Time.deltaTime = saved;
             }
+            // The canvases are laid over the screen and the event system takes the pointers to them before the scripts' Update.
+            foreach (Canvas c in Object.FindObjectsOfType<Canvas>()) c.Place();
+            if (EventSystems.EventSystem.current != null && EventSystems.EventSystem.current.isActiveAndEnabled) EventSystems.EventSystem.current.Process();
             ForEachBehaviour(b => Call(b, "Update"));
             ForEachBehaviour(b => { if (b is MonoBehaviour m) RunInvokes(m); });
             ForEachCoroutine(c => c.Resume(Coroutine.Phase.Update));

@@ -43,24 +43,11 @@ namespace Game.Tests
         /// <summary>The update has moved in and the manager has saved its ETags and let go of the lock.</summary>
         static bool Updated() { return EngineHost.log.Contains("Bookshelf updated!") && !ElmeRoResourcesLock.IsLockOwnedByMonoBehavior(ElmeRoResourceManager.Instance); }
 
-        /// <summary>The main menu's bookshelf button as the shop side joins it (MainMenu.bookShelfPanelPrefab =
-        /// Levels.BookshelfPanel, the canvas with its CanvasController); runs until the shelf has laid out its items.</summary>
+        /// <summary>Taps the main menu's corner button, then its bookshelf button; runs until the shelf has laid out its items.</summary>
         static ElmeRoUI OpenShelf()
         {
-            var canvas = new GameObject("Canvas", typeof(RectTransform));
-            canvas.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
-            canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
-            canvas.AddComponent<CanvasController>();
-            var menuObject = new GameObject("MainMenu");
-            menuObject.SetActive(false);
-            var menu = menuObject.AddComponent<MainMenu>();
-            menu.canvas = canvas.transform;
-            menu.mainPanel = new GameObject("MainPanel", typeof(RectTransform)).GetComponent<RectTransform>();
-            menu.bookShelfPanelPrefab = Levels.BookshelfPanel;
-            var button = new GameObject("BookshelfButton", typeof(Button)).GetComponent<Button>();
-            button.onClick.AddListener(menu.bookShelfButtonTapped);
-            button.onClick.Invoke();
-            ElmeRoUI ui = canvas.GetComponentInChildren<ElmeRoUI>();
+            Click(OpenMainMenu().mainPanel.Find("BookshelfButton"));
+            ElmeRoUI ui = UnityEngine.Object.FindObjectOfType<ElmeRoUI>();
             Assert.True(RunUntil(() => Content(ui).sizeDelta.x > 0 && !ElmeRoResourcesLock.IsLockOwnedByMonoBehavior(ui)));
             EngineHost.Run(0.5f);
             return ui;
@@ -72,45 +59,11 @@ namespace Game.Tests
 
         static Texture Art(string path) { return Resources.Load<Texture2D>("ElmeRo/Products/" + path); }
 
-        static Vector2 AskedSwipe(SwipeGate gate)
-        {
-            foreach (var d in new[] { ("Up", Vector2.up), ("Down", Vector2.down), ("Left", Vector2.left), ("Right", Vector2.right) })
-                if (gate.instructionText.text == Localization.GetLocalizedString("BookshelfGateSwipe" + d.Item1)) return d.Item2 * 300;
-            throw new InvalidOperationException(gate.instructionText.text);
-        }
-
-        static Touch Finger(int id, Vector2 at, TouchPhase phase) { return new Touch { fingerId = id, position = at, phase = phase }; }
-
-        /// <summary>Two fingers swipe together by delta over ten frames, then lift.</summary>
-        static void Swipe(Vector2 delta)
-        {
-            Vector2 a = new Vector2(400, 300), b = new Vector2(600, 300);
-            EngineHost.SetTouches(Finger(0, a, TouchPhase.Began), Finger(1, b, TouchPhase.Began));
-            EngineHost.Step();
-            for (int f = 1; f <= 10; f++)
-            {
-                EngineHost.SetTouches(Finger(0, a + delta * (f / 10f), TouchPhase.Moved), Finger(1, b + delta * (f / 10f), TouchPhase.Moved));
-                EngineHost.Step();
-            }
-            EngineHost.SetTouches(Finger(0, a + delta, TouchPhase.Ended), Finger(1, b + delta, TouchPhase.Ended));
-            EngineHost.Step();
-            EngineHost.SetTouches();
-            EngineHost.Run(0.1f);
-        }
-
-        static void Tap(Vector2 at)
-        {
-            EngineHost.SetTouches(Finger(0, at, TouchPhase.Began));
-            EngineHost.Step();
-            EngineHost.SetTouches(Finger(0, at, TouchPhase.Ended));
-            EngineHost.Step();
-            EngineHost.SetTouches();
-            EngineHost.Step();
-        }
+        static Vector2 AskedSwipe(SwipeGate gate) { return Asked(gate.instructionText.text); }
 
         static SwipeGate TapItem(ElmeRoUI ui, int index)
         {
-            Items(ui)[index].button.onClick.Invoke();
+            Click(Items(ui)[index]);
             EngineHost.Step();
             return ui.swipeGate;
         }
@@ -145,7 +98,7 @@ namespace Game.Tests
         [Fact]
         public void X1_TheShelfShowsTheShippedItemsLiveOnTheStore()
         {
-            StartGame();
+            StartGame(("Hatched", 1));
             ElmeRoUI ui = OpenShelf();
             ElmeRoUIItem[] items = Items(ui);
             // NightSky is not live on Google Play; the art is found at a lower size in the default locale.
@@ -162,7 +115,7 @@ namespace Game.Tests
         public void X2_TheShelfUpdatesFromTheAssetServer()
         {
             ServeRemoteShelf(Png(40, 45));
-            StartGame();
+            StartGame(("Hatched", 1));
             Assert.True(RunUntil(Updated));
             Assert.Equal(AssetServer.ETagOf(File.ReadAllBytes(Path.Combine(Assets, ItemsPath))), PlayerPrefs.GetString("bookshelf.items_xml"));
             Assert.Equal(AssetServer.ETagOf(Png(82, 45)), PlayerPrefs.GetString("bookshelf.PondPals.Brick.etag"));
@@ -181,7 +134,7 @@ namespace Game.Tests
         public void X2_AShelfOpenedWhileTheUpdateMovesInShowsTheUpdate()
         {
             ServeRemoteShelf(Png(40, 45));
-            StartGame();
+            StartGame(("Hatched", 1));
             Assert.True(RunUntil(() => EngineHost.log.Contains("New bookshelf items finished downloading.")));
             ElmeRoUI ui = OpenShelf();
             Assert.Equal(new[] { 82, 40 }, Items(ui).Select(i => i.productImage.texture.width));
@@ -223,7 +176,7 @@ namespace Game.Tests
         {
             Directory.CreateDirectory(Shelf);
             File.WriteAllText(Path.Combine(Shelf, "items.xml"), "<Shelf><Item Product=");
-            StartGame();
+            StartGame(("Hatched", 1));
             ElmeRoUI ui = OpenShelf();
             Assert.Equal(3, Items(ui).Length);
             Assert.Equal(Resources.Load<TextAsset>("ElmeRo/items").bytes, File.ReadAllBytes(Path.Combine(Shelf, "items.xml")));
@@ -234,6 +187,7 @@ namespace Game.Tests
         {
             Levels.Register(data);
             EngineHost.Prefab(new TextAsset(Encoding.UTF8.GetBytes("<ElmeRo BundleID=\"com.example.caterpillar\" ActiveStore=\"Amazon\" />")), "ElmeRo/config");
+            PlayerPrefs.SetInt("Hatched", 1);
             EngineHost.LoadLevel("_LoadingScene");
             EngineHost.Run(3f);
             ElmeRoUI ui = OpenShelf();
@@ -246,7 +200,7 @@ namespace Game.Tests
         [Fact]
         public void X3_TapABookPassTheGateAndOpenItsStorePage()
         {
-            StartGame();
+            StartGame(("Hatched", 1));
             ElmeRoUI ui = OpenShelf();
             SwipeGate gate = TapItem(ui, 0);
             Assert.True(gate.gameObject.activeInHierarchy);
@@ -267,7 +221,7 @@ namespace Game.Tests
         [Fact]
         public void X3_TheGateOpensTheStoreOnlyForTheAskedSwipe()
         {
-            StartGame();
+            StartGame(("Hatched", 1));
             ElmeRoUI ui = OpenShelf();
             SwipeGate gate = TapItem(ui, 1);
             Vector2 asked = AskedSwipe(gate);
@@ -277,7 +231,7 @@ namespace Game.Tests
             Assert.Null(Application.openedURL);
             Assert.True(gate.gameObject.activeSelf);
 
-            Tap(gate.panelRectTransform.position);
+            Tap(ScreenOf(gate.panelRectTransform));
             Assert.True(gate.gameObject.activeSelf);
             Tap(new Vector2(Screen.width - 20, Screen.height - 20));
             Assert.False(gate.gameObject.activeSelf);
@@ -288,15 +242,16 @@ namespace Game.Tests
         public void X3_ADownloadedPlaceholderIsDroppedAndTheShippedArtShownNextTime()
         {
             ServeRemoteShelf(Png(8, 8));
-            StartGame();
+            StartGame(("Hatched", 1));
             Assert.True(RunUntil(Updated));
             ElmeRoUI ui = OpenShelf();
             Assert.Equal(new[] { 82 }, Items(ui).Select(i => i.productImage.texture.width));
             Assert.Equal(328 + 60, Content(ui).sizeDelta.x, 2);
             Assert.False(File.Exists(Path.Combine(Shelf, "LittleFarm", "book_en_x2.png")));
 
-            ui.CloseButton.onClick.Invoke();
+            Click(ui.CloseButton);
             Assert.True(RunUntil(() => ui == null));
+            Click(Beside);
             ui = OpenShelf();
             Assert.Equal(Art("LittleFarm/book_x1"), Items(ui)[1].productImage.texture);
         }

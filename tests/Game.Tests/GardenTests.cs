@@ -50,7 +50,7 @@ namespace Game.Tests
         }
 
         /// <summary>Buys an item through the game's purchase (the message the parent gate sends), the store saying yes.</summary>
-        static void Buy(string item)
+        static new void Buy(string item)
         {
             var shop = GameObject.Find("IAPContentManager").GetComponent<IAPContentManager>();
             IAPManager.TestApprovePurchases(true);

@@ -10,7 +10,7 @@ namespace Game.Tests
     public class PaintAndMusicTests : Scene
     {
         /// <summary>Buys an item through the game's flow after the parent gate: the store stand-in approves this one purchase.</summary>
-        static void Buy(string item)
+        static new void Buy(string item)
         {
             IAPManager.TestApprovePurchases(true);
             GameObject icm = GameObject.Find("IAPContentManager");

@@ -1,4 +1,5 @@
-// Shared helpers: each test starts the game from the loading scene with its own data folder, as the start does.
+// Shared helpers: each test starts the game from the loading scene with its own data folder, as the start does; taps on
+// the world and on the interface at their screen points, the parents' two-finger swipes, and buying as a player does.
 using System;
 using System.IO;
 using Example;
@@ -13,6 +14,9 @@ namespace Game.Tests
     {
         protected readonly string data = Path.Combine(Path.GetTempPath(), "caterpillar-tests", Guid.NewGuid().ToString("N"));
 
+        /// <summary>The corner buttons of the shop and of the main menu; a point of the menus' fades beside their panels.</summary>
+        protected static readonly Vector3 ShopCorner = new Vector3(971, 721, 0), MenuCorner = new Vector3(884, 721, 0), Beside = new Vector3(150, 700, 0);
+
         protected Scene() { Directory.CreateDirectory(data); IAPManager.TestForgetPurchases(); }
 
         /// <summary>Saves the given PlayerPrefs, then starts the game and lets it settle.</summary>
@@ -26,7 +30,80 @@ namespace Game.Tests
 
         protected static Vector3 ScreenOf(Vector3 world) { return Camera.main.WorldToScreenPoint(world); }
 
+        /// <summary>Where an interface element is seen: through its canvas's camera, or (an overlay canvas) at its own point.</summary>
+        protected static Vector3 ScreenOf(Component ui)
+        {
+            Camera cam = ui.GetComponentInParent<Canvas>().worldCamera;
+            return cam != null ? cam.WorldToScreenPoint(ui.transform.position) : ui.transform.position;
+        }
+
         protected static void Click(Vector3 screen) { Program.Drag(screen.x, screen.y, screen.x, screen.y, 2); }
+
+        protected static void Click(Component ui) { Click(ScreenOf(ui)); }
+
+        /// <summary>A finger's tap.</summary>
+        protected static void Tap(Vector2 at)
+        {
+            EngineHost.SetTouches(new Touch { fingerId = 0, position = at, phase = TouchPhase.Began });
+            EngineHost.Step();
+            EngineHost.SetTouches(new Touch { fingerId = 0, position = at, phase = TouchPhase.Ended });
+            EngineHost.Step();
+            EngineHost.SetTouches();
+            EngineHost.Step();
+        }
+
+        /// <summary>Two fingers swipe together (the gates read real touches), then lift.</summary>
+        protected static void Swipe(Vector2 move, Vector2 secondMove = default)
+        {
+            if (secondMove == default) secondMove = move;
+            Vector2 a = new Vector2(400, 380), b = new Vector2(600, 380);
+            EngineHost.SetTouches(new Touch { fingerId = 0, position = a, phase = TouchPhase.Began }, new Touch { fingerId = 1, position = b, phase = TouchPhase.Began });
+            EngineHost.Step();
+            for (int f = 1; f <= 10; f++)
+            {
+                EngineHost.SetTouches(new Touch { fingerId = 0, position = a + move * f / 10, phase = TouchPhase.Moved }, new Touch { fingerId = 1, position = b + secondMove * f / 10, phase = TouchPhase.Moved });
+                EngineHost.Step();
+            }
+            EngineHost.SetTouches(new Touch { fingerId = 0, position = a + move, phase = TouchPhase.Ended }, new Touch { fingerId = 1, position = b + secondMove, phase = TouchPhase.Ended });
+            EngineHost.Step();
+            EngineHost.SetTouches();
+            EngineHost.Run(0.2f);
+        }
+
+        /// <summary>The swipe a gate's instruction text asks for, as a parent reads it.</summary>
+        protected static Vector2 Asked(string instruction)
+        {
+            string text = instruction.ToLowerInvariant();
+            float d = Screen.height * 0.3f;
+            return text.Contains("left") ? new Vector2(-d, 0) : text.Contains("right") ? new Vector2(d, 0) : text.Contains("up") ? new Vector2(0, d) : new Vector2(0, -d);
+        }
+
+        protected static IAPMenu OpenShop() { Click(ShopCorner); EngineHost.Run(0.5f); return UnityEngine.Object.FindObjectOfType<IAPMenu>(); }
+
+        protected static MainMenu OpenMainMenu() { Click(MenuCorner); EngineHost.Run(0.5f); return UnityEngine.Object.FindObjectOfType<MainMenu>(); }
+
+        /// <summary>Buys an item as a player does, the store saying yes: the whole game ("BuyAll") from the shop's panel, an
+        /// item alone from the main menu's strip (scrolled to its end); then the swipe the parent gate asks for. The content
+        /// then unlocks as the game runs on.</summary>
+        protected static void Buy(string item)
+        {
+            IAPManager.TestApprovePurchases(true);
+            if (item == "BuyAll")
+            {
+                Click(OpenShop().contentPanel.Find("BuyAllPanel"));
+                EngineHost.Run(0.5f);
+                Swipe(Asked(UnityEngine.Object.FindObjectOfType<NewIAPParentGate>().instructionTextField.text));
+                return;
+            }
+            MainMenu menu = OpenMainMenu();
+            Camera cam = menu.GetComponent<Camera>();
+            Vector3 strip = cam.WorldToScreenPoint(menu.transform.Find("Strip").position);
+            Program.Drag(strip.x, strip.y, strip.x - 600, strip.y, 20);
+            EngineHost.Run(2f);
+            Click(cam.WorldToScreenPoint(menu.transform.Find("Strip/Buy" + item).position));
+            EngineHost.Run(0.6f);
+            Swipe(Asked(UnityEngine.Object.FindObjectOfType<ParentGateIAP>().instructionsTextGO.text));
+        }
 
         protected static GameObject Caterpillar { get { return GameObject.FindWithTag("Caterpillar"); } }
 

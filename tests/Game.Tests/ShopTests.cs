@@ -9,51 +9,11 @@ namespace Game.Tests
     public class ShopTests : Scene
     {
         static readonly string[] Items = { "Toybox", "PaintSection", "MusicSection", "Boat", "GardenSection", "TreasureIsland", "PicnicBasket" };
-        static readonly Vector3 ShopCorner = new Vector3(971, 721, 0), MenuCorner = new Vector3(884, 721, 0);
 
         static GameObject Clone(string name) { return GameObject.Find(name + "(Clone)"); }
         static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 
-        /// <summary>Taps the shop's corner button (the world's input controller reads the GUITexture buttons).</summary>
-        static IAPMenu OpenShop() { Click(ShopCorner); EngineHost.Run(0.5f); return Find<IAPMenu>(); }
-
         static IAPMenuButton Panel(IAPMenu menu, string name) { return menu.transform.Find("ContentPanel").Find(name).GetComponent<IAPMenuButton>(); }
-
-        /// <summary>Two fingers swipe together (the gates read real touches), then lift.</summary>
-        static void Swipe(Vector2 move, Vector2 secondMove = default)
-        {
-            if (secondMove == default) secondMove = move;
-            Vector2 a = new Vector2(400, 380), b = new Vector2(600, 380);
-            EngineHost.SetTouches(new Touch { fingerId = 0, position = a, phase = TouchPhase.Began }, new Touch { fingerId = 1, position = b, phase = TouchPhase.Began });
-            EngineHost.Step();
-            for (int f = 1; f <= 10; f++)
-            {
-                EngineHost.SetTouches(new Touch { fingerId = 0, position = a + move * f / 10, phase = TouchPhase.Moved }, new Touch { fingerId = 1, position = b + secondMove * f / 10, phase = TouchPhase.Moved });
-                EngineHost.Step();
-            }
-            EngineHost.SetTouches(new Touch { fingerId = 0, position = a + move, phase = TouchPhase.Ended }, new Touch { fingerId = 1, position = b + secondMove, phase = TouchPhase.Ended });
-            EngineHost.Step();
-            EngineHost.SetTouches();
-            EngineHost.Run(0.2f);
-        }
-
-        static void Tap(Vector2 at)
-        {
-            EngineHost.SetTouches(new Touch { fingerId = 0, position = at, phase = TouchPhase.Began });
-            EngineHost.Step();
-            EngineHost.SetTouches(new Touch { fingerId = 0, position = at, phase = TouchPhase.Ended });
-            EngineHost.Step();
-            EngineHost.SetTouches();
-            EngineHost.Step();
-        }
-
-        /// <summary>The swipe a gate's instruction text asks for, as a parent reads it.</summary>
-        static Vector2 Asked(string instruction)
-        {
-            string text = instruction.ToLowerInvariant();
-            float d = Screen.height * 0.3f;
-            return text.Contains("left") ? new Vector2(-d, 0) : text.Contains("right") ? new Vector2(d, 0) : text.Contains("up") ? new Vector2(0, d) : new Vector2(0, -d);
-        }
 
         static Vector2 Other(Vector2 asked) { return new Vector2(-asked.y, asked.x); }
 
@@ -103,7 +63,7 @@ namespace Game.Tests
             EngineHost.Run(1f);
             Assert.Equal(frozen, Time.time);
 
-            menu.fadeTapped();
+            Click(Beside);
             Assert.False(menu.gameObject.activeSelf);
             Assert.Equal(1f, Time.timeScale);
             Assert.True(TapAndSwipeController.inputEnabled);
@@ -125,8 +85,7 @@ namespace Game.Tests
         public void S3_Buy()
         {
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
-            IAPMenu menu = OpenShop();
-            Panel(menu, "BuyAllPanel").SendMessage("onClick");
+            Click(Panel(OpenShop(), "BuyAllPanel"));
             EngineHost.Run(0.5f);
             Assert.StartsWith("<b>Parents only</b>", GateText());
             Vector2 asked = Asked(GateText());
@@ -143,14 +102,11 @@ namespace Game.Tests
             var failed = Find<PurchaseFailed>();
             Assert.Equal("The purchase did not go through.", failed.purchaseFailedText.text);
             Assert.False(Purchased("BuyAll"));
-            failed.fadeTapped();
+            Click(Beside);
+            Assert.False(failed.gameObject.activeSelf);
 
             // The store says yes: everything comes, the camera flying to each area.
-            IAPManager.TestApprovePurchases(true);
-            menu = OpenShop();
-            Panel(menu, "BuyAllPanel").SendMessage("onClick");
-            EngineHost.Run(0.5f);
-            Swipe(Asked(GateText()));
+            Buy("BuyAll");
             var visited = new System.Collections.Generic.HashSet<string>();
             Assert.True(EngineHost.RunUntil(() => { visited.Add(CameraScript.currentSnapPointName); return Items.All(Purchased) && !Find<CameraScript>().animatedByOtherScript; }, 60f));
             Assert.True(Purchased("BuyAll"));
@@ -169,8 +125,7 @@ namespace Game.Tests
         {
             // Not bought at the store: restoring asks the parent gate for the whole game, and the store refuses.
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
-            IAPMenu menu = OpenShop();
-            menu.GetComponentInChildren<RestorePurchasesButton>().onClick();
+            Click(OpenShop().GetComponentInChildren<RestorePurchasesButton>());
             EngineHost.Run(0.5f);
             Assert.Null(Find<IAPMenu>());
             Assert.Equal("BuyAll", Find<NewIAPParentGate>().iapItem.iapName);
@@ -181,15 +136,15 @@ namespace Game.Tests
 
             // Bought at the store, then the game's data lost: restoring unlocks everything again.
             IAPManager.TestApprovePurchases(true);
-            Find<PurchaseFailed>().fadeTapped();
-            OpenShop().GetComponentInChildren<RestorePurchasesButton>().onClick();
+            Click(Beside);
+            Click(OpenShop().GetComponentInChildren<RestorePurchasesButton>());
             EngineHost.Run(0.5f);
             Swipe(Asked(GateText()));
             Assert.True(EngineHost.RunUntil(() => Items.All(Purchased), 60f));
             PlayerPrefs.DeleteAll();
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
             Assert.NotNull(Clone("ToyBoxWireframe"));
-            OpenShop().GetComponentInChildren<RestorePurchasesButton>().onClick();
+            Click(OpenShop().GetComponentInChildren<RestorePurchasesButton>());
             EngineHost.Run(0.5f);
             Assert.Null(Find<NewIAPParentGate>());
             Assert.True(EngineHost.RunUntil(() => Items.All(Purchased) && Purchased("BuyAll"), 60f));
@@ -199,8 +154,6 @@ namespace Game.Tests
         }
             /// <summary>Clicks a point of the old dialogue layer, seen through its own camera.</summary>
         static void ClickOn(Camera dialogueCamera, Vector3 world) { Click(dialogueCamera.WorldToScreenPoint(world)); EngineHost.Run(0.2f); }
-
-        static MainMenu OpenMainMenu() { Click(MenuCorner); EngineHost.Run(0.5f); return Find<MainMenu>(); }
 
         [Fact]
         public void S5_MainMenu()
@@ -230,12 +183,19 @@ namespace Game.Tests
             ClickOn(cam, strip.Find("VideoButton").position);
             Assert.Equal("VHCTutorialVideoAndroid.mp4", Handheld.playedMovie);
 
-            menu.bookShelfButtonTapped();
-            Assert.Equal(menu.canvas, Clone("BookshelfPanel").transform.parent);
-
-            menu.fadeTapped();
+            // A tap on the fade (or the close button) goes back to the game; the bookshelf button opens the shelf on the menu.
+            Click(Beside);
             Assert.Equal(1f, Time.timeScale);
             Assert.True(TapAndSwipeController.inputEnabled);
+            Click(OpenMainMenu().mainPanel.Find("CloseButton"));
+            Assert.Equal(1f, Time.timeScale);
+            menu = OpenMainMenu();
+            Click(menu.mainPanel.Find("BookshelfButton"));
+            Assert.Equal(menu.canvas, Clone("BookshelfPanel").transform.parent);
+            Assert.False(menu.mainPanel.gameObject.activeSelf);
+            Click(Clone("BookshelfPanel").GetComponent<ElmeRoUI>().CloseButton);
+            EngineHost.Run(1f);
+            Click(Beside);
 
             // The back key asks before leaving: "no" goes back to the game, "yes" quits.
             EngineHost.SetKey(KeyCode.Escape, true);
@@ -245,13 +205,13 @@ namespace Game.Tests
             var exit = Find<ExitDialogue>();
             Assert.Equal("Do you want to leave the game?", exit.promptText.text);
             Assert.Equal(0f, Time.timeScale);
-            exit.fadeTapped();
+            Click(exit.noText);
             Assert.Null(Find<ExitDialogue>());
             Assert.True(TapAndSwipeController.inputEnabled);
             EngineHost.SetKey(KeyCode.Escape, true);
             EngineHost.Step();
             EngineHost.SetKey(KeyCode.Escape, false);
-            Find<ExitDialogue>().yesTapped();
+            Click(Find<ExitDialogue>().yesText);
             EngineHost.Run(0.2f);
             Assert.True(Application.quitRequested);
         }
@@ -300,7 +260,7 @@ namespace Game.Tests
             Assert.True(TapAndSwipeController.inputEnabled);
 
             // Without a network the gate shows the old no-internet message, which a tap on its fade closes.
-            Find<PurchaseFailed>().fadeTapped();
+            Click(Beside);
             EngineHost.SetInternet(NetworkReachability.ReachableViaCarrierDataNetwork);
             menu = OpenMainMenu();
             Example.Program.Drag(from.x, from.y, from.x - 600, from.y, 20);
@@ -318,6 +278,7 @@ namespace Game.Tests
             EngineHost.Run(0.2f);
             Assert.Null(Find<NoInternetDialogueIAP>());
             Assert.True(TapAndSwipeController.inputEnabled);
+            Assert.DoesNotContain(EngineHost.errors, e => e.StartsWith("Exception"));
         }
             [Fact]
         public void ItemsBoughtAloneLoadFullAtStart()
@@ -341,7 +302,7 @@ namespace Game.Tests
         public void GateRefusesSwipesThatAreNotTheAskedOne(float x1, float y1, float x2, float y2)
         {
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
-            Panel(OpenShop(), "BuyAllPanel").SendMessage("onClick");
+            Click(Panel(OpenShop(), "BuyAllPanel"));
             EngineHost.Run(0.5f);
             Vector2 asked = Asked(GateText()).normalized * Screen.height;
             Vector2 across = new Vector2(-asked.y, asked.x);
@@ -355,7 +316,7 @@ namespace Game.Tests
         public void GateTapsWobbleOnThePanelAndCloseOffIt()
         {
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
-            Panel(OpenShop(), "BuyAllPanel").SendMessage("onClick");
+            Click(Panel(OpenShop(), "BuyAllPanel"));
             EngineHost.Run(0.5f);
             var gate = Find<NewIAPParentGate>();
             Tap(new Vector2(560, 384));
@@ -373,7 +334,7 @@ namespace Game.Tests
         {
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
             EngineHost.SetInternet(NetworkReachability.NotReachable);
-            Panel(OpenShop(), "BuyAllPanel").SendMessage("onClick");
+            Click(Panel(OpenShop(), "BuyAllPanel"));
             EngineHost.Run(0.5f);
             Swipe(Asked(GateText()));
             Assert.Equal("No internet connection. Please try again later.", Find<NoInternet>().noInternetMessageText.text);
@@ -381,12 +342,12 @@ namespace Game.Tests
             Assert.DoesNotContain(EngineHost.log, l => l.StartsWith("Buying Item"));
 
             // While the store is still answering, the menu warns instead of opening another gate.
-            Find<NoInternet>().fadeTapped();
+            Click(Beside);
             IAPContentManager.purchaseInProgress = true;
             try
             {
                 IAPMenu menu = OpenShop();
-                Panel(menu, "BuyAllPanel").SendMessage("onClick");
+                Click(Panel(menu, "BuyAllPanel"));
                 EngineHost.Run(0.5f);
                 Assert.Null(Find<NewIAPParentGate>());
                 Assert.Equal("Purchase in progress...", Find<PurchaseInProgressMessage>().text.text);
@@ -407,10 +368,8 @@ namespace Game.Tests
             EngineHost.SetTouches();
             IAPMenu menu = Find<IAPMenu>();
             Assert.Equal(0, menu.pointerDowns);
-            menu.fadeTapped();
-            Assert.True(menu.gameObject.activeSelf);
-            menu.DetectPointerDown();
-            menu.fadeTapped();
+            Tap(Beside);
+            Assert.Equal(1, menu.pointerDowns);
             Assert.False(menu.gameObject.activeSelf);
             Assert.Equal(1f, Time.timeScale);
         }

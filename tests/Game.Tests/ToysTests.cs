@@ -77,24 +77,6 @@ namespace Game.Tests
             Assert.Equal(ToyBoxState.Open, Lid.toyBoxState);
         }
 
-        /// <summary>Two fingers swipe the way the parent gate asks, as a parent reads its instruction.</summary>
-        static void PassParentGate()
-        {
-            string text = Object.FindObjectOfType<NewIAPParentGate>().instructionTextField.text.ToLowerInvariant();
-            float d = Screen.height * 0.3f;
-            Vector2 move = text.Contains("left") ? new Vector2(-d, 0) : text.Contains("right") ? new Vector2(d, 0) : text.Contains("up") ? new Vector2(0, d) : new Vector2(0, -d);
-            Vector2 a = new Vector2(400, 380), b = new Vector2(600, 380);
-            for (int f = 0; f <= 11; f++)
-            {
-                TouchPhase phase = f == 0 ? TouchPhase.Began : f == 11 ? TouchPhase.Ended : TouchPhase.Moved;
-                Vector2 m = move * Mathf.Min(f, 10) / 10;
-                EngineHost.SetTouches(new Touch { fingerId = 0, position = a + m, phase = phase }, new Touch { fingerId = 1, position = b + m, phase = phase });
-                EngineHost.Step();
-            }
-            EngineHost.SetTouches();
-            EngineHost.Run(0.2f);
-        }
-
         [Fact]
         public void P1_ToyBoxLid()
         {
@@ -106,9 +88,9 @@ namespace Game.Tests
             IAPManager.TestApprovePurchases(true);
             Click(ScreenOf(wireframe.transform.position));
             EngineHost.Run(0.5f);
-            Object.FindObjectOfType<IAPMenu>().contentPanel.Find("BuyAllPanel").SendMessage("onClick");
+            Click(Object.FindObjectOfType<IAPMenu>().contentPanel.Find("BuyAllPanel"));
             EngineHost.Run(0.5f);
-            PassParentGate();
+            Swipe(Asked(Object.FindObjectOfType<NewIAPParentGate>().instructionTextField.text));
             Assert.True(EngineHost.RunUntil(() => PlayerPrefs.GetInt("ToyboxPurchased", 0) == 1 && Find("ToyBox(Clone)") != null, 30f));
             EngineHost.RunUntil(() => PlayerPrefs.GetInt("PicnicBasketPurchased", 0) == 1 && !Object.FindObjectOfType<CameraScript>().animatedByOtherScript, 60f);
             EngineHost.Run(2f);
@@ -317,7 +299,7 @@ namespace Game.Tests
                 Assert.Equal(0f, Time.timeScale);
                 IAPMenuButton free = Object.FindObjectOfType<IAPMenu>().contentPanel.Find("BalloonPanel").GetComponent<IAPMenuButton>();
                 Assert.Equal("FREE", free.price.text);
-                free.SendMessage("onClick");
+                Click(free);
                 Assert.Null(Object.FindObjectOfType<IAPMenu>());
                 EngineHost.Run(1.5f);
                 Assert.Equal(n, stall.GetComponent<BaloonStall>().baloons.Length);
