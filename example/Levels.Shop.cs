@@ -92,11 +92,6 @@ namespace Example
             var gd = GameObject.FindWithTag("GameData").GetComponent<GameData>();
             var controller = Camera.main.GetComponent<TapAndSwipeController>();
 
-            // The areas the shop's content flies to can be reached: nothing in the game turns their snap points on
-            // (the area introductions are never started); the water's first point comes with the boat.
-            foreach (GameObject snap in new[] { icm.playCameraSnapPoint, icm.paintCameraSnapPoint, icm.musicCameraSnapPoint, icm.treasureCameraSnapPoint, icm.boatCameraSnapPoint })
-                snap.SetActive(true);
-
             // The shop's content loads beside the garden's flowers; a tap on a wireframe opens the shop at its picture.
             if (GameObject.Find("FlowersAndSeeds") == null) Obj("FlowersAndSeeds", new Vector3(20, 0, 3), null, null, typeof(FlowersAndSeeds));
             foreach (var (path, index, position) in new[] { ("IAPObjects/ToyBoxWireframe", 0, new Vector3(40, 0.5f, 3)), ("IAPObjects/Leaf-Boat-WF", 3, new Vector3(80, 0.2f, 3)), ("IAPObjects/PotWireFrame", 4, new Vector3(20, 0.5f, 3)) })

@@ -106,15 +106,16 @@ namespace Example
             Obj("MetaBallCamera", new Vector3(0, 0, -50));
             Obj("TexturePlaneCamera", new Vector3(0, 0, -50), null, null, typeof(Camera)).GetComponent<Camera>().enabled = false;
 
-            GameObject sleepSnap = SnapPoint("CameraSnapPoint-Sleeping", -20, true);
+            // The areas GameData introduces begin off (it turns them on from their saved flags); nothing turns the treasure's on.
+            GameObject sleepSnap = SnapPoint("CameraSnapPoint-Sleeping", -20, false);
             GameObject feedingSnap = SnapPoint("CameraSnapPoint-Feeding", 0, true);
             GameObject gardenSnap = SnapPoint("CameraSnapPoint-Garden", 20, true);
             GameObject playSnap = SnapPoint("CameraSnapPoint-Play", 40, false);
             GameObject waterSnapA = SnapPoint("CameraSnapPoint-Water-a", 60, false);
             GameObject waterSnapB = SnapPoint("CameraSnapPoint-Water-b", 80, false);
-            GameObject paintSnap = SnapPoint("CameraSnapPoint-Paint", -128, true);
-            GameObject musicSnap = SnapPoint("CameraSnapPoint-Music", -60, true);
-            GameObject treasureSnap = SnapPoint("CameraSnapPoint-Treasure", 100, false);
+            GameObject paintSnap = SnapPoint("CameraSnapPoint-Paint", -128, false);
+            GameObject musicSnap = SnapPoint("CameraSnapPoint-Music", -60, false);
+            GameObject treasureSnap = SnapPoint("CameraSnapPoint-Treasure", 100, true);
 
             // The interface camera with the food and fun bars and the fade.
             GameObject uiCam = Obj("UICamera", new Vector3(0, 0, -100), null, "UICamera", typeof(Camera));

@@ -71,7 +71,7 @@ namespace Game.Tests
         [Fact]
         public void A2_SwipeTheCameraBetweenAreas()
         {
-            StartGame(("Hatched", 1)); // the egg holds the camera until it hatches
+            StartGame(("Hatched", 1), ("SleepAreaIntroduced", 1)); // the egg holds the camera until it hatches
             Assert.Equal("CameraSnapPoint-Feeding", CameraScript.currentSnapPointName);
             float y = Screen.height * 0.6f;
             Example.Program.Drag(700, y, 400, y, 20);
@@ -125,6 +125,49 @@ namespace Game.Tests
             Assert.InRange(new Vector2(at.x - target.x, at.z - target.z).magnitude, 2.5f, 3.1f);
             EngineHost.Run(1f);
             Assert.Equal(at, Caterpillar.transform.position);
+
+            // Sitting there, another tap walks it on.
+            Vector3 next = new Vector3(-20, 0, -4);
+            Click(ScreenOf(next));
+            Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "NavigatingOnFloor", 5f), CaterpillarAI.currentActivity);
+            Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "Sitting", 20f), CaterpillarAI.currentActivity);
+            Assert.InRange(new Vector2(Caterpillar.transform.position.x - next.x, Caterpillar.transform.position.z - next.z).magnitude, 2.5f, 3.1f);
+        }
+
+        [Fact]
+        public void NewArea_OpensOnItsDayOnceHalfTheFoodIsEaten_AndStaysOpenFromItsFlag()
+        {
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            Assert.Null(GameObject.Find("CameraSnapPoint-Play"));
+            WakeUp();
+            SitAfterEating(1);   // a quarter of day 1's food: nothing opens yet
+            Assert.Null(GameObject.Find("CameraSnapPoint-Play"));
+            SitAfterEating(1);   // half of it: the play area opens, the camera flies there and the toy box hint starts
+            Assert.False(TapAndSwipeController.inputEnabled);
+            Assert.True(EngineHost.RunUntil(() => TapAndSwipeController.inputEnabled, 10f));
+            Assert.Equal("CameraSnapPoint-Play", CameraScript.currentSnapPointName);
+            Assert.Equal(40f, Camera.main.transform.position.x, 1);
+            Assert.True(EngineHost.RunUntil(() => Mathf.Abs(GameObject.Find("HintHand").transform.position.z + 30f) > 0.01f, 3f));
+
+            // The next day the play area is open from its flag, and the water area is the one introduced.
+            StartGame(("LastDayCompleted", 2));
+            Assert.NotNull(GameObject.Find("CameraSnapPoint-Play"));
+            Assert.Null(GameObject.Find("CameraSnapPoint-Water-a"));
+            WakeUp();
+            SitAfterEating(3);
+            Assert.True(EngineHost.RunUntil(() => TapAndSwipeController.inputEnabled && CameraScript.currentSnapPointName == "CameraSnapPoint-Water-a", 12f));
+            Assert.NotNull(GameObject.Find("CameraSnapPoint-Water-b"));
+            Assert.Equal(1, PlayerPrefs.GetInt("WaterAreaIntroduced"));
+        }
+
+        /// <summary>Counts food as eaten (as eating does), then taps the floor beside the caterpillar so that it walks there and sits down.</summary>
+        static void SitAfterEating(int food)
+        {
+            for (int i = 0; i < food; i++) GameObject.FindWithTag("GameData").SendMessage("foodEaten", Vector3.zero);
+            Click(ScreenOf(Caterpillar.transform.position + new Vector3(4, 0, -1)));
+            Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "NavigatingOnFloor", 5f), CaterpillarAI.currentActivity);
+            Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "Sitting", 20f), CaterpillarAI.currentActivity);
+            EngineHost.Run(0.5f);
         }
 
         /// <summary>Drags the leaf off the sleeping caterpillar, as the child does in the morning.</summary>

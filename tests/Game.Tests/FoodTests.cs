@@ -242,7 +242,7 @@ namespace Game.Tests
         public void FruitCrate_HandsOutEachFruitOnce_ThenLetsSwipesThrough()
         {
             // Day 2, the caterpillar still asleep: the crate's fruits all end in line on the floor, one place each.
-            StartGame(("LastDayCompleted", 2), ("Hatched", 1));
+            StartGame(("LastDayCompleted", 2), ("Hatched", 1), ("PlayAreaIntroduced", 1));
             Camera.main.SendMessage("showNewArea", GameObject.Find("CameraSnapPoint-Feeding"));
             EngineHost.Run(6f);
             var box = GameObject.Find("PlumFruitBox(Clone)").GetComponent<FruitBox>();

@@ -115,7 +115,7 @@ namespace Game.Tests
         [Fact]
         public void G3_Water()
         {
-            StartGame(("LastDayCompleted", 0), ("Hatched", 1));
+            StartGame(("LastDayCompleted", 0), ("Hatched", 1), ("WaterAreaIntroduced", 1));
             ViewFrom("CameraSnapPoint-Water-b");
             Material waterbase = GameObject.Find("WaterbaseAndIsland").GetComponent<Renderer>().material;
             Material waves = GameObject.Find("Waves").GetComponent<Renderer>().material;

@@ -136,7 +136,7 @@ namespace Game.Tests
         [Fact]
         public void C5_SleepAndNextDay()
         {
-            StartGame(("Hatched", 1));
+            StartGame(("Hatched", 1), ("GardenAreaIntroduced", 1), ("SleepAreaIntroduced", 1));
             Ready();
             Camera.main.SendMessage("showNewArea", GameObject.Find("CameraSnapPoint-Sleeping"));
             EngineHost.Run(6f);
@@ -244,7 +244,7 @@ namespace Game.Tests
         [Fact]
         public void Bed_TappedBeforeEnoughFun_WobblesTheFunBarAndSitsUp()
         {
-            StartGame(("Hatched", 1));
+            StartGame(("Hatched", 1), ("GardenAreaIntroduced", 1), ("SleepAreaIntroduced", 1));
             for (int i = 0; i < 3; i++) Data.SendMessage("foodEaten", Vector3.zero);
             Camera.main.SendMessage("showNewArea", GameObject.Find("CameraSnapPoint-Sleeping"));
             EngineHost.Run(6f);
@@ -259,7 +259,7 @@ namespace Game.Tests
         [Fact]
         public void Leaf_LetGoAwayFromTheCaterpillar_DoesNotEndTheDay()
         {
-            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1), ("PlayAreaIntroduced", 1), ("WaterAreaIntroduced", 1), ("PaintAreaIntroduced", 1), ("MusicAreaIntroduced", 1));
             DragLeaf(new Vector3(900, 200, 0));
             Assert.True(EngineHost.RunUntil(() => Activity == "Sitting", 5f), Activity);
             Ready();
@@ -277,7 +277,7 @@ namespace Game.Tests
         [Fact]
         public void SleepingArea_IsIntroducedOnce()
         {
-            StartGame(("Hatched", 1));
+            StartGame(("Hatched", 1), ("GardenAreaIntroduced", 1));
             Data.SendMessage("introduceSleepingArea");
             Assert.False(TapAndSwipeController.inputEnabled);
             EngineHost.Run(7f);

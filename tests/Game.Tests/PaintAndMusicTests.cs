@@ -271,7 +271,7 @@ namespace Game.Tests
         [Fact]
         public void M4_BackgroundMusicFollowsTheArea()
         {
-            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1), ("MusicAreaIntroduced", 1));
             EngineHost.Run(1f);
             Assert.Equal("Sleep_musicLoop", Music.clip.name);
             Assert.True(Music.isPlaying);
@@ -326,7 +326,7 @@ namespace Game.Tests
         [Fact]
         public void M5_SleepHintShowsTheWayToBed()
         {
-            StartGame(("Hatched", 1));
+            StartGame(("Hatched", 1), ("GardenAreaIntroduced", 1), ("SleepAreaIntroduced", 1));
             var gameData = GameObject.Find("GameData");
             for (int i = 0; i < 3; i++) gameData.SendMessage("foodEaten", Vector3.zero);
             for (int i = 0; i < 2; i++) gameData.SendMessage("caterpillarHadFun");

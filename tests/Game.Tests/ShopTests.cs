@@ -89,7 +89,7 @@ namespace Game.Tests
         [Fact]
         public void S2_ShopMenu()
         {
-            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1), ("WaterAreaIntroduced", 1));
             IAPMenu menu = OpenShop();
             Assert.NotNull(menu);
             Assert.Equal(0f, Time.timeScale);

@@ -13,10 +13,10 @@ namespace Game.Tests
         static ToyBoxLid Lid { get { return GameObject.FindWithTag("ToyBox").GetComponent<ToyBoxLid>(); } }
         static string Activity { get { return CaterpillarAI.currentActivity; } }
 
-        /// <summary>Starts the day awake (hatched) with the given prefs and swipes the camera over to the play area.</summary>
+        /// <summary>Starts the day awake (hatched, the play area introduced) with the given prefs and swipes the camera over to the play area.</summary>
         void StartAtPlay(params (string, int)[] prefs)
         {
-            StartGame(new[] { ("Hatched", 1) }.Concat(prefs).ToArray());
+            StartGame(new[] { ("Hatched", 1), ("PlayAreaIntroduced", 1) }.Concat(prefs).ToArray());
             SwipeToPlay();
         }
 

@@ -149,6 +149,12 @@ public class GameData : MonoBehaviour
 			paintAreaIntroduced = true;
 		if (PlayerPrefs.GetInt ("MusicAreaIntroduced", 0) == 1)
 			musicAreaIntroduced = true;
+		sleepingCameraSnapPoint.SetActive (sleepAreaIntroduced);
+		playCameraSnapPoint.SetActive (playAreaIntroduced);
+		waterCameraSnapPointA.SetActive (waterAreaIntroduced);
+		waterCameraSnapPointB.SetActive (waterAreaIntroduced);
+		paintCameraSnapPoint.SetActive (paintAreaIntroduced);
+		musicCameraSnapPoint.SetActive (musicAreaIntroduced);
 		Camera.main.SendMessage ("updateCameraSnapPoints");
 		if(PlayerPrefs.GetInt("WateringFiguredOut", 0) == 1)
 			wateringFiguredOut = true;
@@ -176,8 +182,18 @@ public class GameData : MonoBehaviour
 				StartCoroutine (iapUIButton.appear ());
 		}
 		if (day >= 1) {
+			sleepingCameraSnapPoint.SetActive (true);
 			Camera.main.SendMessage ("startFrom", sleepingCameraSnapPoint);
 			caterpillar.SendMessage ("startFromSleeping");
+			// Introduce the next new area, one a day.
+			if (!playAreaIntroduced)
+				checkForPlayAreaIntroduce ();
+			else if (!waterAreaIntroduced)
+				checkForWaterAreaIntroduce ();
+			else if (!paintAreaIntroduced)
+				checkForPaintAreaIntroduce ();
+			else if (!musicAreaIntroduced)
+				checkForMusicAreaIntroduce ();
 		}
         if (day >= 2 && day < 4)
         {  
@@ -208,6 +224,8 @@ public class GameData : MonoBehaviour
 		if(PlayerPrefs.GetInt("Hatched", 0) == 1)
 			yield return new WaitForSeconds(2);
 		PlayerPrefs.SetInt ("Hatched", 1);
+		if (!gardenAreaIntroduced)
+			StartCoroutine (checkForGardenIntroduce ());
 	}
 
 	public IEnumerator checkForGardenIntroduce ()

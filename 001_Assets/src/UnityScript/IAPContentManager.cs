@@ -400,6 +400,8 @@ public class IAPContentManager : MonoBehaviour
 	public virtual global::System.Collections.IEnumerator unlockPaintingArea(IAPElement iapItem)
 	{
 		PlayerPrefs.SetInt(iapItem.iapName + "Purchased", 1);
+		paintCameraSnapPoint.SetActive(value: true);
+		Camera.main.SendMessage("updateCameraSnapPoints");
 		Camera.main.SendMessage("showNewArea", paintCameraSnapPoint);
 		while (cameraScript.animatedByOtherScript)
 		{
@@ -427,6 +429,8 @@ public class IAPContentManager : MonoBehaviour
 	public virtual global::System.Collections.IEnumerator unlockToyBox(IAPElement iapItem)
 	{
 		PlayerPrefs.SetInt(iapItem.iapName + "Purchased", 1);
+		playCameraSnapPoint.SetActive(value: true);
+		Camera.main.SendMessage("updateCameraSnapPoints");
 		StartCoroutine(cameraScript.showNewArea(playCameraSnapPoint));
 		while (cameraScript.animatedByOtherScript)
 		{
@@ -486,6 +490,8 @@ public class IAPContentManager : MonoBehaviour
 	public virtual global::System.Collections.IEnumerator unlockMusicSection(IAPElement iapItem)
 	{
 		PlayerPrefs.SetInt(iapItem.iapName + "Purchased", 1);
+		musicCameraSnapPoint.SetActive(value: true);
+		Camera.main.SendMessage("updateCameraSnapPoints");
 		StartCoroutine(cameraScript.showNewArea(musicCameraSnapPoint));
 		while (cameraScript.animatedByOtherScript)
 		{
@@ -572,6 +578,8 @@ public class IAPContentManager : MonoBehaviour
 	public virtual global::System.Collections.IEnumerator unlockPicnicBasket(IAPElement iapItem)
 	{
 		PlayerPrefs.SetInt(iapItem.iapName + "Purchased", 1);
+		sleepCameraSnapPoint.SetActive(value: true);
+		Camera.main.SendMessage("updateCameraSnapPoints");
 		StartCoroutine(cameraScript.showNewArea(sleepCameraSnapPoint));
 		while (cameraScript.animatedByOtherScript)
 		{
@@ -612,6 +620,7 @@ public class IAPContentManager : MonoBehaviour
 		{
 			yield break;
 		}
+		boatCameraSnapPoint.SetActive(value: true);
 		StartCoroutine(cameraScript.showNewArea(boatCameraSnapPoint));
 		while (cameraScript.animatedByOtherScript)
 		{

@@ -587,6 +587,7 @@ public partial class CaterpillarAI : MonoBehaviour
                 if (UnityEngine.AI.NavMesh.SamplePosition(transform.position, out hit, 0.05f, 1))
                 {
                     transform.position = new Vector3(transform.position.x, 0, transform.position.z); //this messes up snapping and stuff we sometimes do
+                    navMeshAgent.enabled = true; //back on the navmesh floor: the next tap walks it again
                     if (currentActivity != "Snail" && currentActivity != "NavigatingToBaloonStall" && currentActivity != "CheckingOnLadyBug" && currentActivity != "ChasingBubbles") //the routine that walked here goes on
                         StartCoroutine(sit());
                 }
