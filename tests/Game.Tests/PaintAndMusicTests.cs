@@ -340,7 +340,7 @@ namespace Game.Tests
         [Fact]
         public void M4_TheMusicComesBackAfterAFlyInOutOfTheMusicArea()
         {
-            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1), ("MusicAreaIntroduced", 1));
             Swipe(300, 700);
             EngineHost.Run(3f);
             Assert.False(Music.isPlaying);
