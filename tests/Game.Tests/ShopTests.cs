@@ -17,6 +17,18 @@ namespace Game.Tests
 
         static Vector2 Other(Vector2 asked) { return new Vector2(-asked.y, asked.x); }
 
+        /// <summary>Swipes the camera along the world until it settles on the named snap point (at world x).</summary>
+        static void SwipeTo(string snapPoint, float x)
+        {
+            for (int i = 0; i < 6 && CameraScript.currentSnapPointName != snapPoint; i++)
+            {
+                float dir = Camera.main.transform.position.x < x ? -1 : 1;
+                Example.Program.Drag(512 - dir * 200, Screen.height * 0.6f, 512 + dir * 200, Screen.height * 0.6f, 20);
+                EngineHost.Run(3f);
+            }
+            Assert.Equal(snapPoint, CameraScript.currentSnapPointName);
+        }
+
         static string GateText() { return Find<NewIAPParentGate>().instructionTextField.text; }
 
         static bool Purchased(string item) { return PlayerPrefs.GetInt(item + "Purchased", 0) == 1; }
@@ -33,8 +45,10 @@ namespace Game.Tests
             Assert.Equal("Toy box", icm.iapItems[0].title);
             Assert.Equal("Button", GameObject.Find("IAPUIButton").tag);
 
-            // Everything bought: the full content, the water reachable, and no shop button.
-            StartGame(("LastDayCompleted", 1), ("Hatched", 1), ("BuyAllPurchased", 1));
+            // Everything bought in the shop: the next day starts with the full content, the water reachable, and no shop button.
+            Buy("BuyAll");
+            Assert.True(EngineHost.RunUntil(() => Items.All(Purchased) && !Find<CameraScript>().animatedByOtherScript, 60f));
+            StartGame(("LastDayCompleted", 2), ("Hatched", 1));
             Assert.True(IAPContentManager.IAPsUnlocked());
             Assert.NotNull(Clone("ToyBox"));
             Assert.NotNull(Clone("Leaf-Boat-Master"));
@@ -67,8 +81,7 @@ namespace Game.Tests
             Assert.True(TapAndSwipeController.inputEnabled);
 
             // A tap on the boat's wireframe opens the shop at the boat's picture.
-            Camera.main.SendMessage("showNewArea", GameObject.Find("CameraSnapPoint-Water-b"));
-            EngineHost.Run(3f);
+            SwipeTo("CameraSnapPoint-Water-b", 80);
             Click(ScreenOf(Clone("Leaf-Boat-WF").transform.position));
             EngineHost.Run(0.5f);
             menu = Find<IAPMenu>();
@@ -278,17 +291,18 @@ namespace Game.Tests
             Assert.True(TapAndSwipeController.inputEnabled);
             Assert.DoesNotContain(EngineHost.errors, e => e.StartsWith("Exception"));
         }
-            [Fact]
-        public void ItemsBoughtAloneLoadFullAtStart()
+        [Fact]
+        public void AnItemBoughtAloneLoadsFullAtStart()
         {
-            StartGame(("LastDayCompleted", 1), ("Hatched", 1), ("ToyboxPurchased", 1), ("BoatPurchased", 1), ("GardenSectionPurchased", 1));
+            // The main menu's strip sells the toy box alone; the next day starts with it and the rest still locked.
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            Buy("Toybox");
+            Assert.True(EngineHost.RunUntil(() => Purchased("Toybox") && !Find<CameraScript>().animatedByOtherScript, 30f));
+            StartGame(("LastDayCompleted", 2), ("Hatched", 1));
             Assert.False(IAPContentManager.IAPsUnlocked());
             Assert.NotNull(Clone("ToyBox"));
             Assert.Null(Clone("ToyBoxWireframe"));
-            Assert.NotNull(Clone("Leaf-Boat-Master"));
-            Assert.Null(Clone("Leaf-Boat-WF"));
-            Assert.True(GameObject.Find("CameraSnapPoint-Water-a").activeSelf);
-            Assert.NotNull(Clone("FlowerPotsIAP"));
+            Assert.NotNull(Clone("Leaf-Boat-WF"));
             Assert.Equal("Button", GameObject.Find("IAPUIButton").tag);
             Assert.True(Find<IAPContentManager>().iapItems[0].purchased);
         }
