@@ -659,7 +659,7 @@ public class PaintingCanvas : MonoBehaviour {
         HintsEngine hintEngineScript = (HintsEngine)GameObject.Find("UICamera").GetComponent(typeof(HintsEngine));
         Transform colorPickTransform = null;
         
-        colorPickTransform = GameObject.Find("PaintBucket-Red").transform;
+        colorPickTransform = GameObject.Find("PaintSection-PaintBucket1-Red(Clone)").transform;
         
         Transform caterpillarTransform = GameObject.FindGameObjectWithTag("Caterpillar").transform;
         
