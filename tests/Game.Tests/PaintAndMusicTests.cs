@@ -9,13 +9,42 @@ namespace Game.Tests
 {
     public class PaintAndMusicTests : Scene
     {
-        /// <summary>Buys an item through the game's flow after the parent gate: the store stand-in approves this one purchase.</summary>
-        static new void Buy(string item)
+        /// <summary>Buys the whole game in the shop (the paint and music areas come with it) and lets the camera's fly-ins
+        /// through the bought areas end, back at the sleeping area.</summary>
+        static void BuyAll() { Buy("BuyAll"); EngineHost.Run(21f); }
+
+        /// <summary>A one-finger swipe across the top of the screen moves the camera one area along.</summary>
+        static void Swipe(float from, float to)
         {
-            IAPManager.TestApprovePurchases(true);
-            GameObject icm = GameObject.Find("IAPContentManager");
-            icm.SendMessage("initiatePurchaseProcess", icm.GetComponent<IAPContentManager>().iapItems.First(i => i.iapName == item));
-            EngineHost.Run(5f);
+            Example.Program.Drag(from, Screen.height * 0.9f, to, Screen.height * 0.9f, 20);
+            EngineHost.Run(4f);
+        }
+
+        /// <summary>Swipes the camera along until it settles on an area.</summary>
+        static void SwipeTo(string area, float from, float to) { for (int i = 0; i < 4 && CameraScript.currentSnapPointName != area; i++) Swipe(from, to); }
+
+        static void ToPaint() { SwipeTo("CameraSnapPoint-Paint", 300, 700); EngineHost.Run(1f); }
+
+        static GameData Data { get { return GameObject.FindWithTag("GameData").GetComponent<GameData>(); } }
+
+        /// <summary>The first day's needs, from the feeding area: two fruit pulled off the tree and eaten; in the garden the
+        /// strawberry watered (fun), plucked and eaten, and watered again (fun).</summary>
+        static void Ready()
+        {
+            for (int i = 1; i <= 2; i++)
+            {
+                Vector3 fruit = ScreenOf(Data.fruitsOnTree[i].transform.position);
+                Example.Program.Drag(fruit.x, fruit.y, fruit.x + 40, fruit.y - 300, 20);
+                Assert.True(EngineHost.RunUntil(() => Data.foodsEatenToday == i, 60f));
+            }
+            Swipe(700, 300);
+            Vector3 pot = ScreenOf(GameObject.Find("StrawberryPot").transform.position + Vector3.up * 0.5f);
+            Click(pot);
+            EngineHost.Run(4f);
+            Vector3 berry = ScreenOf(GameObject.Find("StrawberryOnPlant").transform.position);
+            Example.Program.Drag(berry.x, berry.y, berry.x - 100, berry.y + 250, 30);
+            Click(pot);
+            Assert.True(EngineHost.RunUntil(() => GameData.caterpillarIsReadyToSleep, 60f));
         }
 
         static GameObject CanvasGO { get { return GameObject.FindWithTag("Canvas"); } }
@@ -74,35 +103,50 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void M1_TapsPaintSplatsAndFingerprints()
+        public void M1_TapsPaintSplatsAndFadingFingerprints()
         {
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
             Assert.Equal(1, PaintingCanvas.splatCount);   // the locked canvas's teaser splat
-            Buy("PaintSection");
+            BuyAll();
+            ToPaint();
             Assert.Equal(0, PaintingCanvas.splatCount);
             Assert.Equal("CameraSnapPoint-Paint", CameraScript.currentSnapPointName);
-            var splats = CanvasGO.GetComponent<PaintingCanvas>().splatTextures;
+            var canvas = CanvasGO.GetComponent<PaintingCanvas>();
 
-            Vector2 uv = TapCanvas(new Vector2(0.3f, 0.5f));
+            Vector2 splat = TapCanvas(new Vector2(0.5f, 0.5f));
             EngineHost.Run(2f);
-            HashSet<int> red = Painted(CanvasTexture, Color.red);
-            Assert.Contains(splats, s => Under(s, uv, LastWetness(90, 120, 1, 0)).SetEquals(red));
+            Assert.Contains(canvas.splatTextures, s => Under(s, splat, LastWetness(90, 120, 1, 0)).SetEquals(Painted(CanvasTexture, Color.red)));
             Assert.True(PaintingCanvas.newSplatMade);
 
-            // No paint left on the finger's load: a tap on dry canvas leaves a fingerprint in the same colour.
-            Vector2 uv2 = TapCanvas(new Vector2(0.8f, 0.4f));
+            // No paint left on the finger's load: taps on dry canvas leave fingerprints in the same colour, each fainter.
+            System.Func<Vector2, int, bool> print = (at, nth) =>
+            {
+                var before = Painted(CanvasTexture, Color.red);
+                Vector2 uv = TapCanvas(at);
+                EngineHost.Run(1f);
+                var fresh = Painted(CanvasTexture, Color.red);
+                fresh.ExceptWith(before);
+                float intensity = 1f;
+                for (int i = 0; i < nth; i++) intensity -= 0.2f;
+                return canvas.fingerPrintTextures.Any(f => Under(f, uv, LastWetness(40, 40, 0.2f, 1 - intensity)).SetEquals(fresh));
+            };
+            Assert.True(print(new Vector2(0.1f, 0.2f), 1));
+            Assert.True(print(new Vector2(0.1f, 0.8f), 2));
+            Assert.Equal(3, PaintingCanvas.splatCount);
+            // A tap on the wet splat takes up its paint instead of printing: the next print is a full one again.
+            var before2 = Painted(CanvasTexture, Color.red);
+            TapCanvas(splat);
             EngineHost.Run(1f);
-            var fresh = Painted(CanvasTexture, Color.red);
-            fresh.ExceptWith(red);
-            Assert.Contains(CanvasGO.GetComponent<PaintingCanvas>().fingerPrintTextures, f => Under(f, uv2, LastWetness(40, 40, 0.2f, 1 - (1f - 0.2f))).SetEquals(fresh));
-            Assert.Equal(2, PaintingCanvas.splatCount);
+            Assert.True(before2.SetEquals(Painted(CanvasTexture, Color.red)));
+            Assert.True(print(new Vector2(0.9f, 0.8f), 1));
         }
 
         [Fact]
         public void M1_DragsFromTheBucketPaintSplatsInItsColour()
         {
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
-            Buy("PaintSection");
+            BuyAll();
+            ToPaint();
             var splats = CanvasGO.GetComponent<PaintingCanvas>().splatTextures;
             // Each drag from the bucket loads the paint again: two splats, where the drags let go.
             Vector2 left = DragBucketTo(new Vector2(0.25f, 0.5f));
@@ -124,7 +168,8 @@ namespace Game.Tests
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
             var teaser = CanvasGO.GetComponent<PaintingCanvas>().splatTextures[3];
             Assert.True(Under(teaser, new Vector2(0.9f, 0.5f), 0.04f).SetEquals(Painted(CanvasTexture, Color.red)));
-            Buy("PaintSection");
+            BuyAll();
+            ToPaint();
             // At 30 frames a second the canvas groups the splat's pixels by wetness (OptimizePainting).
             EngineHost.Run(1f, 1f / 30f);
             Vector2 uv = TapCanvas(new Vector2(0.985f, 0.02f));
@@ -137,39 +182,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void M1_FingerprintsFadeUntilTheFingerDipsInWetPaint()
-        {
-            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
-            Buy("PaintSection");
-            var canvas = CanvasGO.GetComponent<PaintingCanvas>();
-            Vector2 splat = TapCanvas(new Vector2(0.5f, 0.5f));
-            EngineHost.Run(2f);
-            System.Func<Vector2, int, bool> print = (at, nth) =>
-            {
-                var before = Painted(CanvasTexture, Color.red);
-                Vector2 uv = TapCanvas(at);
-                EngineHost.Run(1f);
-                var fresh = Painted(CanvasTexture, Color.red);
-                fresh.ExceptWith(before);
-                float intensity = 1f;
-                for (int i = 0; i < nth; i++) intensity -= 0.2f;
-                return canvas.fingerPrintTextures.Any(f => Under(f, uv, LastWetness(40, 40, 0.2f, 1 - intensity)).SetEquals(fresh));
-            };
-            Assert.True(print(new Vector2(0.1f, 0.2f), 1));
-            Assert.True(print(new Vector2(0.1f, 0.8f), 2));
-            // A tap on the wet splat takes up its paint instead of printing: the next print is a full one again.
-            var before2 = Painted(CanvasTexture, Color.red);
-            TapCanvas(splat);
-            EngineHost.Run(1f);
-            Assert.True(before2.SetEquals(Painted(CanvasTexture, Color.red)));
-            Assert.True(print(new Vector2(0.9f, 0.8f), 1));
-        }
-
-        [Fact]
         public void M2_SaveThePaintingOnTheEasel()
         {
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
-            Buy("PaintSection");
+            BuyAll();
+            ToPaint();
+            // Nothing painted: a tap on the easel saves nothing.
+            string file = Path.Combine(data, "PaintingSection", "MyVeryHungryMasterpiece.png");
+            Click(ScreenOf(GameObject.Find("EaselPicture").transform.position));
+            EngineHost.Run(2f);
+            Assert.False(File.Exists(file));
             TapCanvas(new Vector2(0.5f, 0.5f));
             EngineHost.Run(2f);
             HashSet<int> red = Painted(CanvasTexture, Color.red);
@@ -178,7 +200,6 @@ namespace Game.Tests
             GameObject picture = GameObject.Find("EaselPicture");
             Click(ScreenOf(picture.transform.position));
             EngineHost.Run(2f);
-            string file = Path.Combine(data, "PaintingSection", "MyVeryHungryMasterpiece.png");
             var png = new Texture2D(1, 1);
             Assert.True(png.LoadImage(File.ReadAllBytes(file)));
             Assert.Equal(1024, png.width);
@@ -190,28 +211,31 @@ namespace Game.Tests
             Assert.Equal(0, PaintingCanvas.splatCount);
             Assert.True(PaintingCanvas.pictureSaved);
 
-            // The next start shows the saved picture on the easel.
-            StartGame(("LastDayCompleted", 1), ("Hatched", 1), ("BuyAllPurchased", 1));
+            // The next start (from this run's saved PlayerPrefs) shows the saved picture on the easel.
+            StartGame();
             Assert.True(red.SetEquals(Painted((Texture2D)GameObject.Find("EaselPicture").GetComponent<Renderer>().material.mainTexture, Color.red)));
         }
 
         [Fact]
         public void M2_TheDaysEndSavesThePictureBeforeTheNextLevel()
         {
-            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
-            Buy("PaintSection");
+            StartGame(("Hatched", 1), ("GardenAreaIntroduced", 1), ("SleepAreaIntroduced", 1));
+            BuyAll();
+            ToPaint();
             string file = Path.Combine(data, "PaintingSection", "MyVeryHungryMasterpiece.png");
-            // Nothing painted: nothing to save.
-            GameObject.Find("GameData").SendMessage("leafPutOnSleepingCaterpillar");
-            Assert.True(EngineHost.RunUntil(() => GameData.day == 2 && Application.loadedLevelName == "Main", 12f));
-            Assert.False(File.Exists(file));
-
-            StartGame(("LastDayCompleted", 1), ("Hatched", 1), ("BuyAllPurchased", 1));
             TapCanvas(new Vector2(0.5f, 0.5f));
             EngineHost.Run(2f);
             HashSet<int> red = Painted(CanvasTexture, Color.red);
-            // GameData taps the easel and loads the next level in the same frame; the end-of-frame save still runs.
-            GameObject.Find("GameData").SendMessage("leafPutOnSleepingCaterpillar");
+            // The caterpillar fed and happy, put to bed and covered by the leaf: GameData taps the easel and loads the
+            // next level in the same frame; the end-of-frame save still runs.
+            SwipeTo("CameraSnapPoint-Feeding", 700, 300);
+            Ready();
+            Assert.True(EngineHost.RunUntil(() => CameraScript.currentSnapPointName == "CameraSnapPoint-Sleeping" && TapAndSwipeController.inputEnabled, 15f));
+            Click(ScreenOf(GameObject.FindWithTag("Bed").transform.position));
+            Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "LayingInBed", 60f));
+            EngineHost.Run(1.5f);
+            Vector3 leaf = ScreenOf(GameObject.Find("TreeTrunkBed-Leaf").transform.position), covered = ScreenOf(GameObject.Find("LeafCovered").transform.position);
+            Example.Program.Drag(leaf.x, leaf.y, covered.x, covered.y, 20);
             Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "_LoadingScene", 12f));
             var png = new Texture2D(1, 1);
             Assert.True(png.LoadImage(File.ReadAllBytes(file)));
@@ -240,8 +264,8 @@ namespace Game.Tests
             Assert.Single(EngineHost.Objects, g => g.GetComponent<MusicShape>() != null);
             Assert.Equal(3, GameObject.FindGameObjectsWithTag("MusicShapeHole").Length);
 
-            Buy("MusicSection");
-            EngineHost.Run(2f);
+            BuyAll();
+            Swipe(300, 700);
             Assert.Equal("CameraSnapPoint-Music", CameraScript.currentSnapPointName);
             Assert.Equal(6, EngineHost.Objects.Count(g => g.GetComponent<MusicShape>() != null));
             var gameData = GameObject.Find("GameData").GetComponent<GameData>();
@@ -265,8 +289,8 @@ namespace Game.Tests
         public void M3_ANewSetOfShapesIsNewMusic()
         {
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
-            Buy("MusicSection");
-            EngineHost.Run(2f);
+            BuyAll();
+            Swipe(300, 700);
             var gameData = GameObject.Find("GameData").GetComponent<GameData>();
             var harp = GameObject.Find("MusicShapes").GetComponent<AudioSource>();
             Vector3 away = GameObject.Find("MusicShapes").transform.position + new Vector3(0, 0, -8);
@@ -299,12 +323,6 @@ namespace Game.Tests
 
         static AudioSource Music { get { return Camera.main.transform.Find("AudioSourceGO").GetComponent<AudioSource>(); } }
 
-        static void Swipe(float from, float to)
-        {
-            Example.Program.Drag(from, Screen.height * 0.9f, to, Screen.height * 0.9f, 20);
-            EngineHost.Run(4f);
-        }
-
         [Fact]
         public void M4_BackgroundMusicFollowsTheArea()
         {
@@ -325,16 +343,22 @@ namespace Game.Tests
             Assert.True(Music.isPlaying);
             Assert.Equal(0.3f, Music.volume, 3);
 
-            // Another track fades in while the old one fades out and goes.
+            // The leaf dragged off the caterpillar brings the day's music: it fades in while the sleep music fades out and goes.
             AudioSource sleep = Music;
-            Camera.main.SendMessage("playWaterMusic", 1f);
-            EngineHost.Step();
-            Assert.Equal("Water", Music.clip.name);
+            Vector3 leaf = ScreenOf(GameObject.Find("TreeTrunkBed-Leaf").transform.position);
+            Example.Program.Drag(leaf.x, leaf.y, 900, 200, 20);
+            Assert.Equal("BGMusic", Music.clip.name);
             Assert.Equal("AudioSourceGO(FadingOut)", sleep.gameObject.name);
             EngineHost.Run(1.5f);
             Assert.True(sleep == null);
             Assert.Equal(0.3f, Music.volume, 3);
             Assert.Single(Camera.main.transform.Cast<Transform>(), t => t.name.StartsWith("AudioSourceGO"));
+            // Climbing out of bed (a tap on the floor) asks for the same track: it goes on.
+            AudioSource day = Music;
+            Click(ScreenOf(new Vector3(-16, 0, -2)));
+            EngineHost.Run(3f);
+            Assert.Same(day, Music);
+            Assert.True(day.isPlaying);
         }
 
         [Fact]
@@ -344,29 +368,22 @@ namespace Game.Tests
             Swipe(300, 700);
             EngineHost.Run(3f);
             Assert.False(Music.isPlaying);
-            Buy("PaintSection");
-            Assert.Equal("CameraSnapPoint-Paint", CameraScript.currentSnapPointName);
+            // Buying everything flies the camera to the play area first.
+            Buy("BuyAll");
+            Assert.True(EngineHost.RunUntil(() => CameraScript.currentSnapPointName == "CameraSnapPoint-Play", 5f));
             EngineHost.Run(3f);
             Assert.True(Music.isPlaying);
             Assert.Equal(0.3f, Music.volume, 3);
         }
 
         [Fact]
-        public void M4_SameTrackGoesOnAndMutedMusicStaysSilent()
+        public void M4_MutedMusicStaysSilentUntilUnmuted()
         {
-            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
-            AudioSource sleep = Music;
-            Camera.main.SendMessage("playSleepMusic", 1f);
-            EngineHost.Run(1f);
-            Assert.Same(sleep, Music);
-            Assert.True(sleep.isPlaying);
-
             StartGame(("LastDayCompleted", 1), ("Hatched", 1), ("MuteMusic", 1));
             Assert.Equal("Sleep_musicLoop", Music.clip.name);
             Assert.False(Music.isPlaying);
-            // Unmuted (as the mute button does), it plays at its volume.
-            GameData.muteMusic = false;
-            Camera.main.SendMessage("musicSettingsChanged");
+            // Unmuted by the main menu's mute button, it plays at its volume.
+            Click(OpenMainMenu().mainPanel.Find("MuteButton"));
             Assert.True(Music.isPlaying);
             Assert.Equal(0.3f, Music.volume, 3);
         }
@@ -381,18 +398,15 @@ namespace Game.Tests
         public void M5_SleepHintShowsTheWayToBed()
         {
             StartGame(("Hatched", 1), ("GardenAreaIntroduced", 1), ("SleepAreaIntroduced", 1));
-            var gameData = GameObject.Find("GameData");
-            for (int i = 0; i < 3; i++) gameData.SendMessage("foodEaten", Vector3.zero);
-            for (int i = 0; i < 2; i++) gameData.SendMessage("caterpillarHadFun");
-            Assert.True(GameData.caterpillarIsReadyToSleep);
+            Ready();
             // The sleeping area is shown with input held off, then the hint draws the way from the caterpillar to the bed.
-            Assert.True(EngineHost.RunUntil(() => CameraScript.currentSnapPointName == "CameraSnapPoint-Sleeping", 6f));
+            Assert.True(EngineHost.RunUntil(() => CameraScript.currentSnapPointName == "CameraSnapPoint-Sleeping", 8f));
             Assert.False(TapAndSwipeController.inputEnabled);
             Assert.True(EngineHost.RunUntil(() => TapAndSwipeController.inputEnabled, 5f));
             Assert.True(EngineHost.RunUntil(() => HintShown, 10f));
-            EngineHost.Run(1f);
-            Assert.True(HintShown);
-            // Touching the caterpillar ends the drawing at once.
+            // Called over by a tap on the floor by the bed and touched there while the hint draws: that ends the drawing at once.
+            Click(ScreenOf(new Vector3(-16, 0, -2)));
+            Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "Sitting" && HintShown, 60f));
             EngineHost.SetMouse(ScreenOf(Caterpillar.transform.position + Vector3.up * 0.3f), true);
             EngineHost.Step(); EngineHost.Step();
             Assert.False(HintShown);
@@ -401,36 +415,24 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void M5_PaintHintWaitsForThePaintAreaAndShowsTheBucket()
-        {
-            PaintingCanvas.newSplatMade = false;   // as at a fresh launch
-            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
-            EngineHost.Run(4f);
-            Assert.False(HintShown);
-            Buy("PaintSection");
-            Assert.True(EngineHost.RunUntil(() => HintShown, 5f));
-            Assert.Empty(EngineHost.errors.Where(e => e.StartsWith("Exception")));
-            // Pressing the bucket ends the drawing; outside the paint area no more hints come.
-            GameObject bucket = GameObject.Find("PaintSection-PaintBucket1-Red(Clone)");
-            EngineHost.SetMouse(ScreenOf(bucket.transform.position), true);
-            EngineHost.Step(); EngineHost.Step();
-            Assert.False(HintShown);
-            EngineHost.SetMouse(Vector3.zero, false);
-            EngineHost.Step();
-            Swipe(700, 300);
-            Assert.NotEqual("CameraSnapPoint-Paint", CameraScript.currentSnapPointName);
-            Assert.False(EngineHost.RunUntil(() => HintShown, 10f));
-        }
-
-        [Fact]
-        public void M5_PaintHintEndsOnceTheChildHasPainted()
+        public void M5_PaintHintShowsTheBucketInThePaintAreaUntilTheChildHasPainted()
         {
             PaintingCanvas.newSplatMade = false; PaintingCanvas.colorPicked = false;   // as at a fresh launch
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
-            Buy("PaintSection");
-            Assert.True(EngineHost.RunUntil(() => DragHintShown, 5f));
-            // The bucket wiggles with the hint.
+            BuyAll();
+            // Outside the paint area no hint comes; there, it draws the way from the bucket to the canvas and the bucket wiggles.
+            Assert.False(EngineHost.RunUntil(() => HintShown, 8f));
+            ToPaint();
+            Assert.True(EngineHost.RunUntil(() => DragHintShown, 8f));
             Assert.True(EngineHost.RunUntil(() => Bucket.transform.localEulerAngles != Vector3.zero, 2f));
+            Assert.Empty(EngineHost.errors.Where(e => e.StartsWith("Exception")));
+            // Pressing the bucket ends the drawing at once; once the child has painted with it no more drag hints come.
+            Vector3 bucket = ScreenOf(Bucket.transform.position);
+            EngineHost.SetMouse(bucket, true);
+            EngineHost.Step(); EngineHost.Step();
+            Assert.False(HintShown);
+            EngineHost.SetMouse(bucket, false);
+            EngineHost.Step();
             DragBucketTo(new Vector2(0.5f, 0.5f));
             Assert.False(EngineHost.RunUntil(() => DragHintShown, 10f));
         }
