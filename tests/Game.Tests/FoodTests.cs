@@ -19,7 +19,15 @@ namespace Game.Tests
             if (release) { EngineHost.SetMouse(to, false); EngineHost.Step(); }
         }
 
-        /// <summary>A later day's morning: the leaf off, a tap beside the bed takes the caterpillar out, the camera goes to an area.</summary>
+        /// <summary>Swipes across the sky, area by area, until the camera settles on the given snap point.</summary>
+        static void SwipeTo(string snapPoint)
+        {
+            float y = Screen.height * 0.9f, dir = Mathf.Sign(GameObject.Find(snapPoint).transform.position.x - Camera.main.transform.position.x);
+            for (int i = 0; i < 3 && CameraScript.currentSnapPointName != snapPoint; i++) { Example.Program.Drag(512 + 150 * dir, y, 512 - 150 * dir, y, 20); EngineHost.Run(3f); }
+            Assert.Equal(snapPoint, CameraScript.currentSnapPointName);
+        }
+
+        /// <summary>A later day's morning: the leaf off, a tap beside the bed takes the caterpillar out, a swipe to an area.</summary>
         static void GetUp(string snapPoint)
         {
             Vector3 leaf = ScreenOf(GameObject.Find("TreeTrunkBed-Leaf").transform.position);
@@ -27,11 +35,20 @@ namespace Game.Tests
             EngineHost.RunUntil(() => Activity == "Sitting", 5f);
             Click(ScreenOf(new Vector3(-16, 0, -2)));
             EngineHost.RunUntil(() => Activity == "Sitting", 15f);
-            Camera.main.SendMessage("showNewArea", GameObject.Find(snapPoint));
-            EngineHost.Run(6f);
+            SwipeTo(snapPoint);
         }
 
-        /// <summary>What the watering can sends the pot it pours over, frame by frame.</summary>
+        /// <summary>Drags the watering can from its place over the strawberry pot, holds it there pouring, then lets go.</summary>
+        static void PourOverStrawberry(float seconds)
+        {
+            Vector3 over = ScreenOf(GameObject.Find("StrawberryPot").transform.position) + new Vector3(0, 20, 0);
+            Drag(ScreenOf(GameObject.Find("WateringCan").transform.position + Vector3.up * 0.5f), over, 30, false);
+            EngineHost.Run(seconds);
+            EngineHost.SetMouse(over, false);
+            EngineHost.Run(2f);
+        }
+
+        /// <summary>What the watering can sends the pot it pours over, frame by frame (where no player reaches it).</summary>
         static void Water(GameObject pot, float seconds)
         {
             for (float t = 0; t < seconds; t += 1f / 60) { pot.SendMessage("wateringCanIsWateringMe", 1f); EngineHost.Step(); }
@@ -98,10 +115,8 @@ namespace Game.Tests
             // The shaken tree dropped leaves from its pool; they lie on the floor.
             Assert.InRange(Object.FindObjectsOfType<FallingLeaf>().Count(l => l.transform.position.y == 0 && l.transform.position.z > -20), 2, 25);
 
-            // The next day (the leaf put over the caterpillar ends it) the eaten fruit hangs unripe; the day-0 unripe one is ripe.
-            Data.SendMessage("leafPutOnSleepingCaterpillar");
-            Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "_LoadingScene", 20f));
-            Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Main" && Time.timeSinceLevelLoad > 1f, 5f));
+            // The next day (begun from this run's saved PlayerPrefs) the eaten fruit hangs unripe; the day-0 unripe one is ripe.
+            StartGame(("LastDayCompleted", 1));
             Assert.Equal(1, GameData.day);
             fruits = Data.fruitsOnTree;
             Assert.Equal("Untagged", fruits[1].tag);
@@ -152,11 +167,9 @@ namespace Game.Tests
         {
             StartGame(("Hatched", 1));
             Assert.Null(GameObject.Find("PicnicBasket(Clone)"));
-            // Bought (the store says yes to this test's call): the camera flies to the bed, where the basket comes.
-            IAPManager.TestApprovePurchases(true);
-            var icm = Object.FindObjectOfType<IAPContentManager>();
-            icm.StartCoroutine(icm.initiatePurchaseProcess(icm.iapItems.Single(i => i.iapName == "PicnicBasket")));
-            Assert.True(EngineHost.RunUntil(() => GameObject.Find("PicnicBasket(Clone)") != null, 10f));
+            // Bought with everything (the store says yes): the camera flies through the areas, last to the bed, where the basket comes.
+            Buy("BuyAll");
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find("PicnicBasket(Clone)") != null, 60f));
             Assert.Equal(1, PlayerPrefs.GetInt("PicnicBasketPurchased"));
             EngineHost.Run(1f);
             // Taps throw junk food, in the order of its names, onto free places on the floor.
@@ -176,14 +189,12 @@ namespace Game.Tests
         public void F5_GrowAndPluckStrawberry()
         {
             StartGame(("Hatched", 1));
-            Camera.main.SendMessage("showNewArea", GameObject.Find("CameraSnapPoint-Garden"));
-            EngineHost.Run(6f);
-            GameObject pot = GameObject.Find("StrawberryPot"), berry = GameObject.Find("StrawberryOnPlant");
+            SwipeTo("CameraSnapPoint-Garden");
+            GameObject berry = GameObject.Find("StrawberryOnPlant");
             AnimationState growth = GameObject.Find("StrawberryPlant").GetComponent<Animation>()["StrawberryGrow"];
             Assert.False(berry.GetComponent<Collider>().enabled);
-            // Watered, the plant grows to the day's size and the strawberry ripens; the caterpillar had fun.
-            Water(pot, 0.5f);
-            EngineHost.Run(1.5f);
+            // Watered from the can, the plant grows to the day's size and the strawberry ripens; the caterpillar had fun.
+            PourOverStrawberry(1f);
             Assert.Equal(0.2f * growth.length, growth.time, 3);
             Assert.True(berry.GetComponent<Collider>().enabled);
             Assert.Equal(1f, Data.funHadToday);
@@ -243,8 +254,7 @@ namespace Game.Tests
         {
             // Day 2, the caterpillar still asleep: the crate's fruits all end in line on the floor, one place each.
             StartGame(("LastDayCompleted", 2), ("Hatched", 1), ("PlayAreaIntroduced", 1));
-            Camera.main.SendMessage("showNewArea", GameObject.Find("CameraSnapPoint-Feeding"));
-            EngineHost.Run(6f);
+            SwipeTo("CameraSnapPoint-Feeding");
             var box = GameObject.Find("PlumFruitBox(Clone)").GetComponent<FruitBox>();
             Vector3 s = ScreenOf(box.transform.position + Vector3.up * 0.6f);
             for (int i = 0; i < box.fruits.Length; i++) { Drag(s, s + new Vector3(-60 * i, -250, 0)); EngineHost.Run(1f); }
@@ -298,7 +308,7 @@ namespace Game.Tests
             Water(pot, 0.5f);
             EngineHost.Run(1.5f);
             Assert.Equal(1f, Data.funHadToday);
-            // Plucked before the egg hatched, the strawberry can't drop: it goes back onto the plant, full grown.
+            // Plucked before the egg hatched (no swipe moves the camera then), the strawberry can't drop: it goes back onto the plant, full grown.
             Camera.main.SendMessage("showNewArea", GameObject.Find("CameraSnapPoint-Garden"));
             EngineHost.Run(6f);
             Vector3 s = ScreenOf(berry.transform.position);
@@ -312,8 +322,8 @@ namespace Game.Tests
             StartGame(("LastDayCompleted", 5), ("Hatched", 1));
             berry = GameObject.Find("StrawberryOnPlant");
             Assert.True(berry.GetComponent<Collider>().enabled);
-            Water(GameObject.Find("StrawberryPot"), 0.5f);
-            EngineHost.Run(1.5f);
+            SwipeTo("CameraSnapPoint-Garden");
+            PourOverStrawberry(1f);
             Assert.Equal(0f, Data.funHadToday);
             NoExceptions();
         }
