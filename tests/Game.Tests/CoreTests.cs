@@ -1,5 +1,6 @@
 // Jobs A1-A4: input, camera, the start of a day, walking to a tapped point.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -41,8 +42,9 @@ namespace Game.Tests
             Assert.Contains("TouchGestureStart", camera.received);
             Assert.Contains("TouchGestureEnd", camera.received);
 
+            // The main menu open stops the world's input.
             probe.received.Clear();
-            Camera.main.SendMessage("enableInput", false);
+            OpenMainMenu();
             Click(screen);
             Assert.Empty(probe.received);
         }
@@ -71,23 +73,19 @@ namespace Game.Tests
         [Fact]
         public void A2_SwipeTheCameraBetweenAreas()
         {
-            StartGame(("Hatched", 1), ("SleepAreaIntroduced", 1)); // the egg holds the camera until it hatches
+            StartGame(("Hatched", 1)); // the egg holds the camera until it hatches
             Assert.Equal("CameraSnapPoint-Feeding", CameraScript.currentSnapPointName);
-            float y = Screen.height * 0.6f;
-            Example.Program.Drag(700, y, 400, y, 20);
-            EngineHost.Run(3f);
-            Assert.Equal("CameraSnapPoint-Garden", CameraScript.currentSnapPointName);
+            // The first day's third food shows the garden: the camera flies there.
+            Eat(3);
+            Assert.True(EngineHost.RunUntil(() => TapAndSwipeController.inputEnabled && CameraScript.currentSnapPointName == "CameraSnapPoint-Garden", 10f));
             Assert.Equal(20f, Camera.main.transform.position.x, 1);
 
-            // A short slow drag settles back to where it was.
-            Example.Program.Drag(500, y, 540, y, 60);
-            EngineHost.Run(3f);
-            Assert.Equal("CameraSnapPoint-Garden", CameraScript.currentSnapPointName);
-
-            // showNewArea flies to another area.
-            Camera.main.SendMessage("showNewArea", GameObject.Find("CameraSnapPoint-Sleeping"));
-            EngineHost.Run(6f);
-            Assert.Equal(-20f, Camera.main.transform.position.x, 1);
+            // A swipe goes to the next area; a short slow drag settles back to where it was.
+            Pan(400, 700);
+            Assert.Equal("CameraSnapPoint-Feeding", CameraScript.currentSnapPointName);
+            Assert.Equal(0f, Camera.main.transform.position.x, 1);
+            Pan(500, 540, 60);
+            Assert.Equal("CameraSnapPoint-Feeding", CameraScript.currentSnapPointName);
         }
 
         [Fact]
@@ -139,11 +137,11 @@ namespace Game.Tests
         {
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
             Assert.Null(GameObject.Find("CameraSnapPoint-Play"));
-            WakeUp();
-            SitAfterEating(1);   // a quarter of day 1's food: nothing opens yet
+            GetUp();
+            Eat(1);   // a quarter of day 1's food: nothing opens yet
             Assert.Null(GameObject.Find("CameraSnapPoint-Play"));
-            SitAfterEating(1);   // half of it: the play area opens, the camera flies there and the toy box hint starts
-            Assert.False(TapAndSwipeController.inputEnabled);
+            Eat(1);   // half of it: the play area opens, the camera flies there and the toy box hint starts
+            Assert.True(EngineHost.RunUntil(() => !TapAndSwipeController.inputEnabled, 1f));
             Assert.True(EngineHost.RunUntil(() => TapAndSwipeController.inputEnabled, 10f));
             Assert.Equal("CameraSnapPoint-Play", CameraScript.currentSnapPointName);
             Assert.Equal(40f, Camera.main.transform.position.x, 1);
@@ -153,21 +151,34 @@ namespace Game.Tests
             StartGame(("LastDayCompleted", 2));
             Assert.NotNull(GameObject.Find("CameraSnapPoint-Play"));
             Assert.Null(GameObject.Find("CameraSnapPoint-Water-a"));
-            WakeUp();
-            SitAfterEating(3);
+            GetUp();
+            Eat(3);
             Assert.True(EngineHost.RunUntil(() => TapAndSwipeController.inputEnabled && CameraScript.currentSnapPointName == "CameraSnapPoint-Water-a", 12f));
             Assert.NotNull(GameObject.Find("CameraSnapPoint-Water-b"));
             Assert.Equal(1, PlayerPrefs.GetInt("WaterAreaIntroduced"));
         }
 
-        /// <summary>Counts food as eaten (as eating does), then taps the floor beside the caterpillar so that it walks there and sits down.</summary>
-        static void SitAfterEating(int food)
+        /// <summary>Pulls ripe fruits off the tree by drags downwards; the caterpillar eats them and sits down.</summary>
+        static void Eat(int fruits)
         {
-            for (int i = 0; i < food; i++) GameObject.FindWithTag("GameData").SendMessage("foodEaten", Vector3.zero);
-            Click(ScreenOf(Caterpillar.transform.position + new Vector3(4, 0, -1)));
-            Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "NavigatingOnFloor", 5f), CaterpillarAI.currentActivity);
-            Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "Sitting", 20f), CaterpillarAI.currentActivity);
-            EngineHost.Run(0.5f);
+            var gameData = GameObject.FindWithTag("GameData").GetComponent<GameData>();
+            int eaten = gameData.foodsEatenToday + fruits;
+            for (int i = 0; i < fruits; i++)
+            {
+                GameObject fruit = gameData.fruitsOnTree.Take(7).First(f => f.tag == "FruitOnTree");
+                Vector3 s = ScreenOf(fruit.transform.position);
+                Example.Program.Drag(s.x, s.y, s.x + 40, s.y - 300, 20);
+                Assert.True(EngineHost.RunUntil(() => fruit.tag == "Food", 3f));
+            }
+            Assert.True(EngineHost.RunUntil(() => gameData.foodsEatenToday == eaten && CaterpillarAI.currentActivity == "Sitting", 60f), CaterpillarAI.currentActivity);
+        }
+
+        /// <summary>A finger's swipe across the screen.</summary>
+        static void Pan(float fromX, float toX, int frames = 20)
+        {
+            float y = Screen.height * 0.6f;
+            Example.Program.Drag(fromX, y, toX, y, frames);
+            EngineHost.Run(3f);
         }
 
         /// <summary>Drags the leaf off the sleeping caterpillar, as the child does in the morning.</summary>
@@ -176,6 +187,16 @@ namespace Game.Tests
             Vector3 leaf = ScreenOf(GameObject.Find("TreeTrunkBed-Leaf").transform.position);
             Example.Program.Drag(leaf.x, leaf.y, leaf.x + 300, leaf.y - 150, 20);
             EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "Sitting", 15f);
+        }
+
+        /// <summary>The morning: woken, a tap beside the bed takes the caterpillar out, and a swipe goes to the fruit tree.</summary>
+        void GetUp()
+        {
+            WakeUp();
+            Click(ScreenOf(Caterpillar.transform.position + new Vector3(4, 0, -1)));
+            Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "NavigatingOnFloor", 5f), CaterpillarAI.currentActivity);
+            Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "Sitting", 20f), CaterpillarAI.currentActivity);
+            Pan(700, 400);
         }
     }
 }

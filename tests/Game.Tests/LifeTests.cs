@@ -1,6 +1,6 @@
 // Jobs C1-C6: the caterpillar hatches, eats, has fun, is lifted and dropped, sleeps into the next day and idles.
+using System.Linq;
 using UnityEngine;
-using UnityEngine.AI;
 using Xunit;
 
 namespace Game.Tests
@@ -16,16 +16,6 @@ namespace Game.Tests
         {
             GameObject egg = GameObject.Find("Egg");
             for (int i = 0; i < taps; i++) { Click(ScreenOf(egg.transform.position)); EngineHost.Run(0.2f); }
-        }
-
-        /// <summary>A fruit let go over the floor, as the food area's fruit does (Food.dropFruit).</summary>
-        static GameObject DropFood(Vector3 at)
-        {
-            var food = new GameObject("Apple", typeof(MeshRenderer), typeof(MeshFilter), typeof(BoxCollider), typeof(NavMeshObstacle), typeof(Food));
-            food.GetComponent<Food>().meshWithHole = new Mesh();
-            food.transform.position = at + Vector3.up * 3;
-            food.SendMessage("dropFruit", at);
-            return food;
         }
 
         /// <summary>Presses on the caterpillar, drags it to a screen point and lets go.</summary>
@@ -48,11 +38,47 @@ namespace Game.Tests
             return Mathf.Abs(GameObject.Find(bar).transform.localPosition.x - rest) > 0.05f;
         }
 
-        static void Ready()
+        /// <summary>Pulls the first ripe fruit of the tree down by a drag and lets go: it drops to the floor as food.</summary>
+        static GameObject PullFruit()
         {
-            for (int i = 0; i < 6; i++) { Data.SendMessage("foodEaten", Vector3.zero); Data.SendMessage("caterpillarHadFun"); }
-            Assert.True(GameData.caterpillarIsReadyToSleep);
+            GameObject fruit = Data.GetComponent<GameData>().fruitsOnTree.Take(7).First(f => f.tag == "FruitOnTree");
+            Vector3 s = ScreenOf(fruit.transform.position);
+            Example.Program.Drag(s.x, s.y, s.x + 40, s.y - 300, 20);
+            Assert.True(EngineHost.RunUntil(() => fruit.tag == "Food", 3f));
+            return fruit;
         }
+
+        /// <summary>The first day's food: the tree's three ripe fruits pulled down and eaten.</summary>
+        static void EatTheFirstDaysFruit()
+        {
+            for (int i = 0; i < 3; i++) PullFruit();
+            Assert.True(EngineHost.RunUntil(() => Data.GetComponent<GameData>().foodsEatenToday == 3, 60f));
+        }
+
+        /// <summary>The first day's play in the garden: the seed dragged into the pot, and a tap on the strawberry's pot, which
+        /// the watering can waters by itself before it is put down.</summary>
+        static void PlantTheSeed()
+        {
+            Vector3 seed = ScreenOf(GameObject.Find("Seed(Clone)").transform.position), pot = ScreenOf(GameObject.Find("FlowerPot").transform.Find("SeedTarget").position);
+            Example.Program.Drag(seed.x, seed.y, pot.x, pot.y, 30);
+            EngineHost.Run(3f);
+        }
+
+        static void WaterTheStrawberry()
+        {
+            Click(ScreenOf(GameObject.Find("StrawberryPot").transform.position + Vector3.up * 0.5f));
+            EngineHost.Run(2.5f);
+        }
+
+        /// <summary>A finger's swipe across the screen moves the camera to the next area.</summary>
+        static void Pan(float fromX, float toX)
+        {
+            float y = Screen.height * 0.6f;
+            Example.Program.Drag(fromX, y, toX, y, 20);
+            EngineHost.Run(3f);
+        }
+
+        static bool InputBackAt(string snapPoint) { return EngineHost.RunUntil(() => TapAndSwipeController.inputEnabled && CameraScript.currentSnapPointName == snapPoint, 10f); }
 
         [Fact]
         public void C1_Hatch()
@@ -81,7 +107,7 @@ namespace Game.Tests
         {
             StartGame(("Hatched", 1));
             Transform foodBar = GameObject.Find("FoodProgressBar").transform;
-            GameObject food = DropFood(new Vector3(4, 0, -2));
+            GameObject food = PullFruit();
             Assert.True(EngineHost.RunUntil(() => Activity == "Eating", 10f), Activity);
             Assert.Equal(332f, Caterpillar.GetComponent<CaterpillarBody>().earChainL[0].localEulerAngles.y, 0);
             Assert.True(EngineHost.RunUntil(() => food == null, 10f));
@@ -100,17 +126,19 @@ namespace Game.Tests
         public void C3_HaveFunAndGetReadyToSleep()
         {
             StartGame(("Hatched", 1));
-            Data.SendMessage("caterpillarHadFun");
-            Data.SendMessage("caterpillarHadpartialFun", 0.5f);
-            EngineHost.Run(1.5f);
-            Assert.Equal(0.75f, Bar("FunProgressBar").progress, 3);
-            foreach (float x in new[] { -5f, 4f, 9f }) DropFood(new Vector3(x, 0, -2));
-            Assert.True(EngineHost.RunUntil(() => Data.GetComponent<GameData>().foodsEatenToday == 3, 40f));
-            Assert.False(GameData.caterpillarIsReadyToSleep);
-            Data.SendMessage("caterpillarHadpartialFun", 0.5f);
-            Assert.True(GameData.caterpillarIsReadyToSleep);
+            EatTheFirstDaysFruit();
             EngineHost.Run(1.5f);
             Assert.Equal(1f, Bar("FoodProgressBar").progress, 3);
+            Assert.False(GameData.caterpillarIsReadyToSleep);
+            // The third food shows the garden; planting the seed there is fun, and so is watering the strawberry.
+            Assert.True(InputBackAt("CameraSnapPoint-Garden"));
+            PlantTheSeed();
+            EngineHost.Run(1.5f);
+            Assert.Equal(0.5f, Bar("FunProgressBar").progress, 3);
+            Assert.False(GameData.caterpillarIsReadyToSleep);
+            WaterTheStrawberry();
+            Assert.True(GameData.caterpillarIsReadyToSleep);
+            EngineHost.Run(1.5f);
             Assert.Equal(1f, Bar("FunProgressBar").progress, 3);
         }
 
@@ -136,10 +164,13 @@ namespace Game.Tests
         [Fact]
         public void C5_SleepAndNextDay()
         {
-            StartGame(("Hatched", 1), ("GardenAreaIntroduced", 1), ("SleepAreaIntroduced", 1));
-            Ready();
-            Camera.main.SendMessage("showNewArea", GameObject.Find("CameraSnapPoint-Sleeping"));
-            EngineHost.Run(6f);
+            // Fed and played with, the first day: put down after watering, the can shows the bed.
+            StartGame(("Hatched", 1));
+            EatTheFirstDaysFruit();
+            Assert.True(InputBackAt("CameraSnapPoint-Garden"));
+            PlantTheSeed();
+            WaterTheStrawberry();
+            Assert.True(InputBackAt("CameraSnapPoint-Sleeping"));
             Click(ScreenOf(GameObject.FindWithTag("Bed").transform.position));
             Assert.True(EngineHost.RunUntil(() => Activity == "LayingInBed", 20f), Activity);
             Assert.True(Vector3.Distance(GameObject.Find("CaterpillarSleepPoint").transform.position, Caterpillar.transform.position) < 0.01f);
@@ -211,11 +242,9 @@ namespace Game.Tests
         public void Food_WaitsWhileTheCaterpillarIsHeld_AndIsEatenOnceItIsDown()
         {
             StartGame(("Hatched", 1));
+            GameObject food = PullFruit();
             Vector3 from = ScreenOf(Caterpillar.transform.position + Vector3.up * 0.3f);
-            EngineHost.SetMouse(from, true);
-            EngineHost.Step();
-            for (int i = 1; i <= 20; i++) { EngineHost.SetMouse(from + new Vector3(-10 * i, 10 * i, 0), true); EngineHost.Step(); }
-            GameObject food = DropFood(new Vector3(5, 0, -2));
+            for (int i = 0; i <= 20; i++) { EngineHost.SetMouse(from + new Vector3(-10 * i, 10 * i, 0), true); EngineHost.Step(); }
             EngineHost.Run(2f);
             Assert.Equal("Lift", Activity);
             Assert.True(Caterpillar.transform.position.y > 0.5f);
@@ -230,24 +259,26 @@ namespace Game.Tests
         [Fact]
         public void Weight_GrowsFromTheDaysStart_UpToTheDaysMax()
         {
-            StartGame(("LastDayCompleted", 2), ("Hatched", 1));
+            StartGame(("Hatched", 1), ("GardenAreaIntroduced", 1));
             var body = Caterpillar.GetComponent<CaterpillarBody>();
-            Assert.Equal(0.4f, body.weight, 3);
-            Data.SendMessage("foodEaten", Vector3.zero);
-            Assert.Equal(0.5f, body.weight, 3);
-            for (int i = 0; i < 4; i++) Data.SendMessage("foodEaten", Vector3.zero);
-            Assert.Equal(0.7f, body.weight, 3);
-            Data.SendMessage("gainWeight", -0.05f);
-            Assert.Equal(0.65f, body.weight, 3);
+            Assert.Equal(0f, body.weight, 3);
+            EatTheFirstDaysFruit();
+            Assert.Equal(0.3f, body.weight, 3);
+            // A fourth food, a coconut pulled off the palm, adds no more.
+            GameObject coconut = Data.GetComponent<GameData>().fruitsOnTree[8];
+            Vector3 s = ScreenOf(coconut.transform.position);
+            Example.Program.Drag(s.x, s.y, s.x + 60, s.y - 250, 20);
+            Assert.True(EngineHost.RunUntil(() => coconut == null, 30f));
+            Assert.Equal(4, Data.GetComponent<GameData>().foodsEatenToday);
+            Assert.Equal(0.3f, body.weight, 3);
         }
 
         [Fact]
         public void Bed_TappedBeforeEnoughFun_WobblesTheFunBarAndSitsUp()
         {
             StartGame(("Hatched", 1), ("GardenAreaIntroduced", 1), ("SleepAreaIntroduced", 1));
-            for (int i = 0; i < 3; i++) Data.SendMessage("foodEaten", Vector3.zero);
-            Camera.main.SendMessage("showNewArea", GameObject.Find("CameraSnapPoint-Sleeping"));
-            EngineHost.Run(6f);
+            EatTheFirstDaysFruit();
+            Pan(400, 700);
             Click(ScreenOf(GameObject.FindWithTag("Bed").transform.position));
             Assert.True(EngineHost.RunUntil(() => Wobbling("FunProgressBar"), 20f));
             Assert.False(Wobbling("FoodProgressBar"));
@@ -262,7 +293,7 @@ namespace Game.Tests
             StartGame(("LastDayCompleted", 1), ("Hatched", 1), ("PlayAreaIntroduced", 1), ("WaterAreaIntroduced", 1), ("PaintAreaIntroduced", 1), ("MusicAreaIntroduced", 1));
             DragLeaf(new Vector3(900, 200, 0));
             Assert.True(EngineHost.RunUntil(() => Activity == "Sitting", 5f), Activity);
-            Ready();
+            GameData.caterpillarIsReadyToSleep = true;   // fed and played with (C3 gets there by input)
             Lift(ScreenOf(new Vector3(-14, 1, 0)));
             Assert.True(EngineHost.RunUntil(() => Activity == "Sitting", 5f), Activity);
             Lift(ScreenOf(GameObject.Find("CaterpillarSleepPoint").transform.position));
@@ -277,18 +308,23 @@ namespace Game.Tests
         [Fact]
         public void SleepingArea_IsIntroducedOnce()
         {
+            // The first day, ready to sleep: the watering can picked up and put down in the garden shows the bed.
             StartGame(("Hatched", 1), ("GardenAreaIntroduced", 1));
-            Data.SendMessage("introduceSleepingArea");
+            GameData.caterpillarIsReadyToSleep = true;   // fed and played with (C5 gets there by input)
+            EngineHost.Run(4f);                         // the sleep hint looks for the bed, not yet there
+            Pan(700, 400);
+            Vector3 can = ScreenOf(GameObject.Find("WateringCan").transform.position + Vector3.up * 0.5f);
+            Click(can);
             Assert.False(TapAndSwipeController.inputEnabled);
-            EngineHost.Run(7f);
-            Assert.True(TapAndSwipeController.inputEnabled);
+            Assert.True(InputBackAt("CameraSnapPoint-Sleeping"));
             Assert.Equal(-20f, Camera.main.transform.position.x, 1);
             Assert.Equal(1, PlayerPrefs.GetInt("SleepAreaIntroduced"));
-            Camera.main.SendMessage("showNewArea", GameObject.Find("CameraSnapPoint-Feeding"));
-            EngineHost.Run(6f);
-            Data.SendMessage("introduceSleepingArea");
+            // Once: back in the garden, the can put down again stays there.
+            Pan(700, 400);
+            Pan(700, 400);
+            Click(can);
             EngineHost.Run(7f);
-            Assert.Equal(0f, Camera.main.transform.position.x, 1);
+            Assert.Equal(20f, Camera.main.transform.position.x, 1);
             StartGame(("Hatched", 1));
             Assert.True(Data.GetComponent<GameData>().sleepAreaIntroduced);
         }
