@@ -25,6 +25,19 @@ namespace Example
             return mesh;
         }
 
+        const int Ground = 0, Water = 3, Ice = 4;   // the navmesh's areas: Unity's "Walkable" and two of the project's own
+
+        /// <summary>The areas of the level's baked navmesh: the ground is the floor less the pond, whose surface is the water
+        /// (or in winter the ice).</summary>
+        static void WalkableAreas(Bounds floor, Bounds pond, int pondArea)
+        {
+            EngineHost.AddNavMeshArea(UnityEngine.Rect.MinMaxRect(floor.min.x, floor.min.z, pond.min.x, floor.max.z), Ground);
+            EngineHost.AddNavMeshArea(UnityEngine.Rect.MinMaxRect(pond.max.x, floor.min.z, floor.max.x, floor.max.z), Ground);
+            EngineHost.AddNavMeshArea(UnityEngine.Rect.MinMaxRect(pond.min.x, floor.min.z, pond.max.x, pond.min.z), Ground);
+            EngineHost.AddNavMeshArea(UnityEngine.Rect.MinMaxRect(pond.min.x, pond.max.z, pond.max.x, floor.max.z), Ground);
+            EngineHost.AddNavMeshArea(UnityEngine.Rect.MinMaxRect(pond.min.x, pond.min.z, pond.max.x, pond.max.z), pondArea);
+        }
+
         static GameObject GardenRenderer(string name, Vector3 position, Transform parent, Mesh mesh = null)
         {
             GameObject go = Obj(name, position, parent, null, typeof(MeshFilter), typeof(MeshRenderer));
@@ -146,6 +159,8 @@ namespace Example
             // The surface: open water with its finger ripples, or in winter ice and the agent the caterpillar skates on.
             GameObject surface = Obj(winter ? "Ice" : "Water", new Vector3(70, -0.04f, 6.5f), null, null, typeof(BoxCollider));
             surface.GetComponent<BoxCollider>().size = new Vector3(40, 0.12f, 15);
+            WalkableAreas(GameObject.Find("Floor").GetComponent<Collider>().bounds, surface.GetComponent<Collider>().bounds, winter ? Ice : Water);
+            caterpillar.GetComponent<NavMeshAgent>().areaMask = 1 << Ground;
             GameObject ripple = Obj("Ripple", Vector3.zero, null, null, typeof(Ripple));
             ripple.GetComponent<Ripple>().addRippleTransform = GardenRenderer("AddRipple", Vector3.zero, ripple.transform).transform;
             ripple.GetComponent<Ripple>().multiplyRippleTransform = GardenRenderer("MultiplyRipple", Vector3.zero, ripple.transform).transform;
@@ -154,7 +169,7 @@ namespace Example
             {
                 surface.AddComponent<Ice>();
                 GameObject skate = Obj("SkateAgent", new Vector3(62, 0, 4), null, "LeafBoat", typeof(SphereCollider), typeof(NavMeshAgent), typeof(SkateAgent));
-                skate.GetComponent<NavMeshAgent>().speed = 6; skate.GetComponent<NavMeshAgent>().stoppingDistance = 0.5f;
+                skate.GetComponent<NavMeshAgent>().speed = 6; skate.GetComponent<NavMeshAgent>().stoppingDistance = 0.5f; skate.GetComponent<NavMeshAgent>().areaMask = 1 << Ice;
                 var agent = skate.GetComponent<SkateAgent>();
                 agent.navMeshAgent = skate.GetComponent<NavMeshAgent>(); agent.caterpillarTransform = caterpillar; agent.cAnimation = caterpillar.GetComponent<Animation>();
             }
@@ -180,8 +195,10 @@ namespace Example
                 fishScript.juggleSounds = new[] { Clip("FishJuggle1", 1), Clip("FishJuggle2", 1) };
             }
 
-            // The leaf boat the shop loads when it is bought: it floats, sails with its agent and leaves ripples and a wake.
-            GameObject boat = Obj("Leaf-Boat-Master", new Vector3(60, 0, 1.5f), null, "LeafBoat", typeof(BoxCollider), typeof(NavMeshAgent), typeof(AudioSource), typeof(RippleGenerator), typeof(FloatOnWater), typeof(LeafBoat));
+            // The leaf boat the shop loads when it is bought, moored by the shore: it floats, sails the water with its agent and leaves
+            // ripples and a wake.
+            GameObject boat = Obj("Leaf-Boat-Master", new Vector3(60, 0, 0.5f), null, "LeafBoat", typeof(BoxCollider), typeof(NavMeshAgent), typeof(AudioSource), typeof(RippleGenerator), typeof(FloatOnWater), typeof(LeafBoat));
+            boat.GetComponent<NavMeshAgent>().areaMask = 1 << Water;
             boat.GetComponent<BoxCollider>().size = new Vector3(2.5f, 0.6f, 3.5f);
             var floatOnWater = boat.GetComponent<FloatOnWater>();
             floatOnWater.waterLevel = 0;

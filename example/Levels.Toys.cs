@@ -36,19 +36,22 @@ namespace Example
             return script;
         }
 
-        /// <summary>A vine's links, each hanging from the one before (HingeJoint2D's connected anchor), folded in the box.</summary>
+        /// <summary>A vine's links, each hanging from the one before (its HingeJoint2D's connected body and anchor), folded in the box;
+        /// the top link is held where the vine is.</summary>
         static GameObject[] ToyVineChain(Transform vine, bool physics)
         {
             var chain = new GameObject[7];
             for (int i = 0; i < chain.Length; i++)
             {
                 chain[i] = Obj("Chain" + i, i == 0 ? Vector3.zero : new Vector3(0, -1, 0), i == 0 ? vine : chain[i - 1].transform);
+                if (physics) { var link = chain[i].AddComponent<Rigidbody2D>(); link.isKinematic = true; link.drag = 1; }
                 if (i == 0) continue;
                 chain[i].transform.localEulerAngles = new Vector3(0, 0, i % 2 == 1 ? 160 : -160);
                 if (!physics) continue;
-                chain[i].AddComponent<Rigidbody2D>().isKinematic = true;
                 chain[i].AddComponent<Collider2D>();
-                chain[i].AddComponent<HingeJoint2D>().connectedAnchor = new Vector2(0, -1);
+                var hinge = chain[i].AddComponent<HingeJoint2D>();
+                hinge.connectedBody = chain[i - 1].GetComponent<Rigidbody2D>();
+                hinge.connectedAnchor = new Vector2(0, -1);
                 chain[i].AddComponent<SphereCollider>().radius = 0.3f;
                 chain[i].AddComponent<ColliderSendMessagesUpwards>().sendMessagesTo = vine.gameObject;
             }
@@ -61,8 +64,10 @@ namespace Example
             ToyBoxLid lid = ToyBoxLidOn(ToyBoxBody(root));
 
             GameObject ball = Obj("Ball", new Vector3(-1.1f, 0.7f, 0.3f), root.transform, "Ball",
-                typeof(SphereCollider), typeof(Rigidbody), typeof(NavMeshObstacle), typeof(AudioSource), typeof(Ball), typeof(LimitDragToPlayArea));
+                typeof(MeshRenderer), typeof(SphereCollider), typeof(Rigidbody), typeof(NavMeshObstacle), typeof(AudioSource), typeof(Ball), typeof(LimitDragToPlayArea));
             ball.GetComponent<SphereCollider>().radius = 0.3f;
+            ball.GetComponent<Rigidbody>().isKinematic = true;   // at rest in the box (no colliders of its own here) until let go
+            ball.GetComponent<Rigidbody>().mass = 5;   // a kick sends it a few metres
             var ballScript = ball.GetComponent<Ball>();
             ballScript.dragDistanceFromCamera = 20;
             ballScript.hitSoundClip = new AudioClip { name = "BallHit", length = 0.3f };
@@ -72,8 +77,9 @@ namespace Example
             GameObject robot = Obj("AndroidRobot", new Vector3(0.1f, 0.1f, 0.5f), root.transform, "Robot",
                 typeof(BoxCollider), typeof(Rigidbody), typeof(Animation), typeof(AudioSource), typeof(AndroidRobot), typeof(LimitDragToPlayArea));
             robot.transform.localEulerAngles = new Vector3(0, 180, 0);
-            robot.GetComponent<BoxCollider>().center = new Vector3(0, 0.4f, 0);
+            robot.GetComponent<BoxCollider>().center = new Vector3(0, 0.45f, 0);   // clear of the floor it walks on
             robot.GetComponent<BoxCollider>().size = new Vector3(0.5f, 0.8f, 0.4f);
+            robot.GetComponent<Rigidbody>().isKinematic = true;
             robot.GetComponent<AudioSource>().clip = new AudioClip { name = "RobotWalk", length = 1 };
             robot.GetComponent<AudioSource>().loop = true;
             var robotScript = robot.GetComponent<AndroidRobot>();
@@ -84,18 +90,21 @@ namespace Example
             GameObject ladyBug = Obj("LadyBug", new Vector3(0.7f, 0.3f, 0.3f), root.transform, "LadyBug",
                 typeof(SphereCollider), typeof(NavMeshObstacle), typeof(Animation), typeof(AudioSource), typeof(LadyBug), typeof(LimitDragToPlayArea));
             ladyBug.GetComponent<SphereCollider>().radius = 0.3f;
+            ladyBug.GetComponent<SphereCollider>().isTrigger = true;   // what a finger touches; its body below bumps into things
             ladyBug.GetComponent<AudioSource>().clip = new AudioClip { name = "LadyBugCrawl", length = 1 };
             ladyBug.GetComponent<LadyBug>().lidClosedRefTransform = Obj("LadyBugPressedIn", new Vector3(0.7f, -0.1f, 0.3f), root.transform).transform;
-            // The body the physics engine bumps into things; the game's own raycasts pass through it.
-            GameObject ladyBugBody = Obj("LadyBugBody", Vector3.zero, ladyBug.transform, null,
+            // The body the physics engine bumps into things, riding with the bug just above the floor; the game's own raycasts pass through it.
+            GameObject ladyBugBody = Obj("LadyBugBody", new Vector3(0, 0.35f, 0), ladyBug.transform, null,
                 typeof(SphereCollider), typeof(Rigidbody), typeof(LadyBugRigidBodyScript));
             ladyBugBody.layer = 2;
-            ladyBugBody.GetComponent<Rigidbody>().isKinematic = true;
+            ladyBugBody.GetComponent<SphereCollider>().radius = 0.3f;
+            ladyBugBody.GetComponent<Rigidbody>().useGravity = false;
             ladyBugBody.GetComponent<LadyBugRigidBodyScript>().parentScript = ladyBug.GetComponent<LadyBug>();
 
             GameObject maker = Obj("BubbleMaker", new Vector3(-0.5f, 0.6f, -0.3f), root.transform, "BubbleMaker",
                 typeof(BoxCollider), typeof(Rigidbody), typeof(NavMeshObstacle), typeof(BubbleMaker), typeof(LimitDragToPlayArea));
             maker.GetComponent<BoxCollider>().size = new Vector3(0.3f, 0.6f, 0.3f);
+            maker.GetComponent<Rigidbody>().isKinematic = true;
             var makerScript = maker.GetComponent<BubbleMaker>();
             makerScript.dragDistanceFromCamera = 15;
             makerScript.bubblePrefab = bubblePrefab;

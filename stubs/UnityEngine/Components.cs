@@ -63,6 +63,8 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
+        internal static readonly List<Renderer> made = new List<Renderer>();   // for the visibility sweep
+        public Renderer() { made.Add(this); }
         Material _material;
         Bounds? _bounds;
         public bool enabled { get; set; } = true;

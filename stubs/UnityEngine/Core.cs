@@ -497,6 +497,7 @@ namespace UnityEngine
             Time.timeScale = 1; Time.frameCount = 0;
             Application.loadedLevel = 0; Application.loadedLevelName = ""; Application.openedURL = null; Application.quitRequested = false; Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; Handheld.playedMovie = null;
             Input.ResetState(); Screen.width = 1024; Screen.height = 768;
+            AI.NavMesh.Clear(); Physics.Clear(); Camera.ForgetSeen(); Renderer.made.Clear(); Rigidbody.made.Clear(); Rigidbody2D.made.Clear();
             PlayerPrefs.Reload();
         }
 
@@ -529,6 +530,8 @@ namespace UnityEngine
                 Time.fixedTime = Time.time;
                 float saved = Time.deltaTime; Time.deltaTime = Time.fixedDeltaTime;
                 ForEachBehaviour(b => Call(b, "FixedUpdate"));
+                Physics.Step(Time.deltaTime);
+                Physics2D.Step(Time.deltaTime);
                 ForEachCoroutine(c => c.Resume(Coroutine.Phase.Fixed));
                 Time.deltaTime = saved;
             }
@@ -537,6 +540,7 @@ namespace UnityEngine
             ForEachCoroutine(c => c.Resume(Coroutine.Phase.Update));
             NavMeshTick();
             ForEachBehaviour(b => Call(b, "LateUpdate"));
+            Camera.SendVisibility();
             ForEachCoroutine(c => c.Resume(Coroutine.Phase.EndOfFrame));
             foreach (var d in destroyQueue.ToArray()) if (d.at <= Time.time) { destroyQueue.Remove(d); DestroyNow(d.obj); }
             ApplyPendingLevel();
@@ -553,10 +557,27 @@ namespace UnityEngine
         public static void SetTouches(params Touch[] touches) { Input.touchList = touches; }
         public static void SetKey(KeyCode key, bool down) { if (down) Input.keysHeld.Add(key); else Input.keysHeld.Remove(key); }
         public static void SetInternet(NetworkReachability r) { Application.internetReachability = r; }
+        /// <summary>Registers a walkable area of the level's baked navmesh: a rectangle of the ground (x, z) and its area index.</summary>
+        public static void AddNavMeshArea(Rect ground, int area) { AI.NavMesh.Add(ground, area); }
         public static void SetDataPath(string path) { Application.persistentDataPath = path; PlayerPrefs.Reload(); }
         public static System.Collections.Generic.IEnumerable<GameObject> Objects { get { return scene.ToArray(); } }
 
         internal static Action NavMeshTick = () => { };
+
+        /// <summary>The components of a kind on the scene's active objects (the engine's own look-ups).</summary>
+        internal static List<T> Live<T>()
+        {
+            var found = new List<T>();
+            foreach (GameObject go in scene)
+                if (go.activeInHierarchy) foreach (Component c in go.components) if (c is T t && !c.destroyed) found.Add(t);
+            return found;
+        }
+        /// <summary>The live ones of the components a kind keeps as they are made (what the engine steps each frame).</summary>
+        internal static List<T> Live<T>(List<T> made) where T : Component
+        {
+            made.RemoveAll(c => c.destroyed);
+            return made.Where(c => c.gameObject != null && c.gameObject.activeInHierarchy).ToList();
+        }
 
         static void ForEachBehaviour(Action<Behaviour> act)
         {
@@ -677,6 +698,7 @@ namespace UnityEngine
                 if (go.transform.parent == null && !go.keepOnLoad) DestroyNow(go);
             Application.loadedLevel = index; Application.loadedLevelName = levels[index].name;
             Time.timeSinceLevelLoad = 0;
+            AI.NavMesh.Clear();
             Build(levels[index].build);
         }
         internal static void RequestLevel(object which) { pendingLevel = which; }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's input, screen, application, PlayerPrefs, Resources, cameras, colliders and raycasts,
-// textures, meshes, bodies and debug output (plain replacement of the engine; only the members the game calls).
-// Cameras and raycasts compute for real; bodies only hold their values.
+// textures, meshes, bodies, joints, the navmesh and debug output (plain replacement of the engine; only the members the game calls).
+// Cameras, visibility, raycasts, bodies (a plain step: gravity, resting, first touches), 2-D hinges and the navmesh's areas compute for real.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -218,6 +218,51 @@ namespace UnityEngine
             return new Ray(near, far - near);
         }
         public Ray ScreenPointToRay(Vector3 s) { return ViewportPointToRay(ScreenToViewportPoint(s)); }
+
+        /// <summary>Whether a box is in view: not wholly outside one of the six planes of the camera's view (as culling tests).</summary>
+        internal bool Sees(Bounds b)
+        {
+            Quaternion toLocal = Quaternion.Inverse(transform.rotation);
+            Vector3 eye = transform.position;
+            Vector2 unit = orthographic ? Vector2.zero : HalfExtent(1), fixedHalf = orthographic ? HalfExtent(0) : Vector2.zero;   // half the view at a depth
+            var outside = new bool[6];
+            for (int plane = 0; plane < 6; plane++) outside[plane] = true;
+            for (int i = 0; i < 8; i++)
+            {
+                Vector3 p = toLocal * (b.center + Vector3.Scale(b.extents, new Vector3((i & 1) * 2 - 1, (i & 2) - 1, (i & 4) / 2 - 1)) - eye);
+                Vector2 h = fixedHalf + unit * p.z;
+                outside[0] &= p.z < nearClipPlane; outside[1] &= p.z > farClipPlane;
+                outside[2] &= p.x > h.x; outside[3] &= p.x < -h.x; outside[4] &= p.y > h.y; outside[5] &= p.y < -h.y;
+            }
+            return !outside.Any(o => o);
+        }
+
+        static HashSet<Renderer> seen = new HashSet<Renderer>(ReferenceEqualityComparer.Instance);
+        /// <summary>After each frame: renderers whose bounds come into Camera.main's view get OnBecameVisible, those that leave it
+        /// (or are switched off) OnBecameInvisible, sent to their objects (only those with a script that listens are followed).</summary>
+        internal static void SendVisibility()
+        {
+            Camera cam = main;
+            var now = new HashSet<Renderer>(ReferenceEqualityComparer.Instance);
+            if (cam != null) foreach (Renderer r in EngineHost.Live(Renderer.made)) if (r.enabled && Listens(r.gameObject) && cam.Sees(r.bounds)) now.Add(r);
+            HashSet<Renderer> before = seen;
+            seen = now;
+            foreach (Renderer r in now) if (!before.Contains(r)) EngineHost.Deliver(r.gameObject, "OnBecameVisible", null);
+            foreach (Renderer r in before) if (!now.Contains(r) && !r.destroyed) EngineHost.Deliver(r.gameObject, "OnBecameInvisible", null);
+        }
+        internal static void ForgetSeen() { seen.Clear(); }
+        static readonly Dictionary<Type, bool> listening = new Dictionary<Type, bool>();
+        static bool Listens(GameObject go)
+        {
+            foreach (Component c in go.components)
+            {
+                if (!(c is MonoBehaviour)) continue;
+                if (!listening.TryGetValue(c.GetType(), out bool yes))
+                    listening[c.GetType()] = yes = (EngineHost.FindMethod(c.GetType(), "OnBecameVisible", null, out _) ?? EngineHost.FindMethod(c.GetType(), "OnBecameInvisible", null, out _)) != null;
+                if (yes) return true;
+            }
+            return false;
+        }
     }
 
     public struct RaycastHit
@@ -233,7 +278,20 @@ namespace UnityEngine
     public abstract class Collider : Component
     {
         public bool enabled = true, isTrigger;
-        public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+        /// <summary>The world-aligned box round the collider's own box (its local bounds, turned and scaled).</summary>
+        public Bounds bounds
+        {
+            get
+            {
+                Bounds local = LocalBounds;
+                Vector3 at = transform.position, scale = transform.lossyScale;
+                Quaternion turn = transform.rotation;
+                var world = new Bounds(at + turn * Vector3.Scale(scale, local.center), Vector3.zero);
+                for (int i = 0; i < 8; i++) world.Encapsulate(at + turn * Vector3.Scale(scale, local.center + Vector3.Scale(local.extents, new Vector3((i & 1) * 2 - 1, (i & 2) - 1, (i & 4) / 2 - 1))));
+                return world;
+            }
+        }
+        internal abstract Bounds LocalBounds { get; }
         internal abstract bool LocalRaycast(Vector3 origin, Vector3 dir, out float t, out Vector3 normal, out Vector2 uv);
         /// <summary>Casts in the collider's own space (scale included) and maps the hit back to the world.</summary>
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
@@ -253,6 +311,7 @@ namespace UnityEngine
     public class BoxCollider : Collider
     {
         public Vector3 center, size = Vector3.one;
+        internal override Bounds LocalBounds { get { return new Bounds(center, size); } }
         internal override bool LocalRaycast(Vector3 o, Vector3 d, out float t, out Vector3 normal, out Vector2 uv)
         {
             float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity; normal = Vector3.zero; uv = Vector2.zero; t = 0;
@@ -277,6 +336,9 @@ namespace UnityEngine
     {
         public Vector3 center;
         public float radius = 0.5f;
+        internal override Bounds LocalBounds { get { return new Bounds(center, Vector3.one * radius * 2); } }
+        internal Vector3 WorldCentre { get { return transform.TransformPoint(center); } }
+        internal float WorldRadius { get { Vector3 s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z)); } }
         internal override bool LocalRaycast(Vector3 o, Vector3 d, out float t, out Vector3 normal, out Vector2 uv)
         {
             uv = Vector2.zero; normal = Vector3.zero; t = 0;
@@ -296,6 +358,16 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh;
+        internal override Bounds LocalBounds
+        {
+            get
+            {
+                Vector3[] v = (sharedMesh ?? GetComponent<MeshFilter>()?.sharedMesh)?.vertices ?? new Vector3[0];
+                var b = new Bounds(v.Length > 0 ? v[0] : Vector3.zero, Vector3.zero);
+                foreach (Vector3 p in v) b.Encapsulate(p);
+                return b;
+            }
+        }
         internal override bool LocalRaycast(Vector3 o, Vector3 d, out float t, out Vector3 normal, out Vector2 uv)
         {
             t = float.PositiveInfinity; normal = Vector3.zero; uv = Vector2.zero;
@@ -346,10 +418,113 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return Raycast(new Ray(origin, direction), out _, maxDistance, layerMask); }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity) { return Raycast(new Ray(origin, direction), out hitInfo, maxDistance); }
         public static void IgnoreCollision(Collider a, Collider b, bool ignore = true) { if (ignore) ignored.Add((a, b)); else ignored.Remove((a, b)); }
+
+        static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
+        const float friction = 0.6f, contactOffset = 0.01f;   // Unity's default material and contact offset
+        static HashSet<(int, int)> touching = new HashSet<(int, int)>();
+        internal static void Clear() { touching.Clear(); }
+
+        /// <summary>A collider's shape in the world: a sphere, or a box or mesh as its world-aligned bounds.</summary>
+        struct Shape
+        {
+            public Collider collider; public Bounds box; public Vector3 centre; public float radius; public bool round;
+            public Shape(Collider c)
+            {
+                collider = c; box = c.bounds; round = c is SphereCollider;
+                centre = round ? ((SphereCollider)c).WorldCentre : box.center; radius = round ? ((SphereCollider)c).WorldRadius : 0;
+            }
+        }
+
+        /// <summary>One physics step. A non-kinematic body that has not moved since the last step and has no velocity sleeps, its
+        /// contacts kept (as Unity's bodies do). Each other one, unless frozen, moves by its velocity under gravity and rests on the
+        /// colliders that lay below its centre: lifted out of them, it stops falling and friction slows it (no bounce, nothing
+        /// pushes it sideways). Colliders, one of them on such a body, that come within the contact offset of each other both get
+        /// OnCollisionEnter.</summary>
+        internal static void Step(float dt)
+        {
+            var now = new HashSet<(int, int)>();
+            var awake = new List<Rigidbody>();
+            var asleep = new HashSet<int>();
+            foreach (Rigidbody b in EngineHost.Live(Rigidbody.made))
+            {
+                if (b.isKinematic) continue;
+                if (b.transform.position == b.restedAt && b.velocity == Vector3.zero) foreach (Collider c in b.GetComponents<Collider>()) asleep.Add(c.GetInstanceID());
+                else awake.Add(b);
+            }
+            foreach (var pair in touching) if (asleep.Contains(pair.Item1) || asleep.Contains(pair.Item2)) now.Add(pair);
+            List<Shape> all = awake.Count == 0 ? new List<Shape>() : EngineHost.Live<Collider>().Where(c => c.enabled && !c.isTrigger).Select(c => new Shape(c)).ToList();
+            foreach (Rigidbody b in awake.Where(b => b.constraints != RigidbodyConstraints.FreezeAll))
+            {
+                if (b.useGravity) b.velocity += gravity * dt;
+                b.velocity *= Mathf.Clamp01(1 - b.drag * dt);
+                float rise = b.velocity.y * dt;
+                b.transform.position += b.velocity * dt;
+                foreach (Collider c in b.GetComponents<Collider>().Where(c => c.enabled && !c.isTrigger))
+                {
+                    var mine = new Shape(c);
+                    float was = mine.centre.y - rise;   // the height of its centre before it moved
+                    foreach (Shape o in all)
+                        if (o.collider.gameObject != b.gameObject && o.box.max.y <= was && !Ignored(c, o.collider)
+                            && Separation(mine, o, out Vector3 n, out _) is float s && s < 0 && n.y > 0.7f)
+                        {
+                            b.transform.position += Vector3.up * (-s / n.y);
+                            Vector3 v = b.velocity, slide = new Vector3(v.x, 0, v.z);
+                            b.velocity = slide.normalized * Mathf.Max(0, slide.magnitude - friction * -gravity.y * dt) + Vector3.up * Mathf.Max(0, v.y);
+                            mine = new Shape(c);
+                        }
+                }
+            }
+            foreach (Rigidbody b in awake)
+            {
+                b.restedAt = b.transform.position;
+                foreach (Collider c in b.GetComponents<Collider>().Where(c => c.enabled && !c.isTrigger))
+                {
+                    var mine = new Shape(c);
+                    foreach (Shape o in all)
+                    {
+                        if (o.collider.gameObject == b.gameObject || Ignored(c, o.collider) || Separation(mine, o, out Vector3 n, out Vector3 p) > contactOffset) continue;
+                        var pair = c.GetInstanceID() < o.collider.GetInstanceID() ? (c.GetInstanceID(), o.collider.GetInstanceID()) : (o.collider.GetInstanceID(), c.GetInstanceID());
+                        if (!now.Add(pair) || touching.Contains(pair)) continue;
+                        Rigidbody other = o.collider.GetComponent<Rigidbody>();
+                        Vector3 relative = b.velocity - (other != null ? other.velocity : Vector3.zero);
+                        EngineHost.Deliver(c.gameObject, "OnCollisionEnter", new Collision { collider = o.collider, relativeVelocity = relative, contacts = new[] { new ContactPoint { point = p, normal = n } } });
+                        EngineHost.Deliver(o.collider.gameObject, "OnCollisionEnter", new Collision { collider = c, relativeVelocity = -relative, contacts = new[] { new ContactPoint { point = p, normal = -n } } });
+                    }
+                }
+            }
+            touching = now;
+        }
+        static bool Ignored(Collider a, Collider b) { return ignored.Contains((a, b)) || ignored.Contains((b, a)); }
+
+        /// <summary>How far apart two shapes are (below 0: how deep they overlap), with the normal from b towards a and the point
+        /// of contact on b's surface. A sphere's centre inside a box comes out at the box's top.</summary>
+        static float Separation(Shape a, Shape b, out Vector3 normal, out Vector3 point)
+        {
+            if (b.round && !a.round) { float s = Separation(b, a, out normal, out point); normal = -normal; return s; }
+            float gap = float.NegativeInfinity;
+            int axis = 1;
+            for (int i = 0; i < 3; i++)
+            {
+                float g = Mathf.Max(b.box.min[i] - a.box.max[i], a.box.min[i] - b.box.max[i]);
+                if (g > gap) { gap = g; axis = i; }
+            }
+            if (a.round && gap <= contactOffset)
+            {
+                Vector3 q = b.round ? b.centre : b.box.ClosestPoint(a.centre);
+                if ((a.centre - q).sqrMagnitude < 1e-12f) { normal = Vector3.up; point = new Vector3(q.x, b.box.max.y, q.z); return -a.radius - (b.box.max.y - q.y); }
+                normal = (a.centre - q).normalized;
+                point = q + normal * b.radius;
+                return (a.centre - q).magnitude - a.radius - b.radius;
+            }
+            normal = Vector3.zero;
+            normal[axis] = a.box.center[axis] >= b.box.center[axis] ? 1 : -1;
+            point = (Vector3.Max(a.box.min, b.box.min) + Vector3.Min(a.box.max, b.box.max)) * 0.5f;
+            return gap;
+        }
     }
 
     public class ContactPoint { public Vector3 point, normal; }
-    /// <summary>Handed to OnCollisionEnter by whoever does the engine's part (a test sends it; this stand-in simulates no contacts).</summary>
+    /// <summary>Handed to OnCollisionEnter when two colliders first touch (Physics.Step).</summary>
     public class Collision
     {
         public Collider collider;
@@ -363,10 +538,13 @@ namespace UnityEngine
     public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
     public class Rigidbody : Component
     {
+        internal static readonly List<Rigidbody> made = new List<Rigidbody>();   // for the physics step
+        public Rigidbody() { made.Add(this); }
         public Vector3 velocity, angularVelocity;
         public bool isKinematic, useGravity = true;
         public float mass = 1, drag, angularDrag = 0.05f;
         public RigidbodyConstraints constraints;
+        internal Vector3 restedAt;   // where the last physics step left it
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { velocity += mode == ForceMode.Impulse || mode == ForceMode.VelocityChange ? force / (mode == ForceMode.Impulse ? mass : 1) : force * Time.fixedDeltaTime / (mode == ForceMode.Force ? mass : 1); }
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { angularVelocity += torque; }
         public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { AddTorque(torque, mode); }
@@ -374,14 +552,57 @@ namespace UnityEngine
         public void Sleep() { velocity = angularVelocity = Vector3.zero; }
         public void WakeUp() { }
     }
-    public static class Physics2D { public static Vector2 gravity = new Vector2(0, -9.81f); }
+    public static class Physics2D
+    {
+        public static Vector2 gravity = new Vector2(0, -9.81f);
+        static bool Free(Rigidbody2D b) { return b != null && !b.isKinematic && b.simulated && b.gameObject.activeInHierarchy; }
+        static Vector3 Flat(Vector3 v) { return new Vector3(v.x, v.y, 0); }
+
+        /// <summary>One step of the 2-D bodies, in x and y. The free ones fall under gravity times their gravityScale, slowed by
+        /// their drag; then, over a few passes, each hinge pulls its anchor to its connected body's anchor: a fixed connected body
+        /// holds it there, a free one shares the pull and swings about its own hinge to point its anchor at the body hung on it.
+        /// Velocities follow the moves.</summary>
+        internal static void Step(float dt)
+        {
+            Rigidbody2D[] bodies = EngineHost.Live(Rigidbody2D.made).Where(Free).ToArray();
+            if (bodies.Length == 0) return;
+            var before = bodies.ToDictionary(b => b, b => b.transform.position);
+            foreach (Rigidbody2D b in bodies)
+            {
+                b.velocity = (b.velocity + gravity * b.gravityScale * dt) * Mathf.Clamp01(1 - b.drag * dt);
+                b.transform.position += (Vector3)(b.velocity * dt);
+            }
+            HingeJoint2D[] hinges = EngineHost.Live(Rigidbody2D.made).Select(b => b.GetComponent<HingeJoint2D>()).Where(j => j != null && j.connectedBody != null && (Free(j.Body) || Free(j.connectedBody))).ToArray();
+            for (int pass = 0; pass < 10; pass++)
+                foreach (HingeJoint2D j in hinges)
+                {
+                    Transform a = j.transform, c = j.connectedBody.transform;
+                    Vector3 p = a.TransformPoint(j.anchor), q = c.TransformPoint(j.connectedAnchor);
+                    if (!Free(j.connectedBody)) { a.position += Flat(q - p); continue; }
+                    HingeJoint2D own = c.GetComponent<HingeJoint2D>();
+                    Vector3 pivot = own != null ? c.TransformPoint(own.anchor) : c.position, d = Flat(p - pivot);
+                    float share = Free(j.Body) ? 0.5f : 1f, stretch = d.magnitude - Flat(q - pivot).magnitude;
+                    if (d.magnitude > 1e-6f) { c.position += d.normalized * stretch * share; a.position -= d.normalized * stretch * (1 - share); }
+                    pivot = own != null ? c.TransformPoint(own.anchor) : c.position;
+                    c.RotateAround(pivot, Vector3.forward, Vector2.SignedAngle(c.TransformPoint(j.connectedAnchor) - pivot, a.TransformPoint(j.anchor) - pivot));
+                }
+            foreach (Rigidbody2D b in bodies) b.velocity = (Vector2)(b.transform.position - before[b]) / dt;
+        }
+    }
     public class Collider2D : Component { public bool enabled = true; }
-    public class HingeJoint2D : Component { public Vector2 anchor, connectedAnchor; public Rigidbody2D connectedBody; }
+    public class HingeJoint2D : Component
+    {
+        public Vector2 anchor, connectedAnchor;
+        public Rigidbody2D connectedBody;
+        internal Rigidbody2D Body { get { return GetComponent<Rigidbody2D>(); } }
+    }
     public class Rigidbody2D : Component
     {
+        internal static readonly List<Rigidbody2D> made = new List<Rigidbody2D>();   // for the physics step
+        public Rigidbody2D() { made.Add(this); }
         public bool isKinematic, simulated = true;
         public Vector2 velocity;
-        public float gravityScale = 1, angularVelocity;
+        public float gravityScale = 1, angularVelocity, drag;
     }
 
     public class Mesh : Object, ICloneableAsset
@@ -500,23 +721,95 @@ namespace UnityEngine.AI
         public NavMeshPathStatus status = NavMeshPathStatus.PathInvalid;
     }
     public struct NavMeshHit { public Vector3 position; public bool hit; public float distance; }
-    /// <summary>The walkable area is everywhere: a path is the straight line to its end.</summary>
+    /// <summary>The level's baked walkable areas, as the host registers them: rectangles of the ground (x, z) at height 0 that do
+    /// not overlap, each with its area index. A path runs inside the areas of its mask, round their corners, to the point of
+    /// those areas nearest its target (partial when that is not the target).</summary>
     public static class NavMesh
     {
+        static readonly List<(Rect ground, int area)> areas = new List<(Rect, int)>();
+        internal static void Clear() { areas.Clear(); }
+        internal static void Add(Rect ground, int area) { areas.Add((ground, area)); }
+        static List<Rect> Of(int mask) { return areas.Where(a => (mask & 1 << a.area) != 0).Select(a => a.ground).ToList(); }
+        static Vector2 Flat(Vector3 v) { return new Vector2(v.x, v.z); }
+        static Vector3 Ground(Vector2 v) { return new Vector3(v.x, 0, v.y); }
+        static bool Nearest(Vector2 p, List<Rect> rects, out Vector2 nearest)
+        {
+            nearest = p;
+            float best = float.PositiveInfinity;
+            foreach (Rect r in rects)
+            {
+                var c = new Vector2(Mathf.Clamp(p.x, r.xMin, r.xMax), Mathf.Clamp(p.y, r.yMin, r.yMax));
+                if ((c - p).sqrMagnitude < best) { best = (c - p).sqrMagnitude; nearest = c; }
+            }
+            return best < float.PositiveInfinity;
+        }
+        /// <summary>Whether the segment lies inside the rectangles: the stretches of it each one holds cover it end to end.</summary>
+        static bool Inside(Vector2 a, Vector2 b, List<Rect> rects)
+        {
+            var spans = new List<(float from, float to)>();
+            foreach (Rect r in rects)
+            {
+                float t0 = 0, t1 = 1;
+                for (int i = 0; i < 2 && t0 <= t1; i++)
+                {
+                    float lo = i == 0 ? r.xMin : r.yMin, hi = i == 0 ? r.xMax : r.yMax, d = b[i] - a[i];
+                    if (Mathf.Abs(d) < 1e-6f) { if (a[i] < lo || a[i] > hi) t1 = -1; continue; }
+                    float u = (lo - a[i]) / d, v = (hi - a[i]) / d;
+                    t0 = Mathf.Max(t0, Mathf.Min(u, v)); t1 = Mathf.Min(t1, Mathf.Max(u, v));
+                }
+                if (t0 <= t1) spans.Add((t0, t1));
+            }
+            float reach = 0;
+            foreach (var s in spans.OrderBy(s => s.from)) if (s.from <= reach + 1e-4f) reach = Mathf.Max(reach, s.to);
+            return reach >= 1 - 1e-4f;
+        }
+        /// <summary>The shortest way from a to b inside the rectangles, through their corners (Dijkstra over a, b and the corners).</summary>
+        static List<Vector2> Route(Vector2 a, Vector2 b, List<Rect> rects)
+        {
+            var nodes = new List<Vector2> { a, b };
+            foreach (Rect r in rects) nodes.AddRange(new[] { r.min, r.max, new Vector2(r.xMin, r.yMax), new Vector2(r.xMax, r.yMin) });
+            var dist = nodes.Select(n => float.PositiveInfinity).ToArray();
+            var from = new int[nodes.Count];
+            var done = new bool[nodes.Count];
+            dist[0] = 0;
+            for (int u = 0; u >= 0 && u != 1; )
+            {
+                done[u] = true;
+                for (int v = 0; v < nodes.Count; v++)
+                {
+                    float d = dist[u] + (nodes[v] - nodes[u]).magnitude;
+                    if (!done[v] && d < dist[v] && Inside(nodes[u], nodes[v], rects)) { dist[v] = d; from[v] = u; }
+                }
+                u = -1;
+                for (int v = 0; v < nodes.Count; v++) if (!done[v] && dist[v] < float.PositiveInfinity && (u < 0 || dist[v] < dist[u])) u = v;
+            }
+            if (float.IsPositiveInfinity(dist[1])) return null;
+            var way = new List<Vector2>();
+            for (int v = 1; v != 0; v = from[v]) way.Insert(0, nodes[v]);
+            way.Insert(0, a);
+            return way;
+        }
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, hit = true };
+            hit = default;
+            if (!Nearest(Flat(sourcePosition), Of(areaMask), out Vector2 n) || Vector3.Distance(Ground(n), sourcePosition) > maxDistance) return false;
+            hit = new NavMeshHit { position = Ground(n), hit = true, distance = Vector3.Distance(Ground(n), sourcePosition) };
             return true;
         }
         public static bool CalculatePath(Vector3 source, Vector3 target, int areaMask, NavMeshPath path)
         {
-            path.corners = new[] { source, target };
-            path.status = NavMeshPathStatus.PathComplete;
-            return true;
+            List<Rect> rects = Of(areaMask);
+            List<Vector2> way = null;
+            Vector2 to = Flat(target);
+            if (Nearest(Flat(source), rects, out Vector2 from) && Nearest(Flat(target), rects, out to)) way = Route(from, to, rects);
+            path.corners = way == null ? new Vector3[0] : way.Select(Ground).ToArray();
+            path.status = way == null ? NavMeshPathStatus.PathInvalid : (to - Flat(target)).magnitude < 1e-3f ? NavMeshPathStatus.PathComplete : NavMeshPathStatus.PathPartial;
+            return way != null;
         }
     }
     public class NavMeshObstacle : Behaviour { public bool carving; public Vector3 size = Vector3.one, center; public float radius = 0.5f, height = 1f; }
-    /// <summary>Moves straight to its destination at its speed, turning towards where it goes; disabled, it loses its path (as Unity's does).</summary>
+    /// <summary>Follows its path (NavMesh.CalculatePath in its areaMask) at its speed, turning towards where it goes, so it stays
+    /// inside its areas and stops at their edge; disabled, it loses its path (as Unity's does).</summary>
     public class NavMeshAgent : Behaviour
     {
         static NavMeshAgent()
@@ -526,20 +819,37 @@ namespace UnityEngine.AI
                 foreach (NavMeshAgent a in Object.FindObjectsOfType<NavMeshAgent>()) a.Move(Time.deltaTime);
             };
         }
-        Vector3 target;
+        Vector3[] corners = new Vector3[0];
+        int next;
         bool stopped;
         public float speed = 3.5f, angularSpeed = 120f, acceleration = 8f, stoppingDistance, radius = 0.5f, height = 2f, baseOffset;
         public bool updateRotation = true, updatePosition = true, autoBraking = true;
+        public int areaMask = -1;
         public Vector3 velocity { get; set; }
         public bool hasPath { get; private set; }
         public bool pathPending { get { return false; } }
         public bool isStopped { get { return stopped; } set { stopped = value; if (value) velocity = Vector3.zero; } }
-        public Vector3 destination { get { return hasPath ? target : transform.position; } set { SetDestination(value); } }
-        public float remainingDistance { get { return hasPath ? Vector3.Distance(Flat(transform.position), Flat(target)) : 0f; } }
-        public NavMeshPath path { get { var p = new NavMeshPath(); CalculatePath(target, p); return p; } }
+        public Vector3 destination { get { return hasPath ? corners[corners.Length - 1] : transform.position; } set { SetDestination(value); } }
+        public float remainingDistance
+        {
+            get
+            {
+                if (!hasPath) return 0f;
+                float d = next < corners.Length ? Vector3.Distance(Flat(transform.position), Flat(corners[next])) : 0f;
+                for (int i = next; i + 1 < corners.Length; i++) d += Vector3.Distance(corners[i], corners[i + 1]);
+                return d;
+            }
+        }
+        public NavMeshPath path { get { var p = new NavMeshPath(); CalculatePath(destination, p); return p; } }
         static Vector3 Flat(Vector3 v) { return new Vector3(v.x, 0, v.z); }
-        public bool SetDestination(Vector3 dest) { target = dest; hasPath = true; stopped = false; return true; }
-        public bool CalculatePath(Vector3 targetPosition, NavMeshPath p) { return NavMesh.CalculatePath(transform.position, targetPosition, -1, p); }
+        public bool SetDestination(Vector3 dest)
+        {
+            var p = new NavMeshPath();
+            hasPath = CalculatePath(dest, p);
+            corners = p.corners; next = 0; stopped = false;
+            return hasPath;
+        }
+        public bool CalculatePath(Vector3 targetPosition, NavMeshPath p) { return NavMesh.CalculatePath(transform.position, targetPosition, areaMask, p); }
         public void Stop() { isStopped = true; }
         public void Resume() { stopped = false; }
         public void ResetPath() { hasPath = false; velocity = Vector3.zero; }
@@ -548,14 +858,19 @@ namespace UnityEngine.AI
         void Move(float dt)
         {
             if (!hasPath || stopped || !enabled) { velocity = Vector3.zero; return; }
-            Vector3 to = Flat(target) - Flat(transform.position);
-            float dist = to.magnitude;
-            if (dist <= Mathf.Max(stoppingDistance, 1e-4f)) { velocity = Vector3.zero; if (dist <= 1e-4f) hasPath = false; return; }
-            float step = Mathf.Min(speed * dt, dist);
-            Vector3 move = to / dist * step;
+            float left = remainingDistance;
+            if (left <= Mathf.Max(stoppingDistance, 1e-4f)) { velocity = Vector3.zero; if (left <= 1e-4f) hasPath = false; return; }
+            Vector3 start = transform.position, at = start;
+            for (float step = Mathf.Min(speed * dt, left - stoppingDistance); step > 0 && next < corners.Length; )
+            {
+                Vector3 to = Flat(corners[next]) - Flat(at);
+                if (to.magnitude > step) { at += to.normalized * step; break; }
+                at += to; step -= to.magnitude; next++;
+            }
+            Vector3 move = at - start;
             velocity = dt > 0 ? move / dt : Vector3.zero;
-            if (updatePosition) transform.position += move;
-            if (updateRotation) transform.rotation = Quaternion.LookRotation(to);
+            if (updatePosition) transform.position = at;
+            if (updateRotation && move.sqrMagnitude > 1e-12f) transform.rotation = Quaternion.LookRotation(move);
         }
     }
 }

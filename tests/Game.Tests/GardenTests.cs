@@ -127,8 +127,12 @@ namespace Game.Tests
             GameObject ripple = EngineHost.Objects.Single(g => g.name == "Ripple(Clone)" && g.transform.Find("AddRipple").GetComponent<Renderer>().enabled);
             Assert.True(Flat(ripple.transform.position, tap) < 0.3f);
             Assert.Equal(-0.08f, ripple.transform.position.y, 3);
-            Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "Sitting" && Flat(Caterpillar.transform.position, tap) < 3.5f, 60f),
+            // The caterpillar walks round the pond to the shore nearest the tap and sits there, not on the water.
+            Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "Sitting" && Flat(Caterpillar.transform.position, tap) < 6f, 60f),
                 CaterpillarAI.currentActivity + " at " + Caterpillar.transform.position);
+            Bounds pond = GameObject.Find("Water").GetComponent<Collider>().bounds;
+            pond.Expand(-0.02f);
+            Assert.False(pond.Contains(new Vector3(Caterpillar.transform.position.x, pond.center.y, Caterpillar.transform.position.z)));
             Assert.False(ripple.transform.Find("AddRipple").GetComponent<Renderer>().enabled);
 
             // The water moves on its own.
@@ -203,7 +207,7 @@ namespace Game.Tests
                 ViewFrom("CameraSnapPoint-Treasure");
                 GameObject agent = GameObject.Find("SkateAgent");
                 Tap(new Vector3(66, 0, 5));
-                Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "IceSkating", 10f), CaterpillarAI.currentActivity);
+                Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "IceSkating", 30f), CaterpillarAI.currentActivity);
                 Assert.Same(agent.transform, Caterpillar.transform.parent);
                 Assert.Equal(2, Data.funHadToday);   // the ride, and its first glide
 
@@ -212,9 +216,13 @@ namespace Game.Tests
                 Assert.True(EngineHost.RunUntil(() => Flat(agent.transform.position, ice) < 1f, 20f), agent.transform.position.ToString());
                 Assert.Equal("IceSkating", CaterpillarAI.currentActivity);
 
+                // A tap on the shore: the agent skates to the ice's edge, where the caterpillar gets off.
                 Tap(new Vector3(72, 0, -5));
                 Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "Sitting", 15f), CaterpillarAI.currentActivity);
                 Assert.Null(Caterpillar.transform.parent);
+                Bounds rink = GameObject.Find("Ice").GetComponent<Collider>().bounds;
+                rink.Expand(0.02f);
+                Assert.True(rink.Contains(new Vector3(agent.transform.position.x, rink.center.y, agent.transform.position.z)), agent.transform.position.ToString());
                 NoExceptions();
             }
             finally { SeasonSwitcher.selectedSeason = SeasonSwitcher.Season.Summer; }

@@ -176,13 +176,11 @@ namespace Game.Tests
             // The camera swipes to the garden; the caterpillar, left off screen, crawls back in view.
             float y = Screen.height * 0.6f;
             Example.Program.Drag(700, y, 400, y, 20);
-            Assert.True(EngineHost.RunUntil(() => Camera.main.WorldToViewportPoint(Caterpillar.transform.position).x < 0, 3f));
-            Caterpillar.transform.Find("CaterpillarMesh").SendMessage("OnBecameInvisible");
             Assert.True(EngineHost.RunUntil(() => Activity == "NavigatingOnFloor", 5f), Activity);
             Assert.True(EngineHost.RunUntil(() => Activity == "Sitting", 10f), Activity);
             float x = Camera.main.WorldToViewportPoint(Caterpillar.transform.position).x;
             Assert.InRange(x, 0f, 1f);
-            Caterpillar.transform.Find("CaterpillarMesh").SendMessage("OnBecameVisible");
+            Assert.True(CaterpillarAI.isOnScreen);
             // Its weight shapes its segments, the middle one most.
             Data.SendMessage("gainWeight", 0.2f);
             var body = Caterpillar.GetComponent<CaterpillarBody>();

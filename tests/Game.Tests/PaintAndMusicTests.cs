@@ -351,6 +351,12 @@ namespace Game.Tests
         {
             PaintingCanvas.newSplatMade = false;   // as at a fresh launch
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            // Woken (the leaf off) and set down on the floor, the caterpillar follows the camera to the new area.
+            Vector3 leaf = ScreenOf(GameObject.Find("TreeTrunkBed-Leaf").transform.position);
+            Example.Program.Drag(leaf.x, leaf.y, 900, 200, 20);
+            EngineHost.Run(2f);
+            Vector3 lifted = ScreenOf(Caterpillar.transform.position + Vector3.up * 0.3f), floor = ScreenOf(new Vector3(-14, 1, 0));
+            Example.Program.Drag(lifted.x, lifted.y, floor.x, floor.y, 40);
             EngineHost.Run(4f);
             Assert.False(HintShown);
             Buy("PaintSection");

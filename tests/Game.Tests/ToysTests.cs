@@ -1,5 +1,5 @@
 // Jobs P1-P7: the toy box and its lid, the ball, the bubbles, the robot, the ladybug, the vine and the balloons; then the
-// rules they rest on. The engine's physics only holds values: where a body would fall, swing or bump, the test does it.
+// rules they rest on.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -143,16 +143,20 @@ namespace Game.Tests
             StartAtPlay(("ToyboxPurchased", 1));
             OpenLid();
             GameObject ball = Find("Ball");
-            Vector3 inBox = ball.transform.position;
-            DragTo(inBox, Offset(inBox, -200, -150));
-            Assert.Equal("ChasingBall", Activity);
-            Vector3 thrown = ball.GetComponent<Rigidbody>().velocity;
-            Assert.NotEqual(Vector3.zero, thrown);
+            Vector3 inBox = ball.transform.position, s = ScreenOf(inBox);
 
-            // The caterpillar runs over from the feeding area and kicks it: the ball is hit and that was fun.
+            // Lifted out of the box and let go in the air, it falls to the floor; the caterpillar runs after it.
+            Vector2 air = new Vector2(s.x - 150, s.y + 160);
+            Wave(s, air, air);
+            Assert.Equal("ChasingBall", Activity);
+            Assert.True(EngineHost.RunUntil(() => ball.transform.position.y < 0.31f, 3f), ball.transform.position.ToString());
+
+            // It kicks it (that was fun): the ball rolls off, and the caterpillar runs after it and kicks it again.
             Assert.True(EngineHost.RunUntil(() => Data.funHadToday > 0, 30f));
-            Assert.NotEqual(thrown, ball.GetComponent<Rigidbody>().velocity);
-            Assert.True((Caterpillar.transform.position - new Vector3(ball.transform.position.x, 0, ball.transform.position.z)).magnitude < 2.5f);
+            Vector3 kicked = ball.transform.position;
+            EngineHost.Run(1f);
+            Assert.True((ball.transform.position - kicked).magnitude > 1, ball.transform.position.ToString());
+            Assert.True(EngineHost.RunUntil(() => Data.funHadToday > 1, 10f));
 
             // Back into the box: the game is over and the caterpillar sits.
             Assert.True(EngineHost.RunUntil(() => Seen(ball, ball.transform.position), 5f));
@@ -239,9 +243,8 @@ namespace Game.Tests
             EngineHost.Run(1f);
             Assert.True((bug.transform.position - landed).magnitude > 1);
 
-            // The engine reports the bump into the caterpillar: it jumps away, turns to the bug, and that was fun.
-            Find("LadyBugBody").SendMessage("OnCollisionEnter", new Collision { collider = Caterpillar.GetComponent<Collider>() });
-            Assert.Equal("BeingHitByLadyBug", Activity);
+            // Crawling about, it bumps into the caterpillar: it jumps away, turns to the bug, and that was fun.
+            Assert.True(EngineHost.RunUntil(() => Activity == "BeingHitByLadyBug", 20f), Activity);
             Assert.True(EngineHost.RunUntil(() => Data.funHadToday > 0, 20f));
             Assert.Same(bug.transform, Caterpillar.GetComponent<CaterpillarAI>().objectOfInterest);
 
@@ -252,16 +255,6 @@ namespace Game.Tests
             EngineHost.Run(1.5f);
             Assert.True((bug.transform.position - poked).magnitude > 1);
             NoFaults();
-        }
-
-        /// <summary>The engine's 2-D physics: the vine's links hang straight down from its top.</summary>
-        static void Hang(Vine vine)
-        {
-            for (int i = 1; i < vine.chain.Length; i++)
-            {
-                vine.chain[i].transform.position = vine.chain[0].transform.position + Vector3.down * i;
-                vine.chain[i].transform.rotation = Quaternion.identity;
-            }
         }
 
         [Fact]
@@ -282,22 +275,22 @@ namespace Game.Tests
             Assert.True(caterpillar.snapTransforms.Contains(snap));
             Assert.Same(vine.chain[6].transform, caterpillar.objectOfInterest);
 
-            // The chain hangs straight down (the engine's 2-D physics); the caterpillar is lifted and dropped on its snap point.
-            Hang(vine);
+            // The chain falls open and comes to hang straight down; the caterpillar is lifted and dropped on its snap point.
+            EngineHost.Run(3f);
+            Assert.Equal(vine.transform.position.y - 6, vine.chain[6].transform.position.y, 1);
             Vector3 from = ScreenOf(Caterpillar.transform.position + Vector3.up * 0.3f), to = ScreenOf(snap.position);
             Example.Program.Drag(from.x, from.y, to.x + 20, to.y + 10, 40);
             Assert.True(EngineHost.RunUntil(() => Activity == "HangingOnVine", 3f), Activity);
             Assert.Same(snap, Caterpillar.transform.parent);
             Assert.True(Caterpillar.transform.position.y < 5);
 
-            // Swung up to the side by a finger, it swings back down through the bottom (the engine again): that was fun.
+            // Swung up to the side by a finger and let go, it swings back down through the bottom: that was fun.
             Vector3 c = ScreenOf(Caterpillar.transform.position + Vector3.up * 0.3f);
             Example.Program.Drag(c.x, c.y, c.x + 200, c.y + 60, 20);
-            EngineHost.Run(1.5f);
             Assert.True(Caterpillar.transform.position.y > 5, Caterpillar.transform.position.ToString());
-            Hang(vine);
-            EngineHost.Run(0.2f);
-            Assert.Equal(1f, Data.funHadToday);
+            Assert.Equal(0f, Data.funHadToday);
+            Assert.True(EngineHost.RunUntil(() => Data.funHadToday == 1f, 3f));
+            Assert.True(Caterpillar.transform.position.y < 5);
             NoFaults();
         }
 
@@ -377,9 +370,9 @@ namespace Game.Tests
             GameObject ball = Find("Ball");
             DragTo(ball.transform.position, Offset(ball.transform.position, -400, -150));
             Assert.Equal("ChasingBall", Activity);
-            float lostAt = ball.transform.position.x;
-            ball.SendMessage("OnBecameInvisible"); // the engine: it flew out of sight
-            Assert.Equal(new Vector3(Mathf.Clamp(lostAt, 34, 46), 1, 2.5f), ball.transform.position);
+            // Thrown hard to the left, it flies out of sight: it comes back in front of the play area's left side.
+            Assert.True(EngineHost.RunUntil(() => Activity == "Sitting", 5f), Activity);
+            Assert.Equal(new Vector3(34, 1, 2.5f), ball.transform.position);
             Assert.Equal(Vector3.zero, ball.GetComponent<Rigidbody>().velocity);
             Assert.Equal("Sitting", Activity);
             EngineHost.Run(0.5f);
@@ -415,9 +408,12 @@ namespace Game.Tests
             Assert.False(script.isWalking);
             Assert.Equal(RigidbodyConstraints.None, robot.GetComponent<Rigidbody>().constraints);
             Assert.True(script.voicesAS.isPlaying);
-            Vector3 stopped = robot.transform.position;
-            EngineHost.Run(3.5f);
-            Assert.Equal(stopped, robot.transform.position);
+            Vector3 bumped = robot.transform.position;
+            EngineHost.Run(1.5f);
+            Vector3 pushed = robot.transform.position;
+            Assert.True(pushed.z < bumped.z - 0.1f, pushed.ToString());   // pushed back along the bump, it slides to a stop
+            EngineHost.Run(2f);
+            Assert.Equal(pushed, robot.transform.position);
             Assert.True(robot.GetComponent<AudioSource>().volume < 0.1f);
             Assert.False(robot.GetComponent<Animation>()["AndroidRobotWalk-Legs"].enabled);
         }
@@ -433,7 +429,7 @@ namespace Game.Tests
             Assert.Equal("Sitting", Activity); // still in the box: it crawls nowhere and bumps nothing
 
             DragTo(bug.transform.position, Offset(bug.transform.position, -250, -80));
-            EngineHost.Run(1.5f);
+            EngineHost.Run(0.5f);   // on the floor, setting off
             body.SendMessage("OnCollisionEnter", new Collision { collider = Find("Floor").GetComponent<Collider>() });
             Assert.Equal("Sitting", Activity);
             body.SendMessage("OnCollisionEnter", caterpillarHit);
@@ -459,7 +455,7 @@ namespace Game.Tests
             Example.Program.Drag(s.x, s.y, s.x, s.y + 250, 20);
             EngineHost.Run(1f);
             Assert.True(caterpillar.snapTransforms.Contains(snap));
-            Hang(vine);
+            EngineHost.Run(3f);
             DragTo(vine.chain[3].transform.position, new Vector2(s.x, Screen.height * 0.5f));
             EngineHost.Run(0.5f);
             Assert.Equal(inBox, vine.transform.position);
