@@ -45,10 +45,10 @@ namespace Game.Tests
             Assert.Equal("Toy box", icm.iapItems[0].title);
             Assert.Equal("Button", GameObject.Find("IAPUIButton").tag);
 
-            // Everything bought in the shop: the next day starts with the full content, the water reachable, and no shop button.
+            // Everything bought in the shop: the next start (from this run's saved PlayerPrefs) has the full content, the water reachable, and no shop button.
             Buy("BuyAll");
             Assert.True(EngineHost.RunUntil(() => Items.All(Purchased) && !Find<CameraScript>().animatedByOtherScript, 60f));
-            StartGame(("LastDayCompleted", 2), ("Hatched", 1));
+            StartGame();
             Assert.True(IAPContentManager.IAPsUnlocked());
             Assert.NotNull(Clone("ToyBox"));
             Assert.NotNull(Clone("Leaf-Boat-Master"));
@@ -294,11 +294,11 @@ namespace Game.Tests
         [Fact]
         public void AnItemBoughtAloneLoadsFullAtStart()
         {
-            // The main menu's strip sells the toy box alone; the next day starts with it and the rest still locked.
+            // The main menu's strip sells the toy box alone; the next start (from this run's saved PlayerPrefs) has it and the rest still locked.
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
             Buy("Toybox");
             Assert.True(EngineHost.RunUntil(() => Purchased("Toybox") && !Find<CameraScript>().animatedByOtherScript, 30f));
-            StartGame(("LastDayCompleted", 2), ("Hatched", 1));
+            StartGame();
             Assert.False(IAPContentManager.IAPsUnlocked());
             Assert.NotNull(Clone("ToyBox"));
             Assert.Null(Clone("ToyBoxWireframe"));
