@@ -115,8 +115,8 @@ namespace Game.Tests
             // The shaken tree dropped leaves from its pool; they lie on the floor.
             Assert.InRange(Object.FindObjectsOfType<FallingLeaf>().Count(l => l.transform.position.y == 0 && l.transform.position.z > -20), 2, 25);
 
-            // The next day (begun from this run's saved PlayerPrefs) the eaten fruit hangs unripe; the day-0 unripe one is ripe.
-            StartGame(("LastDayCompleted", 1));
+            // The next day (the first one ended by the child) the eaten fruit hangs unripe; the day-0 unripe one is ripe.
+            EndTheFirstDay();
             Assert.Equal(1, GameData.day);
             fruits = Data.fruitsOnTree;
             Assert.Equal("Untagged", fruits[1].tag);

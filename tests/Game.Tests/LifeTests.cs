@@ -38,38 +38,6 @@ namespace Game.Tests
             return Mathf.Abs(GameObject.Find(bar).transform.localPosition.x - rest) > 0.05f;
         }
 
-        /// <summary>Pulls the first ripe fruit of the tree down by a drag and lets go: it drops to the floor as food.</summary>
-        static GameObject PullFruit()
-        {
-            GameObject fruit = Data.GetComponent<GameData>().fruitsOnTree.Take(7).First(f => f.tag == "FruitOnTree");
-            Vector3 s = ScreenOf(fruit.transform.position);
-            Example.Program.Drag(s.x, s.y, s.x + 40, s.y - 300, 20);
-            Assert.True(EngineHost.RunUntil(() => fruit.tag == "Food", 3f));
-            return fruit;
-        }
-
-        /// <summary>The first day's food: the tree's three ripe fruits pulled down and eaten.</summary>
-        static void EatTheFirstDaysFruit()
-        {
-            for (int i = 0; i < 3; i++) PullFruit();
-            Assert.True(EngineHost.RunUntil(() => Data.GetComponent<GameData>().foodsEatenToday == 3, 60f));
-        }
-
-        /// <summary>The first day's play in the garden: the seed dragged into the pot, and a tap on the strawberry's pot, which
-        /// the watering can waters by itself before it is put down.</summary>
-        static void PlantTheSeed()
-        {
-            Vector3 seed = ScreenOf(GameObject.Find("Seed(Clone)").transform.position), pot = ScreenOf(GameObject.Find("FlowerPot").transform.Find("SeedTarget").position);
-            Example.Program.Drag(seed.x, seed.y, pot.x, pot.y, 30);
-            EngineHost.Run(3f);
-        }
-
-        static void WaterTheStrawberry()
-        {
-            Click(ScreenOf(GameObject.Find("StrawberryPot").transform.position + Vector3.up * 0.5f));
-            EngineHost.Run(2.5f);
-        }
-
         /// <summary>A finger's swipe across the screen moves the camera to the next area.</summary>
         static void Pan(float fromX, float toX)
         {
@@ -77,8 +45,6 @@ namespace Game.Tests
             Example.Program.Drag(fromX, y, toX, y, 20);
             EngineHost.Run(3f);
         }
-
-        static bool InputBackAt(string snapPoint) { return EngineHost.RunUntil(() => TapAndSwipeController.inputEnabled && CameraScript.currentSnapPointName == snapPoint, 10f); }
 
         [Fact]
         public void C1_Hatch()

@@ -2,6 +2,7 @@
 // the world and on the interface at their screen points, the parents' two-finger swipes, and buying as a player does.
 using System;
 using System.IO;
+using System.Linq;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -103,6 +104,61 @@ namespace Game.Tests
             Click(cam.WorldToScreenPoint(menu.transform.Find("Strip/Buy" + item).position));
             EngineHost.Run(0.6f);
             Swipe(Asked(UnityEngine.Object.FindObjectOfType<ParentGateIAP>().instructionsTextGO.text));
+        }
+
+        /// <summary>Pulls the first ripe fruit of the tree down by a drag and lets go: it drops to the floor as food.</summary>
+        protected static GameObject PullFruit()
+        {
+            GameObject fruit = GameObject.FindWithTag("GameData").GetComponent<GameData>().fruitsOnTree.Take(7)
+                .First(f => f.tag == "FruitOnTree" && f.GetComponent<MeshFilter>().sharedMesh != f.GetComponent<FruitOnTree>().notRipeMesh);
+            Vector3 s = ScreenOf(fruit.transform.position);
+            Example.Program.Drag(s.x, s.y, s.x + 40, s.y - 300, 20);
+            Assert.True(EngineHost.RunUntil(() => fruit.tag == "Food", 3f));
+            return fruit;
+        }
+
+        /// <summary>The first day's food: the tree's three ripe fruits pulled down and eaten.</summary>
+        protected static void EatTheFirstDaysFruit()
+        {
+            for (int i = 0; i < 3; i++) PullFruit();
+            Assert.True(EngineHost.RunUntil(() => GameObject.FindWithTag("GameData").GetComponent<GameData>().foodsEatenToday == 3, 60f));
+        }
+
+        /// <summary>The first day's play in the garden: the seed dragged into the pot, and a tap on the strawberry's pot, which
+        /// the watering can waters by itself before it is put down.</summary>
+        protected static void PlantTheSeed()
+        {
+            Vector3 seed = ScreenOf(GameObject.Find("Seed(Clone)").transform.position), pot = ScreenOf(GameObject.Find("FlowerPot").transform.Find("SeedTarget").position);
+            Example.Program.Drag(seed.x, seed.y, pot.x, pot.y, 30);
+            EngineHost.Run(3f);
+        }
+
+        protected static void WaterTheStrawberry()
+        {
+            Click(ScreenOf(GameObject.Find("StrawberryPot").transform.position + Vector3.up * 0.5f));
+            EngineHost.Run(2.5f);
+        }
+
+        protected static bool InputBackAt(string snapPoint) { return EngineHost.RunUntil(() => TapAndSwipeController.inputEnabled && CameraScript.currentSnapPointName == snapPoint, 10f); }
+
+        /// <summary>The rest of the first day, from the player's input: ripe fruit pulled off the tree until the day's food is
+        /// eaten (the camera then flies to the garden), the seed planted and the strawberry watered (the can then shows the
+        /// bed), the caterpillar put to bed and covered by the leaf; the next day loads.</summary>
+        protected static void EndTheFirstDay()
+        {
+            var gameData = GameObject.FindWithTag("GameData").GetComponent<GameData>();
+            while (gameData.foodsEatenToday < gameData.amountOfFoodToEatDaily[0]) { int eaten = gameData.foodsEatenToday; PullFruit(); Assert.True(EngineHost.RunUntil(() => gameData.foodsEatenToday > eaten, 60f)); }
+            Assert.True(InputBackAt("CameraSnapPoint-Garden"));
+            PlantTheSeed();
+            WaterTheStrawberry();
+            Assert.True(InputBackAt("CameraSnapPoint-Sleeping"));
+            Click(ScreenOf(GameObject.FindWithTag("Bed").transform.position));
+            Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "LayingInBed", 20f), CaterpillarAI.currentActivity);
+            EngineHost.Run(1.5f);
+            Vector3 leaf = ScreenOf(GameObject.Find("TreeTrunkBed-Leaf").transform.position), covered = ScreenOf(GameObject.Find("LeafCovered").transform.position);
+            Program.Drag(leaf.x, leaf.y, covered.x, covered.y, 20);
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find("LoadingCamera") != null, 10f));
+            EngineHost.Run(3f);
         }
 
         protected static GameObject Caterpillar { get { return GameObject.FindWithTag("Caterpillar"); } }
