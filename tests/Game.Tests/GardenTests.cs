@@ -10,12 +10,42 @@ namespace Game.Tests
     {
         static GameObject Clone(string name) { return GameObject.Find(name + "(Clone)"); }
         static GameData Data { get { return GameObject.FindWithTag("GameData").GetComponent<GameData>(); } }
-        static void ViewFrom(string snapPoint) { Camera.main.SendMessage("startFrom", GameObject.Find(snapPoint)); EngineHost.Step(); }
+
+        /// <summary>Swipes a short way across the sky, area by area, until the camera settles on the given snap point.</summary>
+        static void SwipeTo(string snapPoint)
+        {
+            float y = Screen.height * 0.9f, x = GameObject.Find(snapPoint).transform.position.x;
+            for (int i = 0; i < 6 && CameraScript.currentSnapPointName != snapPoint; i++)
+            {
+                float dir = Mathf.Sign(x - GameObject.Find(CameraScript.currentSnapPointName).transform.position.x);
+                Example.Program.Drag(512 + 80 * dir, y, 512 - 80 * dir, y, 8);
+                EngineHost.Run(3f);
+            }
+            Assert.Equal(snapPoint, CameraScript.currentSnapPointName);
+        }
+
+        /// <summary>Buys the whole game in the shop and lets the camera's fly-ins through the bought areas end.</summary>
+        static void BuyAll()
+        {
+            Buy("BuyAll");
+            var icm = Object.FindObjectOfType<IAPContentManager>();
+            Assert.True(EngineHost.RunUntil(() => icm.iapItems.All(i => PlayerPrefs.GetInt(i.iapName + "Purchased", 0) == 1)
+                && !Camera.main.GetComponent<CameraScript>().animatedByOtherScript && TapAndSwipeController.inputEnabled, 60f));
+            EngineHost.Run(2f);
+        }
+
         static Transform Pot(string name) { return GameObject.Find(name).transform; }
         static Flower2 FlowerIn(string pot) { return Pot(pot).Find("SeedTarget").GetComponentInChildren<Flower2>(); }
         static float[] Sizes(Flower2 flower) { return flower.segments.Select(s => s.localScale.x).ToArray(); }
         static float Flat(Vector3 a, Vector3 b) { return new Vector2(a.x - b.x, a.z - b.z).magnitude; }
         static void Tap(Vector3 world) { Click(ScreenOf(world)); }
+
+        /// <summary>Whether a tap on that point reaches the object, nothing else being in front of it (the fish and the flies move about).</summary>
+        static bool Seen(GameObject go, Vector3 point)
+        {
+            return Physics.Raycast(Camera.main.ScreenPointToRay(ScreenOf(point)), out RaycastHit hit) && hit.collider.gameObject == go;
+        }
+
         static void NoExceptions() { Assert.DoesNotContain(EngineHost.errors, e => e.StartsWith("Exception")); }
 
         /// <summary>Presses the mouse on one screen point, moves it to the other and holds it there before letting go.</summary>
@@ -49,21 +79,12 @@ namespace Game.Tests
             return chest;
         }
 
-        /// <summary>Buys an item through the game's purchase (the message the parent gate sends), the store saying yes.</summary>
-        static new void Buy(string item)
-        {
-            var shop = GameObject.Find("IAPContentManager").GetComponent<IAPContentManager>();
-            IAPManager.TestApprovePurchases(true);
-            shop.SendMessage("initiatePurchaseProcess", shop.iapItems.First(i => i.iapName == item));
-            EngineHost.Run(8f);
-        }
-
         [Fact]
         public void G1_WaterPlants()
         {
             GameData.wateringFiguredOut = false;   // a fresh start of the app
             StartGame(("LastDayCompleted", 1), ("Hatched", 1), ("Flower-0-DayWhenPlanted", 0), ("Flower-0-PotIndex", 0));
-            ViewFrom("CameraSnapPoint-Garden");
+            SwipeTo("CameraSnapPoint-Garden");
             Flower2 flower = FlowerIn("FlowerPot");
             Assert.Equal(new[] { 1f, 1f, 0.5f, 0f, 0f, 0f }, Sizes(flower));
             float fun = Data.funHadToday;
@@ -85,7 +106,7 @@ namespace Game.Tests
         {
             FlowersAndSeeds.seedPlantingFiguredOut = false;   // a fresh start of the app
             StartGame(("LastDayCompleted", 0), ("Hatched", 1));
-            ViewFrom("CameraSnapPoint-Garden");
+            SwipeTo("CameraSnapPoint-Garden");
             EngineHost.Run(1f);
             GameObject seed = Clone("Seed");
             Transform target = Pot("FlowerPot").Find("SeedTarget");
@@ -102,10 +123,8 @@ namespace Game.Tests
             Assert.Same(flower.gameObject, Pot("FlowerPot").Find("WateringCanTarget").GetComponent<WateringCanTarget>().progressBarPointer);
             Assert.True(seed == null);   // no empty pot left: the seeds fade away
 
-            // The next day the garden is rebuilt from what was saved, a day older.
-            PlayerPrefs.SetInt("LastDayCompleted", 1);
-            EngineHost.LoadLevel("_LoadingScene");
-            EngineHost.Run(3f);
+            // The next day (begun from this run's saved PlayerPrefs) the garden is rebuilt from what was saved, a day older.
+            StartGame(("LastDayCompleted", 1));
             Assert.Equal(new[] { 1f, 1f, 0.5f, 0f, 0f, 0f }, Sizes(FlowerIn("FlowerPot")));
             Assert.Equal("Untagged", Pot("FlowerPot").Find("SeedTarget").tag);
             Assert.Null(Clone("Seed"));
@@ -116,7 +135,7 @@ namespace Game.Tests
         public void G3_Water()
         {
             StartGame(("LastDayCompleted", 0), ("Hatched", 1), ("WaterAreaIntroduced", 1));
-            ViewFrom("CameraSnapPoint-Water-b");
+            SwipeTo("CameraSnapPoint-Water-b");
             Material waterbase = GameObject.Find("WaterbaseAndIsland").GetComponent<Renderer>().material;
             Material waves = GameObject.Find("Waves").GetComponent<Renderer>().material;
             Mesh strip = GameObject.Find("WaterStrip").GetComponent<MeshFilter>().mesh;
@@ -145,8 +164,9 @@ namespace Game.Tests
         [Fact]
         public void G4_LeafBoat()
         {
-            StartGame(("LastDayCompleted", 0), ("Hatched", 1), ("BoatPurchased", 1));
-            ViewFrom("CameraSnapPoint-Water-a");
+            StartGame(("LastDayCompleted", 0), ("Hatched", 1));
+            BuyAll();
+            SwipeTo("CameraSnapPoint-Water-a");
             GameObject boat = Clone("Leaf-Boat-Master");
             Tap(boat.transform.position);
             Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "FloatingOnLeaf", 45f), CaterpillarAI.currentActivity);
@@ -155,11 +175,13 @@ namespace Game.Tests
 
             // It sails where the water is tapped...
             var water = new Vector3(66, 0, 8);
-            EngineHost.Run(1f);
+            EngineHost.Run(3f);   // the boat has pushed off from the dock
+            Assert.True(EngineHost.RunUntil(() => Seen(GameObject.Find("Water"), water), 10f));   // open water, not the fish peeking out
+            float fun = Data.funHadToday;
             Tap(water);
             Assert.True(EngineHost.RunUntil(() => Flat(boat.transform.position, water) < 0.1f, 10f), boat.transform.position.ToString());
             Assert.True(Flat(Caterpillar.transform.position, water) < 0.5f);
-            Assert.Equal(2, Data.funHadToday);
+            Assert.Equal(fun + 1, Data.funHadToday);
             Assert.Equal("FloatingOnLeaf", CaterpillarAI.currentActivity);
 
             // ...and boards off at the shore.
@@ -179,10 +201,11 @@ namespace Game.Tests
         public void G5_Fish()
         {
             StartGame(("LastDayCompleted", 0), ("Hatched", 1));
-            ViewFrom("CameraSnapPoint-Treasure");
+            SwipeTo("CameraSnapPoint-Treasure");
             GameObject fish = GameObject.Find("Fish");
             Renderer body = fish.GetComponent<Fish>().fishRenderer;
-            Assert.True(EngineHost.RunUntil(() => fish.transform.position.y > -0.05f && body.material.color.a > 1f, 20f));
+            // It peeks out, and is tapped where it is seen (not behind the boat for sale).
+            Assert.True(EngineHost.RunUntil(() => fish.transform.position.y > -0.05f && body.material.color.a > 1f && Seen(fish, fish.transform.position), 30f));
             Vector3 peek = fish.transform.position;
 
             Tap(peek);
@@ -201,10 +224,10 @@ namespace Game.Tests
             SeasonSwitcher.selectedSeason = SeasonSwitcher.Season.Winter;
             try
             {
-                StartGame(("LastDayCompleted", 0), ("Hatched", 1), ("BoatPurchased", 1));
-                Assert.Null(Clone("Leaf-Boat-Master"));
+                StartGame(("LastDayCompleted", 0), ("Hatched", 1));
+                Assert.Null(Clone("Leaf-Boat-WF"));
                 Assert.Null(GameObject.Find("Water"));
-                ViewFrom("CameraSnapPoint-Treasure");
+                SwipeTo("CameraSnapPoint-Treasure");
                 GameObject agent = GameObject.Find("SkateAgent");
                 Tap(new Vector3(66, 0, 5));
                 Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "IceSkating", 30f), CaterpillarAI.currentActivity);
@@ -234,11 +257,10 @@ namespace Game.Tests
             StartGame(("LastDayCompleted", 0), ("Hatched", 1));
             Assert.NotNull(Clone("TreasureIslandWF"));
             Assert.Null(Clone("TreasureIsland"));
-            Buy("TreasureIsland");
-            Assert.Equal(1, PlayerPrefs.GetInt("TreasureIslandPurchased", 0));
+            BuyAll();
             Assert.Null(Clone("TreasureIslandWF"));
             Assert.NotNull(Clone("TreasureIsland"));
-            Assert.Equal(70f, Camera.main.transform.position.x, 1);
+            SwipeTo("CameraSnapPoint-Treasure");
 
             GameObject chest = DigUpTheChest();
             Transform lid = chest.transform.Find("Lid");
@@ -257,13 +279,26 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => fly.transform.position.y > 2.9f || fly.transform.parent != null, 15f), fly.transform.position.ToString());
             NoExceptions();
             Assert.DoesNotContain(EngineHost.errors, e => e.Contains("autoLightOn"));
+
+            // The next day (begun from this run's saved PlayerPrefs) the chest holds the next surprise: food, which lands on the island.
+            StartGame(("LastDayCompleted", 1));
+            SwipeTo("CameraSnapPoint-Treasure");
+            lid = DigUpTheChest().transform.Find("Lid");
+            GameObject food = Clone("ChestApple");
+            Assert.Equal("Untagged", food.tag);
+            Tap(lid.TransformPoint(lid.GetComponent<BoxCollider>().center));
+            Assert.True(EngineHost.RunUntil(() => food.tag == "Food", 6f));
+            Assert.Equal(new Vector3(66.25f, 0, -3.15f), food.transform.position);
+            Assert.True(food.GetComponent<Collider>().enabled);
+            Assert.Equal(1, PlayerPrefs.GetInt("SurpriseSequenceProgress", -1));
+            NoExceptions();
         }
 
         [Fact]
         public void G8_PondLife()
         {
             StartGame(("LastDayCompleted", 2), ("Hatched", 1), ("SurpriseSequenceProgress", 4));
-            ViewFrom("CameraSnapPoint-Treasure");
+            SwipeTo("CameraSnapPoint-Treasure");
             DragonFly[] flies = Object.FindObjectsOfType<DragonFly>();
             Assert.Equal(new[] { "Dragonfly(Clone)", "Firefly(Clone)", "Firefly(Clone)", "Firefly(Clone)" }, flies.Select(f => f.name).OrderBy(n => n));
             FireflyLight[] lights = Object.FindObjectsOfType<FireflyLight>();
@@ -273,27 +308,15 @@ namespace Game.Tests
 
             FireflyLight firefly = lights[0];
             Renderer glow = firefly.lightTransform.GetComponent<Renderer>();
-            EngineHost.RunUntil(() => firefly.transform.parent == null && ScreenOf(firefly.transform.position).x is > 50 and < 970, 30f);
+            // Tapped in flight where it is seen, on the screen and not behind another fly.
+            System.Func<bool> inView = () => firefly.transform.parent == null && ScreenOf(firefly.transform.position).x is > 50 and < 970
+                && Seen(firefly.gameObject, firefly.transform.position);
+            Assert.True(EngineHost.RunUntil(inView, 30f));
             Tap(firefly.transform.position);
             Assert.False(glow.enabled);
+            Assert.True(EngineHost.RunUntil(inView, 30f));
             Tap(firefly.transform.position);
             Assert.True(glow.enabled);
-            NoExceptions();
-        }
-
-        [Fact]
-        public void ChestFoodLandsOnTheIsland()
-        {
-            StartGame(("LastDayCompleted", 1), ("Hatched", 1), ("TreasureIslandPurchased", 1), ("SurpriseSequenceProgress", 0));
-            ViewFrom("CameraSnapPoint-Treasure");
-            Transform lid = DigUpTheChest().transform.Find("Lid");
-            GameObject food = Clone("ChestApple");
-            Assert.Equal("Untagged", food.tag);
-            Tap(lid.TransformPoint(lid.GetComponent<BoxCollider>().center));
-            Assert.True(EngineHost.RunUntil(() => food.tag == "Food", 6f));
-            Assert.Equal(new Vector3(66.25f, 0, -3.15f), food.transform.position);
-            Assert.True(food.GetComponent<Collider>().enabled);
-            Assert.Equal(1, PlayerPrefs.GetInt("SurpriseSequenceProgress", -1));
             NoExceptions();
         }
 
@@ -322,11 +345,10 @@ namespace Game.Tests
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
             Assert.Equal(2, EngineHost.Objects.Count(g => g.name.StartsWith("Flowerpot WF-")));
             Assert.Null(Clone("FlowerSeedsIAP"));
-            Buy("GardenSection");
-            Assert.Equal(1, PlayerPrefs.GetInt("GardenSectionPurchased", 0));
+            BuyAll();
             Assert.Equal(0, EngineHost.Objects.Count(g => g.name.StartsWith("Flowerpot WF-")));
             Assert.NotNull(Clone("FlowerPotsIAP"));
-            Assert.Equal(20f, Camera.main.transform.position.x, 1);
+            SwipeTo("CameraSnapPoint-Garden");
 
             // The seed that came with the pots grows its own flower in a bought pot.
             GameObject seed = GameObject.Find("Seed-ThreePetal");
