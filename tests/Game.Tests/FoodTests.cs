@@ -20,12 +20,6 @@ namespace Game.Tests
         }
 
         /// <summary>Swipes across the sky, area by area, until the camera settles on the given snap point.</summary>
-        static void SwipeTo(string snapPoint)
-        {
-            float y = Screen.height * 0.9f, dir = Mathf.Sign(GameObject.Find(snapPoint).transform.position.x - Camera.main.transform.position.x);
-            for (int i = 0; i < 3 && CameraScript.currentSnapPointName != snapPoint; i++) { Example.Program.Drag(512 + 150 * dir, y, 512 - 150 * dir, y, 20); EngineHost.Run(3f); }
-            Assert.Equal(snapPoint, CameraScript.currentSnapPointName);
-        }
 
         /// <summary>A later day's morning: the leaf off, a tap beside the bed takes the caterpillar out, a swipe to an area.</summary>
         static void GetUp(string snapPoint)

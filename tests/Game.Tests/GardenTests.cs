@@ -12,17 +12,6 @@ namespace Game.Tests
         static GameData Data { get { return GameObject.FindWithTag("GameData").GetComponent<GameData>(); } }
 
         /// <summary>Swipes a short way across the sky, area by area, until the camera settles on the given snap point.</summary>
-        static void SwipeTo(string snapPoint)
-        {
-            float y = Screen.height * 0.9f, x = GameObject.Find(snapPoint).transform.position.x;
-            for (int i = 0; i < 6 && CameraScript.currentSnapPointName != snapPoint; i++)
-            {
-                float dir = Mathf.Sign(x - GameObject.Find(CameraScript.currentSnapPointName).transform.position.x);
-                Example.Program.Drag(512 + 80 * dir, y, 512 - 80 * dir, y, 8);
-                EngineHost.Run(3f);
-            }
-            Assert.Equal(snapPoint, CameraScript.currentSnapPointName);
-        }
 
         /// <summary>Buys the whole game in the shop and lets the camera's fly-ins through the bought areas end.</summary>
         static void BuyAll()
@@ -123,8 +112,8 @@ namespace Game.Tests
             Assert.Same(flower.gameObject, Pot("FlowerPot").Find("WateringCanTarget").GetComponent<WateringCanTarget>().progressBarPointer);
             Assert.True(seed == null);   // no empty pot left: the seeds fade away
 
-            // The next day (begun from this run's saved PlayerPrefs) the garden is rebuilt from what was saved, a day older.
-            StartGame(("LastDayCompleted", 1));
+            // The next day (the first one ended by the child) the garden is rebuilt from what was saved, a day older.
+            EndTheFirstDay();
             Assert.Equal(new[] { 1f, 1f, 0.5f, 0f, 0f, 0f }, Sizes(FlowerIn("FlowerPot")));
             Assert.Equal("Untagged", Pot("FlowerPot").Find("SeedTarget").tag);
             Assert.Null(Clone("Seed"));
@@ -279,11 +268,16 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => fly.transform.position.y > 2.9f || fly.transform.parent != null, 15f), fly.transform.position.ToString());
             NoExceptions();
             Assert.DoesNotContain(EngineHost.errors, e => e.Contains("autoLightOn"));
+        }
 
-            // The next day (begun from this run's saved PlayerPrefs) the chest holds the next surprise: food, which lands on the island.
-            StartGame(("LastDayCompleted", 1));
+        [Fact]
+        public void ChestFoodLandsOnTheIsland()
+        {
+            // The second surprise in the chest is food, which lands on the island.
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1), ("SurpriseSequenceProgress", 0));
+            BuyAll();
             SwipeTo("CameraSnapPoint-Treasure");
-            lid = DigUpTheChest().transform.Find("Lid");
+            Transform lid = DigUpTheChest().transform.Find("Lid");
             GameObject food = Clone("ChestApple");
             Assert.Equal("Untagged", food.tag);
             Tap(lid.TransformPoint(lid.GetComponent<BoxCollider>().center));

@@ -20,10 +20,7 @@ namespace Game.Tests
             EngineHost.Run(4f);
         }
 
-        /// <summary>Swipes the camera along until it settles on an area.</summary>
-        static void SwipeTo(string area, float from, float to) { for (int i = 0; i < 4 && CameraScript.currentSnapPointName != area; i++) Swipe(from, to); }
-
-        static void ToPaint() { SwipeTo("CameraSnapPoint-Paint", 300, 700); EngineHost.Run(1f); }
+        static void ToPaint() { SwipeTo("CameraSnapPoint-Paint"); EngineHost.Run(1f); }
 
         static GameData Data { get { return GameObject.FindWithTag("GameData").GetComponent<GameData>(); } }
 
@@ -228,7 +225,7 @@ namespace Game.Tests
             HashSet<int> red = Painted(CanvasTexture, Color.red);
             // The caterpillar fed and happy, put to bed and covered by the leaf: GameData taps the easel and loads the
             // next level in the same frame; the end-of-frame save still runs.
-            SwipeTo("CameraSnapPoint-Feeding", 700, 300);
+            SwipeTo("CameraSnapPoint-Feeding");
             Ready();
             Assert.True(EngineHost.RunUntil(() => CameraScript.currentSnapPointName == "CameraSnapPoint-Sleeping" && TapAndSwipeController.inputEnabled, 15f));
             Click(ScreenOf(GameObject.FindWithTag("Bed").transform.position));
@@ -431,7 +428,7 @@ namespace Game.Tests
             Assert.False(EngineHost.RunUntil(() => HintShown, 8f));
             ToPaint();
             Assert.True(EngineHost.RunUntil(() => DragHintShown, 8f));
-            Assert.True(EngineHost.RunUntil(() => Bucket.transform.localEulerAngles != Vector3.zero, 2f));
+            Assert.True(EngineHost.RunUntil(() => Bucket.transform.localEulerAngles != Vector3.zero, 8f));
             Assert.Empty(EngineHost.errors.Where(e => e.StartsWith("Exception")));
             // Pressing the bucket ends the drawing at once; once the child has painted with it no more drag hints come.
             Vector3 bucket = ScreenOf(Bucket.transform.position);

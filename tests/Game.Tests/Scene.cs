@@ -106,6 +106,19 @@ namespace Game.Tests
             Swipe(Asked(UnityEngine.Object.FindObjectOfType<ParentGateIAP>().instructionsTextGO.text));
         }
 
+        /// <summary>Swipes the camera an area at a time (a short one-finger swipe across the sky) until it settles on the snap point.</summary>
+        protected static void SwipeTo(string snapPoint)
+        {
+            float y = Screen.height * 0.9f, x = GameObject.Find(snapPoint).transform.position.x;
+            for (int i = 0; i < 6 && CameraScript.currentSnapPointName != snapPoint; i++)
+            {
+                float dir = Mathf.Sign(x - Camera.main.transform.position.x);
+                Program.Drag(512 + 80 * dir, y, 512 - 80 * dir, y, 8);
+                EngineHost.Run(3f);
+            }
+            Assert.Equal(snapPoint, CameraScript.currentSnapPointName);
+        }
+
         /// <summary>Pulls the first ripe fruit of the tree down by a drag and lets go: it drops to the floor as food.</summary>
         protected static GameObject PullFruit()
         {
@@ -142,14 +155,15 @@ namespace Game.Tests
         protected static bool InputBackAt(string snapPoint) { return EngineHost.RunUntil(() => TapAndSwipeController.inputEnabled && CameraScript.currentSnapPointName == snapPoint, 10f); }
 
         /// <summary>The rest of the first day, from the player's input: ripe fruit pulled off the tree until the day's food is
-        /// eaten (the camera then flies to the garden), the seed planted and the strawberry watered (the can then shows the
-        /// bed), the caterpillar put to bed and covered by the leaf; the next day loads.</summary>
+        /// eaten (the camera then flies to the garden), the seed planted (unless it was) and the strawberry watered (the can
+        /// then shows the bed), the caterpillar put to bed and covered by the leaf; the next day loads.</summary>
         protected static void EndTheFirstDay()
         {
             var gameData = GameObject.FindWithTag("GameData").GetComponent<GameData>();
+            SwipeTo("CameraSnapPoint-Feeding");
             while (gameData.foodsEatenToday < gameData.amountOfFoodToEatDaily[0]) { int eaten = gameData.foodsEatenToday; PullFruit(); Assert.True(EngineHost.RunUntil(() => gameData.foodsEatenToday > eaten, 60f)); }
             Assert.True(InputBackAt("CameraSnapPoint-Garden"));
-            PlantTheSeed();
+            if (GameObject.Find("Seed(Clone)") != null) PlantTheSeed();
             WaterTheStrawberry();
             Assert.True(InputBackAt("CameraSnapPoint-Sleeping"));
             Click(ScreenOf(GameObject.FindWithTag("Bed").transform.position));

@@ -18,16 +18,6 @@ namespace Game.Tests
         static Vector2 Other(Vector2 asked) { return new Vector2(-asked.y, asked.x); }
 
         /// <summary>Swipes the camera along the world until it settles on the named snap point (at world x).</summary>
-        static void SwipeTo(string snapPoint, float x)
-        {
-            for (int i = 0; i < 6 && CameraScript.currentSnapPointName != snapPoint; i++)
-            {
-                float dir = Camera.main.transform.position.x < x ? -1 : 1;
-                Example.Program.Drag(512 - dir * 200, Screen.height * 0.6f, 512 + dir * 200, Screen.height * 0.6f, 20);
-                EngineHost.Run(3f);
-            }
-            Assert.Equal(snapPoint, CameraScript.currentSnapPointName);
-        }
 
         static string GateText() { return Find<NewIAPParentGate>().instructionTextField.text; }
 
@@ -81,7 +71,7 @@ namespace Game.Tests
             Assert.True(TapAndSwipeController.inputEnabled);
 
             // A tap on the boat's wireframe opens the shop at the boat's picture.
-            SwipeTo("CameraSnapPoint-Water-b", 80);
+            SwipeTo("CameraSnapPoint-Water-b");
             Click(ScreenOf(Clone("Leaf-Boat-WF").transform.position));
             EngineHost.Run(0.5f);
             menu = Find<IAPMenu>();
