@@ -19,8 +19,6 @@ namespace UnityEngine
         public int fingerId;
         public Vector2 position, deltaPosition;
         public TouchPhase phase;
-        public int tapCount;
-        public float deltaTime;
     }
     public enum KeyCode { None, Escape = 27, Space = 32, Mouse0 = 323 }
 
@@ -84,7 +82,6 @@ namespace UnityEngine
         public static void Log(object message, Object context) { Log(message); }
         public static void LogError(object message) { EngineHost.Log("Error: ", message); }
         public static void LogException(Exception exception) { EngineHost.Log("Exception: ", exception); }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0) { }
     }
 
@@ -114,11 +111,8 @@ namespace UnityEngine
         static void Set(string key, object value) { values[key] = value; Save(); }
         public static int GetInt(string key, int defaultValue = 0) { return values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static float GetFloat(string key, float defaultValue = 0) { return values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static string GetString(string key, string defaultValue = "") { return values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
         public static void SetString(string key, string value) { Set(key, value); }
-        public static bool HasKey(string key) { return values.ContainsKey(key); }
         public static void DeleteKey(string key) { values.Remove(key); Save(); }
         public static void DeleteAll() { values.Clear(); Save(); }
     }
@@ -154,7 +148,6 @@ namespace UnityEngine
             return null;
         }
         static Texture2D LoadTexture(string file) { var t = new Texture2D(2, 2); t.LoadImage(File.ReadAllBytes(file)); return t; }
-        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
         public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
         public static ResourceRequest LoadAsync(string path, Type type) { return new ResourceRequest { asset = Load(path, type) }; }
         public static void UnloadAsset(Object asset) { }
@@ -174,13 +167,11 @@ namespace UnityEngine
             if (i < 0) { names.Add(name); i = names.Count - 1; }
             return i;
         }
-        public static string LayerToName(int layer) { return layer < names.Count ? names[layer] : ""; }
-        public static int GetMask(params string[] layerNames) { return layerNames.Aggregate(0, (m, n) => m | 1 << NameToLayer(n)); }
     }
 
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60f, orthographicSize = 5f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
+        public float fieldOfView = 60f, orthographicSize = 5f, nearClipPlane = 0.3f, farClipPlane = 1000f;
         public bool orthographic;
         public Color backgroundColor;
         public int cullingMask = -1;
@@ -272,7 +263,6 @@ namespace UnityEngine
         public Vector2 textureCoord;
         public Collider collider { get; internal set; }
         public Transform transform { get { return collider?.transform; } }
-        public Rigidbody rigidbody { get { return collider?.GetComponent<Rigidbody>(); } }
     }
 
     public abstract class Collider : Component
@@ -353,8 +343,6 @@ namespace UnityEngine
         }
     }
 
-    public class CapsuleCollider : SphereCollider { public float height = 2f; public int direction = 1; }
-
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh;
@@ -416,7 +404,6 @@ namespace UnityEngine
             return any;
         }
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return Raycast(new Ray(origin, direction), out _, maxDistance, layerMask); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity) { return Raycast(new Ray(origin, direction), out hitInfo, maxDistance); }
         public static void IgnoreCollision(Collider a, Collider b, bool ignore = true) { if (ignore) ignored.Add((a, b)); else ignored.Remove((a, b)); }
 
         static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
@@ -530,8 +517,6 @@ namespace UnityEngine
         public Collider collider;
         public Vector3 relativeVelocity;
         public ContactPoint[] contacts = new ContactPoint[0];
-        public GameObject gameObject { get { return collider?.gameObject; } }
-        public Transform transform { get { return collider?.transform; } }
     }
 
     public enum RigidbodyConstraints { None = 0, FreezeAll = 126 }
@@ -542,7 +527,7 @@ namespace UnityEngine
         public Rigidbody() { made.Add(this); }
         public Vector3 velocity, angularVelocity;
         public bool isKinematic, useGravity = true;
-        public float mass = 1, drag, angularDrag = 0.05f;
+        public float mass = 1, drag;
         public RigidbodyConstraints constraints;
         internal Vector3 restedAt;   // where the last physics step left it
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { velocity += mode == ForceMode.Impulse || mode == ForceMode.VelocityChange ? force / (mode == ForceMode.Impulse ? mass : 1) : force * Time.fixedDeltaTime / (mode == ForceMode.Force ? mass : 1); }
@@ -550,7 +535,6 @@ namespace UnityEngine
         public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { AddTorque(torque, mode); }
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) { AddForce(force, mode); }
         public void Sleep() { velocity = angularVelocity = Vector3.zero; }
-        public void WakeUp() { }
     }
     public static class Physics2D
     {
@@ -602,7 +586,7 @@ namespace UnityEngine
         public Rigidbody2D() { made.Add(this); }
         public bool isKinematic, simulated = true;
         public Vector2 velocity;
-        public float gravityScale = 1, angularVelocity, drag;
+        public float gravityScale = 1, drag;
     }
 
     public class Mesh : Object, ICloneableAsset
@@ -611,7 +595,6 @@ namespace UnityEngine
         public int[] triangles = new int[0];
         public Vector2[] uv = new Vector2[0];
         public void RecalculateBounds() { }
-        public void RecalculateNormals() { }
         Object ICloneableAsset.CloneAsset() { return new Mesh { vertices = (Vector3[])vertices.Clone(), triangles = (int[])triangles.Clone(), uv = (Vector2[])uv.Clone(), name = name }; }
     }
     public class MeshFilter : Component
@@ -641,7 +624,6 @@ namespace UnityEngine
         public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) : this(width, height, format, mipmap) { }
         void Init(int w, int h) { width = w; height = h; pixels = new Color[w * h]; }
         public Color GetPixel(int x, int y) { x = Mathf.Clamp(x, 0, width - 1); y = Mathf.Clamp(y, 0, height - 1); return pixels[y * width + x]; }
-        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
         public Color[] GetPixels(int miplevel = 0) { return (Color[])pixels.Clone(); }
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
@@ -697,19 +679,13 @@ namespace UnityEngine
     public static class ImageConversion
     {
         public static byte[] EncodeToPNG(Texture2D tex) { return tex.EncodeToPNG(); }
-        public static bool LoadImage(Texture2D tex, byte[] data) { return tex.LoadImage(data); }
     }
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene { public string name; public int buildIndex; }
-    public static class SceneManager
-    {
-        public static void LoadScene(string name) { Application.LoadLevel(name); }
-        public static void LoadScene(int index) { Application.LoadLevel(index); }
-        public static Scene GetActiveScene() { return new Scene { name = Application.loadedLevelName, buildIndex = Application.loadedLevel }; }
-    }
+    /// <summary>The game only names this namespace (a using directive); it calls none of its members.</summary>
+    public static class SceneManager { }
 }
 
 namespace UnityEngine.AI
@@ -807,7 +783,7 @@ namespace UnityEngine.AI
             return way != null;
         }
     }
-    public class NavMeshObstacle : Behaviour { public bool carving; public Vector3 size = Vector3.one, center; public float radius = 0.5f, height = 1f; }
+    public class NavMeshObstacle : Behaviour { }
     /// <summary>Follows its path (NavMesh.CalculatePath in its areaMask) at its speed, turning towards where it goes, so it stays
     /// inside its areas and stops at their edge; disabled, it loses its path (as Unity's does).</summary>
     public class NavMeshAgent : Behaviour
@@ -822,8 +798,8 @@ namespace UnityEngine.AI
         Vector3[] corners = new Vector3[0];
         int next;
         bool stopped;
-        public float speed = 3.5f, angularSpeed = 120f, acceleration = 8f, stoppingDistance, radius = 0.5f, height = 2f, baseOffset;
-        public bool updateRotation = true, updatePosition = true, autoBraking = true;
+        public float speed = 3.5f, stoppingDistance;
+        public bool updateRotation = true, updatePosition = true;
         public int areaMask = -1;
         public Vector3 velocity { get; set; }
         public bool hasPath { get; private set; }
@@ -840,7 +816,6 @@ namespace UnityEngine.AI
                 return d;
             }
         }
-        public NavMeshPath path { get { var p = new NavMeshPath(); CalculatePath(destination, p); return p; } }
         static Vector3 Flat(Vector3 v) { return new Vector3(v.x, 0, v.z); }
         public bool SetDestination(Vector3 dest)
         {
@@ -853,7 +828,6 @@ namespace UnityEngine.AI
         public void Stop() { isStopped = true; }
         public void Resume() { stopped = false; }
         public void ResetPath() { hasPath = false; velocity = Vector3.zero; }
-        public bool Warp(Vector3 position) { transform.position = position; hasPath = false; return true; }
         void OnDisable() { ResetPath(); } // switched off, the agent leaves the crowd and forgets its path
         void Move(float dt)
         {

@@ -43,6 +43,5 @@ namespace Boo.Lang
     public class Hash : Hashtable
     {
         public Hash() { }
-        public Hash(IDictionary other) : base(other) { }
     }
 }

@@ -12,7 +12,6 @@ namespace UnityScript.Lang
         private readonly List<object> items;
 
         public Array() { items = new List<object>(); }
-        public Array(params object[] values) { items = new List<object>(values ?? new object[0]); }
         private Array(IEnumerable values) { items = new List<object>(); foreach (object v in values) items.Add(v); }
 
         // Any built-in array (GameObject[], float[], ...) converts, copying its elements; null gives an empty Array.
@@ -29,11 +28,7 @@ namespace UnityScript.Lang
             }
         }
 
-        public object this[int index] { get => items[index]; set => items[index] = value; }
-
         public int Push(object value) { items.Add(value); return items.Count; }
-        public void Add(object value) => items.Add(value);
-        public void RemoveAt(int index) => items.RemoveAt(index);
 
         // Typed copy: ToBuiltin(typeof(GameObject)) is a GameObject[], ToBuiltin(typeof(float)) a float[].
         public System.Array ToBuiltin(Type type)
