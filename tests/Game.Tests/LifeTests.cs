@@ -178,9 +178,12 @@ namespace Game.Tests
             float x = Camera.main.WorldToViewportPoint(Caterpillar.transform.position).x;
             Assert.InRange(x, 0f, 1f);
             Assert.True(CaterpillarAI.isOnScreen);
-            // Its weight shapes its segments, the middle one most.
-            Data.SendMessage("gainWeight", 0.2f);
+            // Its weight shapes its segments, the middle one most: two fruits eaten make it 0.2 heavier.
+            SwipeTo("CameraSnapPoint-Feeding");
+            PullFruit();
+            PullFruit();
             var body = Caterpillar.GetComponent<CaterpillarBody>();
+            Assert.True(EngineHost.RunUntil(() => Mathf.Abs(body.weight - 0.2f) < 1e-4f, 60f), body.weight.ToString());
             Assert.Equal(1.2f, body.segments[2].localScale.x, 3);
             Assert.Equal(1 + 0.2f * 5 / 9f, body.segments[0].localScale.y, 3);
         }

@@ -279,7 +279,7 @@ namespace Game.Tests
             Assert.True(harp.isPlaying);
             Assert.True(MusicArea.fullMusicPlaying);
             Assert.Equal(1f, gameData.funHadToday);
-            Assert.Empty(EngineHost.errors.Where(e => e.StartsWith("Exception")));
+            Assert.DoesNotContain(EngineHost.errors, e => e.StartsWith("Exception"));
         }
 
         [Fact]
@@ -429,7 +429,7 @@ namespace Game.Tests
             ToPaint();
             Assert.True(EngineHost.RunUntil(() => DragHintShown, 8f));
             Assert.True(EngineHost.RunUntil(() => Bucket.transform.localEulerAngles != Vector3.zero, 8f));
-            Assert.Empty(EngineHost.errors.Where(e => e.StartsWith("Exception")));
+            Assert.DoesNotContain(EngineHost.errors, e => e.StartsWith("Exception"));
             // Pressing the bucket ends the drawing at once; once the child has painted with it no more drag hints come.
             Vector3 bucket = ScreenOf(Bucket.transform.position);
             EngineHost.SetMouse(bucket, true);
