@@ -52,7 +52,9 @@ namespace Example
                 var hinge = chain[i].AddComponent<HingeJoint2D>();
                 hinge.connectedBody = chain[i - 1].GetComponent<Rigidbody2D>();
                 hinge.connectedAnchor = new Vector2(0, -1);
-                chain[i].AddComponent<SphereCollider>().radius = 0.3f;
+                var grip = chain[i].AddComponent<SphereCollider>();
+                grip.radius = 0.3f;
+                grip.isTrigger = true;   // what a finger takes hold of: the links' own physics is 2-D
                 chain[i].AddComponent<ColliderSendMessagesUpwards>().sendMessagesTo = vine.gameObject;
             }
             return chain;

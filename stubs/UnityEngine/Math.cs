@@ -422,10 +422,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random s_Rng = new System.Random();
-        static int s_Seed;
-
-        public static int seed { get => s_Seed; set => InitState(value); }
-        public static void InitState(int seed) { s_Seed = seed; s_Rng = new System.Random(seed); }
 
         public static float value => s_Rng.Next(0, 0x1000001) / (float)0x1000000;
         public static float Range(float minInclusive, float maxInclusive) => minInclusive + (maxInclusive - minInclusive) * value;
@@ -447,15 +443,5 @@ namespace UnityEngine
         {
             get { Vector3 v; float sq; do { v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); sq = v.sqrMagnitude; } while (sq > 1f || sq < 1e-6f); return v / Mathf.Sqrt(sq); }
         }
-        public static Quaternion rotation
-        {
-            get
-            {
-                float u1 = value, u2 = value * 2f * Mathf.PI, u3 = value * 2f * Mathf.PI;
-                float s1 = Mathf.Sqrt(1f - u1), s2 = Mathf.Sqrt(u1);
-                return new Quaternion(s1 * Mathf.Sin(u2), s1 * Mathf.Cos(u2), s2 * Mathf.Sin(u3), s2 * Mathf.Cos(u3));
-            }
-        }
-        public static Quaternion rotationUniform => rotation;
     }
 }

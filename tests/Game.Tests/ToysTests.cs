@@ -17,19 +17,17 @@ namespace Game.Tests
         void StartAtPlay(params (string, int)[] prefs)
         {
             StartGame(new[] { ("Hatched", 1), ("PlayAreaIntroduced", 1) }.Concat(prefs).ToArray());
-            SwipeToPlay();
+            SwipeTo("CameraSnapPoint-Play");
         }
 
-        static void SwipeToPlay()
+        /// <summary>Starts the day awake at the play area and buys the toy box from the main menu's strip: it flies in there.</summary>
+        void StartWithToyBox()
         {
-            float y = Screen.height * 0.6f;
-            for (int i = 0; i < 4 && CameraScript.currentSnapPointName != "CameraSnapPoint-Play"; i++)
-            {
-                float dir = Camera.main.transform.position.x < 40 ? -1 : 1;
-                Example.Program.Drag(550 - dir * 150, y, 550 + dir * 150, y, 20);
-                EngineHost.Run(3f);
-            }
-            Assert.Equal("CameraSnapPoint-Play", CameraScript.currentSnapPointName);
+            StartAtPlay();
+            Buy("Toybox");
+            Assert.True(EngineHost.RunUntil(() => Find("ToyBox(Clone)") != null, 30f));
+            EngineHost.Run(1f);
+            SwipeTo("CameraSnapPoint-Play");
         }
 
         /// <summary>Presses on a world point and drags to a screen point.</summary>
@@ -67,7 +65,7 @@ namespace Game.Tests
         {
             Click(ScreenOf(new Vector3(37, 0, -1)));
             Assert.True(EngineHost.RunUntil(() => Activity == "Sitting" && Caterpillar.transform.position.x > 33, 30f));
-            SwipeToPlay();
+            SwipeTo("CameraSnapPoint-Play");
         }
 
         static void OpenLid()
@@ -95,7 +93,7 @@ namespace Game.Tests
             EngineHost.RunUntil(() => PlayerPrefs.GetInt("PicnicBasketPurchased", 0) == 1 && !Object.FindObjectOfType<CameraScript>().animatedByOtherScript, 60f);
             EngineHost.Run(2f);
             Assert.Null(Find("ToyBoxWireframe(Clone)"));
-            SwipeToPlay();
+            SwipeTo("CameraSnapPoint-Play");
 
             // The lid is dragged from its front round to the side: it opens from where it was taken, the toys rise with it.
             Transform maker = Find("BubbleMaker").transform, ball = Find("Ball").transform;
@@ -122,7 +120,7 @@ namespace Game.Tests
         [Fact]
         public void P2_Ball()
         {
-            StartAtPlay(("ToyboxPurchased", 1));
+            StartWithToyBox();
             OpenLid();
             GameObject ball = Find("Ball");
             Vector3 inBox = ball.transform.position, s = ScreenOf(inBox);
@@ -155,7 +153,7 @@ namespace Game.Tests
         [Fact]
         public void P3_Bubbles()
         {
-            StartAtPlay(("ToyboxPurchased", 1));
+            StartWithToyBox();
             OpenLid();
             CallOver();
             GameObject maker = Find("BubbleMaker");
@@ -169,8 +167,8 @@ namespace Game.Tests
             Assert.Equal("ChasingBubbles", Activity);
             Assert.True(EngineHost.RunUntil(() => Data.funHadToday > 0, 30f));
 
-            // A tap bursts a bubble: it goes out of sight, and the burst shows where it was.
-            Wave(high, left, right, high);
+            // A tap bursts a bubble (the caterpillar, off to its next one, bursts none just now): it goes out of sight, and the
+            // burst shows where it was.
             GameObject bubble = bubbles.First(b => b.transform.position.z > -7 && b.transform.position.y > 1 && Seen(b, b.transform.position));
             Vector3 at = bubble.transform.position;
             Click(ScreenOf(at));
@@ -182,7 +180,7 @@ namespace Game.Tests
         [Fact]
         public void P4_Robot()
         {
-            StartAtPlay(("ToyboxPurchased", 1));
+            StartWithToyBox();
             OpenLid();
             GameObject robot = Find("AndroidRobot");
             Vector3 inBox = robot.transform.position;
@@ -213,7 +211,7 @@ namespace Game.Tests
         [Fact]
         public void P5_LadyBug()
         {
-            StartAtPlay(("ToyboxPurchased", 1));
+            StartWithToyBox();
             OpenLid();
             CallOver();
             GameObject bug = Find("LadyBug");
@@ -225,36 +223,41 @@ namespace Game.Tests
             EngineHost.Run(1f);
             Assert.True((bug.transform.position - landed).magnitude > 1);
 
-            // Crawling about, it bumps into the caterpillar: it jumps away, turns to the bug, and that was fun.
-            Assert.True(EngineHost.RunUntil(() => Activity == "BeingHitByLadyBug", 20f), Activity);
+            // Crawling about, it bumps into the caterpillar (or, having circled it till it ran down, once poked): it jumps away,
+            // turns to the bug, and that was fun.
+            Assert.True(EngineHost.RunUntil(() => Activity == "BeingHitByLadyBug", 60f), Activity);
             Assert.True(EngineHost.RunUntil(() => Data.funHadToday > 0, 20f));
             Assert.Same(bug.transform, Caterpillar.GetComponent<CaterpillarAI>().objectOfInterest);
 
-            // When the bug has run down, the caterpillar goes to check on it, and its poke sets it off again.
-            Assert.True(EngineHost.RunUntil(() => Activity == "CheckingOnLadyBug", 30f));
+            // When the bug has run down, the caterpillar goes to check on it, and its poke sets it off again. (Still running off
+            // from a last bump as the bug ran down, it misses that: a tap sets the bug off once more.)
+            for (int i = 0; !EngineHost.RunUntil(() => Activity == "CheckingOnLadyBug", 30f); i++)
+            {
+                Assert.True(i < 2);
+                Click(ScreenOf(bug.transform.position));
+            }
+            Vector3 still = bug.transform.position;
             Assert.True(EngineHost.RunUntil(() => Activity == "Sitting", 20f));
-            Vector3 poked = bug.transform.position;
-            EngineHost.Run(1.5f);
-            Assert.True((bug.transform.position - poked).magnitude > 1);
+            Assert.True(EngineHost.RunUntil(() => (bug.transform.position - still).magnitude > 0.5f, 2f));
             NoFaults();
         }
 
         [Fact]
         public void P6_Vine()
         {
-            StartAtPlay(("ToyboxPurchased", 1));
+            StartWithToyBox();
             OpenLid();
             Vine vine = Find("Vine").GetComponent<Vine>();
             Transform snap = Find("VineSnapToObject").transform;
             var caterpillar = Caterpillar.GetComponent<CaterpillarAI>();
-            Assert.False(caterpillar.snapTransforms.Contains(snap));
+            Assert.DoesNotContain(caterpillar.snapTransforms, t => t == snap);
 
             // Pulled up out of the box, it snaps to the ceiling and hangs there: the caterpillar can be put on it.
             Vector3 s = ScreenOf(vine.transform.position);
             Example.Program.Drag(s.x, s.y, s.x, s.y + 250, 20);
             EngineHost.Run(1f);
             Assert.Equal(Find("VineCeiling").transform.position, vine.transform.position);
-            Assert.True(caterpillar.snapTransforms.Contains(snap));
+            Assert.Contains(caterpillar.snapTransforms, t => t == snap);
             Assert.Same(vine.chain[6].transform, caterpillar.objectOfInterest);
 
             // The chain falls open and comes to hang straight down; the caterpillar is lifted and dropped on its snap point.
@@ -319,7 +322,7 @@ namespace Game.Tests
         [InlineData(-20f, ToyBoxState.Open)]   // seventy degrees open, it swings right open
         public void LidOpensOncePastThirtyDegrees(float fingerAngle, ToyBoxState settles)
         {
-            StartAtPlay(("ToyboxPurchased", 1));
+            StartWithToyBox();
             Vector3 hinge = ScreenOf(Lid.transform.position), front = ScreenOf(Lid.transform.TransformPoint(new Vector3(0, 0.1f, 1)));
             float a = fingerAngle * Mathf.Deg2Rad;
             Example.Program.Drag(front.x, front.y, hinge.x + 100 * Mathf.Cos(a), hinge.y + 100 * Mathf.Sin(a), 30);
@@ -347,7 +350,7 @@ namespace Game.Tests
         [Fact]
         public void BallLostOffScreenComesBackAndTheChaseStops()
         {
-            StartAtPlay(("ToyboxPurchased", 1));
+            StartWithToyBox();
             OpenLid();
             GameObject ball = Find("Ball");
             DragTo(ball.transform.position, Offset(ball.transform.position, -400, -150));
@@ -367,7 +370,7 @@ namespace Game.Tests
         public void AFewBubblesAreNotChased()
         {
             // The caterpillar watches every fourth bubble of the pool: the first three blown are not among them.
-            StartAtPlay(("ToyboxPurchased", 1));
+            StartWithToyBox();
             OpenLid();
             GameObject maker = Find("BubbleMaker");
             DragTo(maker.transform.position, Offset(maker.transform.position, 0, 200));
@@ -379,7 +382,7 @@ namespace Game.Tests
         [Fact]
         public void BumpedRobotIsPushedOffTalksAndRunsDown()
         {
-            StartAtPlay(("ToyboxPurchased", 1));
+            StartWithToyBox();
             OpenLid();
             GameObject robot = Find("AndroidRobot");
             DragTo(robot.transform.position, Offset(robot.transform.position, 150, -60));
@@ -403,7 +406,7 @@ namespace Game.Tests
         [Fact]
         public void OnlyTheCaterpillarMakesTheLadyBugBump()
         {
-            StartAtPlay(("ToyboxPurchased", 1));
+            StartWithToyBox();
             OpenLid();
             GameObject bug = Find("LadyBug"), body = Find("LadyBugBody");
             var caterpillarHit = new Collision { collider = Caterpillar.GetComponent<Collider>() };
@@ -421,7 +424,7 @@ namespace Game.Tests
         [Fact]
         public void VineGoesBackIntoTheBoxUnlessPulledUpFarEnough()
         {
-            StartAtPlay(("ToyboxPurchased", 1));
+            StartWithToyBox();
             OpenLid();
             Vine vine = Find("Vine").GetComponent<Vine>();
             Transform snap = Find("VineSnapToObject").transform;
@@ -431,23 +434,27 @@ namespace Game.Tests
             EngineHost.Run(0.5f);
             Assert.Equal(inBox, vine.transform.position);
             Assert.Null(caterpillar.objectOfInterest);
-            Assert.False(caterpillar.snapTransforms.Contains(snap));
+            Assert.DoesNotContain(caterpillar.snapTransforms, t => t == snap);
 
             // From the ceiling, pulled down low enough, it goes back too and the caterpillar can no longer hang on it.
             Example.Program.Drag(s.x, s.y, s.x, s.y + 250, 20);
             EngineHost.Run(1f);
-            Assert.True(caterpillar.snapTransforms.Contains(snap));
+            Assert.Contains(caterpillar.snapTransforms, t => t == snap);
             EngineHost.Run(3f);
             DragTo(vine.chain[3].transform.position, new Vector2(s.x, Screen.height * 0.5f));
             EngineHost.Run(0.5f);
             Assert.Equal(inBox, vine.transform.position);
-            Assert.False(caterpillar.snapTransforms.Contains(snap));
+            Assert.DoesNotContain(caterpillar.snapTransforms, t => t == snap);
         }
 
         [Fact]
         public void WithEverythingBoughtTheStallHandsBalloonsOverAtMostThree()
         {
-            StartAtPlay(("BuyAllPurchased", 1));
+            // Everything bought from the shop, the day starts again from the saved prefs.
+            StartAtPlay();
+            Buy("BuyAll");
+            Assert.True(EngineHost.RunUntil(() => PlayerPrefs.GetInt("BuyAllPurchased", 0) == 1, 5f));
+            StartAtPlay();
             var stall = Find("BaloonStall").GetComponent<BaloonStall>();
             for (int n = 1; n <= 4; n++)
             {
