@@ -548,7 +548,8 @@ namespace UnityEngine
         /// Velocities follow the moves.</summary>
         internal static void Step(float dt)
         {
-            Rigidbody2D[] bodies = EngineHost.Live(Rigidbody2D.made).Where(Free).ToArray();
+            List<Rigidbody2D> live = EngineHost.Live(Rigidbody2D.made);
+            Rigidbody2D[] bodies = live.Where(Free).ToArray();
             if (bodies.Length == 0) return;
             var before = bodies.ToDictionary(b => b, b => b.transform.position);
             foreach (Rigidbody2D b in bodies)
@@ -556,7 +557,7 @@ namespace UnityEngine
                 b.velocity = (b.velocity + gravity * b.gravityScale * dt) * Mathf.Clamp01(1 - b.drag * dt);
                 b.transform.position += (Vector3)(b.velocity * dt);
             }
-            HingeJoint2D[] hinges = EngineHost.Live(Rigidbody2D.made).Select(b => b.GetComponent<HingeJoint2D>()).Where(j => j != null && j.connectedBody != null && (Free(j.Body) || Free(j.connectedBody))).ToArray();
+            HingeJoint2D[] hinges = live.Select(b => b.GetComponent<HingeJoint2D>()).Where(j => j != null && j.connectedBody != null && (Free(j.Body) || Free(j.connectedBody))).ToArray();
             for (int pass = 0; pass < 10; pass++)
                 foreach (HingeJoint2D j in hinges)
                 {

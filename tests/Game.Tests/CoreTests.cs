@@ -102,7 +102,7 @@ namespace Game.Tests
             Assert.Equal(3, GameData.day);
             Assert.True(GameData.hatched);
             Assert.Null(GameObject.Find("HatchScene"));
-            var gameData = GameObject.FindWithTag("GameData").GetComponent<GameData>();
+            var gameData = Data;
             Assert.Equal(gameData.dailyStartingWeight[3], Caterpillar.GetComponent<CaterpillarBody>().weight);
             Assert.Equal("Sleeping", CaterpillarAI.currentActivity);
         }
@@ -161,7 +161,7 @@ namespace Game.Tests
         /// <summary>Pulls ripe fruits off the tree by drags downwards; the caterpillar eats them and sits down.</summary>
         static void Eat(int fruits)
         {
-            var gameData = GameObject.FindWithTag("GameData").GetComponent<GameData>();
+            var gameData = Data;
             int eaten = gameData.foodsEatenToday + fruits;
             for (int i = 0; i < fruits; i++)
             {
@@ -171,14 +171,6 @@ namespace Game.Tests
                 Assert.True(EngineHost.RunUntil(() => fruit.tag == "Food", 3f));
             }
             Assert.True(EngineHost.RunUntil(() => gameData.foodsEatenToday == eaten && CaterpillarAI.currentActivity == "Sitting", 60f), CaterpillarAI.currentActivity);
-        }
-
-        /// <summary>A finger's swipe across the screen.</summary>
-        static void Pan(float fromX, float toX, int frames = 20)
-        {
-            float y = Screen.height * 0.6f;
-            Example.Program.Drag(fromX, y, toX, y, frames);
-            EngineHost.Run(3f);
         }
 
         /// <summary>Drags the leaf off the sleeping caterpillar, as the child does in the morning.</summary>

@@ -9,9 +9,6 @@ namespace Game.Tests
 {
     public class FoodTests : Scene
     {
-        static GameData Data { get { return GameObject.FindWithTag("GameData").GetComponent<GameData>(); } }
-        static string Activity { get { return CaterpillarAI.currentActivity; } }
-
         /// <summary>Presses at a screen point, moves the mouse there over some frames and lets go (or keeps holding).</summary>
         static void Drag(Vector3 from, Vector3 to, int frames = 20, bool release = true)
         {
@@ -62,7 +59,6 @@ namespace Game.Tests
             NoExceptions();
         }
 
-        static void NoExceptions() { Assert.DoesNotContain(EngineHost.errors, e => e.StartsWith("Exception")); }
 
         static GameObject[] Junk() { return Object.FindObjectsOfType<JunkFood>().Select(j => j.gameObject).ToArray(); }
 

@@ -9,9 +9,6 @@ namespace Game.Tests
     public class GardenTests : Scene
     {
         static GameObject Clone(string name) { return GameObject.Find(name + "(Clone)"); }
-        static GameData Data { get { return GameObject.FindWithTag("GameData").GetComponent<GameData>(); } }
-
-        /// <summary>Swipes a short way across the sky, area by area, until the camera settles on the given snap point.</summary>
 
         /// <summary>Buys the whole game in the shop and lets the camera's fly-ins through the bought areas end.</summary>
         static void BuyAll()
@@ -28,14 +25,6 @@ namespace Game.Tests
         static float[] Sizes(Flower2 flower) { return flower.segments.Select(s => s.localScale.x).ToArray(); }
         static float Flat(Vector3 a, Vector3 b) { return new Vector2(a.x - b.x, a.z - b.z).magnitude; }
         static void Tap(Vector3 world) { Click(ScreenOf(world)); }
-
-        /// <summary>Whether a tap on that point reaches the object, nothing else being in front of it (the fish and the flies move about).</summary>
-        static bool Seen(GameObject go, Vector3 point)
-        {
-            return Physics.Raycast(Camera.main.ScreenPointToRay(ScreenOf(point)), out RaycastHit hit) && hit.collider.gameObject == go;
-        }
-
-        static void NoExceptions() { Assert.DoesNotContain(EngineHost.errors, e => e.StartsWith("Exception")); }
 
         /// <summary>Presses the mouse on one screen point, moves it to the other and holds it there before letting go.</summary>
         static void DragAndHold(Vector3 from, Vector3 to, float hold)

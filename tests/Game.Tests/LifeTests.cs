@@ -7,9 +7,7 @@ namespace Game.Tests
 {
     public class LifeTests : Scene
     {
-        static GameObject Data { get { return GameObject.FindWithTag("GameData"); } }
         static UIProgressBar Bar(string name) { return GameObject.Find(name).GetComponent<UIProgressBar>(); }
-        static string Activity { get { return CaterpillarAI.currentActivity; } }
 
         /// <summary>Taps the egg as often as it takes to crack it.</summary>
         static void TapEgg(int taps)
@@ -36,14 +34,6 @@ namespace Game.Tests
         {
             float rest = -(float)Screen.width / Screen.height * 5 + 1.5f;
             return Mathf.Abs(GameObject.Find(bar).transform.localPosition.x - rest) > 0.05f;
-        }
-
-        /// <summary>A finger's swipe across the screen moves the camera to the next area.</summary>
-        static void Pan(float fromX, float toX)
-        {
-            float y = Screen.height * 0.6f;
-            Example.Program.Drag(fromX, y, toX, y, 20);
-            EngineHost.Run(3f);
         }
 
         [Fact]
@@ -77,7 +67,7 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => Activity == "Eating", 10f), Activity);
             Assert.Equal(332f, Caterpillar.GetComponent<CaterpillarBody>().earChainL[0].localEulerAngles.y, 0);
             Assert.True(EngineHost.RunUntil(() => food == null, 10f));
-            Assert.Equal(1, Data.GetComponent<GameData>().foodsEatenToday);
+            Assert.Equal(1, Data.foodsEatenToday);
             Assert.Equal(0.1f, Caterpillar.GetComponent<CaterpillarBody>().weight, 3);
             Assert.Equal(1.1f, Caterpillar.GetComponent<CaterpillarBody>().segments[2].localScale.x, 3);
             Assert.Equal("Sitting", Activity);
@@ -232,11 +222,11 @@ namespace Game.Tests
             EatTheFirstDaysFruit();
             Assert.Equal(0.3f, body.weight, 3);
             // A fourth food, a coconut pulled off the palm, adds no more.
-            GameObject coconut = Data.GetComponent<GameData>().fruitsOnTree[8];
+            GameObject coconut = Data.fruitsOnTree[8];
             Vector3 s = ScreenOf(coconut.transform.position);
             Example.Program.Drag(s.x, s.y, s.x + 60, s.y - 250, 20);
             Assert.True(EngineHost.RunUntil(() => coconut == null, 30f));
-            Assert.Equal(4, Data.GetComponent<GameData>().foodsEatenToday);
+            Assert.Equal(4, Data.foodsEatenToday);
             Assert.Equal(0.3f, body.weight, 3);
         }
 
@@ -293,7 +283,7 @@ namespace Game.Tests
             EngineHost.Run(7f);
             Assert.Equal(20f, Camera.main.transform.position.x, 1);
             StartGame(("Hatched", 1));
-            Assert.True(Data.GetComponent<GameData>().sleepAreaIntroduced);
+            Assert.True(Data.sleepAreaIntroduced);
         }
     }
 }

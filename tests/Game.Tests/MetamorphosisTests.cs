@@ -66,7 +66,7 @@ namespace Game.Tests
             Assert.Equal(0, GameData.day);
             Assert.Equal(0, PlayerPrefs.GetInt("Hatched", -1));
             Assert.Single(Object.FindObjectsOfType<ButterflyFlyAround>());
-            Assert.DoesNotContain(EngineHost.errors, e => e.StartsWith("Exception"));
+            NoExceptions();
         }
     
 
@@ -115,7 +115,7 @@ namespace Game.Tests
             Click(ScreenOf(cocoon.transform.position));
             EngineHost.Run(3.5f);
             Assert.True(cocoon == null);
-            Assert.DoesNotContain(EngineHost.errors, e => e.StartsWith("Exception"));
+            NoExceptions();
         }
 
         [Theory]

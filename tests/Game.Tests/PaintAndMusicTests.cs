@@ -22,7 +22,6 @@ namespace Game.Tests
 
         static void ToPaint() { SwipeTo("CameraSnapPoint-Paint"); EngineHost.Run(1f); }
 
-        static GameData Data { get { return GameObject.FindWithTag("GameData").GetComponent<GameData>(); } }
 
         /// <summary>The first day's needs, from the feeding area: two fruit pulled off the tree and eaten; in the garden the
         /// strawberry watered (fun), plucked and eaten, and watered again (fun).</summary>
@@ -265,7 +264,7 @@ namespace Game.Tests
             Swipe(300, 700);
             Assert.Equal("CameraSnapPoint-Music", CameraScript.currentSnapPointName);
             Assert.Equal(6, EngineHost.Objects.Count(g => g.GetComponent<MusicShape>() != null));
-            var gameData = GameObject.Find("GameData").GetComponent<GameData>();
+            var gameData = Data;
             var harp = GameObject.Find("MusicShapes").GetComponent<AudioSource>();
 
             PutInHole("Cube", "A");
@@ -279,7 +278,7 @@ namespace Game.Tests
             Assert.True(harp.isPlaying);
             Assert.True(MusicArea.fullMusicPlaying);
             Assert.Equal(1f, gameData.funHadToday);
-            Assert.DoesNotContain(EngineHost.errors, e => e.StartsWith("Exception"));
+            NoExceptions();
         }
 
         [Fact]
@@ -288,7 +287,7 @@ namespace Game.Tests
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
             BuyAll();
             Swipe(300, 700);
-            var gameData = GameObject.Find("GameData").GetComponent<GameData>();
+            var gameData = Data;
             var harp = GameObject.Find("MusicShapes").GetComponent<AudioSource>();
             Vector3 away = GameObject.Find("MusicShapes").transform.position + new Vector3(0, 0, -8);
             PutInHole("Cube", "B"); PutInHole("Cylinder", "A"); PutInHole("Prism", "A");
@@ -429,7 +428,7 @@ namespace Game.Tests
             ToPaint();
             Assert.True(EngineHost.RunUntil(() => DragHintShown, 8f));
             Assert.True(EngineHost.RunUntil(() => Bucket.transform.localEulerAngles != Vector3.zero, 8f));
-            Assert.DoesNotContain(EngineHost.errors, e => e.StartsWith("Exception"));
+            NoExceptions();
             // Pressing the bucket ends the drawing at once; once the child has painted with it no more drag hints come.
             Vector3 bucket = ScreenOf(Bucket.transform.position);
             EngineHost.SetMouse(bucket, true);

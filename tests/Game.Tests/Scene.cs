@@ -122,7 +122,7 @@ namespace Game.Tests
         /// <summary>Pulls the first ripe fruit of the tree down by a drag and lets go: it drops to the floor as food.</summary>
         protected static GameObject PullFruit()
         {
-            GameObject fruit = GameObject.FindWithTag("GameData").GetComponent<GameData>().fruitsOnTree.Take(7)
+            GameObject fruit = Data.fruitsOnTree.Take(7)
                 .First(f => f.tag == "FruitOnTree" && f.GetComponent<MeshFilter>().sharedMesh != f.GetComponent<FruitOnTree>().notRipeMesh);
             Vector3 s = ScreenOf(fruit.transform.position);
             Example.Program.Drag(s.x, s.y, s.x + 40, s.y - 300, 20);
@@ -134,7 +134,7 @@ namespace Game.Tests
         protected static void EatTheFirstDaysFruit()
         {
             for (int i = 0; i < 3; i++) PullFruit();
-            Assert.True(EngineHost.RunUntil(() => GameObject.FindWithTag("GameData").GetComponent<GameData>().foodsEatenToday == 3, 60f));
+            Assert.True(EngineHost.RunUntil(() => Data.foodsEatenToday == 3, 60f));
         }
 
         /// <summary>The first day's play in the garden: the seed dragged into the pot, and a tap on the strawberry's pot, which
@@ -159,7 +159,7 @@ namespace Game.Tests
         /// then shows the bed), the caterpillar put to bed and covered by the leaf; the next day loads.</summary>
         protected static void EndTheFirstDay()
         {
-            var gameData = GameObject.FindWithTag("GameData").GetComponent<GameData>();
+            var gameData = Data;
             SwipeTo("CameraSnapPoint-Feeding");
             while (gameData.foodsEatenToday < gameData.amountOfFoodToEatDaily[0]) { int eaten = gameData.foodsEatenToday; PullFruit(); Assert.True(EngineHost.RunUntil(() => gameData.foodsEatenToday > eaten, 60f)); }
             Assert.True(InputBackAt("CameraSnapPoint-Garden"));
@@ -176,6 +176,24 @@ namespace Game.Tests
         }
 
         protected static GameObject Caterpillar { get { return GameObject.FindWithTag("Caterpillar"); } }
+        protected static GameData Data { get { return GameObject.FindWithTag("GameData").GetComponent<GameData>(); } }
+        protected static string Activity { get { return CaterpillarAI.currentActivity; } }
+
+        protected static void NoExceptions() { Assert.DoesNotContain(EngineHost.errors, e => e.StartsWith("Exception")); }
+
+        /// <summary>Whether a tap on that point reaches the object, nothing else being in front of it.</summary>
+        protected static bool Seen(GameObject go, Vector3 point)
+        {
+            return Physics.Raycast(Camera.main.ScreenPointToRay(ScreenOf(point)), out RaycastHit hit) && hit.collider.gameObject == go;
+        }
+
+        /// <summary>A one-finger drag across the middle of the screen, and the camera's settling after it.</summary>
+        protected static void Pan(float fromX, float toX, int frames = 20)
+        {
+            float y = Screen.height * 0.6f;
+            Program.Drag(fromX, y, toX, y, frames);
+            EngineHost.Run(3f);
+        }
 
         public void Dispose() { try { Directory.Delete(data, true); } catch (IOException) { } }
     }

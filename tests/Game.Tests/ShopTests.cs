@@ -118,7 +118,7 @@ namespace Game.Tests
             Assert.Null(Clone("ToyBoxWireframe"));
             Assert.True(IAPContentManager.IAPsUnlocked());
             Assert.False(GameObject.Find("IAPUIButton").activeInHierarchy && GameObject.Find("IAPUIButton").tag == "Button");
-            Assert.DoesNotContain(EngineHost.errors, e => e.StartsWith("Exception"));
+            NoExceptions();
         }
 
         [Fact]
@@ -133,7 +133,7 @@ namespace Game.Tests
             Swipe(Asked(GateText()));
             Assert.Null(Find<NewIAPParentGate>());
             Assert.NotNull(Find<PurchaseFailed>());
-            Assert.DoesNotContain(EngineHost.errors, e => e.StartsWith("Exception"));
+            NoExceptions();
 
             // Bought at the store, then the game's data lost: restoring unlocks everything again.
             IAPManager.TestApprovePurchases(true);
@@ -279,7 +279,7 @@ namespace Game.Tests
             EngineHost.Run(0.2f);
             Assert.Null(Find<NoInternetDialogueIAP>());
             Assert.True(TapAndSwipeController.inputEnabled);
-            Assert.DoesNotContain(EngineHost.errors, e => e.StartsWith("Exception"));
+            NoExceptions();
         }
         [Fact]
         public void AnItemBoughtAloneLoadsFullAtStart()

@@ -9,9 +9,7 @@ namespace Game.Tests
     public class ToysTests : Scene
     {
         static GameObject Find(string name) { return GameObject.Find(name); }
-        static GameData Data { get { return GameObject.FindWithTag("GameData").GetComponent<GameData>(); } }
         static ToyBoxLid Lid { get { return GameObject.FindWithTag("ToyBox").GetComponent<ToyBoxLid>(); } }
-        static string Activity { get { return CaterpillarAI.currentActivity; } }
 
         /// <summary>Starts the day awake (hatched, the play area introduced) with the given prefs and swipes the camera over to the play area.</summary>
         void StartAtPlay(params (string, int)[] prefs)
@@ -50,15 +48,7 @@ namespace Game.Tests
             EngineHost.Step();
         }
 
-        /// <summary>Whether a tap on that point reaches the object, nothing else being in front of it.</summary>
-        static bool Seen(GameObject go, Vector3 point)
-        {
-            return Physics.Raycast(Camera.main.ScreenPointToRay(ScreenOf(point)), out RaycastHit hit) && hit.collider.gameObject == go;
-        }
-
         static Vector2 Offset(Vector3 world, float dx, float dy) { Vector3 s = ScreenOf(world); return new Vector2(s.x + dx, s.y + dy); }
-
-        static void NoFaults() { Assert.DoesNotContain(EngineHost.errors, e => e.StartsWith("Exception")); }
 
         /// <summary>A tap on the floor of the play area walks the caterpillar over from the feeding area.</summary>
         static void CallOver()
@@ -114,7 +104,7 @@ namespace Game.Tests
             Assert.Equal(ToyBoxState.Closed, Lid.toyBoxState);
             Assert.Equal(makerPressedIn.y, maker.position.y, 2);
             Assert.Equal(Find("BallPressedIn").transform.position.y, ball.position.y, 2);
-            NoFaults();
+            NoExceptions();
         }
 
         [Fact]
@@ -147,7 +137,7 @@ namespace Game.Tests
             float fun = Data.funHadToday;
             EngineHost.Run(3f);
             Assert.Equal(fun, Data.funHadToday);
-            NoFaults();
+            NoExceptions();
         }
 
         [Fact]
@@ -174,7 +164,7 @@ namespace Game.Tests
             Click(ScreenOf(at));
             Assert.True(bubble.transform.position.z < Camera.main.transform.position.z);
             Assert.True((Find("BubbleBurst").transform.position - at).magnitude < 0.5f);
-            NoFaults();
+            NoExceptions();
         }
 
         [Fact]
@@ -205,7 +195,7 @@ namespace Game.Tests
             Assert.Equal(inBox, robot.transform.position);
             Assert.False(robot.GetComponent<AndroidRobot>().isWalking);
             Assert.Equal("Sitting", Activity);
-            NoFaults();
+            NoExceptions();
         }
 
         [Fact]
@@ -239,7 +229,7 @@ namespace Game.Tests
             Vector3 still = bug.transform.position;
             Assert.True(EngineHost.RunUntil(() => Activity == "Sitting", 20f));
             Assert.True(EngineHost.RunUntil(() => (bug.transform.position - still).magnitude > 0.5f, 2f));
-            NoFaults();
+            NoExceptions();
         }
 
         [Fact]
@@ -276,7 +266,7 @@ namespace Game.Tests
             Assert.Equal(0f, Data.funHadToday);
             Assert.True(EngineHost.RunUntil(() => Data.funHadToday == 1f, 3f));
             Assert.True(Caterpillar.transform.position.y < 5);
-            NoFaults();
+            NoExceptions();
         }
 
         [Fact]
@@ -314,7 +304,7 @@ namespace Game.Tests
             Assert.Equal(2, stall.GetComponent<BaloonStall>().baloons.Length);
             Assert.True(EngineHost.RunUntil(() => Activity == "Sitting", 20f), Activity);
             Assert.Equal(0f, Caterpillar.transform.position.y, 1);
-            NoFaults();
+            NoExceptions();
         }
 
         [Theory]
