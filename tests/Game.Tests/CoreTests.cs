@@ -1,6 +1,5 @@
 // Jobs A1-A4: input, camera, the start of a day, walking to a tapped point.
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -163,13 +162,7 @@ namespace Game.Tests
         {
             var gameData = Data;
             int eaten = gameData.foodsEatenToday + fruits;
-            for (int i = 0; i < fruits; i++)
-            {
-                GameObject fruit = gameData.fruitsOnTree.Take(7).First(f => f.tag == "FruitOnTree");
-                Vector3 s = ScreenOf(fruit.transform.position);
-                Example.Program.Drag(s.x, s.y, s.x + 40, s.y - 300, 20);
-                Assert.True(EngineHost.RunUntil(() => fruit.tag == "Food", 3f));
-            }
+            for (int i = 0; i < fruits; i++) PullFruit();
             Assert.True(EngineHost.RunUntil(() => gameData.foodsEatenToday == eaten && CaterpillarAI.currentActivity == "Sitting", 60f), CaterpillarAI.currentActivity);
         }
 

@@ -16,8 +16,6 @@ namespace Game.Tests
             if (release) { EngineHost.SetMouse(to, false); EngineHost.Step(); }
         }
 
-        /// <summary>Swipes across the sky, area by area, until the camera settles on the given snap point.</summary>
-
         /// <summary>A later day's morning: the leaf off, a tap beside the bed takes the caterpillar out, a swipe to an area.</summary>
         static void GetUp(string snapPoint)
         {

@@ -10,16 +10,6 @@ namespace Game.Tests
     {
         static GameObject Clone(string name) { return GameObject.Find(name + "(Clone)"); }
 
-        /// <summary>Buys the whole game in the shop and lets the camera's fly-ins through the bought areas end.</summary>
-        static void BuyAll()
-        {
-            Buy("BuyAll");
-            var icm = Object.FindObjectOfType<IAPContentManager>();
-            Assert.True(EngineHost.RunUntil(() => icm.iapItems.All(i => PlayerPrefs.GetInt(i.iapName + "Purchased", 0) == 1)
-                && !Camera.main.GetComponent<CameraScript>().animatedByOtherScript && TapAndSwipeController.inputEnabled, 60f));
-            EngineHost.Run(2f);
-        }
-
         static Transform Pot(string name) { return GameObject.Find(name).transform; }
         static Flower2 FlowerIn(string pot) { return Pot(pot).Find("SeedTarget").GetComponentInChildren<Flower2>(); }
         static float[] Sizes(Flower2 flower) { return flower.segments.Select(s => s.localScale.x).ToArray(); }

@@ -9,10 +9,6 @@ namespace Game.Tests
 {
     public class PaintAndMusicTests : Scene
     {
-        /// <summary>Buys the whole game in the shop (the paint and music areas come with it) and lets the camera's fly-ins
-        /// through the bought areas end, back at the sleeping area.</summary>
-        static void BuyAll() { Buy("BuyAll"); EngineHost.Run(21f); }
-
         /// <summary>A one-finger swipe across the top of the screen moves the camera one area along.</summary>
         static void Swipe(float from, float to)
         {
@@ -29,8 +25,7 @@ namespace Game.Tests
         {
             for (int i = 1; i <= 2; i++)
             {
-                Vector3 fruit = ScreenOf(Data.fruitsOnTree[i].transform.position);
-                Example.Program.Drag(fruit.x, fruit.y, fruit.x + 40, fruit.y - 300, 20);
+                PullFruit();
                 Assert.True(EngineHost.RunUntil(() => Data.foodsEatenToday == i, 60f));
             }
             Swipe(700, 300);
@@ -227,11 +222,7 @@ namespace Game.Tests
             SwipeTo("CameraSnapPoint-Feeding");
             Ready();
             Assert.True(EngineHost.RunUntil(() => CameraScript.currentSnapPointName == "CameraSnapPoint-Sleeping" && TapAndSwipeController.inputEnabled, 15f));
-            Click(ScreenOf(GameObject.FindWithTag("Bed").transform.position));
-            Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "LayingInBed", 60f));
-            EngineHost.Run(1.5f);
-            Vector3 leaf = ScreenOf(GameObject.Find("TreeTrunkBed-Leaf").transform.position), covered = ScreenOf(GameObject.Find("LeafCovered").transform.position);
-            Example.Program.Drag(leaf.x, leaf.y, covered.x, covered.y, 20);
+            PutToBed();
             Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "_LoadingScene", 12f));
             var png = new Texture2D(1, 1);
             Assert.True(png.LoadImage(File.ReadAllBytes(file)));

@@ -106,6 +106,16 @@ namespace Game.Tests
             Swipe(Asked(UnityEngine.Object.FindObjectOfType<ParentGateIAP>().instructionsTextGO.text));
         }
 
+        /// <summary>Buys the whole game in the shop and lets the camera's fly-ins through the bought areas end.</summary>
+        protected static void BuyAll()
+        {
+            Buy("BuyAll");
+            var icm = UnityEngine.Object.FindObjectOfType<IAPContentManager>();
+            Assert.True(EngineHost.RunUntil(() => icm.iapItems.All(i => PlayerPrefs.GetInt(i.iapName + "Purchased", 0) == 1)
+                && !Camera.main.GetComponent<CameraScript>().animatedByOtherScript && TapAndSwipeController.inputEnabled, 60f));
+            EngineHost.Run(2f);
+        }
+
         /// <summary>Swipes the camera an area at a time (a short one-finger swipe across the sky) until it settles on the snap point.</summary>
         protected static void SwipeTo(string snapPoint)
         {
@@ -166,13 +176,19 @@ namespace Game.Tests
             if (GameObject.Find("Seed(Clone)") != null) PlantTheSeed();
             WaterTheStrawberry();
             Assert.True(InputBackAt("CameraSnapPoint-Sleeping"));
+            PutToBed();
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find("LoadingCamera") != null, 10f));
+            EngineHost.Run(3f);
+        }
+
+        /// <summary>A tap on the bed: the caterpillar goes to lie in it; then the leaf is drawn over it.</summary>
+        protected static void PutToBed()
+        {
             Click(ScreenOf(GameObject.FindWithTag("Bed").transform.position));
-            Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "LayingInBed", 20f), CaterpillarAI.currentActivity);
+            Assert.True(EngineHost.RunUntil(() => Activity == "LayingInBed", 20f), Activity);
             EngineHost.Run(1.5f);
             Vector3 leaf = ScreenOf(GameObject.Find("TreeTrunkBed-Leaf").transform.position), covered = ScreenOf(GameObject.Find("LeafCovered").transform.position);
             Program.Drag(leaf.x, leaf.y, covered.x, covered.y, 20);
-            Assert.True(EngineHost.RunUntil(() => GameObject.Find("LoadingCamera") != null, 10f));
-            EngineHost.Run(3f);
         }
 
         protected static GameObject Caterpillar { get { return GameObject.FindWithTag("Caterpillar"); } }

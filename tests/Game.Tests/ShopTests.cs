@@ -17,8 +17,6 @@ namespace Game.Tests
 
         static Vector2 Other(Vector2 asked) { return new Vector2(-asked.y, asked.x); }
 
-        /// <summary>Swipes the camera along the world until it settles on the named snap point (at world x).</summary>
-
         static string GateText() { return Find<NewIAPParentGate>().instructionTextField.text; }
 
         static bool Purchased(string item) { return PlayerPrefs.GetInt(item + "Purchased", 0) == 1; }
