@@ -106,8 +106,9 @@ namespace Example
             Obj("MetaBallCamera", new Vector3(0, 0, -50));
             Obj("TexturePlaneCamera", new Vector3(0, 0, -50), null, null, typeof(Camera)).GetComponent<Camera>().enabled = false;
 
-            // The areas GameData introduces begin off (it turns them on from their saved flags); nothing turns the treasure's on.
-            GameObject sleepSnap = SnapPoint("CameraSnapPoint-Sleeping", -20, false);
+            // The areas GameData introduces begin off (it turns them on from their saved flags, IAPContentManager the bought
+            // ones); nothing turns the bed's or the treasure's on.
+            GameObject sleepSnap = SnapPoint("CameraSnapPoint-Sleeping", -20, true);
             GameObject feedingSnap = SnapPoint("CameraSnapPoint-Feeding", 0, true);
             GameObject gardenSnap = SnapPoint("CameraSnapPoint-Garden", 20, true);
             GameObject playSnap = SnapPoint("CameraSnapPoint-Play", 40, false);

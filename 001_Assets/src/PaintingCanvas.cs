@@ -658,6 +658,9 @@ public class PaintingCanvas : MonoBehaviour {
     {
         HintsEngine hintEngineScript = (HintsEngine)GameObject.Find("UICamera").GetComponent(typeof(HintsEngine));
         Transform colorPickTransform = null;
+        // The locked paint area has no bucket yet: no hints until it is bought.
+        if (GameObject.Find("PaintSection-PaintBucket1-Red(Clone)") == null)
+            yield break;
         
         colorPickTransform = GameObject.Find("PaintSection-PaintBucket1-Red(Clone)").transform;
         

@@ -155,6 +155,14 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => TapAndSwipeController.inputEnabled && CameraScript.currentSnapPointName == "CameraSnapPoint-Water-a", 12f));
             Assert.NotNull(GameObject.Find("CameraSnapPoint-Water-b"));
             Assert.Equal(1, PlayerPrefs.GetInt("WaterAreaIntroduced"));
+
+            // Day 3 the paint area, not bought: shown, the caterpillar brought over, input back, and no paint hints (no bucket yet).
+            StartGame(("LastDayCompleted", 3));
+            GetUp();
+            Eat(3);
+            Assert.True(EngineHost.RunUntil(() => TapAndSwipeController.inputEnabled && CameraScript.currentSnapPointName == "CameraSnapPoint-Paint", 30f));
+            EngineHost.Run(1f);
+            NoExceptions();
         }
 
         /// <summary>Pulls ripe fruits off the tree by drags downwards; the caterpillar eats them and sits down.</summary>

@@ -120,12 +120,14 @@ namespace Game.Tests
         [Fact]
         public void C5_SleepAndNextDay()
         {
-            // Fed and played with, the first day: put down after watering, the can shows the bed.
+            // Fed and played with, the first day: the pot watered by a tap before the seed is planted, the can is put down
+            // before the caterpillar is ready; the sleep hint shows the bed.
             StartGame(("Hatched", 1));
             EatTheFirstDaysFruit();
             Assert.True(InputBackAt("CameraSnapPoint-Garden"));
-            PlantTheSeed();
             WaterTheStrawberry();
+            Assert.False(GameData.caterpillarIsReadyToSleep);
+            PlantTheSeed();
             Assert.True(InputBackAt("CameraSnapPoint-Sleeping"));
             Click(ScreenOf(GameObject.FindWithTag("Bed").transform.position));
             Assert.True(EngineHost.RunUntil(() => Activity == "LayingInBed", 20f), Activity);
@@ -268,7 +270,8 @@ namespace Game.Tests
             // The first day, ready to sleep: the watering can picked up and put down in the garden shows the bed.
             StartGame(("Hatched", 1), ("GardenAreaIntroduced", 1));
             GameData.caterpillarIsReadyToSleep = true;   // fed and played with (C5 gets there by input)
-            EngineHost.Run(4f);                         // the sleep hint looks for the bed, not yet there
+            Assert.True(InputBackAt("CameraSnapPoint-Sleeping"));   // the sleep hint shows the bed first
+            Pan(700, 400);
             Pan(700, 400);
             Vector3 can = ScreenOf(GameObject.Find("WateringCan").transform.position + Vector3.up * 0.5f);
             Click(can);

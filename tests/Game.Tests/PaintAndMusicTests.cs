@@ -202,9 +202,13 @@ namespace Game.Tests
             Assert.Equal(0, PaintingCanvas.splatCount);
             Assert.True(PaintingCanvas.pictureSaved);
 
-            // The next start (from this run's saved PlayerPrefs) shows the saved picture on the easel.
+            // The next start on the same day (from this run's saved PlayerPrefs) reaches the bought paint area by swipes, the
+            // saved picture on the easel.
             StartGame();
-            Assert.True(red.SetEquals(Painted((Texture2D)GameObject.Find("EaselPicture").GetComponent<Renderer>().material.mainTexture, Color.red)));
+            ToPaint();
+            picture = GameObject.Find("EaselPicture");
+            Assert.True(Seen(picture, picture.transform.position));
+            Assert.True(red.SetEquals(Painted((Texture2D)picture.GetComponent<Renderer>().material.mainTexture, Color.red)));
         }
 
         [Fact]

@@ -33,7 +33,7 @@ namespace Game.Tests
             Assert.Equal("Toy box", icm.iapItems[0].title);
             Assert.Equal("Button", GameObject.Find("IAPUIButton").tag);
 
-            // Everything bought in the shop: the next start (from this run's saved PlayerPrefs) has the full content, the water reachable, and no shop button.
+            // Everything bought in the shop: the next start (from this run's saved PlayerPrefs) has the full content, the bought areas reachable, and no shop button.
             Buy("BuyAll");
             Assert.True(EngineHost.RunUntil(() => Items.All(Purchased) && !Find<CameraScript>().animatedByOtherScript, 60f));
             StartGame();
@@ -42,7 +42,7 @@ namespace Game.Tests
             Assert.NotNull(Clone("Leaf-Boat-Master"));
             Assert.NotNull(Clone("FlowerPotsIAP"));
             Assert.Null(Clone("ToyBoxWireframe"));
-            Assert.True(GameObject.Find("CameraSnapPoint-Water-a").activeSelf);
+            Assert.All(new[] { "Play", "Water-a", "Paint", "Music" }, area => Assert.NotNull(GameObject.Find("CameraSnapPoint-" + area)));
             Assert.NotEqual("Button", GameObject.Find("IAPUIButton").tag);
         }
 
@@ -282,7 +282,8 @@ namespace Game.Tests
         [Fact]
         public void AnItemBoughtAloneLoadsFullAtStart()
         {
-            // The main menu's strip sells the toy box alone; the next start (from this run's saved PlayerPrefs) has it and the rest still locked.
+            // The main menu's strip sells the toy box alone; the next start (from this run's saved PlayerPrefs) has it, its area
+            // reached by swipes, and the rest still locked.
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
             Buy("Toybox");
             Assert.True(EngineHost.RunUntil(() => Purchased("Toybox") && !Find<CameraScript>().animatedByOtherScript, 30f));
@@ -293,6 +294,8 @@ namespace Game.Tests
             Assert.NotNull(Clone("Leaf-Boat-WF"));
             Assert.Equal("Button", GameObject.Find("IAPUIButton").tag);
             Assert.True(Find<IAPContentManager>().iapItems[0].purchased);
+            SwipeTo("CameraSnapPoint-Play");
+            Assert.Null(GameObject.Find("CameraSnapPoint-Paint"));
         }
 
         [Theory]

@@ -149,12 +149,12 @@ public class GameData : MonoBehaviour
 			paintAreaIntroduced = true;
 		if (PlayerPrefs.GetInt ("MusicAreaIntroduced", 0) == 1)
 			musicAreaIntroduced = true;
-		sleepingCameraSnapPoint.SetActive (sleepAreaIntroduced);
-		playCameraSnapPoint.SetActive (playAreaIntroduced);
-		waterCameraSnapPointA.SetActive (waterAreaIntroduced);
-		waterCameraSnapPointB.SetActive (waterAreaIntroduced);
-		paintCameraSnapPoint.SetActive (paintAreaIntroduced);
-		musicCameraSnapPoint.SetActive (musicAreaIntroduced);
+		// Introduced areas come on; bought ones IAPContentManager turns on as it loads them.
+		playCameraSnapPoint.SetActive (playAreaIntroduced || playCameraSnapPoint.activeSelf);
+		waterCameraSnapPointA.SetActive (waterAreaIntroduced || waterCameraSnapPointA.activeSelf);
+		waterCameraSnapPointB.SetActive (waterAreaIntroduced || waterCameraSnapPointB.activeSelf);
+		paintCameraSnapPoint.SetActive (paintAreaIntroduced || paintCameraSnapPoint.activeSelf);
+		musicCameraSnapPoint.SetActive (musicAreaIntroduced || musicCameraSnapPoint.activeSelf);
 		Camera.main.SendMessage ("updateCameraSnapPoints");
 		if(PlayerPrefs.GetInt("WateringFiguredOut", 0) == 1)
 			wateringFiguredOut = true;
@@ -182,7 +182,6 @@ public class GameData : MonoBehaviour
 				StartCoroutine (iapUIButton.appear ());
 		}
 		if (day >= 1) {
-			sleepingCameraSnapPoint.SetActive (true);
 			Camera.main.SendMessage ("startFrom", sleepingCameraSnapPoint);
 			caterpillar.SendMessage ("startFromSleeping");
 			// Introduce the next new area, one a day.
@@ -254,8 +253,6 @@ public class GameData : MonoBehaviour
 		checkingForAreaIntroduce = true;
 		sleepAreaIntroduced = true;
 		PlayerPrefs.SetInt ("SleepAreaIntroduced", 1);
-		sleepingCameraSnapPoint.SetActive (sleepAreaIntroduced);
-		Camera.main.SendMessage ("updateCameraSnapPoints");
 		Camera.main.SendMessage ("enableInput", false);
 		yield return new WaitForSeconds (2);
 		Camera.main.SendMessage ("showNewArea", sleepingCameraSnapPoint);

@@ -459,6 +459,8 @@ public class IAPContentManager : MonoBehaviour
 			Destroy(toyBoxWireframe);
 		}
 		Instantiate((GameObject)Resources.Load("IAPObjects/ToyBox", typeof(GameObject)));
+		playCameraSnapPoint.SetActive(value: true);
+		Camera.main.SendMessage("updateCameraSnapPoints");
 	}
 
 	public virtual void loadWireframeToyBox()
@@ -474,12 +476,19 @@ public class IAPContentManager : MonoBehaviour
 		{
 			paintAreaWireframes[i] = (GameObject)Instantiate((GameObject)Resources.Load("IAPObjects/" + prefabNames[i], typeof(GameObject)));
 		}
+		if (prefabNames == paintAreaPrefabNames)
+		{
+			paintCameraSnapPoint.SetActive(value: true);
+			Camera.main.SendMessage("updateCameraSnapPoints");
+		}
 	}
 
 	public virtual void loadMusicSection()
 	{
 		print("Loading Music Section");
 		musicArea.SendMessage("loadUnlockedMusicArea");
+		musicCameraSnapPoint.SetActive(value: true);
+		Camera.main.SendMessage("updateCameraSnapPoints");
 	}
 
 	public virtual void loadWireframeMusicSection()
@@ -578,8 +587,6 @@ public class IAPContentManager : MonoBehaviour
 	public virtual global::System.Collections.IEnumerator unlockPicnicBasket(IAPElement iapItem)
 	{
 		PlayerPrefs.SetInt(iapItem.iapName + "Purchased", 1);
-		sleepCameraSnapPoint.SetActive(value: true);
-		Camera.main.SendMessage("updateCameraSnapPoints");
 		StartCoroutine(cameraScript.showNewArea(sleepCameraSnapPoint));
 		while (cameraScript.animatedByOtherScript)
 		{
