@@ -658,11 +658,12 @@ public class PaintingCanvas : MonoBehaviour {
     {
         HintsEngine hintEngineScript = (HintsEngine)GameObject.Find("UICamera").GetComponent(typeof(HintsEngine));
         Transform colorPickTransform = null;
+        GameObject colorPick = GameObject.Find("PaintSection-PaintBucket1-Red(Clone)");
         // The locked paint area has no bucket yet: no hints until it is bought.
-        if (GameObject.Find("PaintSection-PaintBucket1-Red(Clone)") == null)
+        if (colorPick == null)
             yield break;
         
-        colorPickTransform = GameObject.Find("PaintSection-PaintBucket1-Red(Clone)").transform;
+        colorPickTransform = colorPick.transform;
         
         Transform caterpillarTransform = GameObject.FindGameObjectWithTag("Caterpillar").transform;
         

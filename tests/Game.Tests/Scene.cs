@@ -147,8 +147,7 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => Data.foodsEatenToday == 3, 60f));
         }
 
-        /// <summary>The first day's play in the garden: the seed dragged into the pot, and a tap on the strawberry's pot, which
-        /// the watering can waters by itself before it is put down.</summary>
+        /// <summary>The first day's play in the garden: the seed dragged into the pot.</summary>
         protected static void PlantTheSeed()
         {
             Vector3 seed = ScreenOf(GameObject.Find("Seed(Clone)").transform.position), pot = ScreenOf(GameObject.Find("FlowerPot").transform.Find("SeedTarget").position);
@@ -156,6 +155,7 @@ namespace Game.Tests
             EngineHost.Run(3f);
         }
 
+        /// <summary>A tap on the strawberry's pot, which the watering can waters by itself before it is put down.</summary>
         protected static void WaterTheStrawberry()
         {
             Click(ScreenOf(GameObject.Find("StrawberryPot").transform.position + Vector3.up * 0.5f));
@@ -165,8 +165,8 @@ namespace Game.Tests
         protected static bool InputBackAt(string snapPoint) { return EngineHost.RunUntil(() => TapAndSwipeController.inputEnabled && CameraScript.currentSnapPointName == snapPoint, 10f); }
 
         /// <summary>The rest of the first day, from the player's input: ripe fruit pulled off the tree until the day's food is
-        /// eaten (the camera then flies to the garden), the seed planted (unless it was) and the strawberry watered (the can
-        /// then shows the bed), the caterpillar put to bed and covered by the leaf; the next day loads.</summary>
+        /// eaten (the camera then flies to the garden), the seed planted (unless it was) and the strawberry watered (the bed
+        /// is then shown), the caterpillar put to bed and covered by the leaf; the next day loads.</summary>
         protected static void EndTheFirstDay()
         {
             var gameData = Data;
