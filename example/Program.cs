@@ -30,8 +30,11 @@ namespace Example
                     case "--wait": EngineHost.Run(v[0]); Report("waited " + args[i + 1] + " s"); break;
                 }
             }
-            return EngineHost.errors.Any(e => e.StartsWith("Exception")) ? 1 : 0;
+            return failed ? 1 : 0;
         }
+
+        /// <summary>Whether the game threw an exception anywhere in the run (each report prints and clears the errors).</summary>
+        static bool failed;
 
         /// <summary>Presses the mouse at one screen point, moves it over some frames to the other and lets go.</summary>
         public static void Drag(float x1, float y1, float x2, float y2, int frames)
@@ -53,7 +56,7 @@ namespace Example
                 what + ":", Application.loadedLevelName, GameData.day, CaterpillarAI.currentActivity,
                 caterpillar == null ? "-" : caterpillar.transform.position.ToString(), Camera.main == null ? "-" : Camera.main.transform.position.ToString(),
                 CameraScript.currentSnapPointName));
-            foreach (string e in EngineHost.errors.Distinct().Where(e => e.StartsWith("Exception"))) Console.WriteLine("  " + string.Join(" ", e.Split('\n').Take(2)));
+            foreach (string e in EngineHost.errors.Distinct().Where(e => e.StartsWith("Exception"))) { Console.WriteLine("  " + string.Join(" ", e.Split('\n').Take(2))); failed = true; }
             EngineHost.errors.Clear();
         }
     }

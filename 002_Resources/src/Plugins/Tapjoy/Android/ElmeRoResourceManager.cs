@@ -825,14 +825,21 @@ public class ElmeRoDiskTextureRequest : ElmeRoTextureRequest
 
     private byte[] _textureBytes;
     private string _filePath;
-    private bool _isLoadFileComplete;
+    private volatile bool _isLoadFileComplete;
 
     private void LoadTextureFromDisk(string filePath)
     {
-        if (File.Exists(filePath))
+        try
         {
-            _textureBytes = File.ReadAllBytes(filePath);
-            _filePath = filePath;
+            if (File.Exists(filePath))
+            {
+                _textureBytes = File.ReadAllBytes(filePath);
+                _filePath = filePath;
+            }
+        }
+        catch (Exception ex)
+        {
+            Debug.LogException(ex);
         }
 
         _isLoadFileComplete = true;
@@ -840,15 +847,22 @@ public class ElmeRoDiskTextureRequest : ElmeRoTextureRequest
 
     private void LoadTextureFromDisk(string filePath, string defaultFilePath)
     {
-        if (File.Exists(filePath))
+        try
         {
-            _textureBytes = File.ReadAllBytes(filePath);
-            _filePath = filePath;
+            if (File.Exists(filePath))
+            {
+                _textureBytes = File.ReadAllBytes(filePath);
+                _filePath = filePath;
+            }
+            else if (File.Exists(defaultFilePath))
+            {
+                _textureBytes = File.ReadAllBytes(defaultFilePath);
+                _filePath = defaultFilePath;
+            }
         }
-        else if (File.Exists(defaultFilePath))
+        catch (Exception ex)
         {
-            _textureBytes = File.ReadAllBytes(defaultFilePath);
-            _filePath = defaultFilePath;
+            Debug.LogException(ex);
         }
 
         _isLoadFileComplete = true;

@@ -406,6 +406,10 @@ public class ElmeRoUI : MonoBehaviour {
 			}
 		}
 		loadedProductTexturesFromResources.Clear();
+
+		foreach (ElmeRoUIItem item in scrollContentRect.GetComponentsInChildren<ElmeRoUIItem>()) {
+			Destroy(item.productImage.material);
+		}
 	}
 
 
