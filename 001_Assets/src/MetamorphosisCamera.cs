@@ -114,7 +114,7 @@ public class MetamorphosisCamera : MonoBehaviour
         StartCoroutine(moveBack());
         //sharply accelerate
         float time = Time.deltaTime;//used as time in move back speed
-        while (time < 1.5f)
+        while (time < 1f)
         {
             stepBackSpeed = Tween.QuadOut(time,7.5f,-7f,1f);
             time += Time.deltaTime;

@@ -117,10 +117,10 @@ public class TreasureIslandSpade : MonoBehaviour {
 			
 		}
 		
-		if (internalID == OnFingerUpID)
+		if (internalID == OnFingerUpID) {
 			setPositionY(minYPos);
-		
-		diggHole();
+			diggHole();
+		}
 		
 	}
 	

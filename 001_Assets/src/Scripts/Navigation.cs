@@ -110,8 +110,8 @@ public class Navigation : MonoBehaviour
       transform.localPosition = flickPos;
       if (isOutOfBounds())
       {
-        flickMotionID++;
         snapBackInBounds();
+        break;
       }
       prevTime = time;
       yield return null;

@@ -94,7 +94,7 @@ public class InGameSplash : MonoBehaviour
 
 	public virtual IEnumerator nextSceneAfterDelay()
 	{
-		yield return (object)new WaitForSeconds(4f);
+		yield return (object)new WaitForSeconds(waitTime);
 		StartCoroutine(nextScene());
 	}
 

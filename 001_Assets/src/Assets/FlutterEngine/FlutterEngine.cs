@@ -102,7 +102,7 @@ using Boo.Lang;
 			yield return null;
 		}
 		time = 0;
-		while(time < 1 && draggedGO != tappedGO && drawTapHintID == internalID) {
+		while(time < duration && draggedGO != tappedGO && drawTapHintID == internalID) {
 			float dir = Tween.Linear(time, 1, -1, duration);
 			handColor = handIconRenderer.material.color;
 			handColor.a = dir;

@@ -183,15 +183,15 @@ public class LeafBoat : MonoBehaviour
 
         yield return new WaitForSeconds(2);
 
-        if(caterpillarJumpedOnLeafID == internalID)
+        if(caterpillarJumpedOnLeafID == internalID && caterpillarOnLeaf)
         {
             foreach(GameObject obj in ducks)
             {
                 obj.SendMessage("followCaterpillar");
             }
+
+            StartCoroutine(saleCorrection());
         }
-        
-        StartCoroutine(saleCorrection());
     }
 
     public virtual bool isDestinationOnShore(Vector3 targetPos)

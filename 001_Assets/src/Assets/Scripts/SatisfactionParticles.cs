@@ -92,7 +92,7 @@ public class SatisfactionParticles : MonoBehaviour {
 			targetRenderer.material.mainTextureOffset = textureOffset;
 		}
 		
-		while(time < 0.25f){
+		while(time < 0.5f){
 			Color fadeColor = targetRenderer.material.color;
 			fadeColor.a = Tween.CubicIn(time, 0.5f, 0.5f, 0.5f);
 			targetRenderer.material.color = fadeColor;
@@ -115,7 +115,7 @@ public class SatisfactionParticles : MonoBehaviour {
 		while(time < duration)
 		{	
 			targetParticleTransform.position = Tween.QuartOut(time, startValue, changeInValue, duration);
-			targetParticleTransform.localScale = Tween.QuartOut(Mathf.Clamp(time*4, 0, time), Vector3.zero, initScale, duration);
+			targetParticleTransform.localScale = Tween.QuartOut(Mathf.Clamp(time*4, 0, duration), Vector3.zero, initScale, duration);
 			Vector3 angles = targetParticleTransform.eulerAngles;
 			angles.z += rotation * Time.deltaTime;
 			targetParticleTransform.eulerAngles = angles;

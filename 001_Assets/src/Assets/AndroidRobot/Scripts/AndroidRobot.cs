@@ -292,6 +292,7 @@ public class AndroidRobot : MonoBehaviour {
 		isWalking = true;
 		
 		anim.CrossFade("AndroidRobotWalk-Pendulum", 0.2f);	
+		anim["AndroidRobotWalk-Legs"].speed = 1.5f;
 		anim.CrossFade("AndroidRobotWalk-Legs", 0.2f);	
 		
 		StartCoroutine(doOccasionalTurn());

@@ -81,8 +81,8 @@ public class Egg : MonoBehaviour
 		tapsToPop = Extensions.get_length((System.Array)tapEggAudioClipSequence);
 		GameObject.Find("Floor").GetComponent<Collider>().enabled = false;
 		CaterpillarAI.currentActivity = "DND";
-		yield return new WaitForSeconds(2f);
 		cameraScript = (CameraScript)Camera.main.GetComponent(typeof(CameraScript));
+		yield return new WaitForSeconds(2f);
 		if (!(GameData.butterflyiesBred > 0))
 		{
 			cameraScript.zoomToEgg(0f);
@@ -307,14 +307,17 @@ public class Egg : MonoBehaviour
 			tweenedValue = Tween.Linear(time, startValue, changeInValue, duration);
 			half1.transform.localScale = tweenedValue * Vector3.one;
 			half2.transform.localScale = tweenedValue * Vector3.one;
-			float num = tweenedValue;
-			Color color = shadow1.GetComponent<Renderer>().material.color;
-			color.a = num;
-			shadow1.GetComponent<Renderer>().material.color = color;
-			float num2 = tweenedValue;
-			Color color2 = shadow2.GetComponent<Renderer>().material.color;
-			color2.a = num2;
-			shadow2.GetComponent<Renderer>().material.color = color2;
+			if (shadow1 != null && shadow2 != null)
+			{
+				float num = tweenedValue;
+				Color color = shadow1.GetComponent<Renderer>().material.color;
+				color.a = num;
+				shadow1.GetComponent<Renderer>().material.color = color;
+				float num2 = tweenedValue;
+				Color color2 = shadow2.GetComponent<Renderer>().material.color;
+				color2.a = num2;
+				shadow2.GetComponent<Renderer>().material.color = color2;
+			}
 			time += Time.deltaTime;
 			yield return null;
 		}

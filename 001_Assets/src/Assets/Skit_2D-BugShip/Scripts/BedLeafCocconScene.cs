@@ -87,7 +87,7 @@ public class BedLeafCocconScene : MonoBehaviour
 		placeVector = transform.position;
 		placeVector.y = leafOnFloorTransform.position.y;
 		if (Mathf.Abs(placeVector.x + 0.5f) < 4.5f)
-			placeVector.x = Mathf.Sign(placeVector.x + 0.5f) * 4.5f;
+			placeVector.x = Mathf.Sign(placeVector.x + 0.5f) * 4.5f - 0.5f;
 		StartCoroutine(
 			dropLeafToPosAndRot(
 				placeVector,

@@ -94,7 +94,8 @@ public class UIInputController : MonoBehaviour
 	}
 
 	public virtual void OnDestroy(){//Al destruirse la interfaz de usuario, se tiene que activar el input del juego
-		Camera.main.SendMessage("enableInput",true);
+		if(Camera.main!=null)
+			Camera.main.SendMessage("enableInput",true);
 	}
 
 	public virtual IEnumerator calculateSmoothDelta (int n) {
@@ -169,7 +170,7 @@ public class UIInputController : MonoBehaviour
 			if(tappedButton!=null){
 				if(Input.GetTouch(0).phase==TouchPhase.Moved || Input.GetTouch(0).phase==TouchPhase.Stationary)
 					tappedButton.SendMessage("OnFingerDrag");
-				if(Input.GetTouch(0).phase==TouchPhase.Ended){
+				if(Input.GetTouch(0).phase==TouchPhase.Ended || Input.GetTouch(0).phase==TouchPhase.Canceled){
 					tappedButton.SendMessage("OnFingerUp");
 					if(tappedButton.GetComponent<GUITexture>().HitTest(Input.GetTouch(0).position))
 						tappedButton.SendMessage("OnFingerUpAsButton");
@@ -198,7 +199,7 @@ public class UIInputController : MonoBehaviour
 				
 					if(Input.GetTouch(i).phase == TouchPhase.Began)
 						StartCoroutine(calculateSmoothDelta(fingerId));		
-					if(Input.GetTouch(i).phase == TouchPhase.Ended){
+					if(Input.GetTouch(i).phase == TouchPhase.Ended || Input.GetTouch(i).phase == TouchPhase.Canceled){
 						activeTouches[fingerId] = false;
 						if(draggedGOs[fingerId]!=null){
 							argumentTouches[fingerId].touch.deltaPosition = Input.GetTouch(i).deltaPosition;
@@ -211,7 +212,7 @@ public class UIInputController : MonoBehaviour
 								//fingerId se necesitó liberar en el proceso del botón finger que borrará la correspondencia si sobre su esfera aparece el botón ui. Si no es así se liberan aquí
 
 								Ray ray= cam.ScreenPointToRay(Input.GetTouch(i).position );
-								if(Physics.Raycast(ray,out hit)  && hit.transform.gameObject==draggedGOs[fingerId])									
+								if(Physics.Raycast(ray,out hit,30,layerMask)  && hit.transform.gameObject==draggedGOs[fingerId])									
 									draggedGOs[fingerId].SendMessage("OnFingerUpAsButton", argumentTouches[fingerId]);
 							}
 
@@ -224,6 +225,7 @@ public class UIInputController : MonoBehaviour
 							argumentTouches[fingerId].touch.position =  Input.GetTouch(i).position;
 							argumentTouches[fingerId].delta = fingerDeltaPositions[fingerId];
 							fingerOverGOs[fingerId].SendMessage("OnFingerOverPassed", argumentTouches[fingerId]);//Al velocidad mínima no se guarda información, luego no será utilizada en el GO
+							fingerOverGOs[fingerId]=null;
 						}
 					 
 					}
@@ -366,6 +368,7 @@ public class UIInputController : MonoBehaviour
 					tappedButton.SendMessage("OnFingerUp", mouseArgumentTouch);
 					if(tappedButton.GetComponent<GUITexture>().HitTest(Input.mousePosition))
 						tappedButton.SendMessage("OnFingerUpAsButton");
+					tappedButton=null;
 				}
 				else{
 
@@ -375,7 +378,7 @@ public class UIInputController : MonoBehaviour
 						//ray calculado desde la cámara
 						Ray ray= cam.ScreenPointToRay(Input.mousePosition);
 
-						if(Physics.Raycast(ray,out mouseHit) && mouseHit.transform.gameObject==mouseDragGO)
+						if(Physics.Raycast(ray,out mouseHit,30,layerMask) && mouseHit.transform.gameObject==mouseDragGO)
 							mouseDragGO.SendMessage("OnFingerUpAsButton", mouseArgumentTouch);
 
 					}

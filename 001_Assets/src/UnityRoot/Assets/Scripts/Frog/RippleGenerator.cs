@@ -39,7 +39,7 @@ public class RippleGenerator : MonoBehaviour {
 			StartCoroutine(generateWakes());
 		}
 		
-		if(isGeneratingFingerRipples == true) {
+		if(isGeneratingFingerRipples == true && isGeneratingRipples == false) {
 			ripples = new GameObject[numberOfRipples];
 			for(int i = 0; i < ripples.Length; i++) {
 				ripples[i] = (GameObject)Instantiate(ripplePrefab);

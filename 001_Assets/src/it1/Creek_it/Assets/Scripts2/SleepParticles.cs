@@ -135,6 +135,7 @@ public class SleepParticles : MonoBehaviour
 			}
 			yield return null;
 		}
+		UnityEngine.Object.Destroy(particleRenderer.material);
 		UnityEngine.Object.Destroy(particleTransform.gameObject);
 	}
 

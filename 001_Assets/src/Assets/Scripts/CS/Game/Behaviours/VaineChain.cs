@@ -29,7 +29,7 @@ public class VaineChain : MonoBehaviour {
 
         //move this vaine chain as long as the player touches it
         float sqrPullDistance = 0;
-        while(argumentTouch.touch.phase != TouchPhase.Ended && sqrPullDistance < maxPullDistance*maxPullDistance)
+        while(argumentTouch.touch.phase != TouchPhase.Ended && argumentTouch.touch.phase != TouchPhase.Canceled && sqrPullDistance < maxPullDistance*maxPullDistance)
         {
             ray = Camera.main.ScreenPointToRay(argumentTouch.touch.position);
 
