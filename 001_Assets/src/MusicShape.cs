@@ -329,7 +329,7 @@ public class MusicShape : MonoBehaviour
 			rotated.y += Time.deltaTime * deltaS;
 			transform.localEulerAngles = rotated;
 			Vector3 clamped = transform.localEulerAngles;
-			clamped.y = Mathf.Clamp(clamped.y, minYValue, maxYValue);
+			clamped.y = Mathf.Clamp(Mathf.DeltaAngle(0f, clamped.y), minYValue, maxYValue);
 			transform.localEulerAngles = clamped;
 			yield return null;
 		}

@@ -165,6 +165,14 @@ namespace Game.Tests
             NoExceptions();
         }
 
+        [Fact]
+        public void OSVersion_ReadsTheWholeVersionNumber()
+        {
+            // Nothing in the scenes asks it yet: the version number is read whole, not by its first digit.
+            Assert.Equal(10.3f, OSVersion.GetIOSVersion("iPhone OS 10.3.1"));
+            Assert.Equal(9f, OSVersion.GetIOSVersion("iOS 9"));
+        }
+
         /// <summary>Pulls ripe fruits off the tree by drags downwards; the caterpillar eats them and sits down.</summary>
         static void Eat(int fruits)
         {

@@ -206,6 +206,11 @@ namespace Game.Tests
                 Tap(ice);
                 Assert.True(EngineHost.RunUntil(() => Flat(agent.transform.position, ice) < 1f, 20f), agent.transform.position.ToString());
                 Assert.Equal("IceSkating", CaterpillarAI.currentActivity);
+                Assert.True(EngineHost.RunUntil(() => Data.funHadToday >= 3, 5f));   // it glides on where it stops
+                // With no stopping distance (an agent's default) it glides on too, though the tapped ice lies a little above its ground.
+                agent.GetComponent<UnityEngine.AI.NavMeshAgent>().stoppingDistance = 0;
+                Tap(new Vector3(66, 0, 9));
+                Assert.True(EngineHost.RunUntil(() => Data.funHadToday >= 4, 20f), agent.transform.position.ToString());
 
                 // A tap on the shore: the agent skates to the ice's edge, where the caterpillar gets off.
                 Tap(new Vector3(72, 0, -5));

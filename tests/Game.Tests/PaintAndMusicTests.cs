@@ -310,6 +310,9 @@ namespace Game.Tests
             // A shape put on its partner in a hole plays with it.
             DragShape("MusicShape-CubeB", Find("MusicShape-CubeA").transform.Find("TopSnap").position);
             Assert.Equal(4, PlayingLoops());
+            // A turning shape sways no further than its music: to a quiet loop it rests unturned in its hole.
+            Transform cylinderB = Find("MusicShape-CylinderB").transform;
+            Assert.False(EngineHost.RunUntil(() => cylinderB.localEulerAngles.y > 1f, 2f), cylinderB.localEulerAngles.ToString());
         }
 
         static AudioSource Music { get { return Camera.main.transform.Find("AudioSourceGO").GetComponent<AudioSource>(); } }
@@ -377,6 +380,26 @@ namespace Game.Tests
             Click(OpenMainMenu().mainPanel.Find("MuteButton"));
             Assert.True(Music.isPlaying);
             Assert.Equal(0.3f, Music.volume, 3);
+        }
+
+        [Fact]
+        public void M4_TheCrossfadedMusicSwitchedBackWithinAFadePlaysOn()
+        {
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            // The two-source crossfader (nothing in the scenes has it): the music switches to the other source and back within
+            // one 2 s fade; the source switched back to plays on at its volume.
+            var dj = Camera.main.gameObject.AddComponent<AmbientMusicController>();
+            dj.audioSource1 = Camera.main.gameObject.AddComponent<AudioSource>();
+            dj.audioSource2 = Camera.main.gameObject.AddComponent<AudioSource>();
+            dj.sleepMusic = new AudioClip { name = "Sleep_musicLoop", length = 60 };
+            EngineHost.Step();
+            dj.sleepyMusic();
+            EngineHost.Run(1f);
+            dj.sleepyMusic();
+            EngineHost.Run(3f);
+            Assert.True(dj.audioSource1.isPlaying);
+            Assert.Equal(0.3f, dj.audioSource1.volume, 3);
+            Assert.False(dj.audioSource2.isPlaying);
         }
 
         /// <summary>A hint's hand is parked at z -30 when no hint is drawn.</summary>

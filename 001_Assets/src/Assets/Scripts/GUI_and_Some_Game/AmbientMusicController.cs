@@ -16,6 +16,7 @@ public class AmbientMusicController : MonoBehaviour {
 
 
 	int playingASNumber = 1; // which audiosource is currently playing
+	int[] fadeIDs = new int[2]; // the latest fade of each audiosource
 	string currentAudioClipName;
 
 	string newAudioClipName;
@@ -160,13 +161,15 @@ public class AmbientMusicController : MonoBehaviour {
 	}
 
 	public virtual IEnumerator fadeAudioSourceTo(AudioSource audioSource, float targetValue) {
+		int sourceIndex = audioSource == audioSource1 ? 0 : 1;
+		int internalID = ++fadeIDs[sourceIndex];
 		float time = Time.deltaTime;
 		float startValue = audioSource.volume;
 		float changeInValue = targetValue - audioSource.volume;
 		float duration = 2f;
 
 		if(targetValue != 0) audioSource.Play ();
-		while (time < duration) {
+		while (time < duration && internalID == fadeIDs[sourceIndex]) {
 
 			audioSource.volume = Tween.Linear(time, startValue, changeInValue, duration);// 'volume' is a value between 0 and 1.
 			
@@ -175,6 +178,7 @@ public class AmbientMusicController : MonoBehaviour {
 			yield return null;
 		}
 
+		if(internalID != fadeIDs[sourceIndex]) yield break;
 		if(targetValue > 0) audioSource.volume = targetValue;
 		else {
 			audioSource.Stop ();

@@ -12,12 +12,13 @@ public static partial class OSVersion  {
 		
 		string numStr = string.Empty;
 		for (int i = 0; i < iOSVerName.Length; i++){
-			if(isNumber(iOSVerName[i])){
+			if(isNumber(iOSVerName[i]) || (num >= 0 && iOSVerName[i] == '.' && !numStr.Contains("."))){
 				
 				numStr += iOSVerName[i];
 				
-				num = (float) System.Convert.ToDouble(numStr);
+				num = (float) System.Convert.ToDouble(numStr, System.Globalization.CultureInfo.InvariantCulture);
 				
+			} else if(num >= 0) {
 				return num;
 			}
 			

@@ -51,7 +51,7 @@ public class GameMusic : UnityEngine.MonoBehaviour
 		var clipName = string.Empty;
 
 		if (ambientMusic == AmbientMusic.Generic) {
-			clipName = "BGMusic";
+			clipName = genericAudioClip.name;
 		}
 		if (ambientMusic == AmbientMusic.Sleep) {
 			clipName = "Sleep_musicLoop";
@@ -151,6 +151,8 @@ public class GameMusic : UnityEngine.MonoBehaviour
 		}
 	
 	public virtual void musicSettingsChanged() {
+		if (activeAudioSourceGO == null)
+			return;
 		if (GameData.muteMusic) {
 			activeAudioSourceGO.GetComponent<UnityEngine.AudioSource>().Stop();
 		} else {

@@ -63,6 +63,7 @@ public class SkateAgent : UnityEngine.MonoBehaviour
 		navMeshAgent.SetDestination(worldPoint);
 		navMeshAgent.Resume();
 		forceWalkAnim = true;
+		worldPoint.y = transform.position.y;
 		float ad = 0;
 		while ((transform.position - worldPoint).sqrMagnitude > navMeshAgent.stoppingDistance && skateToPointID == localCallID)
 		{
