@@ -836,7 +836,7 @@ namespace UnityEngine.AI
             float left = remainingDistance;
             if (left <= Mathf.Max(stoppingDistance, 1e-4f)) { velocity = Vector3.zero; if (left <= 1e-4f) hasPath = false; return; }
             Vector3 start = transform.position, at = start;
-            for (float step = Mathf.Min(speed * dt, left - stoppingDistance); step > 0 && next < corners.Length; )
+            for (float step = Mathf.Min(speed * dt, left); step > 0 && next < corners.Length; )
             {
                 Vector3 to = Flat(corners[next]) - Flat(at);
                 if (to.magnitude > step) { at += to.normalized * step; break; }

@@ -211,6 +211,10 @@ namespace Game.Tests
                 agent.GetComponent<UnityEngine.AI.NavMeshAgent>().stoppingDistance = 0;
                 Tap(new Vector3(66, 0, 9));
                 Assert.True(EngineHost.RunUntil(() => Data.funHadToday >= 4, 20f), agent.transform.position.ToString());
+                // And with a wide one it ends where the agent stops, a distance, not a square of one, away.
+                agent.GetComponent<UnityEngine.AI.NavMeshAgent>().stoppingDistance = 2;
+                Tap(new Vector3(72, 0, 3));
+                Assert.True(EngineHost.RunUntil(() => Data.funHadToday >= 5, 20f), agent.transform.position.ToString());
 
                 // A tap on the shore: the agent skates to the ice's edge, where the caterpillar gets off.
                 Tap(new Vector3(72, 0, -5));

@@ -65,7 +65,7 @@ public class SkateAgent : UnityEngine.MonoBehaviour
 		forceWalkAnim = true;
 		worldPoint.y = transform.position.y;
 		float ad = 0;
-		while ((transform.position - worldPoint).sqrMagnitude > navMeshAgent.stoppingDistance && skateToPointID == localCallID)
+		while ((transform.position - worldPoint).sqrMagnitude > navMeshAgent.stoppingDistance * navMeshAgent.stoppingDistance && skateToPointID == localCallID)
 		{
 			UnityEngine.Vector3 toDestination = worldPoint - transform.position;
 			UnityEngine.Vector3 forwardDirection = UnityEngine.Quaternion.AngleAxis(caterpillarTransform.eulerAngles.y, UnityEngine.Vector3.up) * UnityEngine.Vector3.forward;
