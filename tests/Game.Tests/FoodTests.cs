@@ -222,6 +222,51 @@ namespace Game.Tests
             NoExceptions();
         }
 
+        [Fact]
+        public void Leaves_FallAtTheirOwnPace_HoweverOftenTheTreeIsShaken()
+        {
+            // Each poke of the unripe fruit shakes the tree: its pool of leaves falls again and again.
+            StartGame(("Hatched", 1));
+            GameObject fruit = Data.fruitsOnTree[0];
+            FallingLeaf[] leaves = Object.FindObjectsOfType<FallingLeaf>();
+            float slowest = float.MaxValue, fastest = 0;
+            for (int poke = 0; poke < 50; poke++)
+            {
+                Click(ScreenOf(fruit.transform.position));
+                float[] last = leaves.Select(l => l.transform.position.y).ToArray();
+                for (int f = 0; f < 30; f++)
+                {
+                    EngineHost.Step();
+                    for (int i = 0; i < leaves.Length; i++)
+                    {
+                        float y = leaves[i].transform.position.y;
+                        if (y > 0.5f && y < last[i]) { slowest = Mathf.Min(slowest, (last[i] - y) / Time.deltaTime); fastest = Mathf.Max(fastest, (last[i] - y) / Time.deltaTime); }
+                        last[i] = y;
+                    }
+                }
+            }
+            // In the air a leaf falls at the tree's speed give or take 0.6, fall after fall; then it lies on the floor.
+            Assert.InRange(slowest, 1.39f, 2.61f);
+            Assert.InRange(fastest, 1.39f, 2.61f);
+            EngineHost.Run(4f);
+            Assert.All(leaves, l => Assert.Equal(0f, l.transform.position.y));
+            NoExceptions();
+        }
+
+        [Fact]
+        public void Fruit_DroppedPlainly_LandsWithItsCollider()
+        {
+            // No input drops fruit through the plain drop routine: it is started as a caller would, the fruit off its stem.
+            StartGame(("Hatched", 1));
+            GameObject fruit = Data.fruitsOnTree[1];
+            fruit.transform.parent = null;
+            fruit.GetComponent<Food>().StartCoroutine(fruit.GetComponent<Food>().dropFruit(new Vector3(-4, 0, -1.8f)));
+            Assert.True(EngineHost.RunUntil(() => fruit.tag == "Food", 3f));
+            Assert.Equal(0f, fruit.transform.position.y);
+            Assert.True(fruit.GetComponent<Collider>().enabled);
+            NoExceptions();
+        }
+
         [Theory]
         [InlineData(1, null)]
         [InlineData(3, "PlumFruitBox")]

@@ -312,6 +312,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnOldFlowerGrowsEveryJointItPasses()
+        {
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            SwipeTo("CameraSnapPoint-Garden");
+            // No seed grows the old Flower: a stem of four joints, planted on day 0, is set in the free pot with its growth bar.
+            Transform pot = Pot("FlowerPot");
+            var flower = new GameObject("OldFlower", typeof(Flower)).GetComponent<Flower>();
+            flower.transform.parent = pot;
+            flower.transform.localPosition = Vector3.zero;
+            flower.jointSequence = Enumerable.Range(0, 4).Select(i => new GameObject("Joint" + i).transform).ToArray();
+            foreach (Transform joint in flower.jointSequence) joint.parent = flower.transform;
+            flower.dailyGrow = new[] { 0.6f, 0.9f, 1f };
+            pot.Find("ProgressBarPointer").GetComponent<ProgressBarPointer>().plant = flower.gameObject;
+            EngineHost.Run(2f);
+            // A day old it has grown through two joints and into the third.
+            float[] sizes = flower.jointSequence.Select(j => j.localScale.x).ToArray();
+            Assert.Equal(new[] { 1f, 1f, 0.4f, 0f }, sizes.Select(s => (float)System.Math.Round(s, 3)));
+
+            // Watered, it grows on through the third joint and into the fourth.
+            Tap(pot.Find("WateringCanTarget").position);
+            EngineHost.Run(3f);
+            sizes = flower.jointSequence.Select(j => j.localScale.x).ToArray();
+            Assert.Equal(new[] { 1f, 1f, 1f }, sizes.Take(3).Select(s => (float)System.Math.Round(s, 3)));
+            Assert.InRange(sizes[3], 0.55f, 0.65f);
+            NoExceptions();
+        }
+
+        [Fact]
         public void ANewGameClearsTheGarden()
         {
             StartGame(("LastDayCompleted", 0), ("Hatched", 1), ("Flower-0-DayWhenPlanted", 3), ("Flower-0-PotIndex", 0));
@@ -353,6 +381,33 @@ namespace Game.Tests
             Tap(Pot("FlowerPot").Find("WateringCanTarget").position);
             EngineHost.Run(3f);
             Assert.Equal(fun + 0.5f, Data.funHadToday);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void AFlyTappedOnItsWayToAReedLeavesTheReedFree()
+        {
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1), ("SurpriseSequenceProgress", 0));
+            SwipeTo("CameraSnapPoint-Treasure");
+            DragonFly fly = Object.FindObjectOfType<DragonFly>();   // the first surprise alone
+            GameObject[] reeds = GameObject.FindGameObjectsWithTag("DragonflySnap");
+            // Where the fly heads, from its straight flight: 1 a reed, 0 the air over the water, -1 perched or barely moving.
+            Vector3 last = fly.transform.position;
+            System.Func<int> course = () =>
+            {
+                Vector3 at = fly.transform.position, step = at - last;
+                last = at;
+                if (fly.transform.parent != null || step.magnitude < 0.01f) return -1;
+                return reeds.Any(r => Vector3.Angle(step, r.transform.position - at) < 0.5f) ? 1 : 0;
+            };
+            Assert.True(EngineHost.RunUntil(() => course() == 1 && ScreenOf(fly.transform.position).x is > 50 and < 970
+                && Seen(fly.gameObject, fly.transform.position), 300f));
+            Tap(fly.transform.position);
+            // Off again; once it flies over the water twice in a row, no reed is kept for it.
+            int overWater = 0;
+            Assert.True(EngineHost.RunUntil(() => (overWater = course() == 0 ? overWater + 1 : 0) >= 2, 120f));
+            var pond = GameObject.Find("WaterbaseAndIsland").GetComponent<PondAreaContentManager>();
+            Assert.Equal(2, Enumerable.Range(0, 20).Select(i => pond.getEmptyFlySnapPoint()).Distinct().Count());
             NoExceptions();
         }
 

@@ -60,7 +60,7 @@ public class FallingLeaf : MonoBehaviour{
 		startColor.a = f;
 		leafRenderer.material.color = startColor;
 		
-		fallingSpeed = Random.Range(fallingSpeed-0.6f, fallingSpeed+0.6f);
+		var speed = Random.Range(fallingSpeed-0.6f, fallingSpeed+0.6f);
 		
 		StartCoroutine(tweenValue(3.5f, 1, 2));
 		
@@ -68,7 +68,7 @@ public class FallingLeaf : MonoBehaviour{
 		leafTransform.Rotate(new Vector3(Random.Range(0f,360f),0,0));
 		while((transform.position.y > 0.5f) && (fallID == internalID)){
 			var position = transform.position;
-			position.y -= Time.deltaTime * fallingSpeed;
+			position.y -= Time.deltaTime * speed;
 			transform.position = position;
 			
 			pivotTransform.Rotate(new Vector3(0,pivotRotationSpeed*tweenedValue,0) * Time.deltaTime);
@@ -82,7 +82,7 @@ public class FallingLeaf : MonoBehaviour{
 			
 		var startAngle = leafTransform.localEulerAngles.x;
 		var deltaAngle = Mathf.DeltaAngle(startAngle, 0);
-		var duration = 0.5f / fallingSpeed;
+		var duration = 0.5f / speed;
 		
 		StartCoroutine(tweenValue(1, 0, duration));
 		while((time < duration) && (fallID == internalID)){
@@ -108,10 +108,13 @@ public class FallingLeaf : MonoBehaviour{
 		leafTransform.localEulerAngles = finalAngles;
 	}
 	
+	private int tweenID = 0;
 	public virtual IEnumerator tweenValue(float startValue, float targetValue, float duration){
+		tweenID++;
+		var internalID = tweenID;
 		var changeInValue = targetValue - startValue;
 		var time = Time.deltaTime;
-		while (time < duration) {
+		while ((time < duration) && (tweenID == internalID)) {
 			tweenedValue = Tween.QuadOut(time, startValue, changeInValue, duration);
 			time += Time.deltaTime;
 			yield return null;

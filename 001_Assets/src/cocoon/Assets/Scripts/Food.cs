@@ -166,6 +166,7 @@ public class Food : MonoBehaviour {
 
 		yield return new WaitForSeconds(0.1f);
 		gameObject.tag = "Food";
+		coll.enabled = true;
 		GameObject.FindGameObjectWithTag("Caterpillar").SendMessage("checkForNextActivity");
 	}
 
@@ -447,6 +448,7 @@ public class Food : MonoBehaviour {
 		for (int i = 0; i < foodOnScreen.Length; i++) {
 			if (currentPosColliding(newFoodPos, foodOnScreen)) {
 				posFound = false;
+				testingValuesOnScreen = true;
 
 				if (i < foodOnScreen.Length-1) {
 					newFoodPos = foodOnScreen[i+1].transform.position;

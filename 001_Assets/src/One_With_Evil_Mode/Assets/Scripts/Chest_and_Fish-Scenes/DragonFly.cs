@@ -192,7 +192,11 @@ public class DragonFly : MonoBehaviour
 			}
 			
 			if(flyAroundID != internalID)
+			{
+				if(isTargetReed)
+					pondAreaContentManagerScript.freeUpSnapPoint(dragonflySnap);
 				yield break;
+			}
 			
 			if(isTargetReed)
 			{

@@ -96,7 +96,7 @@ public class Flower : MonoBehaviour
 			
 			croppedSequenceLength = Mathf.Clamp (croppedSequenceLength, 0, jointSequence.Length - 1);
 			int n = 0;
-			for (n = 0; n < croppedSequenceLength - 1; n++)
+			for (n = 0; n < croppedSequenceLength; n++)
 				jointSequence [n].localScale = initLocalSizes [n];
 			
 			float missingUp = (current_day - croppedSequenceLength * partLength) / partLength;
@@ -118,7 +118,7 @@ public class Flower : MonoBehaviour
 		floor = Mathf.Clamp (floor, 0, jointSequence.Length - 1);
 		int i = 0;
 
-		for (i = 0; i < floor - 1; i++)
+		for (i = 0; i < floor; i++)
 			jointSequence [i].localScale = initLocalSizes [i];
 
 		float yy = (progress - floor * seqPart) / seqPart;
