@@ -70,6 +70,61 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void A1_ADragEndsWhileAnotherFingerHoldsAButton()
+        {
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            var box = new GameObject("Probe", typeof(BoxCollider), typeof(MessageRecorder));
+            box.transform.position = new Vector3(-20, 1, -4);
+            var probe = box.GetComponent<MessageRecorder>();
+            Vector2 on = ScreenOf(box.transform.position), corner = ShopCorner, off = new Vector2(5, Screen.height - 5);
+            // Finger 0 drags the probe; finger 1 holds the shop's corner button while finger 0 lifts, then slides off it and lifts.
+            EngineHost.SetTouches(new Touch { fingerId = 0, position = on, phase = TouchPhase.Began });
+            EngineHost.Step();
+            EngineHost.SetTouches(new Touch { fingerId = 0, position = on, phase = TouchPhase.Stationary }, new Touch { fingerId = 1, position = corner, phase = TouchPhase.Began });
+            EngineHost.Step();
+            EngineHost.SetTouches(new Touch { fingerId = 0, position = on, phase = TouchPhase.Ended }, new Touch { fingerId = 1, position = corner, phase = TouchPhase.Stationary });
+            EngineHost.Step();
+            EngineHost.SetTouches(new Touch { fingerId = 1, position = off, phase = TouchPhase.Ended });
+            EngineHost.Step();
+            EngineHost.SetTouches();
+            EngineHost.Step();
+            Assert.Equal(new[] { "OnFingerUp", "OnFingerUpAsButton" }, probe.received.GetRange(probe.received.Count - 2, 2));
+            // A later tap on the sky reaches the probe no more.
+            int count = probe.received.Count;
+            EngineHost.SetTouches(new Touch { fingerId = 2, position = off, phase = TouchPhase.Began });
+            EngineHost.Step();
+            EngineHost.SetTouches(new Touch { fingerId = 2, position = off, phase = TouchPhase.Ended });
+            EngineHost.Step();
+            EngineHost.SetTouches();
+            Assert.Equal(count, probe.received.Count);
+        }
+
+        [Fact]
+        public void A1_ACanceledTouchEndsItsDrag()
+        {
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            var box = new GameObject("Probe", typeof(BoxCollider), typeof(MessageRecorder));
+            box.transform.position = new Vector3(-20, 1, -4);
+            var probe = box.GetComponent<MessageRecorder>();
+            Vector2 on = ScreenOf(box.transform.position);
+            EngineHost.SetTouches(new Touch { fingerId = 0, position = on, phase = TouchPhase.Began });
+            EngineHost.Step();
+            // The system takes the touch away: the probe is let go, and a later tap on the sky reaches it no more.
+            EngineHost.SetTouches(new Touch { fingerId = 0, position = on, phase = TouchPhase.Canceled });
+            EngineHost.Step();
+            EngineHost.SetTouches();
+            EngineHost.Step();
+            Assert.Equal("OnFingerUp", probe.received[probe.received.Count - 1]);
+            int count = probe.received.Count;
+            EngineHost.SetTouches(new Touch { fingerId = 1, position = new Vector2(5, Screen.height - 5), phase = TouchPhase.Began });
+            EngineHost.Step();
+            EngineHost.SetTouches(new Touch { fingerId = 1, position = new Vector2(5, Screen.height - 5), phase = TouchPhase.Ended });
+            EngineHost.Step();
+            EngineHost.SetTouches();
+            Assert.Equal(count, probe.received.Count);
+        }
+
+        [Fact]
         public void A2_SwipeTheCameraBetweenAreas()
         {
             StartGame(("Hatched", 1)); // the egg holds the camera until it hatches
@@ -85,6 +140,20 @@ namespace Game.Tests
             Assert.Equal(0f, Camera.main.transform.position.x, 1);
             Pan(500, 540, 60);
             Assert.Equal("CameraSnapPoint-Feeding", CameraScript.currentSnapPointName);
+        }
+
+        [Fact]
+        public void CameraResetAtOnceGivesTheCameraBackToTheSwipes()
+        {
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            var cameraScript = Camera.main.GetComponent<CameraScript>();
+            // No input asks for a reset with no time: called directly, it ends at once and frees the camera.
+            cameraScript.resetToDefault(0f);
+            Assert.False(cameraScript.animatedByOtherScript);
+            // The zoom after it keeps the camera until a reset frees it.
+            cameraScript.zoomToEgg(0.5f);
+            EngineHost.Run(1f);
+            Assert.True(cameraScript.animatedByOtherScript);
         }
 
         [Fact]
@@ -123,9 +192,11 @@ namespace Game.Tests
             EngineHost.Run(1f);
             Assert.Equal(at, Caterpillar.transform.position);
 
-            // Sitting there, another tap walks it on.
+            // Sitting there, another tap walks it on; it turns from where it faced, without a jump.
             Vector3 next = new Vector3(-20, 0, -4);
+            float facing = Caterpillar.transform.eulerAngles.y;
             Click(ScreenOf(next));
+            Assert.InRange(Mathf.Abs(Mathf.DeltaAngle(facing, Caterpillar.transform.eulerAngles.y)), 0f, 5f);
             Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "NavigatingOnFloor", 5f), CaterpillarAI.currentActivity);
             Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "Sitting", 20f), CaterpillarAI.currentActivity);
             Assert.InRange(new Vector2(Caterpillar.transform.position.x - next.x, Caterpillar.transform.position.z - next.z).magnitude, 2.5f, 3.1f);

@@ -173,6 +173,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TimeInThePaintAreaStopsWhenAFlyInTakesTheCameraAway()
+        {
+            StartGame(("LastDayCompleted", 3), ("Hatched", 1), ("PaintAreaIntroduced", 1));
+            SwipeTo("CameraSnapPoint-Paint");
+            float painting = CameraScript.timeSpentInPaintArea;
+            EngineHost.Run(1f);
+            Assert.True(CameraScript.timeSpentInPaintArea > painting);
+            // The toy box bought from the main menu flies the camera to the play area: the time there is not painting time.
+            Buy("Toybox");
+            Assert.True(EngineHost.RunUntil(() => CameraScript.currentSnapPointName == "CameraSnapPoint-Play", 20f));
+            painting = CameraScript.timeSpentInPaintArea;
+            EngineHost.Run(2f);
+            Assert.Equal(painting, CameraScript.timeSpentInPaintArea);
+        }
+
+        [Fact]
         public void M2_SaveThePaintingOnTheEasel()
         {
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
@@ -274,6 +290,29 @@ namespace Game.Tests
             Assert.True(MusicArea.fullMusicPlaying);
             Assert.Equal(1f, gameData.funHadToday);
             NoExceptions();
+        }
+
+        [Fact]
+        public void M3_AFloorTapByTheFullMusicEndsInADance()
+        {
+            StartGame(("LastDayCompleted", 1), ("Hatched", 1));
+            BuyAll();
+            // Woken, taken out of bed by a tap beside it, then brought along to the music area.
+            Vector3 leaf = ScreenOf(GameObject.Find("TreeTrunkBed-Leaf").transform.position);
+            Example.Program.Drag(leaf.x, leaf.y, leaf.x + 300, leaf.y - 150, 20);
+            Assert.True(EngineHost.RunUntil(() => Activity == "Sitting", 15f), Activity);
+            Click(ScreenOf(Caterpillar.transform.position + new Vector3(4, 0, -1)));
+            Assert.True(EngineHost.RunUntil(() => Activity == "NavigatingOnFloor", 5f), Activity);
+            Assert.True(EngineHost.RunUntil(() => Activity == "Sitting", 20f), Activity);
+            Swipe(300, 700);
+            Assert.Equal("CameraSnapPoint-Music", CameraScript.currentSnapPointName);
+            PutInHole("Cube", "A"); PutInHole("Cylinder", "A"); PutInHole("Prism", "A");
+            Assert.Equal("Dancing", Activity);
+            // A floor tap walks it a little way; the music still plays there, so it dances again.
+            Click(ScreenOf(Caterpillar.transform.position + new Vector3(-3, 0, -3)));
+            Assert.True(EngineHost.RunUntil(() => Activity == "NavigatingOnFloor", 5f), Activity);
+            Assert.True(EngineHost.RunUntil(() => Activity != "NavigatingOnFloor", 20f), Activity);
+            Assert.Equal("Dancing", Activity);
         }
 
         [Fact]

@@ -403,7 +403,7 @@ public partial class CaterpillarAI : MonoBehaviour
 		turnToID++;
 		int internalID = turnToID;
 		float startValue = transform.eulerAngles.y;
-		transform.LookAt(targetTransform);
+		transform.LookAt(new Vector3(targetTransform.position.x, transform.position.y, targetTransform.position.z));
 		float targetValue = transform.eulerAngles.y;
 		float changeInValue = Mathf.DeltaAngle(startValue, targetValue);
 		float time = Time.deltaTime;

@@ -153,16 +153,16 @@ public class TapAndSwipeController : MonoBehaviour {
 				}
 			}
 			
-			if ( Input.touchCount > 0 && AllTappedButtonsNull() && !mouseControl ){
+			if ( Input.touchCount > 0 && !mouseControl ){
 				for ( i = 0;i < Input.touchCount; i++ ){
 					id = Input.GetTouch(i).fingerId;
-					if ( id < supportedTouches ) {
+					if ( id < supportedTouches && tappedButtons[id] == null ) {
 						touches[id] = Input.GetTouch(i);
 						activeTouches[id] = true;
 						if (Input.GetTouch(i).phase == TouchPhase.Began)
 							StartCoroutine( calculateSmoothDelta(id) );
 						
-						if (Input.GetTouch(i).phase == TouchPhase.Ended) {
+						if (Input.GetTouch(i).phase == TouchPhase.Ended || Input.GetTouch(i).phase == TouchPhase.Canceled) {
 							activeTouches[id] = false;
 							
 							argumentTouches[id].touch.deltaPosition = Input.GetTouch(i).deltaPosition;
@@ -175,7 +175,7 @@ public class TapAndSwipeController : MonoBehaviour {
 								if (hintEngineScript != null)
 									hintEngineScript.goTapped(null);
 								Ray ray = cam.ScreenPointToRay(Input.GetTouch(i).position);
-								if ( Physics.Raycast(ray, out hit) && hit.transform.gameObject == draggedGOs[id] )
+								if ( Input.GetTouch(i).phase == TouchPhase.Ended && Physics.Raycast(ray, out hit) && hit.transform.gameObject == draggedGOs[id] )
 									draggedGOs[id].SendMessage("OnFingerUpAsButton", argumentTouches[id],SendMessageOptions.DontRequireReceiver);
 							}
 							

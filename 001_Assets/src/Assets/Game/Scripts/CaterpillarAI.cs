@@ -341,11 +341,11 @@ public partial class @CaterpillarAI : MonoBehaviour {
 			i = 1;
 			while ((i < corners.Length))
 			{
-				currentPathLength += (corners[i] - corners[i - 1]).sqrMagnitude;
+				currentPathLength += (corners[i] - corners[i - 1]).magnitude;
 				i++;
 			}
 		}
-		if ( currentPathLength > minRunDistance * minRunDistance )
+		if ( currentPathLength > minRunDistance )
 		{
 			if ( (corners[corners.Length - 1] - corners[corners.Length - 2]).sqrMagnitude > endWalkZone * endWalkZone )
 			{
@@ -364,7 +364,7 @@ public partial class @CaterpillarAI : MonoBehaviour {
 			{
 				speed = @runSpeed;
 			}
-			else if ( currentPathLength > minRunDistance * minRunDistance && i < corners.Length - 1 )
+			else if ( currentPathLength > minRunDistance && i < corners.Length - 1 )
 			{
 				speed = @runSpeed;
 			}

@@ -302,6 +302,7 @@ public class CameraScript : MonoBehaviour
 		settleToSnapPointID++;
 		flickingID++;
 		animatedByOtherScript = true;
+		isInPaintArea = false;
 
 		GameObject targetLookAtTargetSnapPoint = null;
 		targetLookAtTargetSnapPoint = ObjectFinding.FindInChildren(targetSnapPoint, "CameralookAtTargetSnapPoint");
@@ -412,8 +413,8 @@ public class CameraScript : MonoBehaviour
 
 	public void resetToDefault(float d)
 	{
-		StartCoroutine(animateToState(defaultPos, defaultFOV, d, lookAtTargetDefaultPosition));
 		isResetToDefault = true;
+		StartCoroutine(animateToState(defaultPos, defaultFOV, d, lookAtTargetDefaultPosition));
 	}
 
 
@@ -675,6 +676,7 @@ public class CameraScript : MonoBehaviour
 
 		settleToSnapPointID++;
 		int internalID = settleToSnapPointID;
+		isInPaintArea = false;
 
 		float startXPos = pivotalPosition.x;
 		float changeInXPos = (snapPoints[indexOfSnapPoint].transform.position.x) - startXPos; 
@@ -889,6 +891,7 @@ public class CameraScript : MonoBehaviour
 	public IEnumerator shiftCamera(int dir)
 	{
 		Debug.LogWarning("ShiftCamera");
+		isInPaintArea = false;
 
 		int snapPointIndex = indexOfSnapPoint(dir);
 

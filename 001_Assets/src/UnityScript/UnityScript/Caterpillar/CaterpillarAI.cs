@@ -267,6 +267,7 @@ public partial class CaterpillarAI : MonoBehaviour
 									if (this.aur < this.avp.snapTransforms.get_length())
 									{
 										this.avp.snapTransforms[this.aur].SendMessage("caterpillarIsOutOfSnapArea", SendMessageOptions.DontRequireReceiver);
+										this.aur = this.avp.snapTransforms.get_length();
 									}
 								}
 								else

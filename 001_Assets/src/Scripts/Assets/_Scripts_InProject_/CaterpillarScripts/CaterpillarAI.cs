@@ -418,11 +418,12 @@ public partial class CaterpillarAI : MonoBehaviour
 
         //turn before walking a bit for nicer look
         target.y = transform.position.y;
+        float originalYRotation = transform.localEulerAngles.y;
         transform.LookAt(target);
         float targetAngle = transform.localEulerAngles.y;
 
         float originalXRotation = transform.localEulerAngles.x;
-        transform.localEulerAngles = new Vector3(originalXRotation, headTransform.localEulerAngles.y, 0);
+        transform.localEulerAngles = new Vector3(originalXRotation, originalYRotation, 0);
 
         float sign = Mathf.Sign(Mathf.DeltaAngle(transform.localEulerAngles.y, targetAngle)); //positive means turning right
         float turnAngle = Mathf.Clamp(Mathf.Abs(Mathf.DeltaAngle(transform.localEulerAngles.y, targetAngle)), 0, 180); //no looping
@@ -443,7 +444,7 @@ public partial class CaterpillarAI : MonoBehaviour
 
             yield return new WaitForSeconds(0.3f);
 
-            transform.localEulerAngles = new Vector3(originalXRotation, headTransform.localEulerAngles.y, 0);
+            transform.localEulerAngles = new Vector3(originalXRotation, originalYRotation, 0);
 
             float extraAngle = Mathf.Clamp(Mathf.Abs(Mathf.DeltaAngle(transform.localEulerAngles.y, targetAngle)), 0, 180);
 
@@ -580,7 +581,7 @@ public partial class CaterpillarAI : MonoBehaviour
             if (currentActivity == "NavigatingPath1") activityChange("FinishedNavigatingPath1");
 
             //if we're not already doing the finish navigation animation
-            if (currentActivity != "NavigatingToBed" && currentActivity != "WalkingToFood" && currentActivity != "FloatingOnLeaf" && currentActivity != "FinishedNavigatingPath" && currentActivity != "NavigatingToBoat" && currentActivity != "NavigatingToSkate")
+            if (currentActivity != "NavigatingToBed" && currentActivity != "WalkingToFood" && currentActivity != "FloatingOnLeaf" && currentActivity != "FinishedNavigatingPath1" && currentActivity != "NavigatingToBoat" && currentActivity != "NavigatingToSkate")
             {
                 print("currenActivity here: " + currentActivity);
                 UnityEngine.AI.NavMeshHit hit;
@@ -588,7 +589,7 @@ public partial class CaterpillarAI : MonoBehaviour
                 {
                     transform.position = new Vector3(transform.position.x, 0, transform.position.z); //this messes up snapping and stuff we sometimes do
                     navMeshAgent.enabled = true; //back on the navmesh floor: the next tap walks it again
-                    if (currentActivity != "Snail" && currentActivity != "NavigatingToBaloonStall" && currentActivity != "CheckingOnLadyBug" && currentActivity != "ChasingBubbles") //the routine that walked here goes on
+                    if (currentActivity != "Snail" && currentActivity != "NavigatingToBaloonStall" && currentActivity != "CheckingOnLadyBug" && currentActivity != "ChasingBubbles" && currentActivity != "NavigatingOnFloor") //the routine that walked here goes on
                         StartCoroutine(sit());
                 }
                 else
@@ -1092,7 +1093,7 @@ public partial class CaterpillarAI : MonoBehaviour
         float duration = 0.3f / (0.5f * speed);
 
         float yVelocity = 0;
-        while (smoothTurnID == internalID && transform.eulerAngles.y != targetYRotation)
+        while (smoothTurnID == internalID && Mathf.Abs(Mathf.DeltaAngle(transform.eulerAngles.y, targetYRotation)) > 0.1f)
         {
             float yEuler = Mathf.SmoothDampAngle(transform.eulerAngles.y, targetYRotation, ref yVelocity, duration);
             Vector3 euler = transform.eulerAngles;
