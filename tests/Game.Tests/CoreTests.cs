@@ -20,21 +20,27 @@ namespace Game.Tests
 
     public class CoreTests : Scene
     {
+        /// <summary>A collider in sight of the first day's camera that records the input messages it gets.</summary>
+        static MessageRecorder Probe()
+        {
+            var box = new GameObject("Probe", typeof(BoxCollider), typeof(MessageRecorder));
+            box.transform.position = new Vector3(-20, 1, -4);
+            return box.GetComponent<MessageRecorder>();
+        }
+
         [Fact]
         public void A1_TouchAndMouseReachTheWorld()
         {
             StartGame(("LastDayCompleted", 1));
-            var box = new GameObject("Probe", typeof(BoxCollider), typeof(MessageRecorder));
-            box.transform.position = new Vector3(-20, 1, -4);
-            var probe = box.GetComponent<MessageRecorder>();
-            Vector3 screen = ScreenOf(box.transform.position);
+            var probe = Probe();
+            Vector3 screen = ScreenOf(probe.transform.position);
 
             Click(screen);
             Assert.Equal("OnFingerDown", probe.received[0]);
             Assert.Contains("OnFingerDrag", probe.received);
             Assert.Equal(new[] { "OnFingerUp", "OnFingerUpAsButton" }, probe.received.GetRange(probe.received.Count - 2, 2));
             Assert.Equal(screen.x, probe.lastTouch.touch.position.x, 2);
-            Assert.True((probe.lastTouch.touch.worldPosition - box.transform.position).magnitude < 0.9f);
+            Assert.True((probe.lastTouch.touch.worldPosition - probe.transform.position).magnitude < 0.9f);
 
             var camera = Camera.main.gameObject.AddComponent<MessageRecorder>();
             Click(new Vector3(5, Screen.height - 5, 0));
@@ -52,10 +58,8 @@ namespace Game.Tests
         public void A1_TouchEndedReachesTheObjectOfItsOwnFinger()
         {
             StartGame(("LastDayCompleted", 1));
-            var box = new GameObject("Probe", typeof(BoxCollider), typeof(MessageRecorder));
-            box.transform.position = new Vector3(-20, 1, -4);
-            var probe = box.GetComponent<MessageRecorder>();
-            Vector2 on = ScreenOf(box.transform.position), off = new Vector2(5, Screen.height - 5);
+            var probe = Probe();
+            Vector2 on = ScreenOf(probe.transform.position), off = new Vector2(5, Screen.height - 5);
             // Finger 1 goes down on the probe while finger 0 touches the sky; finger 0 lifts first.
             EngineHost.SetTouches(new Touch { fingerId = 0, position = off, phase = TouchPhase.Began }, new Touch { fingerId = 1, position = on, phase = TouchPhase.Began });
             EngineHost.Step();
@@ -73,10 +77,8 @@ namespace Game.Tests
         public void A1_ADragEndsWhileAnotherFingerHoldsAButton()
         {
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
-            var box = new GameObject("Probe", typeof(BoxCollider), typeof(MessageRecorder));
-            box.transform.position = new Vector3(-20, 1, -4);
-            var probe = box.GetComponent<MessageRecorder>();
-            Vector2 on = ScreenOf(box.transform.position), corner = ShopCorner, off = new Vector2(5, Screen.height - 5);
+            var probe = Probe();
+            Vector2 on = ScreenOf(probe.transform.position), corner = ShopCorner, off = new Vector2(5, Screen.height - 5);
             // Finger 0 drags the probe; finger 1 holds the shop's corner button while finger 0 lifts, then slides off it and lifts.
             EngineHost.SetTouches(new Touch { fingerId = 0, position = on, phase = TouchPhase.Began });
             EngineHost.Step();
@@ -91,11 +93,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "OnFingerUp", "OnFingerUpAsButton" }, probe.received.GetRange(probe.received.Count - 2, 2));
             // A later tap on the sky reaches the probe no more.
             int count = probe.received.Count;
-            EngineHost.SetTouches(new Touch { fingerId = 2, position = off, phase = TouchPhase.Began });
-            EngineHost.Step();
-            EngineHost.SetTouches(new Touch { fingerId = 2, position = off, phase = TouchPhase.Ended });
-            EngineHost.Step();
-            EngineHost.SetTouches();
+            Tap(off);
             Assert.Equal(count, probe.received.Count);
         }
 
@@ -103,10 +101,8 @@ namespace Game.Tests
         public void A1_ACanceledTouchEndsItsDrag()
         {
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
-            var box = new GameObject("Probe", typeof(BoxCollider), typeof(MessageRecorder));
-            box.transform.position = new Vector3(-20, 1, -4);
-            var probe = box.GetComponent<MessageRecorder>();
-            Vector2 on = ScreenOf(box.transform.position);
+            var probe = Probe();
+            Vector2 on = ScreenOf(probe.transform.position);
             EngineHost.SetTouches(new Touch { fingerId = 0, position = on, phase = TouchPhase.Began });
             EngineHost.Step();
             // The system takes the touch away: the probe is let go, and a later tap on the sky reaches it no more.
@@ -116,11 +112,7 @@ namespace Game.Tests
             EngineHost.Step();
             Assert.Equal("OnFingerUp", probe.received[probe.received.Count - 1]);
             int count = probe.received.Count;
-            EngineHost.SetTouches(new Touch { fingerId = 1, position = new Vector2(5, Screen.height - 5), phase = TouchPhase.Began });
-            EngineHost.Step();
-            EngineHost.SetTouches(new Touch { fingerId = 1, position = new Vector2(5, Screen.height - 5), phase = TouchPhase.Ended });
-            EngineHost.Step();
-            EngineHost.SetTouches();
+            Tap(new Vector2(5, Screen.height - 5));
             Assert.Equal(count, probe.received.Count);
         }
 
@@ -253,21 +245,10 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => gameData.foodsEatenToday == eaten && CaterpillarAI.currentActivity == "Sitting", 60f), CaterpillarAI.currentActivity);
         }
 
-        /// <summary>Drags the leaf off the sleeping caterpillar, as the child does in the morning.</summary>
-        void WakeUp()
-        {
-            Vector3 leaf = ScreenOf(GameObject.Find("TreeTrunkBed-Leaf").transform.position);
-            Example.Program.Drag(leaf.x, leaf.y, leaf.x + 300, leaf.y - 150, 20);
-            EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "Sitting", 15f);
-        }
-
-        /// <summary>The morning: woken, a tap beside the bed takes the caterpillar out, and a swipe goes to the fruit tree.</summary>
+        /// <summary>The morning: out of bed, and a swipe goes to the fruit tree.</summary>
         void GetUp()
         {
-            WakeUp();
-            Click(ScreenOf(Caterpillar.transform.position + new Vector3(4, 0, -1)));
-            Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "NavigatingOnFloor", 5f), CaterpillarAI.currentActivity);
-            Assert.True(EngineHost.RunUntil(() => CaterpillarAI.currentActivity == "Sitting", 20f), CaterpillarAI.currentActivity);
+            GetOutOfBed();
             Pan(700, 400);
         }
     }

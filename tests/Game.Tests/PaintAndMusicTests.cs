@@ -297,13 +297,8 @@ namespace Game.Tests
         {
             StartGame(("LastDayCompleted", 1), ("Hatched", 1));
             BuyAll();
-            // Woken, taken out of bed by a tap beside it, then brought along to the music area.
-            Vector3 leaf = ScreenOf(GameObject.Find("TreeTrunkBed-Leaf").transform.position);
-            Example.Program.Drag(leaf.x, leaf.y, leaf.x + 300, leaf.y - 150, 20);
-            Assert.True(EngineHost.RunUntil(() => Activity == "Sitting", 15f), Activity);
-            Click(ScreenOf(Caterpillar.transform.position + new Vector3(4, 0, -1)));
-            Assert.True(EngineHost.RunUntil(() => Activity == "NavigatingOnFloor", 5f), Activity);
-            Assert.True(EngineHost.RunUntil(() => Activity == "Sitting", 20f), Activity);
+            // Out of bed, then brought along to the music area.
+            GetOutOfBed();
             Swipe(300, 700);
             Assert.Equal("CameraSnapPoint-Music", CameraScript.currentSnapPointName);
             PutInHole("Cube", "A"); PutInHole("Cylinder", "A"); PutInHole("Prism", "A");

@@ -162,6 +162,23 @@ namespace Game.Tests
             EngineHost.Run(2.5f);
         }
 
+        /// <summary>Drags the leaf off the sleeping caterpillar, as the child does in the morning.</summary>
+        protected static void WakeUp()
+        {
+            Vector3 leaf = ScreenOf(GameObject.Find("TreeTrunkBed-Leaf").transform.position);
+            Example.Program.Drag(leaf.x, leaf.y, leaf.x + 300, leaf.y - 150, 20);
+            Assert.True(EngineHost.RunUntil(() => Activity == "Sitting", 15f), Activity);
+        }
+
+        /// <summary>The morning: woken, a tap beside the bed takes the caterpillar out onto the floor.</summary>
+        protected static void GetOutOfBed()
+        {
+            WakeUp();
+            Click(ScreenOf(Caterpillar.transform.position + new Vector3(4, 0, -1)));
+            Assert.True(EngineHost.RunUntil(() => Activity == "NavigatingOnFloor", 5f), Activity);
+            Assert.True(EngineHost.RunUntil(() => Activity == "Sitting", 20f), Activity);
+        }
+
         protected static bool InputBackAt(string snapPoint) { return EngineHost.RunUntil(() => TapAndSwipeController.inputEnabled && CameraScript.currentSnapPointName == snapPoint, 10f); }
 
         /// <summary>The rest of the first day, from the player's input: ripe fruit pulled off the tree until the day's food is
