@@ -6,13 +6,13 @@ using Boo.Lang.Runtime;
 
 public partial class CaterpillarAI : MonoBehaviour
 {
-	internal sealed partial class ev : Boo.Lang.GenericGenerator<object>
+	internal sealed class LiftGenerator : Boo.Lang.GenericGenerator<object>
 	{
 		internal ArgumentTouch argumentTouch;
 
 		internal CaterpillarAI caterpillar;
 
-		public ev(ArgumentTouch argumentTouch, CaterpillarAI self_)
+		public LiftGenerator(ArgumentTouch argumentTouch, CaterpillarAI self_)
 		{
 			this.argumentTouch = argumentTouch;
 			this.caterpillar = self_;
@@ -20,117 +20,93 @@ public partial class CaterpillarAI : MonoBehaviour
 
 		public override IEnumerator<object> GetEnumerator()
 		{
-			return new CaterpillarAI.ev.ew(this.argumentTouch, this.caterpillar);
+			return new CaterpillarAI.LiftGenerator.LiftEnumerator(this.argumentTouch, this.caterpillar);
 		}
 
-		internal sealed partial class ew : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
+		internal sealed class LiftEnumerator : Boo.Lang.GenericGeneratorEnumerator<object>, System.Collections.IEnumerator
 		{
-			internal float atr;
+			internal float leftEdge;
 
-			internal float ats;
+			internal float rightEdge;
 
-			internal bool att;
+			internal bool touchAtScreenEdge;
 
-			internal GameObject atu;
+			internal GameObject bed;
 
-			internal bool atv;
+			internal bool wasFloatingOnBaloons;
 
-			internal GameObject atw;
+			internal GameObject liftProjectionPlane;
 
-			internal Collider atx;
+			internal Collider liftProjectionPlaneCollider;
 
-			internal float aty;
+			internal float planeTargetZ;
 
-			internal float atz;
+			internal float targetYaw;
 
-			internal float aua;
+			internal float yawVelocity;
 
-			internal float aub;
+			internal float planeZVelocity;
 
-			internal Ray auc;
+			internal Ray ray;
 
-			internal RaycastHit aud;
+			internal RaycastHit hit;
 
-			internal int aue;
+			internal int layerMask;
 
-			internal Vector3 auf;
+			internal Vector3 grabPoint;
 
-			internal Vector2 aug;
+			internal Vector2 startTouchPosition;
 
-			internal float auh;
+			internal float liftHeight;
 
-			internal float aui;
+			internal float liftProgress;
 
-			internal Vector3 auj;
+			internal Vector3 basePosition;
 
-			internal float auk;
+			internal float liftBlend;
 
-			internal float aul;
+			internal float snapRangeSqr;
 
-			internal float aum;
+			internal float snapDistanceSqr;
 
-			internal float aun;
+			internal float snapCloseness;
 
-			internal float auo;
+			internal int index;
 
-			internal int aup;
+			internal int snapIndex;
 
-			internal int auq;
+			internal int lastSnapIndex;
 
-			internal int aur;
+			internal Vector2 snapScreenPosition;
 
-			internal Vector2 aus;
+			internal Vector3 dropPosition;
 
-			internal Vector3 aut;
+			internal bool overWater;
 
-			internal bool auu;
+			internal Vector3 descentStart;
 
-			internal Vector3 auv;
+			internal Vector3 descentDelta;
 
-			internal Vector3 auw;
+			internal float descentTime;
 
-			internal float aux;
+			internal float descentDuration;
 
-			internal float auy;
+			internal GameMusic gameMusic;
 
-			internal GameMusic auz;
+			internal Vector3 planePosition;
 
-			internal float ava;
+			internal Vector3 eulerAngles;
 
-			internal Vector3 avb;
+			internal Vector3 position;
 
-			internal float avc;
+			internal ArgumentTouch argumentTouch;
 
-			internal Vector3 avd;
+			internal CaterpillarAI caterpillar;
 
-			internal float ave;
-
-			internal Vector3 avf;
-
-			internal float avg;
-
-			internal Vector3 avh;
-
-			internal float avi;
-
-			internal Vector3 avj;
-
-			internal float avk;
-
-			internal Vector3 avl;
-
-			internal float avm;
-
-			internal Vector3 avn;
-
-			internal ArgumentTouch avo;
-
-			internal CaterpillarAI avp;
-
-			public ew(ArgumentTouch argumentTouch, CaterpillarAI self_)
+			public LiftEnumerator(ArgumentTouch argumentTouch, CaterpillarAI self_)
 			{
-				this.avo = argumentTouch;
-				this.avp = self_;
+				this.argumentTouch = argumentTouch;
+				this.caterpillar = self_;
 			}
 
 			public override bool MoveNext()
@@ -146,272 +122,264 @@ public partial class CaterpillarAI : MonoBehaviour
 						break;
 					default:
 						CaterpillarAI.snapping = false;
-						this.avp.objectOfInterest = Camera.main.transform;
-						this.avp.StartCoroutine(this.avp.lookAtObjectOfInterest(this.avp.objectOfInterest));
-						Camera.main.SendMessage("draggingCaterpillar", this.avo);
-						this.atr = Screen.height * 0.15f;
-						this.ats = Screen.width - this.atr;
-						this.att = false;
-						this.atu = GameObject.FindGameObjectWithTag("Bed");
-						this.atu.GetComponent<Collider>().enabled = true;
-						if (this.avp.leafBoat != null)
+						this.caterpillar.objectOfInterest = Camera.main.transform;
+						this.caterpillar.StartCoroutine(this.caterpillar.lookAtObjectOfInterest(this.caterpillar.objectOfInterest));
+						Camera.main.SendMessage("draggingCaterpillar", this.argumentTouch);
+						this.leftEdge = Screen.height * 0.15f;
+						this.rightEdge = Screen.width - this.leftEdge;
+						this.touchAtScreenEdge = false;
+						this.bed = GameObject.FindGameObjectWithTag("Bed");
+						this.bed.GetComponent<Collider>().enabled = true;
+						if (this.caterpillar.leafBoat != null)
 						{
-							this.avp.leafBoat.SendMessage("caterpilarLiftOff");
+							this.caterpillar.leafBoat.SendMessage("caterpilarLiftOff");
 						}
-						if (this.avp.skateAgent != null)
+						if (this.caterpillar.skateAgent != null)
 						{
-							this.avp.skateAgent.SendMessage("caterpilarLiftOff");
+							this.caterpillar.skateAgent.SendMessage("caterpilarLiftOff");
 						}
-						this.avp.gameObject.SendMessage("switchShadows", true);
-						this.atv = false;
+						this.caterpillar.gameObject.SendMessage("switchShadows", true);
+						this.wasFloatingOnBaloons = false;
 						if (CaterpillarAI.currentActivity == "FloatingOnBaloons")
 						{
-							this.atv = true;
+							this.wasFloatingOnBaloons = true;
 						}
-						this.avp.activityChange("Lift");
-						this.avp.isInBed = false;
-						this.avp.transform.parent = null;
-						this.avp.caterpillarCollider.enabled = false;
-						this.avp.navMeshAgent.enabled = false;
-						this.atw = GameObject.FindGameObjectWithTag("LiftProjectionPlane");
-						this.atx = this.atw.GetComponent<Collider>();
-						this.atx.enabled = true;
-						this.ava = this.avp.transform.position.z;
-						this.avb = this.atw.transform.position;
-						this.avb.z = this.ava;
-						this.atw.transform.position = this.avb;
-						this.aty = 0f;
-						this.atz = (this.avp.transform.localEulerAngles.y <= 180f) ? 90f : 270f;
-						this.aua = 0f;
-						this.aub = 0f;
-						this.auc = default(Ray);
-						this.aud = default(RaycastHit);
-						this.aue = 1 << (LayerMask.NameToLayer("LiftProjectionPlane") & 31);
-						this.auf = this.avp.transform.position;
-						this.auc = Camera.main.ScreenPointToRay(this.avo.touch.position);
-						if (Physics.Raycast(this.auc, out this.aud, 100f, this.aue))
+						this.caterpillar.activityChange("Lift");
+						this.caterpillar.isInBed = false;
+						this.caterpillar.transform.parent = null;
+						this.caterpillar.caterpillarCollider.enabled = false;
+						this.caterpillar.navMeshAgent.enabled = false;
+						this.liftProjectionPlane = GameObject.FindGameObjectWithTag("LiftProjectionPlane");
+						this.liftProjectionPlaneCollider = this.liftProjectionPlane.GetComponent<Collider>();
+						this.liftProjectionPlaneCollider.enabled = true;
+						this.planePosition = this.liftProjectionPlane.transform.position;
+						this.planePosition.z = this.caterpillar.transform.position.z;
+						this.liftProjectionPlane.transform.position = this.planePosition;
+						this.planeTargetZ = 0f;
+						this.targetYaw = (this.caterpillar.transform.localEulerAngles.y <= 180f) ? 90f : 270f;
+						this.yawVelocity = 0f;
+						this.planeZVelocity = 0f;
+						this.ray = default(Ray);
+						this.hit = default(RaycastHit);
+						this.layerMask = 1 << LayerMask.NameToLayer("LiftProjectionPlane");
+						this.grabPoint = this.caterpillar.transform.position;
+						this.ray = Camera.main.ScreenPointToRay(this.argumentTouch.touch.position);
+						if (Physics.Raycast(this.ray, out this.hit, 100f, this.layerMask))
 						{
-							this.auf = this.aud.point;
+							this.grabPoint = this.hit.point;
 						}
-						this.aug = this.avo.touch.position;
-						this.auh = 1.5f;
-						this.aui = 0f;
-						this.auj = this.avp.transform.position;
-						if (this.atv)
+						this.startTouchPosition = this.argumentTouch.touch.position;
+						this.liftHeight = 1.5f;
+						this.liftProgress = 0f;
+						this.basePosition = this.caterpillar.transform.position;
+						if (this.wasFloatingOnBaloons)
 						{
-							this.auj.y = 0f;
-							this.aui = 1f;
+							this.basePosition.y = 0f;
+							this.liftProgress = 1f;
 						}
-						this.auk = 0f;
-						this.aul = 0f;
-						this.avp.caterpillarAnimation.Blend("Lift", this.aul, 0f);
-						this.aum = Screen.height * 0.225f;
-						this.aum *= this.aum;
-						this.aun = default(float);
-						this.auo = default(float);
-						this.aup = 0;
-						this.auq = this.avp.snapTransforms.get_length();
-						this.aur = this.avp.snapTransforms.get_length();
+						this.liftBlend = 0f;
+						this.caterpillar.caterpillarAnimation.Blend("Lift", this.liftBlend, 0f);
+						this.snapRangeSqr = Screen.height * 0.225f;
+						this.snapRangeSqr *= this.snapRangeSqr;
+						this.snapDistanceSqr = default(float);
+						this.snapCloseness = default(float);
+						this.index = 0;
+						this.snapIndex = this.caterpillar.snapTransforms.get_length();
+						this.lastSnapIndex = this.caterpillar.snapTransforms.get_length();
 						break;
 				}
 
 				if (!descending)
 				{
-					if (this.avo.touch.phase != TouchPhase.Ended)
+					if (this.argumentTouch.touch.phase != TouchPhase.Ended)
 					{
-						this.aty = 0f;
-						this.auq = this.avp.snapTransforms.get_length();
-						this.auc = Camera.main.ScreenPointToRay(this.avo.touch.position);
-						if (Physics.Raycast(this.auc, out this.aud, 100f, this.aue))
+						this.planeTargetZ = 0f;
+						this.snapIndex = this.caterpillar.snapTransforms.get_length();
+						this.ray = Camera.main.ScreenPointToRay(this.argumentTouch.touch.position);
+						if (Physics.Raycast(this.ray, out this.hit, 100f, this.layerMask))
 						{
-							if (this.aui < 1f && !this.avp.isSnappedToPoint)
+							if (this.liftProgress < 1f && !this.caterpillar.isSnappedToPoint)
 							{
-								this.aui = Mathf.Clamp((this.aug - this.avo.touch.position).sqrMagnitude / this.aum, 0f, 1f);
-								this.avp.transform.position = (this.aud.point - this.auj) * this.aui + this.auj;
-								this.avp.transform.position = Tween.Linear(Mathf.Sqrt(this.aui), this.auj, this.avp.transform.position - this.auj, 1f);
-								this.aul = Mathf.Clamp((this.avp.transform.position.y - this.auj.y) / (this.auh - this.auj.y), 0f, 1f);
+								this.liftProgress = Mathf.Clamp((this.startTouchPosition - this.argumentTouch.touch.position).sqrMagnitude / this.snapRangeSqr, 0f, 1f);
+								this.caterpillar.transform.position = (this.hit.point - this.basePosition) * this.liftProgress + this.basePosition;
+								this.caterpillar.transform.position = Tween.Linear(Mathf.Sqrt(this.liftProgress), this.basePosition, this.caterpillar.transform.position - this.basePosition, 1f);
+								this.liftBlend = Mathf.Clamp((this.caterpillar.transform.position.y - this.basePosition.y) / (this.liftHeight - this.basePosition.y), 0f, 1f);
 							}
 							else
 							{
-								this.avp.transform.position = this.aud.point;
-								this.avp.caterpillarAnimation.CrossFade("SnapToFloor");
-								this.aus = default(Vector2);
-								this.att = this.avo.touch.position.x < this.atr || this.avo.touch.position.x > this.ats;
-								if (!this.att)
+								this.caterpillar.transform.position = this.hit.point;
+								this.caterpillar.caterpillarAnimation.CrossFade("SnapToFloor");
+								this.snapScreenPosition = default(Vector2);
+								this.touchAtScreenEdge = this.argumentTouch.touch.position.x < this.leftEdge || this.argumentTouch.touch.position.x > this.rightEdge;
+								if (!this.touchAtScreenEdge)
 								{
-									this.aup = 0;
-									while (this.aup < this.avp.snapTransforms.get_length())
+									this.index = 0;
+									while (this.index < this.caterpillar.snapTransforms.get_length())
 									{
-										this.aus = Camera.main.WorldToScreenPoint(this.avp.snapTransforms[this.aup].position);
-										this.aun = (this.aus - this.avo.touch.position).sqrMagnitude;
-										if (this.aun < this.aum)
+										this.snapScreenPosition = Camera.main.WorldToScreenPoint(this.caterpillar.snapTransforms[this.index].position);
+										this.snapDistanceSqr = (this.snapScreenPosition - this.argumentTouch.touch.position).sqrMagnitude;
+										if (this.snapDistanceSqr < this.snapRangeSqr)
 										{
-											this.aty = this.avp.snapTransforms[this.aup].position.z;
-											this.auq = this.aup;
-											this.aup = this.avp.snapTransforms.get_length();
-											this.auo = Mathf.Clamp(1f - this.aun / this.aum, 0f, 1f);
+											this.planeTargetZ = this.caterpillar.snapTransforms[this.index].position.z;
+											this.snapIndex = this.index;
+											this.index = this.caterpillar.snapTransforms.get_length();
+											this.snapCloseness = Mathf.Clamp(1f - this.snapDistanceSqr / this.snapRangeSqr, 0f, 1f);
 										}
-										this.aup++;
+										this.index++;
 									}
 								}
-								if (this.auq >= this.avp.snapTransforms.get_length())
+								if (this.snapIndex >= this.caterpillar.snapTransforms.get_length())
 								{
 									CaterpillarAI.snapping = false;
-									this.auj.y = 0f;
-									this.avc = Mathf.SmoothDamp(this.atw.transform.position.z, this.aty, ref this.aub, 0.2f);
-									this.avd = this.atw.transform.position;
-									this.avd.z = this.avc;
-									this.atw.transform.position = this.avd;
-									this.aul = Mathf.Clamp(this.avp.transform.position.y / this.auh, 0f, 1f);
-									this.atz = (this.avp.transform.localEulerAngles.y <= 180f) ? 90f : 270f;
-									if (this.aur < this.avp.snapTransforms.get_length())
+									this.basePosition.y = 0f;
+									this.planePosition = this.liftProjectionPlane.transform.position;
+									this.planePosition.z = Mathf.SmoothDamp(this.liftProjectionPlane.transform.position.z, this.planeTargetZ, ref this.planeZVelocity, 0.2f);
+									this.liftProjectionPlane.transform.position = this.planePosition;
+									this.liftBlend = Mathf.Clamp(this.caterpillar.transform.position.y / this.liftHeight, 0f, 1f);
+									this.targetYaw = (this.caterpillar.transform.localEulerAngles.y <= 180f) ? 90f : 270f;
+									if (this.lastSnapIndex < this.caterpillar.snapTransforms.get_length())
 									{
-										this.avp.snapTransforms[this.aur].SendMessage("caterpillarIsOutOfSnapArea", SendMessageOptions.DontRequireReceiver);
-										this.aur = this.avp.snapTransforms.get_length();
+										this.caterpillar.snapTransforms[this.lastSnapIndex].SendMessage("caterpillarIsOutOfSnapArea", SendMessageOptions.DontRequireReceiver);
+										this.lastSnapIndex = this.caterpillar.snapTransforms.get_length();
 									}
 								}
 								else
 								{
 									CaterpillarAI.snapping = true;
-									this.avp.transform.position = Tween.Linear(Mathf.Sqrt(this.auo), this.aud.point, this.avp.snapTransforms[this.auq].position - this.aud.point, 1f);
-									this.auj.y = this.avp.snapTransforms[this.auq].position.y;
-									this.avp.caterpillarAnimation.CrossFade(this.avp.snapAnimationNames[this.auq]);
-									this.ave = Mathf.SmoothDamp(this.atw.transform.position.z, this.aty, ref this.aub, 0.1f);
-									this.avf = this.atw.transform.position;
-									this.avf.z = this.ave;
-									this.atw.transform.position = this.avf;
-									if (this.aus.y > this.avo.touch.position.y)
+									this.caterpillar.transform.position = Tween.Linear(Mathf.Sqrt(this.snapCloseness), this.hit.point, this.caterpillar.snapTransforms[this.snapIndex].position - this.hit.point, 1f);
+									this.basePosition.y = this.caterpillar.snapTransforms[this.snapIndex].position.y;
+									this.caterpillar.caterpillarAnimation.CrossFade(this.caterpillar.snapAnimationNames[this.snapIndex]);
+									this.planePosition = this.liftProjectionPlane.transform.position;
+									this.planePosition.z = Mathf.SmoothDamp(this.liftProjectionPlane.transform.position.z, this.planeTargetZ, ref this.planeZVelocity, 0.1f);
+									this.liftProjectionPlane.transform.position = this.planePosition;
+									if (this.snapScreenPosition.y > this.argumentTouch.touch.position.y)
 									{
-										this.aul = 0f;
+										this.liftBlend = 0f;
 									}
 									else
 									{
-										this.aul = 1f - this.auo;
+										this.liftBlend = 1f - this.snapCloseness;
 									}
-									this.atz = this.avp.snapTransforms[this.auq].eulerAngles.y;
-									this.aur = this.auq;
+									this.targetYaw = this.caterpillar.snapTransforms[this.snapIndex].eulerAngles.y;
+									this.lastSnapIndex = this.snapIndex;
 								}
-								if (this.avp.transform.position.y < this.auj.y)
+								if (this.caterpillar.transform.position.y < this.basePosition.y)
 								{
-									this.avg = this.auj.y;
-									this.avh = this.avp.transform.position;
-									this.avh.y = this.avg;
-									this.avp.transform.position = this.avh;
+									this.position = this.caterpillar.transform.position;
+									this.position.y = this.basePosition.y;
+									this.caterpillar.transform.position = this.position;
 								}
-								this.avi = Mathf.SmoothDampAngle(this.avp.transform.eulerAngles.y, this.atz, ref this.aua, 0.3f);
-								this.avj = this.avp.transform.eulerAngles;
-								this.avj.y = this.avi;
-								this.avp.transform.eulerAngles = this.avj;
+								this.eulerAngles = this.caterpillar.transform.eulerAngles;
+								this.eulerAngles.y = Mathf.SmoothDampAngle(this.caterpillar.transform.eulerAngles.y, this.targetYaw, ref this.yawVelocity, 0.3f);
+								this.caterpillar.transform.eulerAngles = this.eulerAngles;
 							}
-							this.aul *= this.aul;
-							this.aul *= this.aul;
-							this.avp.caterpillarAnimation.Blend("Lift", this.aul, 0f);
+							this.liftBlend *= this.liftBlend;
+							this.liftBlend *= this.liftBlend;
+							this.caterpillar.caterpillarAnimation.Blend("Lift", this.liftBlend, 0f);
 						}
-						if (this.avp.transform.position.y < 0f)
+						if (this.caterpillar.transform.position.y < 0f)
 						{
-							this.avk = 0f;
-							this.avl = this.avp.transform.position;
-							this.avl.y = this.avk;
-							this.avp.transform.position = this.avl;
+							this.position = this.caterpillar.transform.position;
+							this.position.y = 0f;
+							this.caterpillar.transform.position = this.position;
 						}
 						return this.YieldDefault(2);
 					}
 
-					this.avp.objectOfInterest = null;
+					this.caterpillar.objectOfInterest = null;
 					CaterpillarAI.snapping = false;
-					if (this.atv && this.avp.numberOfFloatingBaloons > 0)
+					if (this.wasFloatingOnBaloons && this.caterpillar.numberOfFloatingBaloons > 0)
 					{
-						if (this.avp.numberOfFloatingBaloons >= 3)
+						if (this.caterpillar.numberOfFloatingBaloons >= 3)
 						{
-							this.avp.StartCoroutine(this.avp.floatOnBaloons(this.avp.numberOfFloatingBaloons));
+							this.caterpillar.StartCoroutine(this.caterpillar.floatOnBaloons(this.caterpillar.numberOfFloatingBaloons));
 						}
 						else
 						{
-							this.avp.StartCoroutine(this.avp.descend(true));
+							this.caterpillar.StartCoroutine(this.caterpillar.descend(true));
 						}
-						this.avp.caterpillarAnimation.Stop("Lift");
-						this.avp.caterpillarAnimation.Blend("Lift", 0f, 0f);
-						this.avp.caterpillarCollider.enabled = true;
-						this.atx.enabled = false;
-						this.avp.isSnappedToPoint = false;
+						this.caterpillar.caterpillarAnimation.Stop("Lift");
+						this.caterpillar.caterpillarAnimation.Blend("Lift", 0f, 0f);
+						this.caterpillar.caterpillarCollider.enabled = true;
+						this.liftProjectionPlaneCollider.enabled = false;
+						this.caterpillar.isSnappedToPoint = false;
 						return false;
 					}
-					if (this.auq < this.avp.snapTransforms.get_length())
+					if (this.snapIndex < this.caterpillar.snapTransforms.get_length())
 					{
-						this.avp.transform.position = this.avp.snapTransforms[this.auq].position;
-						this.avp.transform.eulerAngles = this.avp.snapTransforms[this.auq].eulerAngles;
-						this.avp.caterpillarAnimation.Stop("Lift");
-						this.avp.caterpillarAnimation.Blend("Lift", 0f, 0f);
-						this.avp.caterpillarCollider.enabled = true;
-						this.atx.enabled = false;
-						this.avp.snapTransforms[this.auq].SendMessage("caterpillarSnappedOn");
-						this.avp.isSnappedToPoint = true;
+						this.caterpillar.transform.position = this.caterpillar.snapTransforms[this.snapIndex].position;
+						this.caterpillar.transform.eulerAngles = this.caterpillar.snapTransforms[this.snapIndex].eulerAngles;
+						this.caterpillar.caterpillarAnimation.Stop("Lift");
+						this.caterpillar.caterpillarAnimation.Blend("Lift", 0f, 0f);
+						this.caterpillar.caterpillarCollider.enabled = true;
+						this.liftProjectionPlaneCollider.enabled = false;
+						this.caterpillar.snapTransforms[this.snapIndex].SendMessage("caterpillarSnappedOn");
+						this.caterpillar.isSnappedToPoint = true;
 						snappedOn = true;
 					}
 					else
 					{
-						this.aut = this.avp.transform.position;
-						this.aut.y = this.auj.y;
-						this.auu = this.avp.isPosOverObjectWithTag(this.avp.transform.position, "Water");
-						if (this.auu)
+						this.dropPosition = this.caterpillar.transform.position;
+						this.dropPosition.y = this.basePosition.y;
+						this.overWater = this.caterpillar.isPosOverObjectWithTag(this.caterpillar.transform.position, "Water");
+						if (this.overWater)
 						{
-							this.aut = this.avp.findClosestShoreDropOffPos(this.avp.transform.position);
+							this.dropPosition = this.caterpillar.findClosestShoreDropOffPos(this.caterpillar.transform.position);
 						}
-						if (this.avp.transform.position.y > this.auh * 0.33f)
+						if (this.caterpillar.transform.position.y > this.liftHeight * 0.33f)
 						{
-							this.auv = this.avp.transform.position;
-							this.auw = this.aut - this.auv;
-							this.aux = Time.deltaTime;
-							this.auy = Mathf.Abs(this.auw.y * 0.15f);
+							this.descentStart = this.caterpillar.transform.position;
+							this.descentDelta = this.dropPosition - this.descentStart;
+							this.descentTime = Time.deltaTime;
+							this.descentDuration = Mathf.Abs(this.descentDelta.y * 0.15f);
 							descending = true;
 						}
 					}
 				}
 
-				if (descending && this.aux < this.auy)
+				if (descending && this.descentTime < this.descentDuration)
 				{
-					this.avp.transform.position = Tween.QuadOut(this.aux, this.auv, this.auw, this.auy);
-					this.avm = Tween.QuadInOut(this.aux, this.auv.y, this.auw.y, this.auy);
-					this.avn = this.avp.transform.position;
-					this.avn.y = this.avm;
-					this.avp.transform.position = this.avn;
-					this.aul = Mathf.Clamp(this.avp.transform.position.y / this.auh, 0f, 1f);
-					this.avp.caterpillarAnimation.Blend("Lift", this.aul, 0f);
-					this.aux += Time.deltaTime;
+					this.caterpillar.transform.position = Tween.QuadOut(this.descentTime, this.descentStart, this.descentDelta, this.descentDuration);
+					this.position = this.caterpillar.transform.position;
+					this.position.y = Tween.QuadInOut(this.descentTime, this.descentStart.y, this.descentDelta.y, this.descentDuration);
+					this.caterpillar.transform.position = this.position;
+					this.liftBlend = Mathf.Clamp(this.caterpillar.transform.position.y / this.liftHeight, 0f, 1f);
+					this.caterpillar.caterpillarAnimation.Blend("Lift", this.liftBlend, 0f);
+					this.descentTime += Time.deltaTime;
 					return this.YieldDefault(3);
 				}
 
 				if (!snappedOn)
 				{
-					this.avp.transform.position = this.aut;
-					this.avp.caterpillarAnimation.Stop("Lift");
-					this.avp.caterpillarAnimation.Blend("Lift", 0f, 0f);
-					this.avp.caterpillarCollider.enabled = true;
-					this.atx.enabled = false;
-					this.avp.isSnappedToPoint = false;
-					if (this.avp.isPosOverObjectWithTag(this.avp.transform.position, "Ice"))
+					this.caterpillar.transform.position = this.dropPosition;
+					this.caterpillar.caterpillarAnimation.Stop("Lift");
+					this.caterpillar.caterpillarAnimation.Blend("Lift", 0f, 0f);
+					this.caterpillar.caterpillarCollider.enabled = true;
+					this.liftProjectionPlaneCollider.enabled = false;
+					this.caterpillar.isSnappedToPoint = false;
+					if (this.caterpillar.isPosOverObjectWithTag(this.caterpillar.transform.position, "Ice"))
 					{
-						if (this.avp.skateAgent == null)
+						if (this.caterpillar.skateAgent == null)
 						{
-							this.avp.skateAgent = GameObject.FindGameObjectWithTag("LeafBoat");
+							this.caterpillar.skateAgent = GameObject.FindGameObjectWithTag("LeafBoat");
 						}
-						this.avp.skateAgent.transform.position = new Vector3(this.avp.transform.position.x, this.avp.skateAgent.transform.position.y, this.avp.transform.position.z);
-						this.avp.activityChange("IceSkating");
-						this.avp.skateAgent.SendMessage("caterpillarStartedSkating", false);
-						this.avp.gameObject.SendMessage("changeShadowPos", -0.3f);
+						this.caterpillar.skateAgent.transform.position = new Vector3(this.caterpillar.transform.position.x, this.caterpillar.skateAgent.transform.position.y, this.caterpillar.transform.position.z);
+						this.caterpillar.activityChange("IceSkating");
+						this.caterpillar.skateAgent.SendMessage("caterpillarStartedSkating", false);
+						this.caterpillar.gameObject.SendMessage("changeShadowPos", -0.3f);
 					}
 					else
 					{
-						this.avp.navMeshAgent.enabled = true;
+						this.caterpillar.navMeshAgent.enabled = true;
 						CaterpillarAI.currentActivity = "Nothing";
-						this.avp.checkForNextActivity();
+						this.caterpillar.checkForNextActivity();
 					}
 				}
 
-				if (ObjectFinding.FindTopParent(this.avp.transform).gameObject.tag != "LeafBoat" && CaterpillarAI.currentActivity != "LayingInBed")
+				if (ObjectFinding.FindTopParent(this.caterpillar.transform).gameObject.tag != "LeafBoat" && CaterpillarAI.currentActivity != "LayingInBed")
 				{
-					this.auz = Camera.main.GetComponent<GameMusic>();
-					this.avp.StartCoroutine(this.auz.playMusic(AmbientMusic.Generic, 0f));
+					this.gameMusic = Camera.main.GetComponent<GameMusic>();
+					this.caterpillar.StartCoroutine(this.gameMusic.playMusic(AmbientMusic.Generic, 0f));
 				}
 				this.YieldDefault(1);
 				return false;

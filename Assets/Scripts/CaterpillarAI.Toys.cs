@@ -1096,7 +1096,7 @@ public partial class CaterpillarAI : MonoBehaviour
 		if (!(pullDistance < 6f))
 		{
 			((Component)this).transform.eulerAngles = ((Component)this).transform.eulerAngles = new Vector3(0, ((Component)this).transform.eulerAngles.y, ((Component)this).transform.eulerAngles.z);
-			StartCoroutine(new ev(argumentTouch, this).GetEnumerator());
+			StartCoroutine(new LiftGenerator(argumentTouch, this).GetEnumerator());
 		}
 	}
 }

@@ -171,7 +171,7 @@ public partial class CaterpillarAI : MonoBehaviour
         if (currentActivity == "HangingOnVine")
             StartCoroutine(dragSwing(argumentTouch));
         else
-            StartCoroutine(new ev(argumentTouch, this).GetEnumerator());
+            StartCoroutine(new LiftGenerator(argumentTouch, this).GetEnumerator());
     }
 
     public virtual void tappedOnFloor(Vector3 tapWorldPosition)
