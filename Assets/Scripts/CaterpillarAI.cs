@@ -304,7 +304,7 @@ public partial class CaterpillarAI : MonoBehaviour
         }
 
         if (MusicArea.fullMusicPlaying)
-            if (!(Mathf.Abs(transform.position.x - MusicArea.position.x) >= 13))
+            if (Mathf.Abs(transform.position.x - MusicArea.position.x) < 13)
             {
                 StartCoroutine(dance());
                 return;
@@ -516,7 +516,7 @@ public partial class CaterpillarAI : MonoBehaviour
             float time = 0;
             float duration = 0.5f * distance;
 
-            while (!(time >= duration) && internalID == walkToPointID)
+            while (time < duration && internalID == walkToPointID)
             {
                 transform.position = Tween.Linear(time, startValue, target - startValue, duration);
                 time = time + Time.deltaTime;
@@ -533,7 +533,7 @@ public partial class CaterpillarAI : MonoBehaviour
                 startValue = transform.position;
                 duration = 1;
 
-                while (!(time >= duration) && internalID == walkToPointID)
+                while (time < duration && internalID == walkToPointID)
                 {
                     transform.position = Tween.Linear(time, startValue, new Vector3(-3.18f, 0, 1.35f) - startValue, duration);
                     time = time + Time.deltaTime;
@@ -544,7 +544,7 @@ public partial class CaterpillarAI : MonoBehaviour
 
 
         //either the destination was reached by comparison of target location and current position or the navmeshagent came close enough
-        while (!walkToDestinationReached && !((new Vector3(transform.position.x, 0, transform.position.z) - new Vector3(target.x, 0, target.z)).magnitude < endWalkZone) && internalID == walkToPointID && !isInBed)
+        while (!walkToDestinationReached && (new Vector3(transform.position.x, 0, transform.position.z) - new Vector3(target.x, 0, target.z)).magnitude >= endWalkZone && internalID == walkToPointID && !isInBed)
         {
             if (navMeshAgent.enabled)
                 if (navMeshAgent.remainingDistance <= endWalkZone) break;
@@ -903,7 +903,7 @@ public partial class CaterpillarAI : MonoBehaviour
         if (currentActivity == "LayingInBed")
         {
             isSnappedToPoint = true; //prevent further movements, because we're in NavigatingPath now
-            sleepParticles = (GameObject)Instantiate(sleepParticlesPrefab, headTransform.position + new Vector3(0f, 0.85f, 0f), Quaternion.identity);
+            sleepParticles = Instantiate(sleepParticlesPrefab, headTransform.position + new Vector3(0f, 0.85f, 0f), Quaternion.identity);
             Camera.main.SendMessage("playSleepMusic", 3f);
         }
     }
@@ -924,7 +924,7 @@ public partial class CaterpillarAI : MonoBehaviour
             yield return new WaitForSeconds(0.5f);
 
             if (currentActivity == "LayingInBed" || currentActivity == "Sleeping")
-                sleepParticles = (GameObject)Instantiate(sleepParticlesPrefab, headTransform.position + new Vector3(0f, 0.85f, 0f), Quaternion.identity);
+                sleepParticles = Instantiate(sleepParticlesPrefab, headTransform.position + new Vector3(0f, 0.85f, 0f), Quaternion.identity);
         }
         else
         {
