@@ -1,8 +1,6 @@
-using RuntimeServices = global::Boo.Lang.Runtime.RuntimeServices;
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityScript.Lang;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -17,31 +15,31 @@ public partial class CaterpillarAI : MonoBehaviour
 				Vector3 screenEdgeInWorldPoint = default(Vector3);
 				Vector3 teleportPoint = default(Vector3);
 				Vector3 crawlToPoint = default(Vector3);
-				if (((Component)this).transform.position.x > ((Component)Camera.main).transform.position.x)
+				if (transform.position.x > Camera.main.transform.position.x)
 				{
-					screenEdgeInWorldPoint = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height * 0.5f, Mathf.Abs(((Component)Camera.main).transform.position.z)));
-					teleportPoint = new Vector3(screenEdgeInWorldPoint.x + 1.1f, (float)0, (float)0);
-					crawlToPoint = new Vector3(screenEdgeInWorldPoint.x - 3.5f, (float)0, (float)0);
-					((Component)this).transform.eulerAngles = ((Component)this).transform.eulerAngles = new Vector3(((Component)this).transform.eulerAngles.x, -90f, ((Component)this).transform.eulerAngles.z);
+					screenEdgeInWorldPoint = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height * 0.5f, Mathf.Abs(Camera.main.transform.position.z)));
+					teleportPoint = new Vector3(screenEdgeInWorldPoint.x + 1.1f, 0f, 0f);
+					crawlToPoint = new Vector3(screenEdgeInWorldPoint.x - 3.5f, 0f, 0f);
+					transform.eulerAngles = new Vector3(transform.eulerAngles.x, -90f, transform.eulerAngles.z);
 				}
 				else
 				{
-					screenEdgeInWorldPoint = Camera.main.ScreenToWorldPoint(new Vector3(0, Screen.height * 0.5f, Mathf.Abs(((Component)Camera.main).transform.position.z)));
-					teleportPoint = new Vector3(screenEdgeInWorldPoint.x - 1.1f, (float)0, (float)0);
-					crawlToPoint = new Vector3(screenEdgeInWorldPoint.x + 3.5f, (float)0, (float)0);
-					((Component)this).transform.eulerAngles = ((Component)this).transform.eulerAngles = new Vector3(((Component)this).transform.eulerAngles.x, 90f, ((Component)this).transform.eulerAngles.z);
+					screenEdgeInWorldPoint = Camera.main.ScreenToWorldPoint(new Vector3(0, Screen.height * 0.5f, Mathf.Abs(Camera.main.transform.position.z)));
+					teleportPoint = new Vector3(screenEdgeInWorldPoint.x - 1.1f, 0f, 0f);
+					crawlToPoint = new Vector3(screenEdgeInWorldPoint.x + 3.5f, 0f, 0f);
+					transform.eulerAngles = new Vector3(transform.eulerAngles.x, 90f, transform.eulerAngles.z);
 				}
 				if (isPosOverObjectWithTag(teleportPoint, "Water"))
 				{
 					yield break;
 				}
-				print((object)RuntimeServices.op_Addition("crawlToPoint: ", (object)crawlToPoint));
-				((Behaviour)navMeshAgent).enabled = false;
-				((Component)this).transform.position = ((Component)this).transform.position = new Vector3(teleportPoint.x, ((Component)this).transform.position.y, ((Component)this).transform.position.z);
-				((Component)this).transform.position = ((Component)this).transform.position = new Vector3(((Component)this).transform.position.x, ((Component)this).transform.position.y, teleportPoint.z);
+				print("crawlToPoint: " + crawlToPoint);
+				navMeshAgent.enabled = false;
+				transform.position = new Vector3(teleportPoint.x, transform.position.y, transform.position.z);
+				transform.position = new Vector3(transform.position.x, transform.position.y, teleportPoint.z);
 				if (currentActivity != "FloatingOnBaloons")
 				{
-					((Behaviour)navMeshAgent).enabled = true;
+					navMeshAgent.enabled = true;
 					activityChange("NavigatingOnFloor");
 					tappedOnFloorID++;
 					int internalID = tappedOnFloorID;
@@ -116,7 +114,7 @@ public partial class CaterpillarAI : MonoBehaviour
 		float time = 0;
 		GameObject gameData = GameObject.FindGameObjectWithTag("GameData");
 		float lastKickTime = Time.time;
-		Rigidbody ballRigidb = ball.GetComponent<Rigidbody>();
+		Rigidbody ballRigidbody = ball.GetComponent<Rigidbody>();
 		while (chaseBallID == internalID)
 		{
 			Vector3 ballCoordinates = ball.transform.position;
@@ -124,7 +122,7 @@ public partial class CaterpillarAI : MonoBehaviour
 			navMeshAgent.enabled = true;
 			navMeshAgent.speed = runSpeed;
 			navMeshAgent.destination = ballCoordinates;
-			if (!((headTransform.position - ball.transform.position).sqrMagnitude >= 4f))
+			if ((headTransform.position - ball.transform.position).sqrMagnitude < 4f)
 			{
 				caterpillarAnimation.CrossFade("HitTheBall", 0.1f);
 				yield return new WaitForSeconds(0.1f);
@@ -132,18 +130,18 @@ public partial class CaterpillarAI : MonoBehaviour
 				{
 					yield break;
 				}
-				Vector3 hitVector = (ball.transform.position - ((Component)this).transform.position).normalized;
+				Vector3 hitVector = (ball.transform.position - transform.position).normalized;
 				hitVector.y = 1f;
 				hitVector.y = 0.9f;
 				hitVector.x = hitVector.x * 2f;
 				hitVector.z = hitVector.z * 2f;
-				Vector3 catDir = ((Component)this).transform.TransformDirection(Vector3.forward);
-				if (!(Vector3.Angle(catDir, hitVector) >= 90f))
+				Vector3 catDir = transform.TransformDirection(Vector3.forward);
+				if (Vector3.Angle(catDir, hitVector) < 90f)
 				{
 					hitVector = catDir * hitVector.magnitude;
 					hitVector += Vector3.up * 1.25f;
 				}
-				ballRigidb.AddForce((Vector3)(hitVector * (float)300));
+				ballRigidbody.AddForce(hitVector * 300f);
 				if (Time.time - lastKickTime > 1f)
 				{
 					ball.SendMessage("doKickSound");
@@ -156,7 +154,7 @@ public partial class CaterpillarAI : MonoBehaviour
 			if (time > 2f)
 			{
 				time = 0;
-				gameData.SendMessage("gainWeight", (object)(-0.05f));
+				gameData.SendMessage("gainWeight", -0.05f);
 			}
 			yield return new WaitForSeconds(0.2f);
 		}
@@ -270,7 +268,7 @@ public partial class CaterpillarAI : MonoBehaviour
 
 	public virtual void poolBubbles(GameObject[] reducedBubbles)
 	{
-		bubbles = new GameObject[Extensions.get_length(reducedBubbles)];
+		bubbles = new GameObject[reducedBubbles.Length];
 		bubbles = reducedBubbles;
 	}
 
@@ -363,15 +361,15 @@ public partial class CaterpillarAI : MonoBehaviour
 		chaseBubblesID++;
 		int internalID = chaseBubblesID;
 		GameObject bubbleOfInterest = pickSomeBubble();
-		while ((chaseBubblesID == internalID && bubbleOfInterest != (UnityEngine.Object)null))
+		while ((chaseBubblesID == internalID && bubbleOfInterest != null))
 		{
 			StartCoroutine(lookAtObjectOfInterest(bubbleOfInterest.transform));
-			if (!(bubbleOfInterest.transform.position.y >= 6f))
+			if (bubbleOfInterest.transform.position.y < 6f)
 			{
 				Vector3 runToPos = new Vector3(bubbleOfInterest.transform.position.x, 0, bubbleOfInterest.transform.position.z);
-				if (!((runToPos - ((Component)this).transform.position).sqrMagnitude <= 1f))
+				if ((runToPos - transform.position).sqrMagnitude > 1f)
 				{
-					Vector3 subVector = (((Component)this).transform.position - runToPos).normalized * 1f;
+					Vector3 subVector = (transform.position - runToPos).normalized * 1f;
 					runToPos += subVector;
 				}
 				runToPoint(runToPos);
@@ -381,16 +379,16 @@ public partial class CaterpillarAI : MonoBehaviour
 				}
 				if (walkToDestinationReached && internalID == chaseBubblesID)
 				{
-					if (!(bubbleOfInterest.transform.position.z <= -7f))
+					if (bubbleOfInterest.transform.position.z > -7f)
 					{
-						caterpillarAnimation["JumpToSit"].time = (float)0;
-						caterpillarAnimation.CrossFade("JumpToSit", (float)0);
+						caterpillarAnimation["JumpToSit"].time = 0f;
+						caterpillarAnimation.CrossFade("JumpToSit", 0f);
 						yield return new WaitForSeconds(0.67f);
 						if (chaseBubblesID != internalID)
 						{
 							yield break;
 						}
-						if (!(bubbleOfInterest.transform.position.y >= 3f))
+						if (bubbleOfInterest.transform.position.y < 3f)
 						{
 							bubbleOfInterest.SendMessage("burst");
 							GameObject.FindGameObjectWithTag("GameData").SendMessage("caterpillarHadFun");
@@ -411,7 +409,7 @@ public partial class CaterpillarAI : MonoBehaviour
 			caterpillarAnimation.CrossFade("Sit");
 			yield return new WaitForSeconds(1f);
 		}
-		if (bubbleOfInterest == (UnityEngine.Object)null)
+		if (bubbleOfInterest == null)
 		{
 			objectOfInterest = null;
 			StartCoroutine(sit());
@@ -424,26 +422,26 @@ public partial class CaterpillarAI : MonoBehaviour
 		float minDesirableY = float.PositiveInfinity;
 		foreach (GameObject bubble in bubbles)
 		{
-			if (!(bubble.transform.position.z <= -7f))
+			if (bubble.transform.position.z > -7f)
 			{
-				if (!(bubble.transform.position.z >= 7f))
+				if (bubble.transform.position.z < 7f)
 				{
 					Vector3 bubbScreenPos = Camera.main.WorldToScreenPoint(bubble.transform.position);
-					if (!(bubble.transform.position.y >= minDesirableY) && !(bubbScreenPos.x <= Screen.width * 0.1f) && !(bubbScreenPos.x >= Screen.width * 0.9f))
+					if (bubble.transform.position.y < minDesirableY && bubbScreenPos.x > Screen.width * 0.1f && bubbScreenPos.x < Screen.width * 0.9f)
 					{
 						potentialBubble = bubble;
 						minDesirableY = bubble.transform.position.y;
 					}
-					if (!(bubble.transform.position.y <= 2f) && !(bubble.transform.position.y >= 4f) && !(bubbScreenPos.x <= Screen.width * 0.1f) && !(bubbScreenPos.x >= Screen.width * 0.9f))
+					if (bubble.transform.position.y > 2f && bubble.transform.position.y < 4f && bubbScreenPos.x > Screen.width * 0.1f && bubbScreenPos.x < Screen.width * 0.9f)
 					{
 						return bubble;
 					}
 				}
 			}
 		}
-		if ((UnityEngine.Object)potentialBubble == (UnityEngine.Object)null)
+		if (potentialBubble == null)
 		{
-			print((object)"Cant pick any bubble");
+			print("Cant pick any bubble");
 		}
 		return potentialBubble;
 	}
@@ -899,7 +897,7 @@ public partial class CaterpillarAI : MonoBehaviour
 		lookAtObjectOfInterestID++;
 		int internalID = lookAtObjectOfInterestID;
 		objectOfInterest = targetTransform;
-		while ((objectOfInterest != (UnityEngine.Object)null && lookAtObjectOfInterestID == internalID))
+		while ((objectOfInterest != null && lookAtObjectOfInterestID == internalID))
 		{
 			smoothLookAt(objectOfInterest);
 			yield return null;
@@ -917,40 +915,40 @@ public partial class CaterpillarAI : MonoBehaviour
 		ladyBugBumpID++;
 		int internalID = ladyBugBumpID;
 		activityChange("BeingHitByLadyBug");
-		Vector3 p = new Vector3(((Component)Camera.main).transform.position.x, (float)0, 2.7f);
-		Vector3 scale = new Vector3(13.8f, (float)0, 10.8f);
-		Vector3 newPosition = ((Component)this).transform.position;
-		float minSqrDistance = scale.z * 0.4f * (scale.z * 0.4f);
+		Vector3 areaCenter = new Vector3(Camera.main.transform.position.x, 0f, 2.7f);
+		Vector3 areaSize = new Vector3(13.8f, 0f, 10.8f);
+		Vector3 newPosition = transform.position;
+		float minSqrDistance = areaSize.z * 0.4f * (areaSize.z * 0.4f);
 		GameObject ladyBug = GameObject.FindGameObjectWithTag("LadyBug");
 		float angle = 0;
-		int ehb = 50;
+		int attemptsLeft = 50;
 		Vector3 acceptableNewPosition = newPosition;
-		while ((((newPosition - ((Component)this).transform.position).sqrMagnitude < minSqrDistance || !(angle >= 70f)) && ehb > 0))
+		while ((((newPosition - transform.position).sqrMagnitude < minSqrDistance || angle < 70f) && attemptsLeft > 0))
 		{
 			newPosition = UnityEngine.Random.insideUnitSphere;
-			newPosition.x = newPosition.x * (scale.x * 0.5f);
+			newPosition.x = newPosition.x * (areaSize.x * 0.5f);
 			newPosition.y = 0;
-			newPosition.z = newPosition.z * (scale.z * 0.5f);
-			newPosition += p;
-			Vector3 dirVector = newPosition - ((Component)this).transform.position;
-			Vector3 catToBugVector = ladyBug.transform.position - ((Component)this).transform.position;
+			newPosition.z = newPosition.z * (areaSize.z * 0.5f);
+			newPosition += areaCenter;
+			Vector3 dirVector = newPosition - transform.position;
+			Vector3 catToBugVector = ladyBug.transform.position - transform.position;
 			angle = Vector3.Angle(dirVector, catToBugVector);
 			if (angle > 70)
 			{
 				acceptableNewPosition = newPosition;
 			}
-			ehb--;
+			attemptsLeft--;
 		}
-		print((object)RuntimeServices.op_Addition("Angle: ", (object)angle));
-		if (ehb <= 0)
+		print("Angle: " + angle);
+		if (attemptsLeft <= 0)
 		{
-			if (((Component)this).transform.position != acceptableNewPosition)
+			if (transform.position != acceptableNewPosition)
 			{
 				newPosition = acceptableNewPosition;
 			}
-			Debug.LogWarning((object)"!!!!!!!!!Emergency HB Used!!!!!!!!!");
+			Debug.LogWarning("!!!!!!!!!Emergency HB Used!!!!!!!!!");
 		}
-		caterpillarAnimation.CrossFade("Jump", (float)0);
+		caterpillarAnimation.CrossFade("Jump", 0f);
 		yield return new WaitForSeconds(0.5f);
 		if (internalID != ladyBugBumpID)
 		{
@@ -965,17 +963,17 @@ public partial class CaterpillarAI : MonoBehaviour
 		{
 			StartCoroutine(sit());
 			StartCoroutine(lookAtObjectOfInterest(ladyBug.transform));
-			float startAngle = ((Component)this).transform.eulerAngles.y;
-			((Component)this).transform.LookAt(ladyBug.transform);
-			((Component)this).transform.eulerAngles = ((Component)this).transform.eulerAngles = new Vector3(0, ((Component)this).transform.eulerAngles.y, ((Component)this).transform.eulerAngles.z);
-			((Component)this).transform.eulerAngles = ((Component)this).transform.eulerAngles = new Vector3(((Component)this).transform.eulerAngles.x, ((Component)this).transform.eulerAngles.y, 0);
-			float targetAngle = ((Component)this).transform.eulerAngles.y;
+			float startAngle = transform.eulerAngles.y;
+			transform.LookAt(ladyBug.transform);
+			transform.eulerAngles = new Vector3(0, transform.eulerAngles.y, transform.eulerAngles.z);
+			transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, 0);
+			float targetAngle = transform.eulerAngles.y;
 			float changeInAngle = Mathf.DeltaAngle(startAngle, targetAngle);
 			float time = Time.deltaTime;
 			float duration = 0.35f;
-			while ((!(time >= duration) && internalID == ladyBugBumpID))
+			while ((time < duration && internalID == ladyBugBumpID))
 			{
-				((Component)this).transform.eulerAngles = ((Component)this).transform.eulerAngles = new Vector3(((Component)this).transform.eulerAngles.x, Tween.QuadOut(time, startAngle, changeInAngle, duration), ((Component)this).transform.eulerAngles.z);
+				transform.eulerAngles = new Vector3(transform.eulerAngles.x, Tween.QuadOut(time, startAngle, changeInAngle, duration), transform.eulerAngles.z);
 				time += Time.deltaTime;
 				yield return null;
 			}
@@ -991,8 +989,7 @@ public partial class CaterpillarAI : MonoBehaviour
 		}
 		activityChange("CheckingOnLadyBug");
 		GameObject ladyBug = GameObject.FindGameObjectWithTag("LadyBug");
-		Vector3 targetPos = default(Vector3);
-		targetPos = ladyBug.transform.position + (((Component)this).transform.position - ladyBug.transform.position).normalized * 2f;
+		Vector3 targetPos = ladyBug.transform.position + (transform.position - ladyBug.transform.position).normalized * 2f;
 		walkToPoint(targetPos);
 		while ((!walkToDestinationReached && currentActivity == "CheckingOnLadyBug"))
 		{
@@ -1006,17 +1003,17 @@ public partial class CaterpillarAI : MonoBehaviour
 		{
 			StartCoroutine(sit());
 			ladyBug.SendMessage("caterpillarPoke");
-			float startAngle = ((Component)this).transform.eulerAngles.y;
-			((Component)this).transform.LookAt(ladyBug.transform);
-			((Component)this).transform.eulerAngles = ((Component)this).transform.eulerAngles = new Vector3(0, ((Component)this).transform.eulerAngles.y, ((Component)this).transform.eulerAngles.z);
-			((Component)this).transform.eulerAngles = ((Component)this).transform.eulerAngles = new Vector3(((Component)this).transform.eulerAngles.x, ((Component)this).transform.eulerAngles.y, 0);
-			float targetAngle = ((Component)this).transform.eulerAngles.y;
+			float startAngle = transform.eulerAngles.y;
+			transform.LookAt(ladyBug.transform);
+			transform.eulerAngles = new Vector3(0, transform.eulerAngles.y, transform.eulerAngles.z);
+			transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, 0);
+			float targetAngle = transform.eulerAngles.y;
 			float changeInAngle = Mathf.DeltaAngle(startAngle, targetAngle);
 			float time = Time.deltaTime;
 			float duration = 0.35f;
-			while ((!(time >= duration) && currentActivity == "CheckingOnLadyBug"))
+			while ((time < duration && currentActivity == "CheckingOnLadyBug"))
 			{
-				((Component)this).transform.eulerAngles = ((Component)this).transform.eulerAngles = new Vector3(((Component)this).transform.eulerAngles.x, Tween.QuadOut(time, startAngle, changeInAngle, duration), ((Component)this).transform.eulerAngles.z);
+				transform.eulerAngles = new Vector3(transform.eulerAngles.x, Tween.QuadOut(time, startAngle, changeInAngle, duration), transform.eulerAngles.z);
 				time += Time.deltaTime;
 				yield return null;
 			}
@@ -1031,14 +1028,14 @@ public partial class CaterpillarAI : MonoBehaviour
 	public virtual void caterpillarDraggedOnVine()
 	{
 		Transform vineSnapOnTransform = GameObject.Find("VineSnapToObject").transform;
-		((Component)this).transform.parent = vineSnapOnTransform;
-		((Component)vineSnapOnTransform).SendMessage("caterpillarReleased");
+		transform.parent = vineSnapOnTransform;
+		vineSnapOnTransform.SendMessage("caterpillarReleased");
 		objectOfInterest = null;
 		lookID++;
 		headTransform.localEulerAngles = new Vector3(15.68f, 58.66f, 16f);
 		activityChange("HangingOnVine");
 		StartCoroutine(checkIfCaterpillarHasFunOnVine());
-		SphereCollider sphereCol = (SphereCollider)((Component)this).GetComponent(typeof(SphereCollider));
+		SphereCollider sphereCol = (SphereCollider)GetComponent(typeof(SphereCollider));
 		sphereCol.radius = initColliderRadius * 1.75f;
 	}
 
@@ -1048,12 +1045,12 @@ public partial class CaterpillarAI : MonoBehaviour
 		float lastTime = Time.time;
 		while (currentActivity == "HangingOnVine")
 		{
-			if (!(((Component)this).transform.position.y > 5f) && !(prevCatHeight <= 5f) && !swingDraggedManually && !swingDraggedManually && !(Time.time - lastTime <= 1f))
+			if (transform.position.y <= 5f && prevCatHeight > 5f && !swingDraggedManually && Time.time - lastTime > 1f)
 			{
 				GameObject.FindGameObjectWithTag("GameData").SendMessage("caterpillarHadFun");
 				lastTime = Time.time;
 			}
-			prevCatHeight = ((Component)this).transform.position.y;
+			prevCatHeight = transform.position.y;
 			yield return null;
 		}
 	}
@@ -1064,26 +1061,26 @@ public partial class CaterpillarAI : MonoBehaviour
 		GameObject liftProjectionPlane = GameObject.FindGameObjectWithTag("LiftProjectionPlane");
 		Collider liftProjectionPlaneCollider = liftProjectionPlane.GetComponent<Collider>();
 		liftProjectionPlaneCollider.enabled = true;
-		liftProjectionPlane.transform.position = (Vector3)(liftProjectionPlane.transform.position = new Vector3(liftProjectionPlane.transform.position.x, liftProjectionPlane.transform.position.y, ((Component)this).transform.position.z));
+		liftProjectionPlane.transform.position = new Vector3(liftProjectionPlane.transform.position.x, liftProjectionPlane.transform.position.y, transform.position.z);
 		Transform vineSnapOnTransform = GameObject.Find("VineSnapToObject").transform;
 		Ray ray = default(Ray);
 		RaycastHit hit = default(RaycastHit);
 		int liftProjectionPlaneLayerMask = 1 << LayerMask.NameToLayer("LiftProjectionPlane");
 		Vector3 offset = default(Vector3);
-		ray = Camera.main.ScreenPointToRay((Vector3)argumentTouch.touch.position);
-		Physics.Raycast(ray, out hit, (float)100, liftProjectionPlaneLayerMask);
+		ray = Camera.main.ScreenPointToRay(argumentTouch.touch.position);
+		Physics.Raycast(ray, out hit, 100f, liftProjectionPlaneLayerMask);
 		offset = vineSnapOnTransform.position - hit.point;
 		float pullDistance = default(float);
 		swingDraggedManually = true;
 		while ((argumentTouch.touch.phase != TouchPhase.Ended && pullDistance < 6f))
 		{
-			ray = Camera.main.ScreenPointToRay((Vector3)argumentTouch.touch.position);
-			if (Physics.Raycast(ray, out hit, (float)100, liftProjectionPlaneLayerMask))
+			ray = Camera.main.ScreenPointToRay(argumentTouch.touch.position);
+			if (Physics.Raycast(ray, out hit, 100f, liftProjectionPlaneLayerMask))
 			{
 				Vector3 refPos = hit.point + offset;
-				((Component)vineSnapOnTransform).SendMessage("draggingCaterpillar", (Vector3)(hit.point + offset));
+				vineSnapOnTransform.SendMessage("draggingCaterpillar", hit.point + offset);
 				pullDistance = (refPos - vineSnapOnTransform.position).sqrMagnitude;
-				if (!(pullDistance < 6f) && !(initTouchPos.y >= argumentTouch.touch.position.y))
+				if (pullDistance >= 6f && initTouchPos.y < argumentTouch.touch.position.y)
 				{
 					pullDistance = 5.9f;
 				}
@@ -1091,11 +1088,11 @@ public partial class CaterpillarAI : MonoBehaviour
 			yield return null;
 		}
 		swingDraggedManually = false;
-		((Component)vineSnapOnTransform).SendMessage("caterpillarReleased");
+		vineSnapOnTransform.SendMessage("caterpillarReleased");
 		liftProjectionPlaneCollider.enabled = false;
-		if (!(pullDistance < 6f))
+		if (pullDistance >= 6f)
 		{
-			((Component)this).transform.eulerAngles = ((Component)this).transform.eulerAngles = new Vector3(0, ((Component)this).transform.eulerAngles.y, ((Component)this).transform.eulerAngles.z);
+			transform.eulerAngles = new Vector3(0, transform.eulerAngles.y, transform.eulerAngles.z);
 			StartCoroutine(new LiftGenerator(argumentTouch, this).GetEnumerator());
 		}
 	}
