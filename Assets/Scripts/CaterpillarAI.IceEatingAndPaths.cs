@@ -85,7 +85,7 @@ public partial class @CaterpillarAI : MonoBehaviour {
 		float targetYAngle = transform.eulerAngles.y;
 		while ((time < duration && @currentActivity == "DND")){
 			transform.position = Tween.Linear(time, startValue, changeInValue, duration);
-			transform.eulerAngles = new Vector3(transform.eulerAngles.x,( float )Tween.QuadOut(time, startYAngle, Mathf.DeltaAngle(startYAngle, targetYAngle), duration),transform.eulerAngles.z);
+			transform.eulerAngles = new Vector3(transform.eulerAngles.x,Tween.QuadOut(time, startYAngle, Mathf.DeltaAngle(startYAngle, targetYAngle), duration),transform.eulerAngles.z);
 			time += Time.deltaTime;
 			yield return null;
 		}
@@ -174,7 +174,7 @@ public partial class @CaterpillarAI : MonoBehaviour {
 	
 	public virtual IEnumerator<WaitForSeconds> eatFood ( GameObject nearestFood   ){
 		activityChange("WalkingToFood");
-		int tempTapVariable = @eatID;
+		int internalID = @eatID;
 		if ( nearestFood != null )
 		{
 			float offset = 2.305f;
@@ -183,7 +183,7 @@ public partial class @CaterpillarAI : MonoBehaviour {
 			Vector3 targetFront = new Vector3();
 			Vector3 groundForward = nearestFood.transform.forward;
 			Vector3 relativePosFromCaterpillar = nearestFood.transform.position - transform.position;
-			float groundLeafTargetAngle = (( float )Vector3.Angle(relativePosFromCaterpillar,groundForward));
+			float groundLeafTargetAngle = Vector3.Angle(relativePosFromCaterpillar,groundForward);
 			if ( groundLeafTargetAngle < 90 )
 			{
 				target = nearestFood.transform.TransformPoint(0,0,-offset);
@@ -197,38 +197,38 @@ public partial class @CaterpillarAI : MonoBehaviour {
 			Vector3 groundLeafTargetVector = targetFront - target;
 			Vector3 relPos = nearestFood.transform.position - Camera.main.transform.position;
 			relPos.y = 0;
-			float angle = (( float )Vector3.Angle(relPos,groundLeafTargetVector));
+			float angle = Vector3.Angle(relPos,groundLeafTargetVector);
 			bool cameraIsInFrontOfLeaf = angle < 90;
 			walkToPoint(target);
-			while ((!((( bool )walkToDestinationReached)) && @eatID == tempTapVariable))
+			while ((!@walkToDestinationReached && @eatID == internalID))
 			{
 				yield return new WaitForSeconds(0.1f);
 			}
-			if ( @eatID != tempTapVariable )
+			if ( @eatID != internalID )
 			{
 				yield break;
 			}
 			float angleFrom = transform.eulerAngles.y;
 			transform.LookAt(targetFront);
 			float angleTo = transform.eulerAngles.y;
-			float tempAngleTo = Mathf.DeltaAngle(angleFrom,angleTo);
+			float changeInAngle = Mathf.DeltaAngle(angleFrom,angleTo);
 			float time = Time.deltaTime;
-			float duration = Mathf.Abs(tempAngleTo) * 0.005f;
+			float duration = Mathf.Abs(changeInAngle) * 0.005f;
 			caterpillarAnimation["Walk"].speed = ( runSpeed + walkSpeed ) * 0.5f;
 			activityChange("RotatingToFood");
-			tempTapVariable = @eatID;
-			while ((time < duration && @eatID == tempTapVariable))
+			internalID = @eatID;
+			while ((time < duration && @eatID == internalID))
 			{
-				float currentYAngle = ( float )Tween.Linear(time, angleFrom, tempAngleTo, duration);
+				float currentYAngle = Tween.Linear(time, angleFrom, changeInAngle, duration);
 				transform.eulerAngles = new Vector3(transform.eulerAngles.x,currentYAngle,transform.eulerAngles.z);
 				time += Time.deltaTime;
 				yield return null;
 			}
-			if ( @eatID != tempTapVariable )
+			if ( @eatID != internalID )
 			{
 				yield break;
 			}
-			if ( @eatID == tempTapVariable )
+			if ( @eatID == internalID )
 			{
 				transform.eulerAngles = new Vector3(transform.eulerAngles.x,angleTo,transform.eulerAngles.z);
 				caterpillarAnimation.CrossFade("Eat");
@@ -240,7 +240,7 @@ public partial class @CaterpillarAI : MonoBehaviour {
 			duration = 3f;
 			Vector3 distanceToMove = targetFront - target;
 			activityChange("Eating");
-			tempTapVariable = @eatID;
+			internalID = @eatID;
 			NavMeshObstacle navMeshObs = ( NavMeshObstacle )nearestFood.GetComponent(typeof( NavMeshObstacle ));
 			if ( navMeshObs == null )
 			{
@@ -254,7 +254,7 @@ public partial class @CaterpillarAI : MonoBehaviour {
 			bool createdHole = false;
 			bool stoppedWiggling = false;
 			bool squeezedHeadBack = false;
-			while ((time < duration && @eatID == tempTapVariable))
+			while ((time < duration && @eatID == internalID))
 			{
 				transform.position = Tween.Linear(time, target, distanceToMove, duration);
 				if ( !createdHole && (time > startDigging) )
@@ -279,7 +279,7 @@ public partial class @CaterpillarAI : MonoBehaviour {
 				yield return null;
 			}
 			gameObject.SendMessage("resetEars");
-			if ( @eatID == tempTapVariable )
+			if ( @eatID == internalID )
 			{
 				nearestFood.tag = "Untagged";
 				nearestFood.SendMessage("fadeOut");
@@ -299,8 +299,8 @@ public partial class @CaterpillarAI : MonoBehaviour {
 		}
 		if ( @currentActivity == "IceSkating"  )
 		{
-			SkateAgent @tempSkateAgent = ( SkateAgent )FindObjectOfType(typeof( SkateAgent ));
-			StartCoroutine(tempSkateAgent.skateToPoint(target));
+			SkateAgent @skateAgentScript = ( SkateAgent )FindObjectOfType(typeof( SkateAgent ));
+			StartCoroutine(skateAgentScript.skateToPoint(target));
 			yield break;
 		}
 		if ( @currentActivity == "FloatingOnLeaf"  )
@@ -315,26 +315,25 @@ public partial class @CaterpillarAI : MonoBehaviour {
 			target.y = 0.5f;
 		}
 		walkToPointID++;
-		int tempTapVariable = @walkToPointID;
+		int internalID = @walkToPointID;
 		int i = 0;
-		NavMeshPath tempPath = new NavMeshPath();
-		if ( (( bool )navMeshAgent.enabled) )
+		NavMeshPath path = new NavMeshPath();
+		if ( navMeshAgent.enabled )
 		{
-			navMeshAgent.CalculatePath(target,tempPath);
+			navMeshAgent.CalculatePath(target,path);
 		}
 		else
 		{
 			yield break;
 		}
-		print("Path Status: " + tempPath.status + ", Corners: " + tempPath.corners.Length);
+		print("Path Status: " + path.status + ", Corners: " + path.corners.Length);
 		Vector3 initialPos = new Vector3();
 		Vector3 moveVector = new Vector3();
 		float time = Time.deltaTime;
 		float duration = 0;
 		float currentPathLength = 0;
 		Vector3[] corners = null;
-		List<Vector3> tempCorners = new List<Vector3>();
-		tempCorners = new List<Vector3>(tempPath.corners);
+		List<Vector3> tempCorners = new List<Vector3>(path.corners);
 		corners = tempCorners.ToArray();
 		if ( corners.Length > 1 )
 		{
@@ -357,7 +356,7 @@ public partial class @CaterpillarAI : MonoBehaviour {
 			}
 		}
 		i = 0;
-		while ((i < corners.Length && tempTapVariable == @walkToPointID))
+		while ((i < corners.Length && internalID == @walkToPointID))
 		{
 			float speed = 0;
 			if ( walkOrRun == "Run" )
@@ -383,7 +382,7 @@ public partial class @CaterpillarAI : MonoBehaviour {
 			toValue = transform.localEulerAngles.y;
 			transform.localEulerAngles = fromValue;
 			StartCoroutine(smoothTurn(toValue,speed));
-			while ((time < duration && tempTapVariable == @walkToPointID))
+			while ((time < duration && internalID == @walkToPointID))
 			{
 				transform.position = Tween.Linear(time, initialPos, moveVector, duration);
 				smoothLookAt(target + moveVector.normalized);
@@ -392,7 +391,7 @@ public partial class @CaterpillarAI : MonoBehaviour {
 			}
 			i++;
 		}
-		if ( tempTapVariable == @walkToPointID )
+		if ( internalID == @walkToPointID )
 		{
 			@walkToDestinationReached = true;
 		}
