@@ -7,35 +7,33 @@ public partial class CaterpillarAI : MonoBehaviour
 	IEnumerator crawlTo() {
 		if((currentActivity == "Nothing" || currentActivity == "Sitting" || currentActivity == "NavigatingOnFloor" || currentActivity == "Dancing" || currentActivity == "FloatingOnBaloons") && !isOnScreen) {
 			Vector3 edgePoint;
-			Vector3 workPoint;
+			Vector3 teleportPoint;
 			Vector3 walkPoint;
 			if(transform.position.x > Camera.main.transform.position.x) {
 				edgePoint = Camera.main.ScreenToWorldPoint(new Vector3( Screen.width, Screen.height*0.5f, Mathf.Abs(Camera.main.transform.position.z) ));
-				workPoint = new Vector3(edgePoint.x+1.1f,0, 0);
+				teleportPoint = new Vector3(edgePoint.x+1.1f,0, 0);
 				walkPoint = new Vector3(edgePoint.x-3.5f,0,0);
-				float rotation = -90;
 				Vector3 angles = transform.eulerAngles;
-				angles.y = rotation;
+				angles.y = -90;
 				transform.eulerAngles = angles; //Turning the asset away from the center
 			} else {
 				edgePoint = Camera.main.ScreenToWorldPoint(new Vector3( 0, Screen.height*0.5f, Mathf.Abs(Camera.main.transform.position.z) ));
-				workPoint = new Vector3(edgePoint.x-1.1f, 0,0);
+				teleportPoint = new Vector3(edgePoint.x-1.1f, 0,0);
 				walkPoint = new Vector3(edgePoint.x+3.5f,0,0);
-				float rotation = 90;
 				Vector3 angles = transform.eulerAngles;
-				angles.y = rotation;
+				angles.y = 90;
 				transform.eulerAngles = angles; //Turning the asset away from the center
 			}
-			if (isPosOverObjectWithTag(workPoint,"Water")){
+			if (isPosOverObjectWithTag(teleportPoint,"Water")){
 				yield break;
 			}
 			print("crawlToPoint: " + walkPoint);
 			navMeshAgent.enabled = false;
 			Vector3 position = transform.position;
-			position.x = workPoint.x;
+			position.x = teleportPoint.x;
 			transform.position = position;
 			position = transform.position;
-			position.z = workPoint.z;
+			position.z = teleportPoint.z;
 			transform.position = position;
 			if (currentActivity != "FloatingOnBaloons") {
 				navMeshAgent.enabled = true;
@@ -126,14 +124,14 @@ public partial class CaterpillarAI : MonoBehaviour
 			transform.eulerAngles = angles;
 			float targAngleY = transform.eulerAngles.y;
 			float difAngleY = Mathf.DeltaAngle(savedAngleY, targAngleY);
-			float tTpX = Time.deltaTime;
-			float wIfY = .35f;
+			float time = Time.deltaTime;
+			float duration = .35f;
 			
-			while(tTpX < wIfY && ladyBugID == ladyBugBumpID) {
+			while(time < duration && ladyBugID == ladyBugBumpID) {
 				angles = transform.eulerAngles;
-				angles.y = Tween.QuadOut(tTpX,savedAngleY,difAngleY ,wIfY);
+				angles.y = Tween.QuadOut(time,savedAngleY,difAngleY ,duration);
 				transform.eulerAngles = angles;
-				tTpX += Time.deltaTime;
+				time += Time.deltaTime;
 				yield return null;
 			}
 			GameObject.FindGameObjectWithTag("GameData").SendMessage("caterpillarHadFun");
@@ -145,8 +143,7 @@ public partial class CaterpillarAI : MonoBehaviour
 		if (currentActivity == "Sitting" ) {
 			activityChange("CheckingOnLadyBug");
 			GameObject ladyBug = GameObject.FindGameObjectWithTag("LadyBug");
-			Vector3 walkTo = new Vector3();
-			walkTo = ladyBug.transform.position+(transform.position-ladyBug.transform.position).normalized*2;
+			Vector3 walkTo = ladyBug.transform.position+(transform.position-ladyBug.transform.position).normalized*2;
 			walkToPoint(walkTo);
 			while(!walkToDestinationReached && currentActivity == "CheckingOnLadyBug") {
 				yield return null;
@@ -165,14 +162,14 @@ public partial class CaterpillarAI : MonoBehaviour
 					transform.eulerAngles = angles;
 					float targAngleY = transform.eulerAngles.y;
 					float difAngleY = Mathf.DeltaAngle(savedAngleY, targAngleY);
-					float tTpX = Time.deltaTime;
-					float wIfY = .35f;
+					float time = Time.deltaTime;
+					float duration = .35f;
 					
-					while(tTpX < wIfY && currentActivity == "CheckingOnLadyBug") {
+					while(time < duration && currentActivity == "CheckingOnLadyBug") {
 						angles = transform.eulerAngles;
-						angles.y = Tween.QuadOut(tTpX,savedAngleY,difAngleY ,wIfY);
+						angles.y = Tween.QuadOut(time,savedAngleY,difAngleY ,duration);
 						transform.eulerAngles = angles;
-						tTpX += Time.deltaTime;
+						time += Time.deltaTime;
 						yield return null;
 					}
 				}

@@ -11,7 +11,7 @@ public partial class CaterpillarAI : MonoBehaviour
 		this.caterpillarAnimation.Play("Sleep");
 		this.isSnappedToPoint = true;
 		var sleepPoint = GameObject.Find("CaterpillarSleepPoint").transform;
-		GameObject tree = GameObject.Find("TreeTrunkBed-Leaf");
+		GameObject bedLeaf = GameObject.Find("TreeTrunkBed-Leaf");
 		this.transform.position = sleepPoint.position;
 		this.transform.eulerAngles = sleepPoint.eulerAngles;
 		this.caterpillarCollider.enabled = true;
@@ -23,12 +23,12 @@ public partial class CaterpillarAI : MonoBehaviour
 		
 		bed.enableCollider(false);
 		
-		tree.SendMessage("startFromSleeping");
+		bedLeaf.SendMessage("startFromSleeping");
 		this.leafPutOnSleepingCaterpillar();
 		
 		yield return new WaitForSeconds(1.0f);
 		if (CaterpillarAI.currentActivity == "LayingInBed" || CaterpillarAI.currentActivity == "Sleeping")
-			this.sleepParticles = (GameObject)Object.Instantiate(this.sleepParticlesPrefab, this.headTransform.position + new Vector3(0, 0.85f, 0), Quaternion.identity);
+			this.sleepParticles = Object.Instantiate(this.sleepParticlesPrefab, this.headTransform.position + new Vector3(0, 0.85f, 0), Quaternion.identity);
 	}
 
 	IEnumerator tapOnCaterpillar (Vector3 tapWorldPos)
@@ -75,13 +75,13 @@ public partial class CaterpillarAI : MonoBehaviour
 			this.activityChange("NavigatingToSkate");
 			
 			agent.resetPosition();
-			Vector3 t = this.skateAgent.transform.position;
+			Vector3 targetPosition = this.skateAgent.transform.position;
 			
 			// camera follows target
-			Camera.main.SendMessage("setCameraFollowUltimateTarget", t);
+			Camera.main.SendMessage("setCameraFollowUltimateTarget", targetPosition);
 			
 			// start navigation
-			this.runToPoint (t);
+			this.runToPoint (targetPosition);
 			
 			// setup camera
 			Camera.main.SendMessage("followCaterpillar");
@@ -97,12 +97,12 @@ public partial class CaterpillarAI : MonoBehaviour
 				Camera.main.SendMessage("stopFollowingCaterpillar");
 
 				var startPos = this.transform.position;
-				var direction = t-startPos;
+				var direction = targetPosition-startPos;
 				this.navMeshAgent.enabled = false;
-				var t2 = Time.deltaTime;
-				var d = direction.magnitude*0.25f;
+				var time = Time.deltaTime;
+				var duration = direction.magnitude*0.25f;
 				
-				float st = this.transform.eulerAngles.y;
+				float startYAngle = this.transform.eulerAngles.y;
 				
 				
 				this.activityChange("DND");
@@ -118,17 +118,17 @@ public partial class CaterpillarAI : MonoBehaviour
 				this.transform.eulerAngles = angles;
 
 				
-				float st2 = this.transform.eulerAngles.y;
+				float targetYAngle = this.transform.eulerAngles.y;
 				
-				while (t2 < d && CaterpillarAI.currentActivity == "DND")
+				while (time < duration && CaterpillarAI.currentActivity == "DND")
 				{
-						this.transform.position = Tween.Linear(t2, startPos, direction, d);
-						float divAngle = Tween.QuadOut(t2,st,Mathf.DeltaAngle(st, st2), d);
+						this.transform.position = Tween.Linear(time, startPos, direction, duration);
+						float yAngle = Tween.QuadOut(time,startYAngle,Mathf.DeltaAngle(startYAngle, targetYAngle), duration);
 						
 						angles = this.transform.eulerAngles;
-						angles.y = divAngle;
+						angles.y = yAngle;
 						this.transform.eulerAngles = angles;
-						t2 += Time.deltaTime;
+						time += Time.deltaTime;
 						yield return null;
 				}
 					
