@@ -313,7 +313,7 @@ public partial class CaterpillarAI : MonoBehaviour
 				caterpillarAnimation["HangOnBaloon"].time = 1.0f;
 				caterpillarAnimation.Sample();
 				sitAnimWeight = blendToSitHeight-transform.position.y;
-				sitAnimWeight = Mathf.Clamp(sitAnimWeight, 0.0f, blendToSitHeight)/blendToSitHeight;;
+				sitAnimWeight = Mathf.Clamp(sitAnimWeight, 0.0f, blendToSitHeight)/blendToSitHeight;
 				caterpillarAnimation.Blend("Sit", sitAnimWeight, 0.0f);
 			}
 			yield return null;

@@ -19,19 +19,19 @@ public partial class CaterpillarAI : MonoBehaviour
 		ray = Camera.main.ScreenPointToRay(argumentTouch.touch.position);
 		Physics.Raycast(ray, out hit, 100f, layer_mask);
 		Vector3 clickOffset = CurrentVineSnapToPoint.position - hit.point;
-		float linearDistanceToDestination = 0f;
+		float sqrPullDistance = 0f;
 		swingDraggedManually = true;
-		while (argumentTouch.touch.phase != TouchPhase.Ended && linearDistanceToDestination < 6f)
+		while (argumentTouch.touch.phase != TouchPhase.Ended && sqrPullDistance < 6f)
 		{
 			ray = Camera.main.ScreenPointToRay(argumentTouch.touch.position);
 			if (Physics.Raycast(ray, out hit, 100f, layer_mask))
 			{
 				Vector3 dragDestination = hit.point + clickOffset;
 				CurrentVineSnapToPoint.SendMessage("draggingCaterpillar", hit.point + clickOffset);
-				linearDistanceToDestination = (dragDestination - CurrentVineSnapToPoint.position).sqrMagnitude;
-				if (linearDistanceToDestination >= 6f && touchStartPos.y < argumentTouch.touch.position.y)
+				sqrPullDistance = (dragDestination - CurrentVineSnapToPoint.position).sqrMagnitude;
+				if (sqrPullDistance >= 6f && touchStartPos.y < argumentTouch.touch.position.y)
 				{
-					linearDistanceToDestination = 5.9f;
+					sqrPullDistance = 5.9f;
 				}
 			}
 			yield return null;
@@ -39,11 +39,11 @@ public partial class CaterpillarAI : MonoBehaviour
 		swingDraggedManually = false;
 		CurrentVineSnapToPoint.SendMessage("caterpillarReleased");
 		LiftProjectionPlaneCollider.enabled = false;
-		if (linearDistanceToDestination >= 6f)
+		if (sqrPullDistance >= 6f)
 		{
-			Vector3 plRotation = transform.eulerAngles;
-			plRotation.x = 0f;
-			transform.eulerAngles = plRotation;
+			Vector3 uprightRotation = transform.eulerAngles;
+			uprightRotation.x = 0f;
+			transform.eulerAngles = uprightRotation;
 			StartCoroutine(regularLift(argumentTouch));
 		}
 	}
