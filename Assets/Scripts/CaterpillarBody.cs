@@ -43,12 +43,12 @@ public class CaterpillarBody : MonoBehaviour
 
 	public void Awake()
 	{
-		GameObject floatingBones = this.transform.Find("Root").gameObject;
-		var hierachyBonesComponents = floatingBones.GetComponentsInChildren(typeof(Transform));
+		GameObject root = this.transform.Find("Root").gameObject;
+		var rootChildren = root.GetComponentsInChildren(typeof(Transform));
 		var cleanHierarchyBonesComponents = new Array();
 		var cleanFloatingBonesComponents = new Array();
 		
-		foreach (Transform trans in hierachyBonesComponents)
+		foreach (Transform trans in rootChildren)
 		{
 			Transform found = null;
 			
@@ -71,7 +71,7 @@ public class CaterpillarBody : MonoBehaviour
 		
 		for (int i = 0; i < this.segments.Length; i++)
 		{
-			float value = (i-halfSegments)*1.0f/((halfSegments+1)*1.0f);
+			float value = (float)(i-halfSegments)/(halfSegments+1);
 			value = 1 - value*value;
 			tempArray.Push(value);
 		}
@@ -122,8 +122,8 @@ public class CaterpillarBody : MonoBehaviour
 	
 	public IEnumerator blob(int i)
 	{
-		var t = Time.deltaTime;
-		var d = this.blobDuration;
+		var time = Time.deltaTime;
+		var duration = this.blobDuration;
 		
 		var initScale = Vector3.zero;
 		initScale.z = 1;
@@ -137,24 +137,24 @@ public class CaterpillarBody : MonoBehaviour
 			endValue *= this.weightCurve[i]*this.weightCurve[i];
 		
 		// first phase
-		while (t < d)
+		while (time < duration)
 		{
-			this.segments[i].localScale = Tween.QuadOut(t, initScale, endValue, d);
-			t += Time.deltaTime;
+			this.segments[i].localScale = Tween.QuadOut(time, initScale, endValue, duration);
+			time += Time.deltaTime;
 			yield return null;
 		}
 		
 		// second phase
-		t = Time.deltaTime;
+		time = Time.deltaTime;
 		
 		endValue = initScale - this.segments[i].localScale;	
 
 		initScale = this.segments[i].localScale;
 		
-		while (t < d)
+		while (time < duration)
 		{
-			this.segments[i].localScale = Tween.QuadOut(t, initScale, endValue, d);
-			t += Time.deltaTime;
+			this.segments[i].localScale = Tween.QuadOut(time, initScale, endValue, duration);
+			time += Time.deltaTime;
 			yield return null;
 		}
 		
@@ -205,14 +205,14 @@ public class CaterpillarBody : MonoBehaviour
 		if (goingThroughHole)
 		{
 			float sqrLength, mappedL;
-			foreach(Transform te in segments)
+			foreach(Transform segment in segments)
 			{
-				sqrLength = (holePosition - te.position).sqrMagnitude; 
+				sqrLength = (holePosition - segment.position).sqrMagnitude; 
 
 				if (sqrLength < holeSqrLength)
 				{
 					mappedL = sqrLength / holeSqrLength;
-					te.localScale = Tween.Linear(mappedL, te.localScale, Vector3.one - te.localScale, 1);
+					segment.localScale = Tween.Linear(mappedL, segment.localScale, Vector3.one - segment.localScale, 1);
 				}
 			}
 		}
@@ -223,9 +223,9 @@ public class CaterpillarBody : MonoBehaviour
 		foreach(Renderer r in this.shadowRenderers)
 		{
 			r.enabled = b;
-			ShadowGeneric sg = (ShadowGeneric)r.gameObject.GetComponent(typeof(ShadowGeneric));
+			ShadowGeneric shadow = (ShadowGeneric)r.gameObject.GetComponent(typeof(ShadowGeneric));
 			
-			sg.yPos = 0;
+			shadow.yPos = 0;
 		}
 	}
 	
@@ -233,9 +233,9 @@ public class CaterpillarBody : MonoBehaviour
 	{
 		foreach(Renderer r in this.shadowRenderers)
 		{
-			ShadowGeneric sg = (ShadowGeneric)r.gameObject.GetComponent(typeof(ShadowGeneric));
+			ShadowGeneric shadow = (ShadowGeneric)r.gameObject.GetComponent(typeof(ShadowGeneric));
 			
-			sg.yPos = yPos;
+			shadow.yPos = yPos;
 		}
 	}
 	

@@ -56,14 +56,11 @@ public class CaterpillarInSnapAreaAction : MonoBehaviour
 	{
 		parentRigidbody2D.isKinematic = false;
 		
-		float xAngle = 0;
 		Vector3 angles = this.caterpillarTransform.eulerAngles;
-		angles.x = xAngle;
+		angles.x = 0;
 		this.caterpillarTransform.eulerAngles = angles;
-		float zAngle = 0;
-		zAngle = 0;
 		angles = this.caterpillarTransform.eulerAngles;
-		angles.z = zAngle;
+		angles.z = 0;
 		this.caterpillarTransform.eulerAngles = angles;
 
 

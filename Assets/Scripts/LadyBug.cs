@@ -9,7 +9,7 @@ public class LadyBug : MonoBehaviour{
 	private Vector3 velocity = Vector3.zero;
 	private Vector3 positionInToyBox;
 	private GameObject toyBoxlid;
-	private float z;
+	private float depthFromCamera;
 	private Vector3 rotationInBox;
 	private bool isCrawling;
 	private GameObject caterpillar;
@@ -49,7 +49,7 @@ public class LadyBug : MonoBehaviour{
 	}
 	
 	public void OnFingerDown(){
-		z = positionInToyBox.z - Camera.main.transform.position.z;
+		depthFromCamera = positionInToyBox.z - Camera.main.transform.position.z;
 		caterpillar.SendMessage ("ladyBugPickedUp");
 		crawlAroundID++;
 		windUpLadyBugID++;
@@ -65,14 +65,14 @@ public class LadyBug : MonoBehaviour{
 		Vector2 boxInScreenCoords = Camera.main.WorldToScreenPoint (positionInToyBox);
 		float touchRangeTotal = Screen.height * 0.2f;
 		if(argumentTouch.touch.position.y < boxInScreenCoords.y) touchRangeTotal = Screen.height * 0.05f;
-		Vector3 RawDragedPosition = Camera.main.ScreenToWorldPoint (new Vector3 (argumentTouch.touch.position.x, argumentTouch.touch.position.y, dragDistanceFromCamera));
+		Vector3 rawDraggedPosition = Camera.main.ScreenToWorldPoint (new Vector3 (argumentTouch.touch.position.x, argumentTouch.touch.position.y, dragDistanceFromCamera));
 		float touchRangeCurrent = (argumentTouch.touch.position - boxInScreenCoords).magnitude;
 		float normalizedRange = touchRangeCurrent / touchRangeTotal;
 		if (normalizedRange < 1) {
 			if(argumentTouch.touch.position.y < boxInScreenCoords.y) normalizedRange = 0;
-			transform.position = Tween.QuadIn(normalizedRange, positionInToyBox, (RawDragedPosition- positionInToyBox), 1);
-			float target = Tween.Linear (normalizedRange, positionInToyBox.y, (RawDragedPosition.y - positionInToyBox.y), 1);
-			transform.position = new Vector3 (transform.position.x, target, transform.position.z);
+			transform.position = Tween.QuadIn(normalizedRange, positionInToyBox, (rawDraggedPosition- positionInToyBox), 1);
+			float draggedY = Tween.Linear (normalizedRange, positionInToyBox.y, (rawDraggedPosition.y - positionInToyBox.y), 1);
+			transform.position = new Vector3 (transform.position.x, draggedY, transform.position.z);
 			//rotate charcter from its current position to its original rotation
 			transform.eulerAngles = Vector3.SmoothDamp(Geometry.EulerAnglesToHumanAngles(transform.eulerAngles), rotationInBox, ref velocity, smoothTime);
 			
