@@ -112,7 +112,6 @@ public class IAPContentManager : MonoBehaviour
 
 	public virtual void Start()
 	{
-		IAPContentManager iAPContentManager = this;
 		isLoadingBoat = SeasonSwitcher.selectedSeason != SeasonSwitcher.Season.Winter;
 		IAPManager iAPManager = ((IAPManager)FindObjectOfType(typeof(IAPManager)));
 		if (iAPManager != null)
@@ -124,12 +123,11 @@ public class IAPContentManager : MonoBehaviour
 			Debug.LogError("IAPManager is turned off, unlocking all!!!!!!!!!!");
 			boughtAll = true;
 		}
-		IAPElement[] array = iapItems;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < iapItems.Length; i++)
 		{
-			IAPElement iAPElement = array[i];
-			iAPElement.title = Localization.GetLocalizedString(iAPElement.iapName + "_Title");
-			iAPElement.description = Localization.GetLocalizedString(iAPElement.iapName + "_Blurb");
+			IAPElement iapItem = iapItems[i];
+			iapItem.title = Localization.GetLocalizedString(iapItem.iapName + "_Title");
+			iapItem.description = Localization.GetLocalizedString(iapItem.iapName + "_Blurb");
 		}
 		getBaloonOption.title = Localization.GetLocalizedString(getBaloonOption.iapName + "_Title");
 		getBaloonOption.description = Localization.GetLocalizedString(getBaloonOption.iapName + "_Blurb");
@@ -139,11 +137,11 @@ public class IAPContentManager : MonoBehaviour
 		buyAllOption.purchased = boughtAll;
 		if (IAPsUnlocked())
 		{
-			iAPContentManager.LoadFullIAPContent();
+			LoadFullIAPContent();
 		}
 		else
 		{
-			iAPContentManager.LoadWireFrameIAPContent();
+			LoadWireFrameIAPContent();
 			StartCoroutine(FillPrices());
 		}
 		cameraScript = (CameraScript)Camera.main.GetComponent(typeof(CameraScript));
@@ -162,11 +160,10 @@ public class IAPContentManager : MonoBehaviour
 		{
 			yield return new WaitForSeconds(0.15f);
 		}
-		IAPElement[] array = iapItems;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < iapItems.Length; i++)
 		{
-			IAPElement iAPElement = array[i];
-			iAPElement.price = IAPManager.Instance.GetLocalizedPrice(iAPElement.iapName);
+			IAPElement iapItem = iapItems[i];
+			iapItem.price = IAPManager.Instance.GetLocalizedPrice(iapItem.iapName);
 		}
 		buyAllOption.price = IAPManager.Instance.GetLocalizedPrice(buyAllOption.iapName);
 		yield break;
@@ -256,12 +253,11 @@ public class IAPContentManager : MonoBehaviour
 
 	public virtual void closeOtherOpenMenus()
 	{
-		GameObject[] array = GameObject.FindGameObjectsWithTag("UIDialogueCamera");
-		GameObject[] array2 = array;
-		for (int i = 0; i < array2.Length; i++)
+		GameObject[] dialogueCameras = GameObject.FindGameObjectsWithTag("UIDialogueCamera");
+		for (int i = 0; i < dialogueCameras.Length; i++)
 		{
-			GameObject gameObject = array2[i];
-			gameObject.SendMessage("fadeTapped", SendMessageOptions.DontRequireReceiver);
+			GameObject dialogueCamera = dialogueCameras[i];
+			dialogueCamera.SendMessage("fadeTapped", SendMessageOptions.DontRequireReceiver);
 		}
 	}
 
@@ -353,7 +349,7 @@ public class IAPContentManager : MonoBehaviour
 		treasureIslandWireframes = new GameObject[prefabNames.Length];
 		for (int i = 0; i < prefabNames.Length; i++)
 		{
-			treasureIslandWireframes[i] = (GameObject)Instantiate((GameObject)Resources.Load("IAPObjects/" + prefabNames[i], typeof(GameObject)));
+			treasureIslandWireframes[i] = Instantiate((GameObject)Resources.Load("IAPObjects/" + prefabNames[i], typeof(GameObject)));
 		}
 	}
 
@@ -373,8 +369,8 @@ public class IAPContentManager : MonoBehaviour
 		{
 			if (i < treasureIslandFakeNames.Length)
 			{
-				GameObject gameObject = (fakes[i] = (GameObject)Instantiate((GameObject)Resources.Load("IAPObjects/" + treasureIslandFakeNames[i], typeof(GameObject))));
-				StartCoroutine(animateIn(gameObject.transform, 0.67f, 0f, 2));
+				GameObject fake = (fakes[i] = Instantiate((GameObject)Resources.Load("IAPObjects/" + treasureIslandFakeNames[i], typeof(GameObject))));
+				StartCoroutine(animateIn(fake.transform, 0.67f, 0f, 2));
 			}
 			if (i < treasureIslandWireframes.Length && treasureIslandWireframes[i] != null)
 			{
@@ -383,17 +379,14 @@ public class IAPContentManager : MonoBehaviour
 			yield return new WaitForSeconds(0.1f);
 		}
 		yield return new WaitForSeconds(0.5f);
-		GameObject[] array = fakes;
-		for (int j = 0; j < array.Length; j++)
+		for (int j = 0; j < fakes.Length; j++)
 		{
-			GameObject original = array[j];
-			Destroy(original);
+			Destroy(fakes[j]);
 		}
-		string[] array2 = treasureIslandPrefabNames;
-		for (int k = 0; k < array2.Length; k++)
+		for (int k = 0; k < treasureIslandPrefabNames.Length; k++)
 		{
-			string value = array2[k];
-			Instantiate((GameObject)Resources.Load("IAPObjects/" + value, typeof(GameObject)));
+			string prefabName = treasureIslandPrefabNames[k];
+			Instantiate((GameObject)Resources.Load("IAPObjects/" + prefabName, typeof(GameObject)));
 		}
 	}
 
@@ -410,16 +403,15 @@ public class IAPContentManager : MonoBehaviour
 		AudioClip aClip = (AudioClip)Resources.Load("IAPAudio/" + iapItem.audioClipName, typeof(AudioClip));
 		yield return new WaitForSeconds(0.5f);
 		((AudioSource)GetComponent(typeof(AudioSource))).PlayOneShot(aClip);
-		float delay = default(float);
 		for (int i = 0; i < paintAreaPrefabNames.Length; i++)
 		{
-			GameObject gameObject = (GameObject)Instantiate((GameObject)Resources.Load("IAPObjects/" + paintAreaPrefabNames[i], typeof(GameObject)));
+			GameObject paintObject = Instantiate((GameObject)Resources.Load("IAPObjects/" + paintAreaPrefabNames[i], typeof(GameObject)));
 			if (paintAreaWireframes.Length >= paintAreaPrefabNames.Length && paintAreaWireframes[i] != null)
 			{
 				StartCoroutine(animateOut(paintAreaWireframes[i].transform));
 			}
-			StartCoroutine(animateIn(gameObject.transform, 0.5f, 0.4f, 1));
-			delay = Tween.QuadIn(i, 0.1f, -0.1f, paintAreaPrefabNames.Length);
+			StartCoroutine(animateIn(paintObject.transform, 0.5f, 0.4f, 1));
+			float delay = Tween.QuadIn(i, 0.1f, -0.1f, paintAreaPrefabNames.Length);
 			yield return new WaitForSeconds(delay);
 		}
 		PlayerPrefs.SetInt(iapItem.iapName + "Unlocked", 1);
@@ -442,12 +434,12 @@ public class IAPContentManager : MonoBehaviour
 		{
 			((AudioSource)GetComponent(typeof(AudioSource))).PlayOneShot(aClip);
 		}
-		GameObject toyBox = (GameObject)Instantiate((GameObject)Resources.Load("IAPObjects/ToyBoxFake", typeof(GameObject)));
+		GameObject toyBox = Instantiate((GameObject)Resources.Load("IAPObjects/ToyBoxFake", typeof(GameObject)));
 		StartCoroutine(animateOut(toyBoxWireframe.transform));
 		StartCoroutine(animateIn(toyBox.transform, 0.5f, 0.4f, 2));
 		yield return new WaitForSeconds(0.5f);
 		Destroy(toyBox);
-		toyBox = (GameObject)Instantiate((GameObject)Resources.Load("IAPObjects/ToyBox", typeof(GameObject)));
+		toyBox = Instantiate((GameObject)Resources.Load("IAPObjects/ToyBox", typeof(GameObject)));
 		yield break;
 	}
 
@@ -465,7 +457,7 @@ public class IAPContentManager : MonoBehaviour
 
 	public virtual void loadWireframeToyBox()
 	{
-		toyBoxWireframe = (GameObject)Instantiate((GameObject)Resources.Load("IAPObjects/ToyBoxWireframe", typeof(GameObject)));
+		toyBoxWireframe = Instantiate((GameObject)Resources.Load("IAPObjects/ToyBoxWireframe", typeof(GameObject)));
 	}
 
 	public virtual void loadPaintArea(string[] prefabNames)
@@ -474,7 +466,7 @@ public class IAPContentManager : MonoBehaviour
 		paintAreaWireframes = new GameObject[prefabNames.Length];
 		for (int i = 0; i < prefabNames.Length; i++)
 		{
-			paintAreaWireframes[i] = (GameObject)Instantiate((GameObject)Resources.Load("IAPObjects/" + prefabNames[i], typeof(GameObject)));
+			paintAreaWireframes[i] = Instantiate((GameObject)Resources.Load("IAPObjects/" + prefabNames[i], typeof(GameObject)));
 		}
 		if (prefabNames == paintAreaPrefabNames)
 		{
@@ -524,50 +516,47 @@ public class IAPContentManager : MonoBehaviour
 		AudioClip aClip = (AudioClip)Resources.Load("IAPAudio/" + iapItem.audioClipName, typeof(AudioClip));
 		yield return new WaitForSeconds(0.5f);
 		((AudioSource)GetComponent(typeof(AudioSource))).PlayOneShot(aClip);
-		GameObject gameObject = (GameObject)Instantiate((GameObject)Resources.Load("IAPObjects/FlowerPotFake", typeof(GameObject)));
-		Vector3 position = gameObject.transform.position;
+		GameObject fakePot = Instantiate((GameObject)Resources.Load("IAPObjects/FlowerPotFake", typeof(GameObject)));
+		Vector3 position = fakePot.transform.position;
 		position.y = 50f;
-		gameObject.transform.position = position;
-		GameObject[] array = new GameObject[flowerPotWireframes.Length];
-		float delay = default(float);
+		fakePot.transform.position = position;
+		GameObject[] fakePots = new GameObject[flowerPotWireframes.Length];
 		for (int i = 0; i < flowerPotWireframes.Length; i++)
 		{
-			array[i] = (GameObject)Instantiate(gameObject, flowerPotWireframes[i].transform.position, Quaternion.identity);
-			array[i].transform.localScale = flowerPotWireframes[i].transform.localScale;
+			fakePots[i] = Instantiate(fakePot, flowerPotWireframes[i].transform.position, Quaternion.identity);
+			fakePots[i].transform.localScale = flowerPotWireframes[i].transform.localScale;
 			StartCoroutine(animateOut(flowerPotWireframes[i].transform));
-			StartCoroutine(animateIn(array[i].transform, 0.5f, 0.4f, 3));
-			delay = Tween.QuadIn(i, 0.1f, -0.1f, flowerPotWireframes.Length);
+			StartCoroutine(animateIn(fakePots[i].transform, 0.5f, 0.4f, 3));
+			float delay = Tween.QuadIn(i, 0.1f, -0.1f, flowerPotWireframes.Length);
 			yield return new WaitForSeconds(delay);
 		}
-		Destroy(gameObject);
+		Destroy(fakePot);
 		yield return new WaitForSeconds(0.5f);
-		for (int j = 0; j < array.Length; j++)
+		for (int j = 0; j < fakePots.Length; j++)
 		{
-			Destroy(array[j]);
+			Destroy(fakePots[j]);
 		}
-		GameObject gameObject2 = (GameObject)Instantiate((GameObject)Resources.Load("IAPObjects/FlowerPotsIAP", typeof(GameObject)));
+		Instantiate((GameObject)Resources.Load("IAPObjects/FlowerPotsIAP", typeof(GameObject)));
 		yield break;
 	}
 
 	public virtual void loadGarden()
 	{
-		GameObject original = (GameObject)Instantiate((GameObject)Resources.Load("IAPObjects/FlowerPotsIAP", typeof(GameObject)));
+		Instantiate((GameObject)Resources.Load("IAPObjects/FlowerPotsIAP", typeof(GameObject)));
 	}
 
 	public virtual void loadWireframeGarden()
 	{
-		GameObject original = (GameObject)Instantiate((GameObject)Resources.Load("IAPObjects/PotWireFrame", typeof(GameObject)));
+		GameObject original = Instantiate((GameObject)Resources.Load("IAPObjects/PotWireFrame", typeof(GameObject)));
 		flowerPotWireframes = new GameObject[potPlaceHolders.Length];
-		int num;
-		for (num = 0; num < potPlaceHolders.Length; num++)
+		for (int i = 0; i < potPlaceHolders.Length; i++)
 		{
-			flowerPotWireframes[num] = (GameObject)Instantiate(original, potPlaceHolders[num].position, potPlaceHolders[num].rotation);
-			flowerPotWireframes[num].name = "Flowerpot WF-" + num;
-			flowerPotWireframes[num].transform.localScale = potPlaceHolders[num].localScale;
+			flowerPotWireframes[i] = Instantiate(original, potPlaceHolders[i].position, potPlaceHolders[i].rotation);
+			flowerPotWireframes[i].name = "Flowerpot WF-" + i;
+			flowerPotWireframes[i].transform.localScale = potPlaceHolders[i].localScale;
 		}
 		Destroy(original);
-		GameObject gameObject = GameObject.Find("FlowersAndSeeds");
-		gameObject.SendMessage("loadGarden");
+		GameObject.Find("FlowersAndSeeds").SendMessage("loadGarden");
 	}
 
 	public virtual void loadPicnicBasket()
@@ -576,12 +565,12 @@ public class IAPContentManager : MonoBehaviour
 		{
 			Destroy(picnicBasketWire);
 		}
-		GameObject gameObject = (GameObject)Instantiate((GameObject)Resources.Load("IAPObjects/PicnicBasket", typeof(GameObject)));
+		Instantiate((GameObject)Resources.Load("IAPObjects/PicnicBasket", typeof(GameObject)));
 	}
 
 	public virtual void loadWireframePicnicBasket()
 	{
-		picnicBasketWire = (GameObject)Instantiate((GameObject)Resources.Load("IAPObjects/PicnicBasketWireframe", typeof(GameObject)));
+		picnicBasketWire = Instantiate((GameObject)Resources.Load("IAPObjects/PicnicBasketWireframe", typeof(GameObject)));
 	}
 
 	public virtual global::System.Collections.IEnumerator unlockPicnicBasket(IAPElement iapItem)
@@ -595,7 +584,7 @@ public class IAPContentManager : MonoBehaviour
 		AudioClip aClip = (AudioClip)Resources.Load("IAPAudio/" + iapItem.audioClipName, typeof(AudioClip));
 		yield return new WaitForSeconds(0.5f);
 		((AudioSource)GetComponent(typeof(AudioSource))).PlayOneShot(aClip);
-		GameObject picnicBasket = (GameObject)Instantiate((GameObject)Resources.Load("IAPObjects/PicnicBasket", typeof(GameObject)));
+		GameObject picnicBasket = Instantiate((GameObject)Resources.Load("IAPObjects/PicnicBasket", typeof(GameObject)));
 		if (picnicBasketWire != null)
 		{
 			StartCoroutine(animateOut(picnicBasketWire.transform));
@@ -610,14 +599,14 @@ public class IAPContentManager : MonoBehaviour
 		{
 			Destroy(boatWire);
 		}
-		GameObject gameObject = (GameObject)Instantiate((GameObject)Resources.Load("IAPObjects/Leaf-Boat-Master", typeof(GameObject)));
+		Instantiate((GameObject)Resources.Load("IAPObjects/Leaf-Boat-Master", typeof(GameObject)));
 		waterCameraSnapPoint.SetActive(value: true);
 		Camera.main.SendMessage("updateCameraSnapPoints");
 	}
 
 	public virtual void loadWireframeBoat()
 	{
-		boatWire = (GameObject)Instantiate((GameObject)Resources.Load("IAPObjects/Leaf-Boat-WF", typeof(GameObject)));
+		boatWire = Instantiate((GameObject)Resources.Load("IAPObjects/Leaf-Boat-WF", typeof(GameObject)));
 	}
 
 	public virtual global::System.Collections.IEnumerator unlockBoat(IAPElement iapItem)
@@ -636,7 +625,7 @@ public class IAPContentManager : MonoBehaviour
 		AudioClip aClip = (AudioClip)Resources.Load("IAPAudio/" + iapItem.audioClipName, typeof(AudioClip));
 		yield return new WaitForSeconds(0.5f);
 		((AudioSource)GetComponent(typeof(AudioSource))).PlayOneShot(aClip);
-		GameObject boat = (GameObject)Instantiate((GameObject)Resources.Load("IAPObjects/Leaf-Boat-Master", typeof(GameObject)));
+		GameObject boat = Instantiate((GameObject)Resources.Load("IAPObjects/Leaf-Boat-Master", typeof(GameObject)));
 		if (boatWire != null)
 		{
 			StartCoroutine(animateOut(boatWire.transform));
@@ -684,7 +673,7 @@ public class IAPContentManager : MonoBehaviour
 			{
 				animTransform.localScale = Tween.BackOut(time, startScale, changeInScale, duration, 1.7f);
 			}
-			if (!(time <= duration * 0.5f) && !bursted)
+			if (time > duration * 0.5f && !bursted)
 			{
 				bursted = true;
 				dotParticles.transform.position = animTransform.position;
