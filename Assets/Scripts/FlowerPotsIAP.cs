@@ -7,9 +7,8 @@ public class FlowerPotsIAP : MonoBehaviour
 
 	public virtual void Start ()
 	{
-		GameObject fs = GameObject.Find ("FlowersAndSeeds");
-		FlowersAndSeeds fas = fs.GetComponent<FlowersAndSeeds>();
-		fas.addSeedTargets (seedTargets);
-		StartCoroutine (fas.loadGarden ());
+		FlowersAndSeeds flowersAndSeeds = GameObject.Find ("FlowersAndSeeds").GetComponent<FlowersAndSeeds>();
+		flowersAndSeeds.addSeedTargets (seedTargets);
+		StartCoroutine (flowersAndSeeds.loadGarden ());
 	}
 }

@@ -73,7 +73,7 @@ public class IAPMenu : MonoBehaviour
 				return;
 			}
 
-			var parentGateClone = (GameObject)Instantiate(parentGatePrefab);
+			var parentGateClone = Instantiate(parentGatePrefab);
 			parentGateClone.transform.SetParent(transform.parent, false);
 
 

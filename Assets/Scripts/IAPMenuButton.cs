@@ -34,7 +34,7 @@ public class IAPMenuButton : MonoBehaviour
 	{
 		iapName = iapItem.iapName;
 		title.text = iapItem.title;
-		string[] descriptionArray = iapItem.description.Split("#"[0]);
+		string[] descriptionArray = iapItem.description.Split('#');
 
 		GameObject textPanelClone;
 		Text description = null;
@@ -42,7 +42,7 @@ public class IAPMenuButton : MonoBehaviour
 		{
 			for (int i=0; i<descriptionArray.Length; i++)
 			{
-				var bulletPointPanelClone = (GameObject)Instantiate(bulletPointPanel);
+				var bulletPointPanelClone = Instantiate(bulletPointPanel);
 				bulletPointPanelClone.transform.SetParent(textPanel, false);
 				bulletPointPanelClone.transform.localScale = Vector3.one;
 				textPanelClone = bulletPointPanelClone.transform.Find("Description").gameObject;
@@ -52,7 +52,7 @@ public class IAPMenuButton : MonoBehaviour
 		}
 		else
 		{
-			var plainTextpanelClone = (GameObject)Instantiate(plainTextpanel);
+			var plainTextpanelClone = Instantiate(plainTextpanel);
 			plainTextpanelClone.transform.SetParent(textPanel);
 			plainTextpanelClone.transform.localScale = Vector3.one;
 			textPanelClone = plainTextpanelClone.transform.Find("Description").gameObject;
@@ -93,7 +93,7 @@ public class IAPMenuButton : MonoBehaviour
 			pointer = 0;
 		pointer %= imageNames.Length;
 
-		var flipClone = (Image)Instantiate(mainImage);
+		var flipClone = Instantiate(mainImage);
 
 		var layoutEle = (LayoutElement)flipClone.gameObject.GetComponent (typeof(LayoutElement));
 		layoutEle.ignoreLayout = true;
@@ -119,7 +119,7 @@ public class IAPMenuButton : MonoBehaviour
 		var flipped = false;
 		for (var i = 0; i < breadCrumbs.Length; i++)
 		{
-			breadCrumbs[i] = (GameObject)Instantiate(breadCrumbPrefab);
+			breadCrumbs[i] = Instantiate(breadCrumbPrefab);
 			breadCrumbs[i].transform.SetParent(breadCrumbPanel, false);
 			breadCrumbs[i].transform.localScale = Vector3.one;
 		}

@@ -24,10 +24,10 @@ public class NewIAPParentGate : MonoBehaviour
   
   public virtual void Start()
   {
-    cam = ((Component) ObjectFinding.FindTopParent( transform )).gameObject.GetComponent<Camera>();
+    cam = ObjectFinding.FindTopParent( transform ).gameObject.GetComponent<Camera>();
     rollInstruction();
     iconImage.sprite = (Sprite) Resources.Load( ("IAPThumbs/" + iapItem.iapName), typeof(Sprite) );
-    if ((UnityEngine.Object) iconImage.sprite != (UnityEngine.Object) null)
+    if (iconImage.sprite != null)
     {
       Color iconColor = iconImage.color;
       iconColor.a = 1f;
@@ -38,33 +38,33 @@ public class NewIAPParentGate : MonoBehaviour
   
   public virtual void rollInstruction()
   {
-    int current;
-    for (current = lastRoll; current == lastRoll; current = UnityEngine.Random.Range( 0, 4 ))
+    int roll;
+    for (roll = lastRoll; roll == lastRoll; roll = UnityEngine.Random.Range( 0, 4 ))
     {
     }
-    lastRoll = current;
+    lastRoll = roll;
     instructionTextField.text = "<b>" + Localization.GetLocalizedString("ParentsOnly") + "</b>\n<size=10> </size>\n";
-    string text = null;
-    switch (current)
+    string swipeInstruction = null;
+    switch (roll)
     {
       case 0:
-        text = Localization.GetLocalizedString("BookshelfGateSwipeLeft");
+        swipeInstruction = Localization.GetLocalizedString("BookshelfGateSwipeLeft");
         instructionType = GateInstructionType.Left;
         break;
       case 1:
-        text = Localization.GetLocalizedString("BookshelfGateSwipeDown");
+        swipeInstruction = Localization.GetLocalizedString("BookshelfGateSwipeDown");
         instructionType = GateInstructionType.Down;
         break;
       case 2:
-        text = Localization.GetLocalizedString("BookshelfGateSwipeRight");
+        swipeInstruction = Localization.GetLocalizedString("BookshelfGateSwipeRight");
         instructionType = GateInstructionType.Right;
         break;
       default:
-        text = Localization.GetLocalizedString("BookshelfGateSwipeUp");
+        swipeInstruction = Localization.GetLocalizedString("BookshelfGateSwipeUp");
         instructionType = GateInstructionType.Up;
         break;
     }
-    instructionTextField.text = instructionTextField.text + text;
+    instructionTextField.text = instructionTextField.text + swipeInstruction;
   }
   
   public virtual void Update()
@@ -101,7 +101,7 @@ public class NewIAPParentGate : MonoBehaviour
   public virtual void fadeTapped()
   {
     print( "FadeTapped" );
-    UnityEngine.Object.Destroy( ((Component) this).gameObject );
+    Destroy( gameObject );
   }
   
   public virtual IEnumerator trackSwipeGesture()
@@ -148,7 +148,7 @@ public class NewIAPParentGate : MonoBehaviour
       lastTrackingTime = Time.time;
       yield return null;
     }
-    print( ((((("Required: " + instructionType) + ", Performed: ") + performedMouseGesture) + " (delta: ") + delta) + ")" );
+    print( "Required: " + instructionType + ", Performed: " + performedMouseGesture + " (delta: " + delta + ")" );
     if (performedMouseGesture == instructionType)
       gatePassedSuccessfully();
     else
@@ -170,12 +170,12 @@ public class NewIAPParentGate : MonoBehaviour
   {
     print( "Successfull!!!!!" );
     GameObject iapContentManagerGO = GameObject.Find( "IAPContentManager" );
-    if ((UnityEngine.Object) iapContentManagerGO != (UnityEngine.Object) null)
+    if (iapContentManagerGO != null)
       iapContentManagerGO.SendMessage( "initiatePurchaseProcess", iapItem );
     IAPMenu iapMenu = (IAPMenu) FindObjectOfType( typeof(IAPMenu) );
     if (iapMenu != null)
       iapMenu.fadeTapped();
-    UnityEngine.Object.Destroy( ((Component) this).gameObject );
+    Destroy( gameObject );
   }
   
   public virtual IEnumerator wobbleDialogue()
@@ -187,7 +187,7 @@ public class NewIAPParentGate : MonoBehaviour
     float startValue = amount;
     float duration = 0.75f;
     float initTime = Time.realtimeSinceStartup;
-    while (!(time >= duration) && wobbleID == internalID)
+    while (time < duration && wobbleID == internalID)
     {
       amount = Tween.Linear( time, startValue, -startValue, duration );
       Vector2 wobblePos = panelRectTransform.anchoredPosition;

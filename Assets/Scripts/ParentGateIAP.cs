@@ -117,7 +117,7 @@ public class ParentGateIAP : MonoBehaviour {
 
 	public virtual void gatePassedSuccessfuly() {
 		if (Application.internetReachability != NetworkReachability.ReachableViaLocalAreaNetwork) {
-			GameObject dialog = (GameObject) Instantiate(noInternetPrefab);
+			GameObject dialog = Instantiate(noInternetPrefab);
 			dialog.transform.localPosition = new Vector3(0, 0, 5);
 		} else
 		{
@@ -132,8 +132,7 @@ public class ParentGateIAP : MonoBehaviour {
 		wobbleID++;
 		int internalID = wobbleID;
 
-		float time;
-		time = 0;
+		float time = 0;
 		float amount = 0.4f;
 		float startValue = amount;
 		float duration = 0.75f;

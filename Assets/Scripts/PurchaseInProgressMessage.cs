@@ -15,7 +15,7 @@ public class PurchaseInProgressMessage : MonoBehaviour
 
 	public virtual void Start() {
 		text.text = Localization.GetLocalizedString("PurchaseInProgress");
-		cam = ((Component)ObjectFinding.FindTopParent(((Component)this).transform)).gameObject.GetComponent<Camera>();
+		cam = ObjectFinding.FindTopParent(transform).gameObject.GetComponent<Camera>();
 	}
 
 	public virtual void OnEnable() { StartCoroutine(animateIn()); }
@@ -45,11 +45,11 @@ public class PurchaseInProgressMessage : MonoBehaviour
 
 	public virtual void fadeTapped() {
 		print("FadeTapped");
-		((Component)this).gameObject.SetActive(false);
+		gameObject.SetActive(false);
 	}
 
 	public virtual IEnumerator animateIn() {
-		float time = (float)0;
+		float time = 0f;
 		float initTime = Time.realtimeSinceStartup;
 		Vector3 startScale = Vector3.one * 0.75f;
 		Vector3 changeInScale = Vector3.one - startScale;

@@ -7,8 +7,8 @@ public class RestorePurchasesButton : MonoBehaviour
 	private GameObject iapMenu;
 
 	public virtual void Start() {
-		Transform topParent = ObjectFinding.FindTopParent(((Component)this).transform);
-		iapMenu = ((Component)topParent).gameObject;
+		Transform topParent = ObjectFinding.FindTopParent(transform);
+		iapMenu = topParent.gameObject;
 	}
 
 	public virtual void onClick() { iapMenu.SendMessage("restorePurchasesButtonClicked"); }

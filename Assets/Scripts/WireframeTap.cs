@@ -9,16 +9,11 @@ public class WireframeTap : MonoBehaviour{
 	{
 		IAPMenuButton.firstImageToDisplay = menuImageIndex;
 		
-		GameObject[] buttons = null;
+		GameObject[] buttons = GameObject.FindGameObjectsWithTag("Button");
 		
-		buttons = GameObject.FindGameObjectsWithTag("Button");
-		
-		GameObject uibutton;
-		int i = 0;
-		GameObject[] buttonArray = buttons;
-		for(int buttonCount = ((GameObject[])buttonArray).Length; i < buttonCount; ++i){
-			uibutton = ((GameObject)(buttonArray[i]));
-			if((uibutton.name == "IAPUIButton"))
+		for(int i = 0; i < buttons.Length; ++i){
+			GameObject uibutton = buttons[i];
+			if(uibutton.name == "IAPUIButton")
 			{
 				uibutton.SendMessage("OnFingerUpAsButton");
 				break;
