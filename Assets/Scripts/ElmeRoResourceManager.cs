@@ -135,7 +135,7 @@ public class ElmeRoResourceManager : MonoBehaviour
         ResourceRequest bundleIdRequest = Resources.LoadAsync<TextAsset>(ElmeRoResourceManager._sResourcesPath + "config");
         yield return bundleIdRequest;
         TeldeRex.ConfigXml configXml = new TeldeRex.ConfigXml();
-        TeldeRexParser.DeserialezeXML(out configXml, ((TextAsset)bundleIdRequest.asset).bytes);
+        TeldeRexParser.DeserialiseXml(out configXml, ((TextAsset)bundleIdRequest.asset).bytes);
         _androidStore = configXml.androidStore;
         _itemsUrl = ElmeRoResourceManager._sItemsUrlBundleIdPreffix + configXml.bundleID + ElmeRoResourceManager._sItemsUrlBundleIdSuffix;
 
@@ -515,9 +515,9 @@ public class ElmeRoResourceManager : MonoBehaviour
         }
     }
 
-    private static IEnumerator MoveCoroutine(string srcFile, string scrDefaultFile, string srcDir, string dst, string dstDir)
+    private static IEnumerator MoveCoroutine(string srcFile, string srcDefaultFile, string srcDir, string dst, string dstDir)
     {
-        Thread moveThread = new Thread(() => ElmeRoHelper.MoveFile(srcFile, scrDefaultFile, srcDir, dstDir));
+        Thread moveThread = new Thread(() => ElmeRoHelper.MoveFile(srcFile, srcDefaultFile, srcDir, dstDir));
         moveThread.Start();
         while (moveThread.IsAlive)
         {

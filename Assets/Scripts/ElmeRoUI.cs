@@ -108,8 +108,8 @@ public class ElmeRoUI : MonoBehaviour {
 		for (int i = 0; i < itemDescriptors.Length; i++) {
 			scrollContentRectWidth += itemDescriptors[i].type == ElmeRo.TextureType.Book ? bookWidth : brickWidth;
 
-			GameObject ph = new GameObject();
-			placeHolders[i] = ph.AddComponent<RectTransform>();
+			GameObject placeHolder = new GameObject();
+			placeHolders[i] = placeHolder.AddComponent<RectTransform>();
 			if (itemDescriptors[i].type == ElmeRo.TextureType.Book) {
 				placeHolders[i].sizeDelta = new Vector2(bookWidth, 0f);
 			}
@@ -252,17 +252,17 @@ public class ElmeRoUI : MonoBehaviour {
 			swipeGate.onPass.RemoveAllListeners();
 			swipeGate.onPass.AddListener(() => GatePassed(itemDesc));
 
-			AutoBookshelfLauncher abl = FindObjectOfType<AutoBookshelfLauncher>();
-			if (abl != null) {
-				swipeGate.onPass.AddListener(() => abl.GatePassed(itemDesc));
+			AutoBookshelfLauncher launcher = FindObjectOfType<AutoBookshelfLauncher>();
+			if (launcher != null) {
+				swipeGate.onPass.AddListener(() => launcher.GatePassed(itemDesc));
 			}
 
 			StartCoroutine(LoadIcon(itemDesc));
 		}
 		else {
-			AutoBookshelfLauncher abl = FindObjectOfType<AutoBookshelfLauncher>();
-			if (abl != null) {
-				abl.GatePassed(itemDesc);
+			AutoBookshelfLauncher launcher = FindObjectOfType<AutoBookshelfLauncher>();
+			if (launcher != null) {
+				launcher.GatePassed(itemDesc);
 			}
 			GatePassed(itemDesc);
 		}

@@ -12,7 +12,7 @@ public class TeldeRexParser {
 
 		try {
 			byte[] allFileBytes = File.ReadAllBytes(filePath);
-			DeserialezeXML(out deserialised, allFileBytes);
+			DeserialiseXml(out deserialised, allFileBytes);
 		}
 		catch (System.Exception e) {
 			Debug.LogException(e);
@@ -20,7 +20,7 @@ public class TeldeRexParser {
 
 	}
 
-	public static void DeserialezeXML<T>(out T deserializedObj, byte[] input) {
+	public static void DeserialiseXml<T>(out T deserializedObj, byte[] input) {
 		deserializedObj = default(T);
 		var serializer = new XmlSerializer(typeof(T));
 		using (Stream stream = new MemoryStream(input)) {
