@@ -78,12 +78,12 @@ public class Egg : MonoBehaviour
 	public virtual System.Collections.IEnumerator Start()
 	{
 		lastTapTime = Time.time;
-		tapsToPop = Extensions.get_length((System.Array)tapEggAudioClipSequence);
+		tapsToPop = tapEggAudioClipSequence.Length;
 		GameObject.Find("Floor").GetComponent<Collider>().enabled = false;
 		CaterpillarAI.currentActivity = "DND";
 		cameraScript = (CameraScript)Camera.main.GetComponent(typeof(CameraScript));
 		yield return new WaitForSeconds(2f);
-		if (!(GameData.butterflyiesBred > 0))
+		if (GameData.butterflyiesBred <= 0)
 		{
 			cameraScript.zoomToEgg(0f);
 			StartCoroutine(fadeWhiteBGTo(1f, 0f));
@@ -100,17 +100,15 @@ public class Egg : MonoBehaviour
 		GUITexture fadeGuiTexture = fadeGO.GetComponent<GUITexture>();
 		while (time < duration)
 		{
-			float num = Tween.Linear(time, 0.5f, -0.5f, duration);
 			Color color = fadeGuiTexture.color;
-			color.a = num;
+			color.a = Tween.Linear(time, 0.5f, -0.5f, duration);
 			fadeGuiTexture.color = color;
 			time += Time.deltaTime;
 			yield return null;
 		}
-		float num2 = 0f;
-		Color color2 = fadeGuiTexture.color;
-		color2.a = num2;
-		fadeGuiTexture.color = color2;
+		Color finalColor = fadeGuiTexture.color;
+		finalColor.a = 0f;
+		fadeGuiTexture.color = finalColor;
 		fadeGuiTexture.pixelInset = new Rect(0f, 0f, 0f, 0f);
 	}
 
@@ -123,36 +121,33 @@ public class Egg : MonoBehaviour
 		float time = 0f;
 		float startAlpha = whiteRendererMaterial.color.a;
 		float changeInAlpha = targetAlpha - startAlpha;
-		if (!(changeInAlpha <= 0f))
+		if (changeInAlpha > 0f)
 		{
 			duration *= 0.5f;
 			yield return new WaitForSeconds(duration);
 		}
-		while (!(time >= duration) && internalID == whiteFadeID)
+		while (time < duration && internalID == whiteFadeID)
 		{
-			if (!(changeInAlpha <= 0f))
+			if (changeInAlpha > 0f)
 			{
-				float num = Tween.QuadIn(time, startAlpha, changeInAlpha, duration);
 				Color color = whiteRendererMaterial.color;
-				color.a = num;
+				color.a = Tween.QuadIn(time, startAlpha, changeInAlpha, duration);
 				whiteRendererMaterial.color = color;
 			}
 			else
 			{
-				float num2 = Tween.QuadOut(time, startAlpha, changeInAlpha, duration);
-				Color color2 = whiteRendererMaterial.color;
-				color2.a = num2;
-				whiteRendererMaterial.color = color2;
+				Color color = whiteRendererMaterial.color;
+				color.a = Tween.QuadOut(time, startAlpha, changeInAlpha, duration);
+				whiteRendererMaterial.color = color;
 			}
 			time += Time.deltaTime;
 			yield return null;
 		}
 		if (internalID == whiteFadeID)
 		{
-			float num3 = targetAlpha;
-			Color color3 = whiteRendererMaterial.color;
-			color3.a = num3;
-			whiteRendererMaterial.color = color3;
+			Color finalColor = whiteRendererMaterial.color;
+			finalColor.a = targetAlpha;
+			whiteRendererMaterial.color = finalColor;
 			if (targetAlpha == 0f)
 			{
 				UnityEngine.Object.Destroy(whiteBG);
@@ -200,27 +195,24 @@ public class Egg : MonoBehaviour
 	public virtual void crackProgress()
 	{
 		crack.GetComponent<Renderer>().enabled = true;
-		float num = (float)tapCount * 1f / ((float)tapsToPop * 1f);
-		if (!(num <= 0f))
+		float crackRatio = (float)tapCount / tapsToPop;
+		if (crackRatio > 0f)
 		{
-			float num2 = 0f;
 			Vector2 mainTextureOffset = crack.material.mainTextureOffset;
-			mainTextureOffset.x = num2;
+			mainTextureOffset.x = 0f;
 			crack.material.mainTextureOffset = mainTextureOffset;
 		}
-		if (!(num <= 0.33f))
+		if (crackRatio > 0.33f)
 		{
-			float num3 = 0.3333f;
-			Vector2 mainTextureOffset2 = crack.material.mainTextureOffset;
-			mainTextureOffset2.x = num3;
-			crack.material.mainTextureOffset = mainTextureOffset2;
+			Vector2 mainTextureOffset = crack.material.mainTextureOffset;
+			mainTextureOffset.x = 0.3333f;
+			crack.material.mainTextureOffset = mainTextureOffset;
 		}
-		if (!(num <= 0.66f))
+		if (crackRatio > 0.66f)
 		{
-			float num4 = 0.6667f;
-			Vector2 mainTextureOffset3 = crack.material.mainTextureOffset;
-			mainTextureOffset3.x = num4;
-			crack.material.mainTextureOffset = mainTextureOffset3;
+			Vector2 mainTextureOffset = crack.material.mainTextureOffset;
+			mainTextureOffset.x = 0.6667f;
+			crack.material.mainTextureOffset = mainTextureOffset;
 		}
 	}
 
@@ -266,11 +258,10 @@ public class Egg : MonoBehaviour
 			while (i < 7)
 			{
 				targetRot *= -1f;
-				float num = 1f - (float)i * 1f / 6f;
+				float ratio = 1f - i / 6f;
 				float time = Time.deltaTime;
-				Vector3 eulerAngles = transform.localEulerAngles;
-				Vector3 startValue = Geometry.EulerAnglesToHumanAngles(eulerAngles);
-				Vector3 targetValue = targetRot * num;
+				Vector3 startValue = Geometry.EulerAnglesToHumanAngles(transform.localEulerAngles);
+				Vector3 targetValue = targetRot * ratio;
 				Vector3 changeInValue = targetValue - startValue;
 				float duration = amount * 0.02f;
 				i++;
@@ -296,8 +287,7 @@ public class Egg : MonoBehaviour
 		GameObject shadow2 = GameObject.Find("ShadowHalfEgg2");
 		if (shadow1 != null && shadow2 != null)
 		{
-			ShadowGeneric shadowGeneric = null;
-			shadowGeneric = (ShadowGeneric)shadow1.GetComponent(typeof(ShadowGeneric));
+			ShadowGeneric shadowGeneric = (ShadowGeneric)shadow1.GetComponent(typeof(ShadowGeneric));
 			shadowGeneric.enabled = false;
 			shadowGeneric = (ShadowGeneric)shadow2.GetComponent(typeof(ShadowGeneric));
 			shadowGeneric.enabled = false;
@@ -309,14 +299,12 @@ public class Egg : MonoBehaviour
 			half2.transform.localScale = tweenedValue * Vector3.one;
 			if (shadow1 != null && shadow2 != null)
 			{
-				float num = tweenedValue;
-				Color color = shadow1.GetComponent<Renderer>().material.color;
-				color.a = num;
-				shadow1.GetComponent<Renderer>().material.color = color;
-				float num2 = tweenedValue;
-				Color color2 = shadow2.GetComponent<Renderer>().material.color;
-				color2.a = num2;
-				shadow2.GetComponent<Renderer>().material.color = color2;
+				Color shadow1Color = shadow1.GetComponent<Renderer>().material.color;
+				shadow1Color.a = tweenedValue;
+				shadow1.GetComponent<Renderer>().material.color = shadow1Color;
+				Color shadow2Color = shadow2.GetComponent<Renderer>().material.color;
+				shadow2Color.a = tweenedValue;
+				shadow2.GetComponent<Renderer>().material.color = shadow2Color;
 			}
 			time += Time.deltaTime;
 			yield return null;
