@@ -130,9 +130,8 @@ public class BedLeaf : MonoBehaviour
 					argumentTouch.touch.position.x,
 					argumentTouch.touch.position.y,
 					dragDistanceFromCamera)) + dragOffset;
-		var zPos = leafOnFloorTransform.position.z;
 		var draggedPosition = transform.position;
-		draggedPosition.z = zPos;
+		draggedPosition.z = leafOnFloorTransform.position.z;
 		transform.position = draggedPosition;
 		transform.eulerAngles = leafOnFloorTransform.eulerAngles;
 		leafPutOnCaterpillar = false;
@@ -170,8 +169,7 @@ public class BedLeaf : MonoBehaviour
 	
 	public virtual void OnFingerUp()
 	{
-		var placeVector = new Vector3();
-		placeVector = transform.position;
+		var placeVector = transform.position;
 		placeVector.y = leafOnFloorTransform.position.y;
 		if (CaterpillarAI.currentActivity == "LayingInBed")
 			if (leafPutOnCaterpillar)
@@ -227,7 +225,7 @@ public class BedLeaf : MonoBehaviour
 			Geometry.EulerAnglesToHumanAngles(targetRot) - startAngle;
 		var time = Time.deltaTime;
 		var duration = Mathf.Sqrt((Mathf.Abs(changeInPosition.y) * 2) / 15f);
-		while (!(time >= duration) && dropLeafID == internalID)
+		while (time < duration && dropLeafID == internalID)
 		{
 			transform.position =
 				Tween.Linear(

@@ -67,9 +67,8 @@ public class BedLeafCocconScene : MonoBehaviour
 					argumentTouch.touch.position.x,
 					argumentTouch.touch.position.y,
 					dragDistanceFromCamera)) + dragOffset;
-		var zPos = leafOnFloorTransform.position.z;
 		var draggedPosition = transform.position;
-		draggedPosition.z = zPos;
+		draggedPosition.z = leafOnFloorTransform.position.z;
 		transform.position = draggedPosition;
 		transform.eulerAngles = leafOnFloorTransform.eulerAngles;
 		height = leafOnFloorTransform.position.y;
@@ -83,8 +82,7 @@ public class BedLeafCocconScene : MonoBehaviour
 	
 	public virtual void OnFingerUp()
 	{
-		var placeVector = new Vector3();
-		placeVector = transform.position;
+		var placeVector = transform.position;
 		placeVector.y = leafOnFloorTransform.position.y;
 		if (Mathf.Abs(placeVector.x + 0.5f) < 4.5f)
 			placeVector.x = Mathf.Sign(placeVector.x + 0.5f) * 4.5f - 0.5f;
@@ -105,7 +103,7 @@ public class BedLeafCocconScene : MonoBehaviour
 			Geometry.EulerAnglesToHumanAngles(targetRot) - startAngle;
 		var time = Time.deltaTime;
 		var duration = Mathf.Sqrt((Mathf.Abs(changeInPosition.y) * 2) / 15f);
-		while (!(time >= duration) && dropLeafID == internalID)
+		while (time < duration && dropLeafID == internalID)
 		{
 			transform.position =
 				Tween.Linear(

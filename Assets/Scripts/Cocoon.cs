@@ -61,10 +61,10 @@ public class Cocoon : MonoBehaviour {
 	public void leafPutOff(){
 		GetComponent<Collider>().enabled = true;
 
-		var script = new GameObject();
-		script.transform.position = transform.position - Vector3.up * 0.75f;
-		transform.parent = script.transform;
-		StartCoroutine(wiggle(script.transform));
+		var pivot = new GameObject();
+		pivot.transform.position = transform.position - Vector3.up * 0.75f;
+		transform.parent = pivot.transform;
+		StartCoroutine(wiggle(pivot.transform));
 
 		StartCoroutine(doTapHints());
 	}
@@ -81,10 +81,10 @@ public class Cocoon : MonoBehaviour {
 			dragHintsID++;
 			hatch();
 			PlayerPrefs.SetInt("LastDayCompleted",0);
-			int butteriflyiesBred = PlayerPrefs.GetInt("ButterflyiesBred",0);
-			butteriflyiesBred++;
-			PlayerPrefs.SetInt("ButterflyiesBred",butteriflyiesBred); 
-			trackButterflyBredEvent(butteriflyiesBred);
+			int butterfliesBred = PlayerPrefs.GetInt("ButterflyiesBred",0);
+			butterfliesBred++;
+			PlayerPrefs.SetInt("ButterflyiesBred",butterfliesBred); 
+			trackButterflyBredEvent(butterfliesBred);
 		}
 
 		GetComponent<AudioSource>().PlayOneShot(segmentRemovedAudioClips[segmentProgress-1]);
@@ -94,13 +94,12 @@ public class Cocoon : MonoBehaviour {
 		GetComponent<Collider>().enabled = false;
 		butterfly.transform.parent = null;
 		butterfly.SendMessage("hatch");
-		var script = gameObject;
 		Hashtable moveArgs = new Hashtable();
 		moveArgs.Add("position", transform.position + Vector3.down * 6);
 		moveArgs.Add("time", 1f);
 		moveArgs.Add("easetype", "easeInQuad");
 		moveArgs.Add("oncomplete", "destroy");
-		iTween.MoveTo(script, moveArgs);
+		iTween.MoveTo(gameObject, moveArgs);
 		Camera.main.SendMessage("startSteppingBack");
 		interactionColliderGameObject.SendMessage("activate");
 	}

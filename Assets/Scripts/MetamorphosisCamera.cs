@@ -58,16 +58,16 @@ public class MetamorphosisCamera : MonoBehaviour
     public virtual IEnumerator fadeIn()
     {
         GUITexture fadeCamGuiTexture = fadeCam.GetComponent<GUITexture>();
-        fadeCamGuiTexture.color = fadeCamGuiTexture.color = new Color(fadeCamGuiTexture.color.r, fadeCamGuiTexture.color.g, fadeCamGuiTexture.color.b, 0.5f);
+        fadeCamGuiTexture.color = new Color(fadeCamGuiTexture.color.r, fadeCamGuiTexture.color.g, fadeCamGuiTexture.color.b, 0.5f);
         yield return new WaitForSeconds(1f);
         float tCursor = 0;
         while (tCursor < 1f)
         {
-            fadeCamGuiTexture.color = fadeCamGuiTexture.color = new Color(fadeCamGuiTexture.color.r, fadeCamGuiTexture.color.g, fadeCamGuiTexture.color.b, Tween.Linear(tCursor,0.5f,-0.5f,1f));
+            fadeCamGuiTexture.color = new Color(fadeCamGuiTexture.color.r, fadeCamGuiTexture.color.g, fadeCamGuiTexture.color.b, Tween.Linear(tCursor,0.5f,-0.5f,1f));
             tCursor += Time.deltaTime;
             yield return null;
         }
-        fadeCamGuiTexture.color = fadeCamGuiTexture.color = new Color(fadeCamGuiTexture.color.r, fadeCamGuiTexture.color.g, fadeCamGuiTexture.color.b, 0);
+        fadeCamGuiTexture.color = new Color(fadeCamGuiTexture.color.r, fadeCamGuiTexture.color.g, fadeCamGuiTexture.color.b, 0);
     }
     //this is where the magic happens (the whole point of the proceeding code)
     public virtual IEnumerator metamorphosis()
@@ -81,13 +81,13 @@ public class MetamorphosisCamera : MonoBehaviour
         iTween.RotateTo(cocoon.gameObject, new Hash { { "rotation", targetCocoonEulerAngles }, { "time", 0.5f }, { "delay", 0.3f }, { "easetype", "easeInOutQuad" }, { "oncomplete", "cocoonAnimComplete" }, { "oncompletetarget", gameObject } });
         //move the camera onto the cocoon for a little bit
         //make it wait for a while
-        float tCursor = Time.deltaTime;//will be used as a place in time between s and the target
-        Vector3 s = pivotalPosition;
+        float tCursor = Time.deltaTime;//will be used as a place in time between startPosition and the target
+        Vector3 startPosition = pivotalPosition;
         yield return new WaitForSeconds(0.25f);
         //then do the movement for set amount of time
         while (tCursor < 0.9f)
         {
-            pivotalPosition = Tween.QuadInOut(tCursor, s, targetCameraPosition - s, 0.9f);
+            pivotalPosition = Tween.QuadInOut(tCursor, startPosition, targetCameraPosition - startPosition, 0.9f);
             tCursor += Time.deltaTime;
             yield return null;
         }
@@ -130,11 +130,11 @@ public class MetamorphosisCamera : MonoBehaviour
         fadeCamGuiTexture.texture = fadeTextureWhite;
         while (time < 3)
         {
-            fadeCamGuiTexture.color = fadeCamGuiTexture.color = new Color(fadeCamGuiTexture.color.r, fadeCamGuiTexture.color.g, fadeCamGuiTexture.color.b, Tween.QuadIn(time,0f,0.5f,3f));
+            fadeCamGuiTexture.color = new Color(fadeCamGuiTexture.color.r, fadeCamGuiTexture.color.g, fadeCamGuiTexture.color.b, Tween.QuadIn(time,0f,0.5f,3f));
             time += Time.deltaTime;
             yield return null;
         }
-        fadeCamGuiTexture.color = fadeCamGuiTexture.color = new Color(fadeCamGuiTexture.color.r, fadeCamGuiTexture.color.g, fadeCamGuiTexture.color.b, 0.5f);
+        fadeCamGuiTexture.color = new Color(fadeCamGuiTexture.color.r, fadeCamGuiTexture.color.g, fadeCamGuiTexture.color.b, 0.5f);
         //end of game
         PlayerPrefs.SetInt("Hatched", 0);
         GameData.hatched = false;

@@ -35,8 +35,8 @@ public class SnapToObject : MonoBehaviour
 		}
 		if (snapTransform != null)
 		{
-			object component = GameObject.FindWithTag("Caterpillar").GetComponent(typeof(CaterpillarAI));
-			((CaterpillarAI)component).addSnapTransform(snapTransform, snapAnimationName);
+			CaterpillarAI caterpillarScript = (CaterpillarAI)GameObject.FindWithTag("Caterpillar").GetComponent(typeof(CaterpillarAI));
+			caterpillarScript.addSnapTransform(snapTransform, snapAnimationName);
 		}
 		else
 		{
@@ -57,8 +57,8 @@ public class SnapToObject : MonoBehaviour
 		}
 		if (snapTransform != null)
 		{
-			object component = GameObject.FindWithTag("Caterpillar").GetComponent(typeof(CaterpillarAI));
-			((CaterpillarAI)component).removeSnapTransform(snapTransform);
+			CaterpillarAI caterpillarScript = (CaterpillarAI)GameObject.FindWithTag("Caterpillar").GetComponent(typeof(CaterpillarAI));
+			caterpillarScript.removeSnapTransform(snapTransform);
 		}
 		else
 		{

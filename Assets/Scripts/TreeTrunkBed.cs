@@ -8,7 +8,7 @@ public class TreeTrunkBed : MonoBehaviour {
 	public Transform[] caterpillarBoardingTransforms;
 	
     public virtual void OnFingerUpAsButton()  {
-		GameObject.FindGameObjectWithTag("Caterpillar").SendMessage("bedTapped", (TreeTrunkBed)gameObject.GetComponent(typeof(TreeTrunkBed)));
+		GameObject.FindGameObjectWithTag("Caterpillar").SendMessage("bedTapped", gameObject.GetComponent(typeof(TreeTrunkBed)));
 	}
 	
 	public virtual void enableCollider(bool b)  {
