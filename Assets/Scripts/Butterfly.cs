@@ -29,22 +29,22 @@ public class Butterfly : MonoBehaviour
 	}
 	
 
-	public virtual IEnumerator fadeOutAudio(float d)
+	public virtual IEnumerator fadeOutAudio(float duration)
 	{
 		
 		musicFadeID ++;
 		int internalID = musicFadeID;
 		float startValue = aSource.volume;
 		
-		float t = Time.deltaTime;
-		yield return new WaitForSeconds(d*0.5f); //delay 
-		d *= 0.5f;
+		float time = Time.deltaTime;
+		yield return new WaitForSeconds(duration*0.5f); //delay 
+		duration *= 0.5f;
 		
-		while(t<d && musicFadeID == internalID)
+		while(time<duration && musicFadeID == internalID)
 		{
 			
-			aSource.volume = Tween.Linear (t, startValue, -startValue, d);
-			t+= Time.deltaTime;
+			aSource.volume = Tween.Linear (time, startValue, -startValue, duration);
+			time+= Time.deltaTime;
 			yield return null;
 		}
 		

@@ -42,43 +42,38 @@ public class ButterflyFlyAround : MonoBehaviour
 		if(transform.position.x > rightWorldEdge) Destroy (gameObject); //too far from camera view
 		
 		//forward flight
-		float newX = xGimbal;
 		#pragma warning disable CS0219 //https://stackoverflow.com/questions/15781355/c-sharp-disable-warning-on-a-specific-line
 		Vector3 newXVector = transform.eulerAngles;
 		#pragma warning restore
-		newXVector.x = newX;
+		newXVector.x = xGimbal;
 		transform.eulerAngles = newXVector;
 		
-		float newY = yGimbal+dir;
 		#pragma warning disable CS0219 //https://stackoverflow.com/questions/15781355/c-sharp-disable-warning-on-a-specific-line
 		Vector3 newYVector = transform.eulerAngles;
 		#pragma warning restore
-		newYVector.y = newY;
+		newYVector.y = yGimbal+dir;
 		transform.eulerAngles = newYVector;
 	
 		transform.Translate(Vector3.forward*Time.deltaTime*4);
 		
 		//bind to area
-		float newYPos = Mathf.Clamp(transform.position.y, 3.5f, 7.5f);
 		#pragma warning disable CS0219 //https://stackoverflow.com/questions/15781355/c-sharp-disable-warning-on-a-specific-line
-		Vector3 nypv = transform.position;
+		Vector3 newYPosVector = transform.position;
 		#pragma warning restore
-		nypv.y = newYPos;
-		transform.position = nypv;
+		newYPosVector.y = Mathf.Clamp(transform.position.y, 3.5f, 7.5f);
+		transform.position = newYPosVector;
 		
-		float newZPos = Mathf.Clamp(transform.position.z, 32, 42);
 		#pragma warning disable CS0219 //https://stackoverflow.com/questions/15781355/c-sharp-disable-warning-on-a-specific-line
-		Vector3 nzpv = transform.position;
+		Vector3 newZPosVector = transform.position;
 		#pragma warning restore
-		nzpv.z = newZPos;
-		transform.position = nzpv;
+		newZPosVector.z = Mathf.Clamp(transform.position.z, 32, 42);
+		transform.position = newZPosVector;
 	
 		//smooth out stepping
-		float tinyX = (transform.position.x+prevXPos)*0.5f;
 		#pragma warning disable CS0219 //https://stackoverflow.com/questions/15781355/c-sharp-disable-warning-on-a-specific-line
 		Vector3 tinyXVector = transform.position;
 		#pragma warning restore
-		tinyXVector.x = tinyX;
+		tinyXVector.x = (transform.position.x+prevXPos)*0.5f;
 		transform.position = tinyXVector;
 		prevXPos = transform.position.x;
 	

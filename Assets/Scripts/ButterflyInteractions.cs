@@ -31,9 +31,9 @@ public class ButterflyInteractions : MonoBehaviour
 		targetPosition = initPos;
 		
 		//calculate rayExtensionRatio for screen to world raycast hit projection
-		float s = butterflyTransform.position.z - Camera.main.transform.position.z;
-		float t = transform.position.z - Camera.main.transform.position.z;
-		rayExtensionRatio = s/t;
+		float butterflyDepth = butterflyTransform.position.z - Camera.main.transform.position.z;
+		float colliderDepth = transform.position.z - Camera.main.transform.position.z;
+		rayExtensionRatio = butterflyDepth/colliderDepth;
 		
 		GetComponent<Collider>().enabled =  true;
 		
@@ -55,17 +55,17 @@ public class ButterflyInteractions : MonoBehaviour
 		Ray ray;
 		RaycastHit hit;
 		float hitPointDistFromCamera;
-		Vector3 bucketEulerAngles;
+		Vector3 currentEulerAngles;
 		while (argumentTouch.touch.phase != TouchPhase.Ended)
 		{
 			
 			ray = Camera.main.ScreenPointToRay(argumentTouch.touch.position);
 			if(Physics.Raycast(ray, out hit, 100))
 			{
-				bucketEulerAngles = butterflyTransform.eulerAngles;
+				currentEulerAngles = butterflyTransform.eulerAngles;
 				butterflyTransform.LookAt(hit.point);
 				targetEulerAngles = butterflyTransform.eulerAngles;
-				butterflyTransform.eulerAngles = bucketEulerAngles;
+				butterflyTransform.eulerAngles = currentEulerAngles;
 				
 				hitPointDistFromCamera = (Camera.main.transform.position - hit.point).magnitude;
 				targetPosition = ray.GetPoint(hitPointDistFromCamera*rayExtensionRatio);

@@ -30,10 +30,10 @@ public class ChristmasLights : MonoBehaviour {
 		var lightsList = new UnityScript.Lang.Array();
 		var colorsList = new UnityScript.Lang.Array();
 
-		Light hl;
+		Light haloLight;
 		foreach (var go in halos){
-			hl = go.GetComponent<Light>();
-			lightsList.Push(hl);
+			haloLight = go.GetComponent<Light>();
+			lightsList.Push(haloLight);
 
 			if (go.name == "Green"){
 				colorsList.Push(greenColor);
@@ -57,8 +57,8 @@ public class ChristmasLights : MonoBehaviour {
 		var i=0;
 		Component halo = null;
 		while(true){
-			var a = i % 3;
-			if(a==0){
+			var litGroup = i % 3;
+			if(litGroup==0){
 				foreach (var go in group1){
 					halo = go.GetComponent("Halo");
 					halo.GetType().GetProperty("enabled").SetValue(halo, true, null);
@@ -72,7 +72,7 @@ public class ChristmasLights : MonoBehaviour {
 					halo.GetType().GetProperty("enabled").SetValue(halo, false, null);
 				}
 			}
-			else if(a==1){
+			else if(litGroup==1){
 				foreach (var go in group1){
 					halo = go.GetComponent("Halo");
 					halo.GetType().GetProperty("enabled").SetValue(halo, false, null);

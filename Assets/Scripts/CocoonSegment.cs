@@ -26,8 +26,7 @@ public class CocoonSegment : MonoBehaviour {
 		GetComponent<Collider>().enabled = false;
 		initPos = transform.position;
 		transform.parent = null;
-		Vector3 worldPos;
-		worldPos = Camera.main.ScreenToWorldPoint(new Vector3(argumentTouch.touch.position.x, argumentTouch.touch.position.y, 5.5f));
+		Vector3 worldPos = Camera.main.ScreenToWorldPoint(new Vector3(argumentTouch.touch.position.x, argumentTouch.touch.position.y, 5.5f));
 		dragOffset = worldPos - transform.position;
 		StartCoroutine(calculateFlickDelta());
 
@@ -35,8 +34,8 @@ public class CocoonSegment : MonoBehaviour {
 	}
 
 	public void OnFingerDrag(ArgumentTouch argumentTouch){
-		Vector3 localTouchStart = Camera.main.ScreenToWorldPoint(new Vector3(argumentTouch.touch.position.x, argumentTouch.touch.position.y, 5.5f));
-		float differenceInY = (localTouchStart - dragOffset).y;
+		Vector3 touchWorldPosition = Camera.main.ScreenToWorldPoint(new Vector3(argumentTouch.touch.position.x, argumentTouch.touch.position.y, 5.5f));
+		float differenceInY = (touchWorldPosition - dragOffset).y;
 
 		Vector3 position = transform.position;
 		position.y = differenceInY + 0.15f;

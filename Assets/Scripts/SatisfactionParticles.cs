@@ -15,29 +15,28 @@ public class SatisfactionParticles : MonoBehaviour {
 	public Transform catHeadTransform;
 	
 	public void  Start (){
-		var particlePoolTransformArray = new List<Transform>();
-		var particlePoolRendererArray = new List<Renderer>();
-		var initScalesArray = new List<Vector3>();
-		var textureTileScalesArray = new List<float>();
+		var particlePoolTransformList = new List<Transform>();
+		var particlePoolRendererList = new List<Renderer>();
+		var initScalesList = new List<Vector3>();
+		var textureTileScalesList = new List<float>();
 		var particlePoolSize = 0;
 		for(var i = 0; i < particleTypes.Length; i++) {
 			for(var j = 0; j < particleTypes[i].frequency; j++)
 			{
-				GameObject spawnedParticle = null;
-				spawnedParticle = Instantiate(particleTypes[i].particlePrefab);
+				GameObject spawnedParticle = Instantiate(particleTypes[i].particlePrefab);
 				spawnedParticle.transform.localScale = particleTypes[i].scale * Vector3.one * Random.Range(0.8f, 1.2f);
-				particlePoolTransformArray.Add(spawnedParticle.transform);
-				particlePoolRendererArray.Add(spawnedParticle.GetComponent<Renderer>());
-				initScalesArray.Add(spawnedParticle.transform.localScale);
-				textureTileScalesArray.Add(particleTypes[i].textureTileScale);
+				particlePoolTransformList.Add(spawnedParticle.transform);
+				particlePoolRendererList.Add(spawnedParticle.GetComponent<Renderer>());
+				initScalesList.Add(spawnedParticle.transform.localScale);
+				textureTileScalesList.Add(particleTypes[i].textureTileScale);
 				spawnedParticle.hideFlags = HideFlags.HideInHierarchy;
 				particlePoolSize++;
 			}
 		}
-		this.particlePoolTransforms = particlePoolTransformArray.ToArray();
-		this.particlePoolRenderers = particlePoolRendererArray.ToArray();
-		this.initScales = initScalesArray.ToArray();
-		this.textureTileScales = textureTileScalesArray.ToArray();
+		this.particlePoolTransforms = particlePoolTransformList.ToArray();
+		this.particlePoolRenderers = particlePoolRendererList.ToArray();
+		this.initScales = initScalesList.ToArray();
+		this.textureTileScales = textureTileScalesList.ToArray();
 		var uiCamera = GameObject.FindGameObjectWithTag("UICamera");
 		targetScreenPosition = uiCamera.GetComponent<Camera>().WorldToScreenPoint(targetProgressBar.transform.position);
 		targetScreenPosition.z = 20;

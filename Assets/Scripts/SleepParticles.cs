@@ -69,8 +69,8 @@ public class SleepParticles : MonoBehaviour
 
 	public virtual IEnumerator scaleFromTo(Transform particleTransform, float startScale, float targetScale, float duration)
 	{
-		float randomGain2 = UnityEngine.Random.Range(0f, 1f);
-		float randomGain = randomGain2 * randomGain2 * 0.5f;
+		float randomValue = UnityEngine.Random.Range(0f, 1f);
+		float randomGain = randomValue * randomValue * 0.5f;
 		Vector3 initScale = particleTransform.localScale * (1f + randomGain);
 		float changeInScale = targetScale - startScale;
 		float time = UnityEngine.Time.deltaTime;
@@ -100,7 +100,7 @@ public class SleepParticles : MonoBehaviour
 		float startXPosition = particleTransform.localPosition.x;
 		float changeInXPosition = internalAlternator * sideToSideSpan - startXPosition;
 		float runtimeTimestamp = 0;
-		float pace2 = sideToSideSpeed * (changeInXPosition / (sideToSideSpan * 2f));
+		float swingDuration = sideToSideSpeed * (changeInXPosition / (sideToSideSpan * 2f));
 		float startYValue = particleTransform.localPosition.y;
 		float changeInYValue = elevation - startYValue;
 		float time = 0;
@@ -108,17 +108,17 @@ public class SleepParticles : MonoBehaviour
 		while (particleTransform != null && time < duration)
 		{
 			runtimeTimestamp += UnityEngine.Time.deltaTime;
-			if (runtimeTimestamp > pace2)
+			if (runtimeTimestamp > swingDuration)
 			{
 				runtimeTimestamp = 0;
 				startXPosition = internalAlternator * sideToSideSpan;
 				internalAlternator *= -1;
 				changeInXPosition = internalAlternator * sideToSideSpan - startXPosition;
-				pace2 = sideToSideSpeed;
+				swingDuration = sideToSideSpeed;
 			}
 			time += UnityEngine.Time.deltaTime;
 			Vector3 newPosition = particleTransform.localPosition;
-			newPosition.x = Tween.QuadInOut(runtimeTimestamp, startXPosition, changeInXPosition, pace2);
+			newPosition.x = Tween.QuadInOut(runtimeTimestamp, startXPosition, changeInXPosition, swingDuration);
 			particleTransform.localPosition = newPosition;
 			newPosition = particleTransform.localPosition;
 			newPosition.x = particleTransform.localPosition.x * (time / duration);
