@@ -122,24 +122,24 @@ public class ToyBoxLid : MonoBehaviour
 
             GameObject.FindGameObjectWithTag("GameData").SendMessage("toyBoxLidOpened");
 
-            float time = humanLidYAngle;
-            float distanceInBetween = -110 - time;
-            float startTime = Time.deltaTime;
+            float startAngle = humanLidYAngle;
+            float distanceInBetween = -110 - startAngle;
+            float time = Time.deltaTime;
             float duration = Mathf.Abs(distanceInBetween) * 0.01f;
 
             aSource.Stop();
             aSource.clip = chestOpenSound;
             aSource.Play();
-            while(startTime < duration && thisAnimID == animateID)
+            while(time < duration && thisAnimID == animateID)
             {
-                  humanLidYAngle = Tween.BounceOut(startTime, time, distanceInBetween, duration);
+                  humanLidYAngle = Tween.BounceOut(time, startAngle, distanceInBetween, duration);
                   transform.localEulerAngles = new Vector3(humanLidYAngle, 0, 0);
                   float lidOpenProgress = getLidOpenPregress(humanLidYAngle);
                   for(int i = 0; i< objectsThatReadProgress.Length; i++)
                   {
                         objectsThatReadProgress[i].SendMessage("readLidOpenProgress", lidOpenProgress);
                   }
-                  startTime += Time.deltaTime;
+                  time += Time.deltaTime;
                   yield return null;
             }
 
@@ -156,25 +156,25 @@ public class ToyBoxLid : MonoBehaviour
             animateID++;
             int thisAnimID = animateID;
 
-            float time = humanLidYAngle;
-            float distanceInBetween = -time;
-            float startTime = Time.deltaTime;
+            float startAngle = humanLidYAngle;
+            float distanceInBetween = -startAngle;
+            float time = Time.deltaTime;
             float duration = Mathf.Abs(distanceInBetween) * 0.01f;
 
             aSource.Stop();
             aSource.clip = chestCloseSound;
             aSource.Play();
 
-            while(startTime < duration && thisAnimID == animateID)
+            while(time < duration && thisAnimID == animateID)
             {
-                  humanLidYAngle = Tween.BounceOut(startTime, time, distanceInBetween, duration);
+                  humanLidYAngle = Tween.BounceOut(time, startAngle, distanceInBetween, duration);
                   transform.localEulerAngles = new Vector3(humanLidYAngle, 0, 0);
                   float lidOpenProgress = getLidOpenPregress(humanLidYAngle);
                   for(int i = 0; i< objectsThatReadProgress.Length; i++)
                   {
                         objectsThatReadProgress[i].SendMessage("readLidOpenProgress", lidOpenProgress);
                   }
-                  startTime += Time.deltaTime;
+                  time += Time.deltaTime;
                   yield return null;
             }
 
