@@ -102,28 +102,27 @@ public class AndroidRobot : MonoBehaviour {
 	public virtual void OnFingerDrag (ArgumentTouch argumentTouch) {
 		if(isOutOfBox && Time.time-tapTime < 0.15f) return;
 		
-		Vector2 robotPos = Camera.main.WorldToScreenPoint(positionInToyBox);
+		Vector2 boxScreenPos = Camera.main.WorldToScreenPoint(positionInToyBox);
 		
 		
 		float screenDist = Screen.height*0.2f;
 		
 		
-		if(argumentTouch.touch.position.y<robotPos.y)
+		if(argumentTouch.touch.position.y<boxScreenPos.y)
 			screenDist = Screen.height*0.05f;
 
-		Vector3 interp = Camera.main.ScreenToWorldPoint(new Vector3(argumentTouch.touch.position.x, argumentTouch.touch.position.y, dragDistanceFromCamera));
+		Vector3 dragPosition = Camera.main.ScreenToWorldPoint(new Vector3(argumentTouch.touch.position.x, argumentTouch.touch.position.y, dragDistanceFromCamera));
 
-		float b = (argumentTouch.touch.position - robotPos).magnitude/screenDist;
+		float normDistance = (argumentTouch.touch.position - boxScreenPos).magnitude/screenDist;
 		
-		if(b < 1) {
-			if(argumentTouch.touch.position.y<robotPos.y)
-				b = 0;
+		if(normDistance < 1) {
+			if(argumentTouch.touch.position.y<boxScreenPos.y)
+				normDistance = 0;
 			
-			transform.position = Tween.QuadIn(b, positionInToyBox, interp - positionInToyBox, 1);
-			float y = Tween.Linear(b, positionInToyBox.y, interp.y - positionInToyBox.y, 1);
+			transform.position = Tween.QuadIn(normDistance, positionInToyBox, dragPosition - positionInToyBox, 1);
 
 			Vector3 pos = transform.position;
-			pos.y = y;
+			pos.y = Tween.Linear(normDistance, positionInToyBox.y, dragPosition.y - positionInToyBox.y, 1);
 			transform.position = pos;
 
 			transform.eulerAngles = Vector3.SmoothDamp(Geometry.EulerAnglesToHumanAngles(transform.eulerAngles), rotationInBox, ref velocity, smoothTime);
@@ -139,10 +138,9 @@ public class AndroidRobot : MonoBehaviour {
 			transform.position = Camera.main.ScreenToWorldPoint(new Vector3(argumentTouch.touch.position.x, argumentTouch.touch.position.y, dragDistanceFromCamera));	
 			
 			if(transform.position.y < 0) {
-				float y = 0;
 				
 				Vector3 pos = transform.position;
-				pos.y = y;
+				pos.y = 0;
 				transform.position = pos;
 			}
 			
@@ -169,16 +167,16 @@ public class AndroidRobot : MonoBehaviour {
 			StartCoroutine(drpOnFloor());
 		} else {
 		
-			Vector2 robotPos = Camera.main.WorldToScreenPoint(positionInToyBox);
+			Vector2 boxScreenPos = Camera.main.WorldToScreenPoint(positionInToyBox);
 			
 			float screenDist = Screen.height*0.2f;
 			
-			if(argumentTouch.touch.position.y<robotPos.y)
+			if(argumentTouch.touch.position.y<boxScreenPos.y)
 				screenDist = Screen.height*0.05f;
 			
-			float b = (argumentTouch.touch.position - robotPos).magnitude/screenDist;
+			float normDistance = (argumentTouch.touch.position - boxScreenPos).magnitude/screenDist;
 			
-			if(b < 1) {
+			if(normDistance < 1) {
 				transform.position = positionInToyBox;			
 				transform.eulerAngles = rotationInBox;
 				
@@ -219,10 +217,9 @@ public class AndroidRobot : MonoBehaviour {
 		while(time < duration && internalID == drpOnFloorID) {
 			
 			transform.position = Tween.Linear(time, startValue, changeInValue, duration);
-			Vector3 pos1 = transform.position;
-			float y = Tween.QuadIn(time, startValue.y, changeInValue.y, duration);
-			pos1.y = y;
-			transform.position = pos1;
+			Vector3 pos = transform.position;
+			pos.y = Tween.QuadIn(time, startValue.y, changeInValue.y, duration);
+			transform.position = pos;
 			
 			time += Time.deltaTime;
 			
@@ -234,14 +231,12 @@ public class AndroidRobot : MonoBehaviour {
 		transform.position = targetFloorPosition;
 		
 		Vector3 euler = transform.eulerAngles;
-		float eulerX = 0;
-		euler.x = eulerX;
+		euler.x = 0;
 		transform.eulerAngles = euler;
 		
-		Vector3 euler2 = transform.eulerAngles;
-		float eulerZ = 0;
-		euler2.z = eulerZ;
-		transform.eulerAngles = euler2;
+		euler = transform.eulerAngles;
+		euler.z = 0;
+		transform.eulerAngles = euler;
 		
 		StartCoroutine(walk());		
 	}	
@@ -390,7 +385,7 @@ public class AndroidRobot : MonoBehaviour {
 		while(internalID == stopMovementID && !isWalking && time < 1) {
 			anim["AndroidRobotWalk-Legs"].speed = Tween.Linear(time, 1.5f, -1.5f, 1);
 			
-			aSource.pitch = anim["AndroidRobotWalk-Legs"].speed/1.5f*1;
+			aSource.pitch = anim["AndroidRobotWalk-Legs"].speed/1.5f;
 			aSource.volume = aSource.pitch*walkVolume;
 			
 			time += Time.deltaTime;
@@ -416,8 +411,7 @@ public class AndroidRobot : MonoBehaviour {
 				yield return null;
 				
 				Vector3 pos = transform.position;
-				float y = 1;
-				pos.y = y;
+				pos.y = 1;
 				transform.position = pos;
 				
 				yield return null;
