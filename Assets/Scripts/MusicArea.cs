@@ -72,7 +72,7 @@ public class MusicArea : MonoBehaviour
 		holes = new GameObject[0];
 		wireframeShapes = new GameObject[0];
 		aSource = GetComponent<AudioSource>();
-		particleScript = ((DotParticleBurst)dotParticles.GetComponent(typeof(DotParticleBurst)));
+		particleScript = (DotParticleBurst)dotParticles.GetComponent(typeof(DotParticleBurst));
 	}
 
 	public virtual void loadLockedMusicArea()
@@ -83,7 +83,7 @@ public class MusicArea : MonoBehaviour
 		int i = 0;
 		int[] randomShapes = pickNumbers(0, shapePrefabs.Length, 3);
 		wireframeShapes = new GameObject[randomShapes.Length * 2];
-		wireframeShapes[0] = (GameObject)Instantiate(shapePrefabs[randomShapes[0]].shapePrefabs[0]);
+		wireframeShapes[0] = Instantiate(shapePrefabs[randomShapes[0]].shapePrefabs[0]);
 		wireframeShapes[0].transform.parent = transform;
 		wireframeShapes[0].transform.localPosition = shapeInitPositions[0];
 		wireframeShapes[0].transform.parent = null;
@@ -102,9 +102,9 @@ public class MusicArea : MonoBehaviour
 		i = 0;
 		while (i < holes.Length)
 		{
-			holes[i] = (GameObject)Instantiate(holePrefabs[randomShapes[i]]);
+			holes[i] = Instantiate(holePrefabs[randomShapes[i]]);
 			holes[i].transform.parent = plattform;
-			float angle = (float)i * (360f / (((float)holes.Length) * 1f));
+			float angle = i * (360f / holes.Length);
 			Vector3 direction = Quaternion.AngleAxis(angle, Vector3.up) * Vector3.forward;
 			holes[i].transform.localPosition = direction * 2.4f;
 			Vector3 eulerAngles = holes[i].transform.localEulerAngles;
@@ -159,7 +159,7 @@ public class MusicArea : MonoBehaviour
 		i = 0;
 		while (i < shapes.Length)
 		{
-			shapes[i] = (GameObject)Instantiate(shapePrefabs[randomShapes[i / 2]].shapePrefabs[i % 2]);
+			shapes[i] = Instantiate(shapePrefabs[randomShapes[i / 2]].shapePrefabs[i % 2]);
 			shapes[i].transform.parent = transform;
 			shapes[i].transform.localPosition = shapeInitPositions[randomPositions[i]];
 			shapes[i].transform.parent = null;
@@ -178,7 +178,7 @@ public class MusicArea : MonoBehaviour
 			}
 			if (wireframeShapes.Length > 0)
 			{
-				delay = Tween.QuadIn((float)i, 0.1f, -0.1f, (float)shapes.Length);
+				delay = Tween.QuadIn(i, 0.1f, -0.1f, shapes.Length);
 				yield return new WaitForSeconds(delay);
 			}
 			i++;
@@ -187,9 +187,9 @@ public class MusicArea : MonoBehaviour
 		i = 0;
 		while (i < holes.Length)
 		{
-			holes[i] = (GameObject)Instantiate(holePrefabs[randomShapes[i]]);
+			holes[i] = Instantiate(holePrefabs[randomShapes[i]]);
 			holes[i].transform.parent = plattform;
-			float angle = (float)i * (360f / (((float)holes.Length) * 1f));
+			float angle = i * (360f / holes.Length);
 			Vector3 direction = Quaternion.AngleAxis(angle, Vector3.up) * Vector3.forward;
 			holes[i].transform.localPosition = direction * 2.4f;
 			Vector3 eulerAngles = holes[i].transform.localEulerAngles;
@@ -243,9 +243,9 @@ public class MusicArea : MonoBehaviour
 		{
 			shapeIndex = indexOf(shapeGO, wireframeShapes);
 		}
-		float syncSampleID = clockWorkAudioSource.time + 0.5f;
+		float syncTime = clockWorkAudioSource.time + 0.5f;
 		sumOfActiveShapes += 1 << shapeIndex;
-		audioSources[shapeIndex].time = syncSampleID;
+		audioSources[shapeIndex].time = syncTime;
 		audioSources[shapeIndex].Play();
 		if (activeHoles >= 3)
 		{
@@ -260,7 +260,7 @@ public class MusicArea : MonoBehaviour
 				}
 			}
 			aSource.clip = musicLoopsHarp[harpIndexPointer];
-			aSource.time = syncSampleID;
+			aSource.time = syncTime;
 			StartCoroutine(fadeInHarp());
 			lastSumOfActiveShapes = sumOfActiveShapes;
 		}
@@ -274,8 +274,8 @@ public class MusicArea : MonoBehaviour
 			return;
 		}
 		int shapeIndex = indexOf(shapeGO, shapes);
-		float syncSampleID = clockWorkAudioSource.time + 0.5f;
-		audioSources[shapeIndex].time = syncSampleID;
+		float syncTime = clockWorkAudioSource.time + 0.5f;
+		audioSources[shapeIndex].time = syncTime;
 		audioSources[shapeIndex].Play();
 	}
 
@@ -316,7 +316,7 @@ public class MusicArea : MonoBehaviour
 		aSource.Play();
 		fullMusicPlaying = true;
 		GameObject.FindGameObjectWithTag("Caterpillar").SendMessage("dance");
-		while (!(time >= duration) && fadeInHarpID == internalID)
+		while (time < duration && fadeInHarpID == internalID)
 		{
 			aSource.volume = Tween.Linear(time, 0, 0.7f, duration);
 			time += Time.deltaTime;
@@ -334,27 +334,26 @@ public class MusicArea : MonoBehaviour
 		{
 			howMany = 1;
 		}
-		int[] array = new int[howMany];
+		int[] picked = new int[howMany];
 		if (maxExclusive <= min || howMany > maxExclusive - min)
 		{
 			Debug.LogError("pickNumbers() function got wrong arguments!!!");
-			return array;
+			return picked;
 		}
-		int[] initial = array;
-		for (int i = 0; i < initial.Length; i++)
+		for (int i = 0; i < picked.Length; i++)
 		{
-			initial[i] = min - 1;
+			picked[i] = min - 1;
 		}
 		for (int j = 0; j < howMany; j++)
 		{
-			int candidate = array[j];
-			while (indexOf(candidate, array) != -1)
+			int candidate = picked[j];
+			while (indexOf(candidate, picked) != -1)
 			{
 				candidate = UnityEngine.Random.Range(min, maxExclusive);
 			}
-			array[j] = candidate;
+			picked[j] = candidate;
 		}
-		return array;
+		return picked;
 	}
 
 	public virtual int indexOf(int n, int[] array)
@@ -391,7 +390,7 @@ public class MusicArea : MonoBehaviour
 		while (time < duration)
 		{
 			animTransform.localScale = Tween.BackOut(time, startScale, changeInScale, duration, 1.7f);
-			if (!(time <= duration * 0.5f) && !bursted)
+			if (time > duration * 0.5f && !bursted)
 			{
 				bursted = true;
 				dotParticles.transform.position = animTransform.position;
@@ -409,7 +408,7 @@ public class MusicArea : MonoBehaviour
 		float time = 0f;
 		float duration = 0.3f;
 		Vector3 startScale = animTransform.localScale;
-		while (!(time >= duration) && animTransform != null)
+		while (time < duration && animTransform != null)
 		{
 			animTransform.localScale = Tween.QuadIn(time, startScale, -startScale, duration);
 			time += Time.deltaTime;

@@ -51,7 +51,7 @@ public class MusicShape : MonoBehaviour
 	{
 		shapeInitPos = transform.position;
 		dragVertOffset = GetComponent<Renderer>().bounds.extents.y * 0.5f;
-		snapScreenSqrDistance = (float)Screen.height * snapDistance;
+		snapScreenSqrDistance = Screen.height * snapDistance;
 		snapScreenSqrDistance *= snapScreenSqrDistance;
 		topSnap = transform.Find("TopSnap");
 		caterpillarTransform = GameObject.FindGameObjectWithTag("Caterpillar").transform;
@@ -101,16 +101,15 @@ public class MusicShape : MonoBehaviour
 
 	public virtual void OnFingerDrag(ArgumentTouch argumentTouch)
 	{
-		Vector3 position = transform.position;
-		Vector3 position2 = Camera.main.ScreenToWorldPoint(new Vector3(argumentTouch.touch.position.x, argumentTouch.touch.position.y, dragDistance));
-		position2.y -= dragVertOffset;
-		if (!(position2.y >= 0f))
+		Vector3 dragPosition = Camera.main.ScreenToWorldPoint(new Vector3(argumentTouch.touch.position.x, argumentTouch.touch.position.y, dragDistance));
+		dragPosition.y -= dragVertOffset;
+		if (dragPosition.y < 0f)
 		{
-			position2.y = 0f;
+			dragPosition.y = 0f;
 		}
-		Vector2 lhs = Camera.main.WorldToScreenPoint(hole.position);
-		float sqrMagnitude = (lhs - argumentTouch.touch.position).sqrMagnitude;
-		if (sqrMagnitude < snapScreenSqrDistance && hole.gameObject.tag == "MusicShapeHole")
+		Vector2 snapScreenPos = Camera.main.WorldToScreenPoint(hole.position);
+		float sqrScreenDistance = (snapScreenPos - argumentTouch.touch.position).sqrMagnitude;
+		if (sqrScreenDistance < snapScreenSqrDistance && hole.gameObject.tag == "MusicShapeHole")
 		{
 			transform.parent = hole;
 			transform.localPosition = Vector3.down * 0.2f;
@@ -120,22 +119,22 @@ public class MusicShape : MonoBehaviour
 		else
 		{
 			transform.parent = null;
-			transform.position = position2;
+			transform.position = dragPosition;
 			snappingToHole = false;
 		}
 		if (snappingToHole || otherShapeTop == null)
 		{
 			return;
 		}
-		lhs = Camera.main.WorldToScreenPoint(otherShapeTop.position);
-		sqrMagnitude = (lhs - argumentTouch.touch.position).sqrMagnitude;
-		if (sqrMagnitude < snapScreenSqrDistance && otherShapeTop.gameObject.tag == "MusicShapeHole")
+		snapScreenPos = Camera.main.WorldToScreenPoint(otherShapeTop.position);
+		sqrScreenDistance = (snapScreenPos - argumentTouch.touch.position).sqrMagnitude;
+		if (sqrScreenDistance < snapScreenSqrDistance && otherShapeTop.gameObject.tag == "MusicShapeHole")
 		{
 			transform.parent = otherShapeTop;
 			transform.localPosition = Vector3.zero;
 			transform.localEulerAngles = Vector3.zero;
 			snappingToOtherTop = true;
-			if ((bool)caterpillarTransform.parent && caterpillarTransform.parent == otherShapeTop && (bool)otherShapeTop.parent.parent)
+			if (caterpillarTransform.parent && caterpillarTransform.parent == otherShapeTop && otherShapeTop.parent.parent)
 			{
 				caterpillarTransform.parent = topSnap;
 				caterpillarTransform.localEulerAngles = Vector3.zero;
@@ -145,7 +144,7 @@ public class MusicShape : MonoBehaviour
 		else
 		{
 			transform.parent = null;
-			transform.position = position2;
+			transform.position = dragPosition;
 			snappingToOtherTop = false;
 		}
 	}
@@ -184,14 +183,14 @@ public class MusicShape : MonoBehaviour
 		{
 			StartCoroutine(rotateToMusic());
 		}
-		if ((bool)otherShapeTop)
+		if (otherShapeTop)
 		{
-			GameObject gameObject = this.gameObject;
-			if ((bool)otherShapeTop.parent.parent && otherShapeTop.parent.parent.parent == transform)
+			GameObject snapOwner = gameObject;
+			if (otherShapeTop.parent.parent && otherShapeTop.parent.parent.parent == transform)
 			{
-				gameObject = otherShapeTop.parent.gameObject;
+				snapOwner = otherShapeTop.parent.gameObject;
 			}
-			gameObject.SendMessage("addSnapTransform");
+			snapOwner.SendMessage("addSnapTransform");
 		}
 	}
 
@@ -204,7 +203,7 @@ public class MusicShape : MonoBehaviour
 		transform.parent = otherShapeTop;
 		transform.localPosition = Vector3.zero;
 		transform.localEulerAngles = Vector3.zero;
-		if ((bool)otherShapeTop.parent.parent)
+		if (otherShapeTop.parent.parent)
 		{
 			CaterpillarAI caterpillarAI = (CaterpillarAI)caterpillarTransform.gameObject.GetComponent(typeof(CaterpillarAI));
 			caterpillarAI.removeSnapTransform(otherShapeTop);
@@ -275,18 +274,18 @@ public class MusicShape : MonoBehaviour
 		float minYValue = maxYValue - GetComponent<Renderer>().bounds.extents.y * 1.15f;
 		while (inTheHole)
 		{
-			float time2;
-			for (time2 = 0f; time2 < animSpeed && inTheHole; time2 += Time.deltaTime)
+			float time;
+			for (time = 0f; time < animSpeed && inTheHole; time += Time.deltaTime)
 			{
 				Vector3 position = transform.position;
-				position.y = Tween.Linear(time2, maxYValue, minYValue - maxYValue, animSpeed);
+				position.y = Tween.Linear(time, maxYValue, minYValue - maxYValue, animSpeed);
 				transform.position = position;
 				yield return null;
 			}
-			for (time2 = 0f; time2 < animSpeed && inTheHole; time2 += Time.deltaTime)
+			for (time = 0f; time < animSpeed && inTheHole; time += Time.deltaTime)
 			{
 				Vector3 position = transform.position;
-				position.y = Tween.Linear(time2, minYValue, maxYValue - minYValue, animSpeed);
+				position.y = Tween.Linear(time, minYValue, maxYValue - minYValue, animSpeed);
 				transform.position = position;
 				yield return null;
 			}
@@ -371,12 +370,12 @@ public class MusicShape : MonoBehaviour
 	public virtual float GetRMS(float[] samples, int channel)
 	{
 		audioSource.GetOutputData(samples, channel);
-		float num = 0f;
+		float sum = 0f;
 		for (int i = 0; i < samples.Length; i++)
 		{
-			num += samples[i] * samples[i];
+			sum += samples[i] * samples[i];
 		}
-		return Mathf.Sqrt(num / (float)samples.Length);
+		return Mathf.Sqrt(sum / samples.Length);
 	}
 
 	public virtual void FixedUpdate()
