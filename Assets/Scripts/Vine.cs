@@ -96,17 +96,17 @@ public class Vine : MonoBehaviour
 		while (argumentTouch.touch.phase != TouchPhase.Ended && !isPastSnapDistance)
 		{
 			snapPointScreenPosition = Camera.main.WorldToScreenPoint(positionInToyBox);
-			float snapDistance = (float)Screen.height * 0.2f;
-			if (!(argumentTouch.touch.position.y >= snapPointScreenPosition.y))
+			float snapDistance = Screen.height * 0.2f;
+			if (argumentTouch.touch.position.y < snapPointScreenPosition.y)
 			{
-				snapDistance = (float)Screen.height * 0.05f;
+				snapDistance = Screen.height * 0.05f;
 			}
-			float draggingDist = dragDistanceFromCamera + (argumentTouch.touch.position.y - 0.9f * (float)Screen.height) / (float)Screen.height * dragDistanceFromCamera;
+			float draggingDist = dragDistanceFromCamera + (argumentTouch.touch.position.y - 0.9f * Screen.height) / Screen.height * dragDistanceFromCamera;
 			Vector3 ballDraggingPosition = Camera.main.ScreenToWorldPoint(new Vector3(argumentTouch.touch.position.x, argumentTouch.touch.position.y, draggingDist));
 			float snapDistRange = (argumentTouch.touch.position - snapPointScreenPosition + inputOffset).magnitude / snapDistance;
-			if (!(snapDistRange >= 1f))
+			if (snapDistRange < 1f)
 			{
-				if (!(argumentTouch.touch.position.y >= snapPointScreenPosition.y))
+				if (argumentTouch.touch.position.y < snapPointScreenPosition.y)
 				{
 					snapDistRange = 0f;
 				}
@@ -149,16 +149,16 @@ public class Vine : MonoBehaviour
 		while (argumentTouch.touch.phase != TouchPhase.Ended)
 		{
 			Vector2 snapPointScreenPosition = Camera.main.WorldToScreenPoint(positionInToyBox);
-			float snapDistance = (float)Screen.height * 0.2f;
-			if (!(argumentTouch.touch.position.y >= snapPointScreenPosition.y))
+			float snapDistance = Screen.height * 0.2f;
+			if (argumentTouch.touch.position.y < snapPointScreenPosition.y)
 			{
-				snapDistance = (float)Screen.height * 0.05f;
+				snapDistance = Screen.height * 0.05f;
 			}
 			float snapDistRange = (argumentTouch.touch.position - snapPointScreenPosition).magnitude / snapDistance;
 			dragPosition = Camera.main.ScreenToWorldPoint(new Vector3(argumentTouch.touch.position.x, argumentTouch.touch.position.y, dragDistanceFromCamera));
-			if (!(snapDistRange >= 1f))
+			if (snapDistRange < 1f)
 			{
-				if (!(argumentTouch.touch.position.y >= snapPointScreenPosition.y))
+				if (argumentTouch.touch.position.y < snapPointScreenPosition.y)
 				{
 					snapDistRange = 0f;
 				}
@@ -176,7 +176,7 @@ public class Vine : MonoBehaviour
 			}
 			yield return null;
 		}
-		if (!(argumentTouch.touch.position.y <= (float)Screen.height * 0.75f))
+		if (argumentTouch.touch.position.y > Screen.height * 0.75f)
 		{
 			StartCoroutine(snapToCeiling());
 		}
@@ -189,24 +189,23 @@ public class Vine : MonoBehaviour
 			base.gameObject.SendMessage("removeSnapTransform");
 			caterpillarScript.vinePutToBox();
 			Vector3 lidAngle = Geometry.EulerAnglesToHumanAngles(toyBoxlid.transform.localEulerAngles);
-			float lidAngleProgress = (!(Mathf.Abs(lidAngle.x) <= 1f)) ? 1f : 0f;
+			float lidAngleProgress = Mathf.Abs(lidAngle.x) > 1f ? 1f : 0f;
 			readLidOpenProgress(lidAngleProgress);
 		}
 	}
 
 	public virtual void readLidOpenProgress(float lidAngleProgress)
 	{
-		float z = 1f;
 		if (!isInBox)
 		{
 			return;
 		}
 		float MaxAngle = 140f;
 		float MinAngle = 160f;
-		int sign = (int)z;
-		for (int i = 1; i < UnityScript.Lang.Extensions.get_length((System.Array)chain); i++)
+		int sign = 1;
+		for (int i = 1; i < chain.Length; i++)
 		{
-			float angle = (float)sign * Tween.Linear(lidAngleProgress, MinAngle, MaxAngle - MinAngle, 1f);
+			float angle = sign * Tween.Linear(lidAngleProgress, MinAngle, MaxAngle - MinAngle, 1f);
 			Vector3 eulerAngles = chain[i].transform.localEulerAngles;
 			eulerAngles.z = angle;
 			chain[i].transform.localEulerAngles = eulerAngles;
@@ -222,9 +221,7 @@ public class Vine : MonoBehaviour
 		float duration = 0.25f;
 		Vector3 startPosition = base.transform.position;
 		Vector3 changeInPosition = snapToCeilingRefTransform.position - startPosition;
-		Vector3 startAngle = base.transform.eulerAngles;
-		float changeInAngle = Mathf.DeltaAngle(startAngle.z, 0f);
-		while (!(time >= duration) && snapToCeilingID == internalID)
+		while (time < duration && snapToCeilingID == internalID)
 		{
 			base.transform.position = Tween.QuadIn(time, startPosition, changeInPosition, duration);
 			time += Time.deltaTime;
@@ -243,7 +240,7 @@ public class Vine : MonoBehaviour
 
 	public virtual void collapseHierarchy()
 	{
-		for (int i = 1; i < UnityScript.Lang.Extensions.get_length((System.Array)chain); i++)
+		for (int i = 1; i < chain.Length; i++)
 		{
 			chain[i].transform.parent = chain[i - 1].transform;
 			HingeJoint2D hingeJoint = (HingeJoint2D)chain[i].GetComponent(typeof(HingeJoint2D));
@@ -260,7 +257,7 @@ public class Vine : MonoBehaviour
 		collapseToAngleID++;
 		int internalID = collapseToAngleID;
 		collapseHierarchy();
-		int linkCount = UnityScript.Lang.Extensions.get_length((System.Array)chain);
+		int linkCount = chain.Length;
 		for (int i = 1; i < linkCount; i++)
 		{
 			chain[i].GetComponent<Rigidbody2D>().isKinematic = true;
@@ -277,7 +274,7 @@ public class Vine : MonoBehaviour
 			changeInAngles[i] = angle - startAngles[i];
 			angle *= -1;
 		}
-		while (!(time >= duration) && collapseToAngleID == internalID)
+		while (time < duration && collapseToAngleID == internalID)
 		{
 			for (int i = 1; i < linkCount; i++)
 			{
@@ -305,7 +302,7 @@ public class Vine : MonoBehaviour
 	{
 		collapseToAngleID++;
 		draggingFrom = DraggingFrom.Ceiling;
-		for (int i = 1; i < UnityScript.Lang.Extensions.get_length((System.Array)chain); i++)
+		for (int i = 1; i < chain.Length; i++)
 		{
 			chain[i].transform.parent = base.transform;
 			chain[i].GetComponent<Rigidbody2D>().isKinematic = false;

@@ -23,13 +23,12 @@ public class VineFW : MonoBehaviour
 
 	public virtual void readLidOpenProgress(float lidAngleProgress)
 	{
-		float z = 1f;
 		float MaxAngle = 140f;
 		float MinAngle = 160f;
-		int sign = (int)z;
-		for (int i = 1; i < UnityScript.Lang.Extensions.get_length((System.Array)chain); i++)
+		int sign = 1;
+		for (int i = 1; i < chain.Length; i++)
 		{
-			float angle = (float)sign * Tween.Linear(lidAngleProgress, MinAngle, MaxAngle - MinAngle, 1f);
+			float angle = sign * Tween.Linear(lidAngleProgress, MinAngle, MaxAngle - MinAngle, 1f);
 			Vector3 eulerAngles = chain[i].transform.localEulerAngles;
 			eulerAngles.z = angle;
 			chain[i].transform.localEulerAngles = eulerAngles;
