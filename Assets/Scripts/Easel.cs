@@ -1,5 +1,4 @@
 using System;
-using Boo.Lang.Runtime;
 using Boo.Lang;
 using UnityEngine;
 using UnityScript.Lang;
@@ -22,15 +21,15 @@ public class Easel : MonoBehaviour
 
 	public virtual void Start()
 	{
-		path = RuntimeServices.op_Addition(Application.persistentDataPath, "/PaintingSection");
+		path = Application.persistentDataPath + "/PaintingSection";
 		rend = GetComponent<Renderer>();
-		string text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(path, "/"), imageName);
-		if (System.IO.File.Exists(text))
+		string imagePath = path + "/" + imageName;
+		if (System.IO.File.Exists(imagePath))
 		{
-			byte[] data = System.IO.File.ReadAllBytes(text);
-			Texture2D texture2D = new Texture2D(1, 1, TextureFormat.RGB24, false);
-			texture2D.LoadImage(data);
-			rend.material.mainTexture = texture2D;
+			byte[] data = System.IO.File.ReadAllBytes(imagePath);
+			Texture2D savedPicture = new Texture2D(1, 1, TextureFormat.RGB24, false);
+			savedPicture.LoadImage(data);
+			rend.material.mainTexture = savedPicture;
 		}
 		canvasTextureCopy = new Texture2D(4, 4, TextureFormat.RGB24, false);
 	}
@@ -40,9 +39,9 @@ public class Easel : MonoBehaviour
 		if (PaintingCanvas.splatCount >= 1)
 		{
 			yield return new WaitForEndOfFrame();
-			Texture2D texture2D = (Texture2D)GameObject.FindGameObjectWithTag("Canvas").GetComponent<Renderer>().material.mainTexture;
-			canvasTextureCopy.Resize(texture2D.width, texture2D.height, TextureFormat.RGB24, false);
-			Color[] pixels = texture2D.GetPixels(0);
+			Texture2D canvasTexture = (Texture2D)GameObject.FindGameObjectWithTag("Canvas").GetComponent<Renderer>().material.mainTexture;
+			canvasTextureCopy.Resize(canvasTexture.width, canvasTexture.height, TextureFormat.RGB24, false);
+			Color[] pixels = canvasTexture.GetPixels(0);
 			canvasTextureCopy.SetPixels(pixels, 0);
 			canvasTextureCopy.Apply(false);
 			byte[] bytes = ImageConversion.EncodeToPNG(canvasTextureCopy);
@@ -50,7 +49,7 @@ public class Easel : MonoBehaviour
 			{
 				System.IO.Directory.CreateDirectory(path);
 			}
-			System.IO.File.WriteAllBytes(RuntimeServices.op_Addition(RuntimeServices.op_Addition(path, "/"), imageName), bytes);
+			System.IO.File.WriteAllBytes(path + "/" + imageName, bytes);
 			rend.material.SetTexture("_Texture2", canvasTextureCopy);
 			GameObject.FindGameObjectWithTag("Canvas").SendMessage("clear");
 			float t = 0f;

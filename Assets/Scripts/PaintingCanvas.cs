@@ -174,11 +174,11 @@ public class PaintingCanvas : MonoBehaviour {
 		}
 		else
 		{
-			Vector2 screenpos = new Vector2 ();
-			screenpos.x = hit.textureCoord.x * wetmapTexture.width;
-			screenpos.y = hit.textureCoord.y * wetmapTexture.height;
+			Vector2 pixelPos = new Vector2 ();
+			pixelPos.x = hit.textureCoord.x * wetmapTexture.width;
+			pixelPos.y = hit.textureCoord.y * wetmapTexture.height;
 			
-			Color wetCol = wetmapTexture.GetPixel((int)screenpos.x,(int)screenpos.y);
+			Color wetCol = wetmapTexture.GetPixel((int)pixelPos.x,(int)pixelPos.y);
 			
 			if (wetCol.a <= 0.5f)
 			{
@@ -196,9 +196,8 @@ public class PaintingCanvas : MonoBehaviour {
 			{
 				fingerPrintIntensity = 1f;
 				
-				wetCol = canvasTexture.GetPixel((int)screenpos.x,(int)screenpos.y);
+				splattingColor = canvasTexture.GetPixel((int)pixelPos.x,(int)pixelPos.y);
 				
-				splattingColor = wetCol;
 				fingerSmudgingBrush.SendMessage("paintOnCanvasWithFinger",argumentTouch);
 				StartCoroutine(caterpillarScript.lookAtObjectOfInterest(fingerSmudgingBrush.transform));
 			}
@@ -212,11 +211,11 @@ public class PaintingCanvas : MonoBehaviour {
     public virtual IEnumerator OnFingerUp()
     {
         
-        int internalActiviyID = activityCounter;
+        int internalActivityID = activityCounter;
         
         yield return new WaitForSeconds(2f);
         
-        if (CaterpillarAI.currentActivity == "SittingOnChair" && (activityCounter == internalActiviyID))
+        if (CaterpillarAI.currentActivity == "SittingOnChair" && (activityCounter == internalActivityID))
             caterpillarScript.makeObjOfInterestNull();
     }
 	
@@ -247,7 +246,7 @@ public class PaintingCanvas : MonoBehaviour {
 		while (wetIndex < maxWetIndex - 30 && !clearInProcess)
 		
 		{
-		wetness = 1 - ((wetIndex * 1f)/(maxWetIndex * 1f));
+		wetness = 1 - ((float)wetIndex / maxWetIndex);
 		wetness *= wetness;
 		wetness *= wetness;
 			
@@ -307,7 +306,7 @@ public class PaintingCanvas : MonoBehaviour {
 		while (wetIndex < maxWetIndex - 30 && !clearInProcess)
 		
 		{
-		wetness = 1 - ((wetIndex * 1f)/(maxWetIndex * 1f));
+		wetness = 1 - ((float)wetIndex / maxWetIndex);
 		wetness *= wetness;
 		wetness *= wetness;
 			
@@ -369,7 +368,7 @@ public class PaintingCanvas : MonoBehaviour {
 				while (wetIndex < maxWetIndex && !clearInProcess)
 				
 				{
-				wetness = 1 - ((wetIndex * 1f)/(maxWetIndex * 1f));
+				wetness = 1 - ((float)wetIndex / maxWetIndex);
 				wetness *= wetness;
 				wetness *= wetness;
 				wetness *= 0.2f;
@@ -426,7 +425,7 @@ public class PaintingCanvas : MonoBehaviour {
 				while (wetIndex < maxWetIndex && !clearInProcess)
 				
 				{
-				wetness = 1 - ((wetIndex * 1f)/(maxWetIndex * 1f));
+				wetness = 1 - ((float)wetIndex / maxWetIndex);
 				wetness *= wetness;
 				wetness *= wetness;
 				wetness *= 0.2f;
@@ -491,7 +490,7 @@ public class PaintingCanvas : MonoBehaviour {
 		
 		{
 			setWetmap = false;
-			wetness = 1 - ((wetIndex * 1f)/(maxWetIndex * 1f));
+			wetness = 1 - ((float)wetIndex / maxWetIndex);
 			wetness *= wetness;
 			wetness *= wetness;
 			
