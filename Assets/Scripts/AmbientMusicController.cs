@@ -188,7 +188,6 @@ public class AmbientMusicController : MonoBehaviour {
 
 	
 	public virtual float getCatFieldPos (){// Check to see which two points Cat are located between, then interpolate between those two points
-		float res;
 		if(caterpillarTransform.position.x <= leftSnapPointEdge){
 			return 0;
 		}
@@ -215,9 +214,7 @@ public class AmbientMusicController : MonoBehaviour {
 		
 		iJPos += j;
 		
-		res = iJPos;
-		
-		return res;
+		return iJPos;
 	}
 
 	public virtual void updateMusicClipNames(){

@@ -84,7 +84,7 @@ public class Ball : MonoBehaviour {
         Vector2 toyBoxScreenPos = Camera.main.WorldToScreenPoint(positionInToyBox);
 
         float normStartY = Screen.height * 0.2f;
-        if(!(argumentTouch.touch.position.y >= toyBoxScreenPos.y))
+        if(argumentTouch.touch.position.y < toyBoxScreenPos.y)
             normStartY = Screen.height * 0.05f;
 
 
@@ -130,7 +130,7 @@ public class Ball : MonoBehaviour {
         Vector2 toyBoxScreenPos = Camera.main.WorldToScreenPoint(positionInToyBox);
 
         float normStartY = Screen.height * 0.2f;
-        if(!(argumentTouch.touch.position.y >= toyBoxScreenPos.y))
+        if(argumentTouch.touch.position.y < toyBoxScreenPos.y)
             normStartY = Screen.height * 0.05f;
 
 
@@ -221,7 +221,7 @@ public class Ball : MonoBehaviour {
         float relativeVelocity = Mathf.Clamp(collision.relativeVelocity.magnitude, 0, 20) * 0.05f;
         relativeVelocity *= relativeVelocity;
 
-        if(!(relativeVelocity <= 0.05f))
+        if(relativeVelocity > 0.05f)
             GetComponent<AudioSource>().PlayOneShot(hitSoundClip, relativeVelocity + 0.1f);
     }
 

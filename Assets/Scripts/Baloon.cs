@@ -31,7 +31,7 @@ public class Baloon : MonoBehaviour
     }
 
     public virtual IEnumerator attachToAnchor(){
-        float angle = new float();
+        float angle = 0f;
         attached = true;
         while(attached){
             transform.position = anchorTransform.position + Vector3.back * 0.3f;

@@ -4,10 +4,10 @@ using UnityEngine;
 public class BaloonTapArea : MonoBehaviour
 {
     public virtual void OnFingerDown(){
-        ((Transform)transform.parent.parent).gameObject.SendMessage("pop");
+        transform.parent.parent.gameObject.SendMessage("pop");
     }
 
     public virtual void OnFingerUp(){
-        ((Transform)transform.parent.parent).gameObject.SendMessage("popFingerUp");
+        transform.parent.parent.gameObject.SendMessage("popFingerUp");
     }
 }

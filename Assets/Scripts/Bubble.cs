@@ -24,9 +24,8 @@ public class Bubble : MonoBehaviour
 			transform.LookAt(cameraTransform);
 			transform.Rotate(new Vector3(0, 180, 0));
 			transform.position = transform.position + tweenedValue * Time.deltaTime;
-			var yValue = transform.position.y - 0.8f * Time.deltaTime * fallSpeed * gravityMultiplier;
 			var fallingPosition = transform.position;
-			fallingPosition.y = yValue;
+			fallingPosition.y = transform.position.y - 0.8f * Time.deltaTime * fallSpeed * gravityMultiplier;
 			transform.position = fallingPosition;
 			if (transform.position.y < 0.5f) hide();
 		}
@@ -34,9 +33,8 @@ public class Bubble : MonoBehaviour
 	
 	public virtual void hide()
 	{
-		var zValue = cameraTransform.position.z - 10;
 		var hiddenPosition = transform.position;
-		hiddenPosition.z = zValue;
+		hiddenPosition.z = cameraTransform.position.z - 10;
 		transform.position = hiddenPosition;
 		hidden = true;
 	}
@@ -84,11 +82,9 @@ public class Bubble : MonoBehaviour
 		print("addingForce: " + force.magnitude);
 		var time = Time.deltaTime;
 		var duration = 5f;
-		var v = default(float);
-		while (!(time >= duration) && addForceID == internalID)
+		while (time < duration && addForceID == internalID)
 		{
-			v = Tween.QuadOut(time, 1, -1, duration);
-			tweenedValue = v * force;
+			tweenedValue = Tween.QuadOut(time, 1, -1, duration) * force;
 			time += Time.deltaTime;
 			yield return null;
 		}

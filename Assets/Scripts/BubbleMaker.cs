@@ -174,7 +174,7 @@ private Rigidbody rigidb;
 		
 		for(int i = 0; i < maxBubbles; i ++)
 		{
-			bubbles[i] = (GameObject) Instantiate(bubblePrefab);
+			bubbles[i] = Instantiate(bubblePrefab);
 			bubbles[i].transform.position = new Vector3(0, 0, -30);
 			bubbles[i].name = "Bubble "+i;
 			bubbles[i].hideFlags = HideFlags.HideInHierarchy;
