@@ -12,7 +12,7 @@ public class BaloonStallBaloon : MonoBehaviour
 
     float tailVelocity;
 
-    float g;
+    float acceleration;
 
     float targetAngle;
 
@@ -32,8 +32,8 @@ public class BaloonStallBaloon : MonoBehaviour
         friction = Random.Range(0.8f, 0.9f);
     }
     public virtual void FixedUpdate(){
-        g = -CameraScript.diffs[0] - Geometry.EulerAngleToHumanAngle(bendAngle) * 0.5f;
-        tailVelocity += g;
+        acceleration = -CameraScript.diffs[0] - Geometry.EulerAngleToHumanAngle(bendAngle) * 0.5f;
+        tailVelocity += acceleration;
         tailVelocity *= friction;
     }
     public virtual void Update(){

@@ -43,9 +43,9 @@ public class MusicShape : MonoBehaviour
 
 	private int dropID;
 
-	private float deltaS;
+	private float fallSpeed;
 
-	private float g;
+	private float gravity;
 
 	public virtual void Start()
 	{
@@ -308,7 +308,7 @@ public class MusicShape : MonoBehaviour
 		float maxVolume = 0.001f;
 		float maxYValue = 45f;
 		float minYValue = 0f;
-		g = (minYValue - maxYValue) * 0.025f;
+		gravity = (minYValue - maxYValue) * 0.025f;
 		while (inTheHole)
 		{
 			vol = GetRMS(samples, 0);
@@ -319,13 +319,13 @@ public class MusicShape : MonoBehaviour
 			vol = vol / maxVolume * (maxYValue - minYValue) + minYValue;
 			if (vol > transform.localEulerAngles.y)
 			{
-				deltaS = 0f;
+				fallSpeed = 0f;
 				Vector3 angles = transform.localEulerAngles;
 				angles.y = vol;
 				transform.localEulerAngles = angles;
 			}
 			Vector3 rotated = transform.localEulerAngles;
-			rotated.y += Time.deltaTime * deltaS;
+			rotated.y += Time.deltaTime * fallSpeed;
 			transform.localEulerAngles = rotated;
 			Vector3 clamped = transform.localEulerAngles;
 			clamped.y = Mathf.Clamp(Mathf.DeltaAngle(0f, clamped.y), minYValue, maxYValue);
@@ -341,7 +341,7 @@ public class MusicShape : MonoBehaviour
 		float maxVolume = 0.001f;
 		float maxYValue = hole.position.y - 0.2f;
 		float minYValue = maxYValue - GetComponent<Renderer>().bounds.extents.y * 1.15f;
-		g = (minYValue - maxYValue) * 0.05f;
+		gravity = (minYValue - maxYValue) * 0.05f;
 		while (inTheHole)
 		{
 			vol = GetRMS(samples, 0);
@@ -352,13 +352,13 @@ public class MusicShape : MonoBehaviour
 			vol = vol / maxVolume * (maxYValue - minYValue) + minYValue;
 			if (vol > transform.position.y)
 			{
-				deltaS = 0f;
+				fallSpeed = 0f;
 				Vector3 position = transform.position;
 				position.y = vol;
 				transform.position = position;
 			}
 			Vector3 moved = transform.position;
-			moved.y += Time.deltaTime * deltaS;
+			moved.y += Time.deltaTime * fallSpeed;
 			transform.position = moved;
 			Vector3 clamped = transform.position;
 			clamped.y = Mathf.Clamp(clamped.y, minYValue, maxYValue);
@@ -382,7 +382,7 @@ public class MusicShape : MonoBehaviour
 	{
 		if (inTheHole)
 		{
-			deltaS += g;
+			fallSpeed += gravity;
 		}
 	}
 }

@@ -7,9 +7,9 @@ public class SpectrumTest : MonoBehaviour
 {
 	private AudioSource aSource;
 
-	private float deltaS;
+	private float fallSpeed;
 
-	private float g;
+	private float gravity;
 
 	public virtual void Start()
 	{
@@ -23,7 +23,7 @@ public class SpectrumTest : MonoBehaviour
 		float maxVolume = 0.001f;
 		float maxYValue = 10f;
 		float minYValue = 0;
-		g = (minYValue - maxYValue) * 0.05f;
+		gravity = (minYValue - maxYValue) * 0.05f;
 		while (true)
 		{
 			float vol = GetRMS(samples, 0);
@@ -34,13 +34,13 @@ public class SpectrumTest : MonoBehaviour
 			vol = vol / maxVolume * (maxYValue - minYValue) + minYValue;
 			if (vol > transform.position.y)
 			{
-				deltaS = 0;
+				fallSpeed = 0;
 				Vector3 peakPosition = transform.position;
 				peakPosition.y = vol;
 				transform.position = peakPosition;
 			}
 			Vector3 newPosition = transform.position;
-			newPosition.y = transform.position.y + UnityEngine.Time.deltaTime * deltaS;
+			newPosition.y = transform.position.y + UnityEngine.Time.deltaTime * fallSpeed;
 			transform.position = newPosition;
 			newPosition = transform.position;
 			newPosition.y = Mathf.Clamp(transform.position.y, minYValue, maxYValue);
@@ -62,6 +62,6 @@ public class SpectrumTest : MonoBehaviour
 
 	public virtual void FixedUpdate()
 	{
-		deltaS += g;
+		fallSpeed += gravity;
 	}
 }
