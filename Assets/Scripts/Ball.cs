@@ -75,8 +75,8 @@ public class Ball : MonoBehaviour {
 
         float finalZ = dragDistanceFromCamera + (argumentTouch.touch.position.y - 0.9f * Screen.height) / Screen.height * dragDistanceFromCamera;
 
-        Vector3 screenPos = Camera.main.ScreenToWorldPoint(new Vector3(argumentTouch.touch.position.x, argumentTouch.touch.position.y, finalZ));
-        prevPos = screenPos;
+        Vector3 dragPosition = Camera.main.ScreenToWorldPoint(new Vector3(argumentTouch.touch.position.x, argumentTouch.touch.position.y, finalZ));
+        prevPos = dragPosition;
         navMeshObstacle.enabled = false;
     }
 
@@ -90,7 +90,7 @@ public class Ball : MonoBehaviour {
 
         float finalZ = dragDistanceFromCamera + (argumentTouch.touch.position.y - 0.9f * Screen.height) / Screen.height * dragDistanceFromCamera;
 
-        Vector3 screenPos = Camera.main.ScreenToWorldPoint(new Vector3(argumentTouch.touch.position.x, argumentTouch.touch.position.y, finalZ));
+        Vector3 dragPosition = Camera.main.ScreenToWorldPoint(new Vector3(argumentTouch.touch.position.x, argumentTouch.touch.position.y, finalZ));
 
         float distance = (argumentTouch.touch.position - toyBoxScreenPos).magnitude;
         float normDistance = distance / normStartY;
@@ -98,9 +98,9 @@ public class Ball : MonoBehaviour {
             if(argumentTouch.touch.position.y < toyBoxScreenPos.y)
                 normDistance = 0;
             //If above the toybox, go between point on toybox and touched point
-            transform.position = Tween.QuadIn(normDistance, positionInToyBox, screenPos - positionInToyBox, 1);
+            transform.position = Tween.QuadIn(normDistance, positionInToyBox, dragPosition - positionInToyBox, 1);
 
-            float yValue = Tween.Linear(normDistance, positionInToyBox.y, screenPos.y - positionInToyBox.y, 1);
+            float yValue = Tween.Linear(normDistance, positionInToyBox.y, dragPosition.y - positionInToyBox.y, 1);
             Vector3 pos = transform.position;
             pos.y = yValue;
             transform.position = pos;

@@ -118,32 +118,32 @@ public class GameMusic : UnityEngine.MonoBehaviour
 			newAudio.volume = bgMusicVolume;
 	}
 
-	public virtual System.Collections.IEnumerator fadeOut (UnityEngine.GameObject asgo, float fadeTime)
+	public virtual System.Collections.IEnumerator fadeOut (UnityEngine.GameObject audioSourceGO, float fadeTime)
 	{
-		if (asgo == null)
+		if (audioSourceGO == null)
 			yield break;
 
-		var aSourceOfAsgo = asgo.GetComponent<UnityEngine.AudioSource>();
-		if (aSourceOfAsgo == null)
+		var fadingSource = audioSourceGO.GetComponent<UnityEngine.AudioSource>();
+		if (fadingSource == null)
 			yield break;
-		asgo.name = "AudioSourceGO(FadingOut)";
+		audioSourceGO.name = "AudioSourceGO(FadingOut)";
         
 		//Fade out
 		var time = UnityEngine.Time.deltaTime;
-		var startValue = aSourceOfAsgo.volume;
+		var startValue = fadingSource.volume;
 		while (time < fadeTime) {
-			aSourceOfAsgo.volume = Tween.Linear(time, startValue, -startValue, fadeTime);
+			fadingSource.volume = Tween.Linear(time, startValue, -startValue, fadeTime);
 			time += UnityEngine.Time.deltaTime;
 			yield return null;
 		}
         
-		if (aSourceOfAsgo.clip == sleepAudioClip) {
-			lastSleepMusicTime = aSourceOfAsgo.time;
+		if (fadingSource.clip == sleepAudioClip) {
+			lastSleepMusicTime = fadingSource.time;
 			print ("Setting last sleep audio time: " + lastSleepMusicTime);
 		}
 
-		aSourceOfAsgo.Stop();
-		UnityEngine.Object.Destroy(asgo);
+		fadingSource.Stop();
+		UnityEngine.Object.Destroy(audioSourceGO);
 	}
 
 	public virtual void fadeOutMusic (float fadeTime) {

@@ -102,7 +102,7 @@ public class Vine : MonoBehaviour
 				snapDistance = Screen.height * 0.05f;
 			}
 			float draggingDist = dragDistanceFromCamera + (argumentTouch.touch.position.y - 0.9f * Screen.height) / Screen.height * dragDistanceFromCamera;
-			Vector3 ballDraggingPosition = Camera.main.ScreenToWorldPoint(new Vector3(argumentTouch.touch.position.x, argumentTouch.touch.position.y, draggingDist));
+			Vector3 draggingPosition = Camera.main.ScreenToWorldPoint(new Vector3(argumentTouch.touch.position.x, argumentTouch.touch.position.y, draggingDist));
 			float snapDistRange = (argumentTouch.touch.position - snapPointScreenPosition + inputOffset).magnitude / snapDistance;
 			if (snapDistRange < 1f)
 			{
@@ -112,7 +112,7 @@ public class Vine : MonoBehaviour
 				}
 				base.transform.position = Tween.QuadIn(snapDistRange, positionInToyBox, snapToCeilingRefTransform.position - positionInToyBox, 1f);
 				Vector3 position = base.transform.position;
-				position.y = Tween.Linear(snapDistRange, positionInToyBox.y, ballDraggingPosition.y - positionInToyBox.y, 1f);
+				position.y = Tween.Linear(snapDistRange, positionInToyBox.y, draggingPosition.y - positionInToyBox.y, 1f);
 				base.transform.position = position;
 				if (snapDistRange <= 0.5f)
 				{
