@@ -28,10 +28,9 @@ public class InGameSplash : MonoBehaviour
 
 	public virtual void Start()
 	{
-		guitexture = (GUITexture)GetComponent<GUITexture>();
+		guitexture = GetComponent<GUITexture>();
 		StartCoroutine(nextSceneAfterDelay());
-		float num = default(float);
-		if ((float)Screen.width * 1f / ((float)Screen.height * 1f) > 1.4f)
+		if ((float)Screen.width / Screen.height > 1.4f)
 		{
 			if (Screen.height < 700)
 			{
@@ -53,18 +52,15 @@ public class InGameSplash : MonoBehaviour
 		Rect pixelInset = guitexture.pixelInset;
 		pixelInset.height = Screen.height;
 		guitexture.pixelInset = pixelInset;
-		num = (float)guitexture.texture.width * 1f / ((float)guitexture.texture.height * 1f) * guitexture.pixelInset.height;
-		Rect pixelInset2 = guitexture.pixelInset;
-		pixelInset2.width = num;
-		guitexture.pixelInset = pixelInset2;
-		num = ((float)Screen.width - guitexture.pixelInset.width) * 0.5f;
-		Rect pixelInset3 = guitexture.pixelInset;
-		pixelInset3.x = num;
-		guitexture.pixelInset = pixelInset3;
-		int num5 = 0;
-		Rect pixelInset4 = guitexture.pixelInset;
-		pixelInset4.y = (float)num5;
-		guitexture.pixelInset = pixelInset4;
+		pixelInset = guitexture.pixelInset;
+		pixelInset.width = (float)guitexture.texture.width / guitexture.texture.height * guitexture.pixelInset.height;
+		guitexture.pixelInset = pixelInset;
+		pixelInset = guitexture.pixelInset;
+		pixelInset.x = (Screen.width - guitexture.pixelInset.width) * 0.5f;
+		guitexture.pixelInset = pixelInset;
+		pixelInset = guitexture.pixelInset;
+		pixelInset.y = 0f;
+		guitexture.pixelInset = pixelInset;
 	}
 
 	public virtual IEnumerator fadeGuiTextureTo(float targetAlpha, float duration)
@@ -76,25 +72,23 @@ public class InGameSplash : MonoBehaviour
 		float time = 0f;
 		while (time < duration && fadeID == currentInternalID)
 		{
-			float num = Tween.QuadOut(time, startValue, changeInValue, duration);
 			Color color = guitexture.color;
-			color.a = num;
+			color.a = Tween.QuadOut(time, startValue, changeInValue, duration);
 			guitexture.color = color;
 			time += Time.deltaTime;
 			yield return null;
 		}
 		if (fadeID == currentInternalID)
 		{
-			float num2 = targetAlpha;
-			Color color2 = guitexture.color;
-			color2.a = num2;
-			guitexture.color = color2;
+			Color color = guitexture.color;
+			color.a = targetAlpha;
+			guitexture.color = color;
 		}
 	}
 
 	public virtual IEnumerator nextSceneAfterDelay()
 	{
-		yield return (object)new WaitForSeconds(waitTime);
+		yield return new WaitForSeconds(waitTime);
 		StartCoroutine(nextScene());
 	}
 
@@ -118,7 +112,7 @@ public class InGameSplash : MonoBehaviour
 		}
 		menuIsLoading = true;
 		StartCoroutine(fadeGuiTextureTo(0f, 1f));
-		yield return (object)new WaitForSeconds(1f);
+		yield return new WaitForSeconds(1f);
 		Application.LoadLevel(Application.loadedLevel + 1);
 	}
 
