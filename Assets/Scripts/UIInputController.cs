@@ -81,7 +81,7 @@ public class UIInputController : MonoBehaviour
 			Component[] allChildren=(gameObject.GetComponentsInChildren(typeof(Transform)));
 
 			foreach(Transform c in allChildren)
-				(c.gameObject as GameObject).layer=indexOfUILayer;
+				c.gameObject.layer=indexOfUILayer;
 
 			layerMask = 1 << indexOfUILayer;//Máscara con la única capa que interviene
 			cam.cullingMask = layerMask;//Activamos el rendering de la cámara sobre la capa indicada
@@ -244,28 +244,28 @@ public class UIInputController : MonoBehaviour
 					//ray calculado desde camara (en este caso all camara)
 					Ray ray= cam.ScreenPointToRay(touches[i].position);
 					if(Physics.Raycast(ray,out hit,30,layerMask)){
-						GameObject tmpGO = hit.transform.gameObject;
+						GameObject hitGO = hit.transform.gameObject;
 						//We retrieve the gameObject and send the event ray
 						
 						//Si es el inicio de un touch(GO fingerId no está over los demás)
 						if(touches[i].phase == TouchPhase.Began){
 							argumentTouches[i].touch.worldPosition = hit.point;
-							tmpGO.SendMessage("OnFingerDown", argumentTouches[i]);
-							draggedGOs[i] = tmpGO;
+							hitGO.SendMessage("OnFingerDown", argumentTouches[i]);
+							draggedGOs[i] = hitGO;
 						}
 						else
-							if(tmpGO!=draggedGOs[i]){//Si el touch pulsado está sobre un GO distinto a
+							if(hitGO!=draggedGOs[i]){//Si el touch pulsado está sobre un GO distinto a
 								//sobre el que se inició el tocado de finger
 								
-								tmpGO.SendMessage("OnFingerOver", argumentTouches[i]);//Se envía el mensaje de que el finger
+								hitGO.SendMessage("OnFingerOver", argumentTouches[i]);//Se envía el mensaje de que el finger
 								//está haciendo over sobre el GO, es independiente que se haya mandado o no un over al fingerId anterior, este GO tendrá que saber como funcionar
 								//si también finger over se pasa el mensaje respectivo al anterior GO  de over
-								if(fingerOverGOs[i]!=tmpGO){
+								if(fingerOverGOs[i]!=hitGO){
 									
 									if(fingerOverGOs[i]!=null)
 										fingerOverGOs[i].SendMessage("OnFingerOverPassed", argumentTouches[i]);//Al velocidad mínima no se guarda información, luego no será utilizada en el GO
 									
-									fingerOverGOs[i]=tmpGO;
+									fingerOverGOs[i]=hitGO;
 								}
 							}
 					}else{//Si el raycast no coincide con ningún GO
@@ -344,13 +344,13 @@ public class UIInputController : MonoBehaviour
 				mouseRay = cam.ScreenPointToRay(Input.mousePosition);
 				
 				if(Physics.Raycast(mouseRay,out hit,30,layerMask)){
-					GameObject tmpGO = hit.transform.gameObject;
-					if(tmpGO != mouseDragGO){
-						tmpGO.SendMessage("OnFingerOver", mouseArgumentTouch);
-						if(mouseOverGO!=tmpGO){
+					GameObject hitGO = hit.transform.gameObject;
+					if(hitGO != mouseDragGO){
+						hitGO.SendMessage("OnFingerOver", mouseArgumentTouch);
+						if(mouseOverGO!=hitGO){
 							if(mouseOverGO!=null)
 								mouseOverGO.SendMessage("OnFingerOverPassed", mouseArgumentTouch);
-							mouseOverGO=tmpGO;
+							mouseOverGO=hitGO;
 						}
 					}
 				}else if(mouseOverGO!=null){
