@@ -162,8 +162,8 @@ public class GameData : MonoBehaviour
 			toyBoxOpenFiguredOut = true;
 		if (day <= 0) {
             if (!hatched) {
-				GameObject tmpGO = (GameObject)Instantiate(hatchScene);
-				tmpGO.name = "HatchScene";
+				GameObject hatchSceneGO = Instantiate(hatchScene);
+				hatchSceneGO.name = "HatchScene";
 				CaterpillarAI.currentActivity = "DND";
 			} else {
 				caterpillar.SendMessage ("sit");
@@ -196,16 +196,16 @@ public class GameData : MonoBehaviour
 		}
         if (day >= 2 && day < 4)
         {  
-			GameObject tmpGO = (GameObject)Instantiate (plumFruitBoxPrefab);
-			tmpGO.transform.position = new Vector3 (4.67f, 0, 9.36f);		
+			GameObject fruitBox = Instantiate (plumFruitBoxPrefab);
+			fruitBox.transform.position = new Vector3 (4.67f, 0, 9.36f);		
         }
 		if (day >= 4 && day < 5) {
-			GameObject tmpGO = (GameObject)Instantiate(orangeFruitBoxPrefab);
-			tmpGO.transform.position = new Vector3 (4.67f, 0, 9.36f);			
+			GameObject fruitBox = Instantiate(orangeFruitBoxPrefab);
+			fruitBox.transform.position = new Vector3 (4.67f, 0, 9.36f);			
 		}
 		if (day >= 5) {
-			GameObject tmpGO = (GameObject)Instantiate (mixedFruitBoxPrefab);
-			tmpGO.transform.position = new Vector3 (4.67f, 0, 9.36f);				
+			GameObject fruitBox = Instantiate (mixedFruitBoxPrefab);
+			fruitBox.transform.position = new Vector3 (4.67f, 0, 9.36f);				
 			Instantiate ((GameObject)Resources.Load ("IAPObjects/PicnicBasket", typeof(GameObject)));
 		}
 		wateringCanTransform = GameObject.Find ("WateringCan").transform;
@@ -299,7 +299,7 @@ public class GameData : MonoBehaviour
 	public IEnumerator caterpillarSat ()
 	{
 		// Handle playmat introduction.
-		if (checkingForPlayAreaIntroduce && !(foodsEatenToday < amountOfFoodToEatDaily[day] * 1f / 2f)) {
+		if (checkingForPlayAreaIntroduce && foodsEatenToday >= amountOfFoodToEatDaily[day] / 2f) {
 			draggedObject = GameObject.FindGameObjectWithTag("DraggedObject");
 			if(draggedObject == null) {
 				checkingForPlayAreaIntroduce = false;
@@ -317,7 +317,7 @@ public class GameData : MonoBehaviour
 			}
 		}
 		// Handle water area introduction.
-		if (checkingForWaterAreaIntroduce && !(foodsEatenToday < amountOfFoodToEatDaily[day] * 1f / 2f)) {
+		if (checkingForWaterAreaIntroduce && foodsEatenToday >= amountOfFoodToEatDaily[day] / 2f) {
 			draggedObject = GameObject.FindGameObjectWithTag("DraggedObject");
 			if(draggedObject == null){
 				checkingForWaterAreaIntroduce = false;
@@ -336,7 +336,7 @@ public class GameData : MonoBehaviour
 			}
 		}
 		// Handle paint area introduction.
-		if (checkingForPaintAreaIntroduce && !(foodsEatenToday < amountOfFoodToEatDaily[day] * 1f / 2f)) {
+		if (checkingForPaintAreaIntroduce && foodsEatenToday >= amountOfFoodToEatDaily[day] / 2f) {
 			draggedObject = GameObject.FindGameObjectWithTag("DraggedObject");
 			if(draggedObject == null){
 				checkingForPaintAreaIntroduce = false;
@@ -360,7 +360,7 @@ public class GameData : MonoBehaviour
 			}
 		}
 		// Handle music area introduction.
-		if (checkingForMusicAreaIntroduce && !(foodsEatenToday < amountOfFoodToEatDaily[day] * 1f / 2f)) {
+		if (checkingForMusicAreaIntroduce && foodsEatenToday >= amountOfFoodToEatDaily[day] / 2f) {
 			draggedObject = GameObject.FindGameObjectWithTag("DraggedObject");
 			if(draggedObject == null){
 				checkingForMusicAreaIntroduce = false;
@@ -657,20 +657,19 @@ public class GameData : MonoBehaviour
 	// Find closest Gameobject with a certain tag name.
 	public GameObject findClosestGameObjectWithTag (string tagName)
 	{
-		GameObject[] topSeeds = null;
-		topSeeds = GameObject.FindGameObjectsWithTag (tagName);
-		GameObject minSeed = null;
+		GameObject[] tagged = GameObject.FindGameObjectsWithTag (tagName);
+		GameObject closest = null;
 		float minDist = Mathf.Infinity;
 		Vector3 caterpillarPosition = caterpillar.transform.position;
-		for (int i = 0; i < topSeeds.Length; i++) {
-			Vector3 diff = topSeeds [i].transform.position - caterpillarPosition;
+		for (int i = 0; i < tagged.Length; i++) {
+			Vector3 diff = tagged [i].transform.position - caterpillarPosition;
 			float dist = diff.sqrMagnitude;
 			if (dist < minDist) {
-				minSeed = topSeeds[i];
+				closest = tagged[i];
 				minDist = dist;
 			}
 		}
-		return minSeed;
+		return closest;
 	}
 	// Find the object most on the left side of the screen.
 	public GameObject getGOOnLeft (GameObject[] seeds)
