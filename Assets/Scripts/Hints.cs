@@ -112,7 +112,7 @@ public class Hints : MonoBehaviour
 
 			}
 
-			yield return new WaitForSeconds((float)gameDataScript.foodsEatenToday);
+			yield return new WaitForSeconds(gameDataScript.foodsEatenToday);
 
 			while(CaterpillarAI.currentActivity == "WalkingToFood" || CaterpillarAI.currentActivity == "RotatingToFood" || CaterpillarAI.currentActivity == "Eating")
 			{
@@ -164,14 +164,14 @@ public class Hints : MonoBehaviour
 			yield return new WaitForSeconds(1.1f);
 		}
 		
-		GameObject[] seedTargets;
+		GameObject[] flowers;
 		
-		seedTargets = GameObject.FindGameObjectsWithTag("Flower");
+		flowers = GameObject.FindGameObjectsWithTag("Flower");
 		
-		while (seedTargets.Length < 1)
+		while (flowers.Length < 1)
 		{
 			yield return new WaitForSeconds(1.1f);
-			seedTargets = GameObject.FindGameObjectsWithTag("Flower");
+			flowers = GameObject.FindGameObjectsWithTag("Flower");
 		}
 
 		Transform start = GameObject.Find("WateringCan").transform;
@@ -185,9 +185,9 @@ public class Hints : MonoBehaviour
 			}
 
 
-			seedTargets = GameObject.FindGameObjectsWithTag("Flower");
+			flowers = GameObject.FindGameObjectsWithTag("Flower");
 			
-			GameObject end = seedTargets[Random.Range(0, seedTargets.Length)];
+			GameObject end = flowers[Random.Range(0, flowers.Length)];
 
 			StartCoroutine(hintEngineScript.drawDragHint(start.position, end.transform.position, start.gameObject));
 			
@@ -320,8 +320,8 @@ public class Hints : MonoBehaviour
 		}
 
 		Camera.main.SendMessage("showNewArea", sleepingCameraSnapPoint);
-		float aTime = Time.time;
-		while( CameraScript.currentSnapPointName != "CameraSnapPoint-Sleeping" && Time.time - aTime < 5f)
+		float startTime = Time.time;
+		while( CameraScript.currentSnapPointName != "CameraSnapPoint-Sleeping" && Time.time - startTime < 5f)
 		{
 			yield return new WaitForSeconds(0.5f);
 
@@ -333,8 +333,7 @@ public class Hints : MonoBehaviour
 
 
 		//GET SLEEPING POINT
-		GameObject sleepingPoint = null;
-		sleepingPoint = GameObject.Find("CaterpillarSleepPoint");
+		GameObject sleepingPoint = GameObject.Find("CaterpillarSleepPoint");
 
 		while(true) {
 
@@ -343,7 +342,7 @@ public class Hints : MonoBehaviour
 				yield return new WaitForSeconds(1f);
 			}
 			
-			if (!(CaterpillarAI.currentActivity == "Sleeping") && !(CaterpillarAI.currentActivity == "LayingInBed")) {
+			if (CaterpillarAI.currentActivity != "Sleeping" && CaterpillarAI.currentActivity != "LayingInBed") {
 				StartCoroutine(hintEngineScript.drawDragHint(caterpillar.transform.position + Vector3.up, sleepingPoint.transform.position, caterpillar));
 			}
 
@@ -374,8 +373,7 @@ public class Hints : MonoBehaviour
 			yield return new WaitForSeconds(1f);
 		}
 		
-		GameObject leaf = null;
-		leaf = GameObject.Find("TreeTrunkBed-Leaf");
+		GameObject leaf = GameObject.Find("TreeTrunkBed-Leaf");
 		while(GameData.day <= 0) {
 			
 			while(!(CameraScript.currentSnapPointName == "CameraSnapPoint-Sleeping" && CaterpillarAI.isOnScreen == true))
@@ -437,15 +435,15 @@ public class Hints : MonoBehaviour
 	
 	public virtual GameObject getGOOnLeft(GameObject[] seeds)
 	{
-		float maxPos = Mathf.Infinity;
+		float minX = Mathf.Infinity;
 		GameObject result = null;
 		
 		foreach(GameObject seed in seeds)
 		{
-			if (seed.transform.position.x < maxPos)
+			if (seed.transform.position.x < minX)
 			{
 				result = seed;
-				maxPos = seed.transform.position.x;
+				minX = seed.transform.position.x;
 			}
 		}
 		return result;
@@ -454,9 +452,7 @@ public class Hints : MonoBehaviour
 
 	public virtual GameObject findClosestGameObjectWithTag(string tagName)
 	{
-		GameObject[] gameObjectsWithTag = null;
-		
-		gameObjectsWithTag = GameObject.FindGameObjectsWithTag(tagName);
+		GameObject[] gameObjectsWithTag = GameObject.FindGameObjectsWithTag(tagName);
 		
 		
 		
