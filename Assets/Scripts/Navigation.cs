@@ -25,8 +25,8 @@ public class Navigation : MonoBehaviour
   
   public virtual void Start()
   {
-    myCamera = ((Component) transform.parent).gameObject.GetComponent<Camera>();
-    screenWorldWidth = 2f * myCamera.orthographicSize * (Screen.width * 1f / ((float) (Screen.height * 1f)));
+    myCamera = transform.parent.gameObject.GetComponent<Camera>();
+    screenWorldWidth = 2f * myCamera.orthographicSize * ((float) Screen.width / Screen.height);
   }
   
   public virtual void setLimits( Vector2 limits )
@@ -34,14 +34,14 @@ public class Navigation : MonoBehaviour
     print( "Limits set to: " + limits );
     leftMaxPos = limits.y;
     rightMaxPos = limits.x;
-    if (!(leftMaxPos <= rightMaxPos))
+    if (leftMaxPos > rightMaxPos)
       leftMaxPos = rightMaxPos;
   }
   
   public virtual void OnFingerDown( ArgumentTouch argumentTouch )
   {
     flickMotionID++;
-    ((Component) this).GetComponent<Collider>().enabled = false;
+    GetComponent<Collider>().enabled = false;
     initTouchScreenPosition = argumentTouch.touch.position;
     initTouchWorldPosition = argumentTouch.touch.worldPosition;
     initTouchTime = Time.time;
@@ -54,13 +54,13 @@ public class Navigation : MonoBehaviour
   public virtual void OnFingerDrag( ArgumentTouch argumentTouch )
   {
     screenDelta = argumentTouch.touch.position - initTouchScreenPosition;
-    worldDelta.x = screenDelta.x / ((float) Screen.width) * screenWorldWidth;
+    worldDelta.x = screenDelta.x / Screen.width * screenWorldWidth;
     Vector3 draggedPos = transform.localPosition;
     draggedPos.x = initLocalPos.x + worldDelta.x;
     transform.localPosition = draggedPos;
-    if (!(screenDelta.x * screenDelta.x <= 100f) && isStatic)
+    if (screenDelta.x * screenDelta.x > 100f && isStatic)
     {
-      ((Component) transform.parent).gameObject.SendMessage( "changeTextureFilterMode", FilterMode.Bilinear );
+      transform.parent.gameObject.SendMessage( "changeTextureFilterMode", FilterMode.Bilinear );
       isStatic = false;
     }
     if (isOutOfBounds())
@@ -74,8 +74,8 @@ public class Navigation : MonoBehaviour
   
   public virtual void OnFingerUp( ArgumentTouch argumentTouch )
   {
-    ((Component) this).GetComponent<Collider>().enabled = true;
-    if (Time.time - initTouchTime > 0.3f || !(Mathf.Abs( screenDelta.x / ((float) Screen.width) ) <= 0.02f))
+    GetComponent<Collider>().enabled = true;
+    if (Time.time - initTouchTime > 0.3f || Mathf.Abs( screenDelta.x / Screen.width ) > 0.02f)
       if (!isOutOfBounds())
       StartCoroutine( flickMotion(argumentTouch.delta.x) );
       else
@@ -89,19 +89,19 @@ public class Navigation : MonoBehaviour
     flickMotionID++;
     int internalID = flickMotionID;
     pixelSpeed *= 20f;
-    float worldSpeed = pixelSpeed / ((float) Screen.width) * screenWorldWidth;
+    float worldSpeed = pixelSpeed / Screen.width * screenWorldWidth;
     float time = 0;
     float startValue = worldSpeed;
     float changeInValue = -startValue;
     float duration = 1f;
-    if (!(changeInValue * changeInValue >= 25))
+    if (changeInValue * changeInValue < 25)
     {
       time = duration;
       changeInValue = 0;
     }
     float initTime = Time.realtimeSinceStartup;
     float prevTime = 0;
-    while (!(time > duration) && flickMotionID == internalID)
+    while (time <= duration && flickMotionID == internalID)
     {
       worldSpeed = QuadOut( time, startValue, changeInValue, duration );
       time = Time.realtimeSinceStartup - initTime;
@@ -119,7 +119,7 @@ public class Navigation : MonoBehaviour
     if (flickMotionID == internalID)
     {
       isStatic = true;
-      ((Component) transform.parent).gameObject.SendMessage( "changeTextureFilterMode", FilterMode.Point );
+      transform.parent.gameObject.SendMessage( "changeTextureFilterMode", FilterMode.Point );
     }
   }
   
@@ -132,7 +132,7 @@ public class Navigation : MonoBehaviour
     float changeInValue = Mathf.Clamp( startValue, leftMaxPos, rightMaxPos ) - startValue;
     float duration = 0.2f + (0.02f * Mathf.Abs( changeInValue ));
     float initTime = Time.realtimeSinceStartup;
-    while (!(time >= duration) && flickMotionID == internalID)
+    while (time < duration && flickMotionID == internalID)
     {
       Vector3 settlePos = transform.localPosition;
       settlePos.x = QuadOut( time, startValue, changeInValue, duration );
@@ -144,13 +144,13 @@ public class Navigation : MonoBehaviour
     {
       snapBackInBounds();
       isStatic = true;
-      ((Component) transform.parent).gameObject.SendMessage( "changeTextureFilterMode", FilterMode.Point );
+      transform.parent.gameObject.SendMessage( "changeTextureFilterMode", FilterMode.Point );
     }
   }
   
   public virtual void tappedItem( Vector3 worldPosition )
   {
-    ((Component) transform.parent).gameObject.SendMessage( "tappedItem", worldPosition.x );
+    transform.parent.gameObject.SendMessage( "tappedItem", worldPosition.x );
   }
   
   public virtual void snapBackInBounds()

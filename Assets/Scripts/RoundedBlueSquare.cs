@@ -14,17 +14,17 @@ public class RoundedBlueSquare : MonoBehaviour
 
 	public virtual void Start() {
 		float cameraSize = GameObject.FindWithTag("UIDialogueCamera").GetComponent<Camera>().orthographicSize;
-		((Component)this).transform.localScale = Vector3.one * 0.33333334f * cameraSize * 2;
-		targetLocalScale = ((Component)this).transform.localScale;
+		transform.localScale = Vector3.one * 0.33333334f * cameraSize * 2;
+		targetLocalScale = transform.localScale;
 		Vector3 intendedWorldSize = new Vector3(cameraSize * 2 * size.x, cameraSize * 2 * size.y, 1f);
-		Vector3 currentScale = ((Component)this).transform.localScale;
+		Vector3 currentScale = transform.localScale;
 		Vector3 colSize = new Vector3(intendedWorldSize.x / currentScale.x, intendedWorldSize.y / currentScale.y, intendedWorldSize.x / currentScale.z);
-		BoxCollider col = ((Component)this).GetComponent<BoxCollider>();
+		BoxCollider col = GetComponent<BoxCollider>();
 		col.size = colSize;
 		Vector3 flatSize = col.size;
 		flatSize.z = 0.1f;
 		col.size = flatSize;
-		Mesh mesh = ((Component)this).GetComponent<MeshFilter>().mesh;
+		Mesh mesh = GetComponent<MeshFilter>().mesh;
 		Vector3[] vertices = mesh.vertices;
 
 		List<int> leftVerts = new List<int>();
@@ -32,11 +32,11 @@ public class RoundedBlueSquare : MonoBehaviour
 		List<int> topVerts = new List<int>();
 		List<int> bottomVerts = new List<int>();
 		for (int i = 0; i < vertices.Length; i++)  {
-			if (!(vertices[i].x >= 0))
+			if (vertices[i].x < 0)
 				leftVerts.Add(i);
 			else
 				rightVerts.Add(i);
-			if (!(vertices[i].y >= 0))
+			if (vertices[i].y < 0)
 				bottomVerts.Add(i);
 			else
 				topVerts.Add(i);
@@ -58,7 +58,7 @@ public class RoundedBlueSquare : MonoBehaviour
 		topCentre /= topVerts.Count;
 		List<int> topOuter = new List<int>();
 		foreach (int k in topVerts)  {
-			if (!(vertices[k].y <= topCentre.y))
+			if (vertices[k].y > topCentre.y)
 				topOuter.Add(k);
 		}
 
@@ -82,26 +82,26 @@ public class RoundedBlueSquare : MonoBehaviour
 				iconGO.transform.localScale = iconGO.transform.localScale * 1.25f;
 		}
 		foreach (Transform child in futureChildren)
-			child.parent = ((Component)this).transform;
+			child.parent = transform;
 		StartCoroutine(animateIn());
 	}
 
 	public virtual IEnumerator animateIn() {
-		float time = (float)0;
+		float time = 0f;
 		float duration = 0.3f;
 		Vector3 targetValue = targetLocalScale;
 		Vector3 startValue = targetValue * 0.75f;
 		Vector3 changeInValue = targetValue - startValue;
 		float initTime = Time.realtimeSinceStartup;
 		while (time <  duration)  {
-			((Component)this).transform.localScale = BackOut(time, startValue, changeInValue, duration);
+			transform.localScale = BackOut(time, startValue, changeInValue, duration);
 			time = Time.realtimeSinceStartup - initTime;
 			yield return null;
 		}
-		((Component)this).transform.localScale = targetValue;
+		transform.localScale = targetValue;
 	}
 
-	public virtual void OnFingerUp() { ((Component)((Component)this).transform.parent).gameObject.SendMessage("blueBGTapped"); }
+	public virtual void OnFingerUp() { transform.parent.gameObject.SendMessage("blueBGTapped"); }
 
 	public virtual float BackOut(float t, float b, float c, float d) {
 		t = t / d - 1;
