@@ -78,7 +78,7 @@ public class MainMenu : MonoBehaviour
 
 	public virtual void bookShelfButtonTapped()
 	{
-		var bookShelfPanel = (GameObject)Instantiate(bookShelfPanelPrefab);
+		var bookShelfPanel = Instantiate(bookShelfPanelPrefab);
 		bookShelfPanel.transform.SetParent(canvas);
 		bookShelfPanel.transform.localScale = Vector3.one;
 

@@ -45,7 +45,7 @@ public class MuteButton : MonoBehaviour
 
 			var dialoguePanel = GameObject.FindWithTag ("UIDialogueCamera");
 
-			var mutePanel = (GameObject)Instantiate(checkMuteSettingDialoguePrefab);
+			var mutePanel = Instantiate(checkMuteSettingDialoguePrefab);
 			mutePanel.transform.parent = dialoguePanel.transform;
 			mutePanel.transform.localPosition = new Vector3(0,0,5);
 

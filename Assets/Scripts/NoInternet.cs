@@ -36,6 +36,6 @@ public class NoInternet : MonoBehaviour
   
   public virtual void fadeTapped()
   {
-    ((Component) this).gameObject.SetActive( false );
+    gameObject.SetActive( false );
   }
 }

@@ -12,11 +12,11 @@ public class NoInternetDialogueIAP : MonoBehaviour
   
   public virtual void fadeTapped()
   {
-    UnityEngine.Object.Destroy( ((Component) ((Component) this).gameObject.transform.parent).gameObject );
+    UnityEngine.Object.Destroy( transform.parent.gameObject );
   }
   
   public virtual void blueBGTapped()
   {
-    UnityEngine.Object.Destroy( ((Component) ((Component) this).gameObject.transform.parent).gameObject );
+    UnityEngine.Object.Destroy( transform.parent.gameObject );
   }
 }

@@ -33,7 +33,7 @@ public static class RandomExtras  {
 
 			// Check to see whether the int has already been chosen:
 
-			while(ObjectFinding.IndexOf(pickedVal, intArray) != ((int)-1)){ // Means the number has already been chosen
+			while(ObjectFinding.IndexOf(pickedVal, intArray) != -1){ // Means the number has already been chosen
 				pickedVal = Random.Range(min, maxExclusive);
 			}
 			

@@ -13,9 +13,9 @@ public class UIFade : MonoBehaviour
 	public virtual void Start() { StartCoroutine(fadeIn()); }
 
 	public virtual IEnumerator fadeIn() {
-		float time = (float)0;
+		float time = 0f;
 		float initTime = Time.realtimeSinceStartup;
-		Renderer rend = ((Component)this).GetComponent<Renderer>();
+		Renderer rend = GetComponent<Renderer>();
 		while (time <  fadeTime)  {
 			float alpha = QuadOut(time, startingFade, fadeOpacity - startingFade, fadeTime);
 			Color color = rend.material.color;
@@ -31,7 +31,7 @@ public class UIFade : MonoBehaviour
 
 	public virtual void OnFingerUp() {
 		print("Fade tapped");
-		((Component)((Component)this).transform.parent).gameObject.SendMessage("fadeTapped");
+		transform.parent.gameObject.SendMessage("fadeTapped");
 	}
 
 	public virtual float QuadOut(float time, float startValue, float changeInValue, float duration) {
