@@ -5,27 +5,27 @@ public static partial class OSVersion  {
 	// For determining the OS versions. Used in for example video showing cross-platform
 	public static float GetIOSVersion (string iOSVerName){
 		
-		float num = -1.0f;
+		float version = -1.0f;
 		int integralPart = -1;
 		
 		
 		
 		string numStr = string.Empty;
 		for (int i = 0; i < iOSVerName.Length; i++){
-			if(isNumber(iOSVerName[i]) || (num >= 0 && iOSVerName[i] == '.' && !numStr.Contains("."))){
+			if(isNumber(iOSVerName[i]) || (version >= 0 && iOSVerName[i] == '.' && !numStr.Contains("."))){
 				
 				numStr += iOSVerName[i];
 				
-				num = (float) System.Convert.ToDouble(numStr, System.Globalization.CultureInfo.InvariantCulture);
+				version = (float) System.Convert.ToDouble(numStr, System.Globalization.CultureInfo.InvariantCulture);
 				
-			} else if(num >= 0) {
-				return num;
+			} else if(version >= 0) {
+				return version;
 			}
 			
 		}
 		
 		
-		return num;
+		return version;
 	}
 
 	private static bool isNumber (char c){
