@@ -100,8 +100,7 @@ public class CameraScript : MonoBehaviour
 
 	public void startFrom(GameObject snapPoint)
 	{
-		GameObject lookAtTargetSnapPoint = null;
-		lookAtTargetSnapPoint = ObjectFinding.FindInChildren(snapPoint, "CameralookAtTargetSnapPoint");
+		GameObject lookAtTargetSnapPoint = ObjectFinding.FindInChildren(snapPoint, "CameralookAtTargetSnapPoint");
 
 		transform.position = snapPoint.transform.position;
 		lookAtTarget.position = lookAtTargetSnapPoint.transform.position;
@@ -304,8 +303,7 @@ public class CameraScript : MonoBehaviour
 		animatedByOtherScript = true;
 		isInPaintArea = false;
 
-		GameObject targetLookAtTargetSnapPoint = null;
-		targetLookAtTargetSnapPoint = ObjectFinding.FindInChildren(targetSnapPoint, "CameralookAtTargetSnapPoint");
+		GameObject targetLookAtTargetSnapPoint = ObjectFinding.FindInChildren(targetSnapPoint, "CameralookAtTargetSnapPoint");
 
 
 		Vector3 startPos = pivotalPosition;
@@ -759,7 +757,7 @@ public class CameraScript : MonoBehaviour
 
 		if(snapPoints[indexOfSnapPoint].transform.position.x >= pivotalPosition.x)
 		{
-			while(!(snapPoints[indexOfSnapPoint].transform.position.x <= pivotalPosition.x) && flickingID == internalID)
+			while(snapPoints[indexOfSnapPoint].transform.position.x > pivotalPosition.x && flickingID == internalID)
 			{
 				if(Time.timeScale > 0)
 					moveSpeed = Mathf.Sign(moveDelta) * Mathf.Clamp
@@ -777,7 +775,7 @@ public class CameraScript : MonoBehaviour
 		}
 		else
 		{
-			while(!(snapPoints[indexOfSnapPoint].transform.position.x >= pivotalPosition.x) && flickingID == internalID)
+			while(snapPoints[indexOfSnapPoint].transform.position.x < pivotalPosition.x && flickingID == internalID)
 			{
 				if(Time.timeScale > 0)
 					moveSpeed = Mathf.Sign(moveDelta) * Mathf.Clamp(Mathf.Abs(snapPoints[indexOfSnapPoint].transform.position.x - pivotalPosition.x) * 0.1f, 

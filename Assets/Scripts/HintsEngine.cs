@@ -25,7 +25,7 @@ using Boo.Lang;
 	public void Start () {
 		dotRenderers = new Renderer[dotPool.Length];
 		for(int i = 0; i < dotPool.Length; i++) {
-			dotPool[i] = GameObject.Instantiate(dotPrefab) as GameObject;
+			dotPool[i] = GameObject.Instantiate(dotPrefab);
 			dotRenderers[i] = dotPool[i].GetComponent<Renderer>();
 			float offset = 0.125f * (i % 8);
 			Vector2 textureOffset = dotRenderers[i].material.mainTextureOffset;
@@ -103,9 +103,8 @@ using Boo.Lang;
 		}
 		time = 0;
 		while(time < duration && draggedGO != tappedGO && drawTapHintID == internalID) {
-			float dir = Tween.Linear(time, 1, -1, duration);
 			handColor = handIconRenderer.material.color;
-			handColor.a = dir;
+			handColor.a = Tween.Linear(time, 1, -1, duration);
 			handIconRenderer.material.color = handColor;
 			time += Time.deltaTime;
 			yield return null;
@@ -264,14 +263,11 @@ using Boo.Lang;
 	public void setAlpha(Renderer objectRenderer, float time) {
 		Color color = objectRenderer.material.color;
 		if(time < 1) {
-			float alpha = time;
-			color.a = alpha;
+			color.a = time;
 		} else if(time < 4) {
-			float alpha = 1;
-			color.a = alpha;
+			color.a = 1;
 		} else {
-			float fade = 5-time;
-			color.a = fade;
+			color.a = 5-time;
 		}
 		objectRenderer.material.color = color;
 	}
