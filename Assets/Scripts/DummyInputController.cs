@@ -19,7 +19,7 @@ public class DummyInputController : MonoBehaviour{
 		if((readInput && Input.GetButtonDown("Fire1")))
 		{
 			tappedButton = tappedOnButton("Button");
-			if(!(tappedButton == null))
+			if(tappedButton != null)
 			tappedButton.SendMessage("OnFingerUpAsButton");
 		}
 		
@@ -28,20 +28,17 @@ public class DummyInputController : MonoBehaviour{
 	public virtual GameObject tappedOnButton ( string tag  )
 	{
 		GameObject nearestButton = null;
-		GameObject[] buttons = null;
+		GameObject[] buttons = GameObject.FindGameObjectsWithTag(tag);
 		
-		buttons = GameObject.FindGameObjectsWithTag(tag);
-		
-		Vector2 inputPosition = new Vector2();
-		inputPosition = Input.mousePosition;
+		Vector2 inputPosition = Input.mousePosition;
 		GameObject button;
 		int i = 0;
 		GameObject[] buttonArray = buttons;
-		for(int buttonCount = ((GameObject[])buttonArray).Length; i < buttonCount; ++i){
-			button = ((GameObject)(buttonArray[i]));
+		for(int buttonCount = buttonArray.Length; i < buttonCount; ++i){
+			button = buttonArray[i];
 			if(((GUITexture)button.GetComponent(typeof(GUITexture))).HitTest(inputPosition))
 			{
-				if(!(nearestButton == null))
+				if(nearestButton != null)
 				{
 					if((button.transform.position.z > nearestButton.transform.position.z))
 					{

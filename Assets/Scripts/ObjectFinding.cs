@@ -6,7 +6,7 @@ public static class ObjectFinding  {
 	public static GameObject FindInChildren (GameObject go, string name){
 		Component[] array =  go.GetComponentsInChildren (typeof(Transform));
 		foreach (var item in array) {
-			if (((GameObject)item.gameObject).name == name) {
+			if (item.gameObject.name == name) {
 				return item.gameObject;
 			}
 		}
@@ -16,7 +16,7 @@ public static class ObjectFinding  {
 	public static Transform FindTransformInChildren (GameObject go, string name){
 		Component[] array = go.GetComponentsInChildren (typeof(Transform));
 		foreach (var item in array) {
-			if (((GameObject)item.gameObject).name == name) {
+			if (item.gameObject.name == name) {
 				return item.gameObject.transform;
 			}
 		}
