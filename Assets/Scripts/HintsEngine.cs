@@ -134,7 +134,7 @@ using Boo.Lang;
 		float radius;
 		float arcLength;
 		float dotCount;
-		float distance;
+		float arcAngle;
 		float angle;
 		float startTime = Time.time;
 		float elapsed = 0;
@@ -171,14 +171,14 @@ using Boo.Lang;
 				pivot += (Vector2)toWorld;
 			}
 
-			distance = Vector2.Angle((Vector2)fromWorld - pivot, (Vector2)toWorld - pivot);
+			arcAngle = Vector2.Angle((Vector2)fromWorld - pivot, (Vector2)toWorld - pivot);
 
-			arcLength = distance * 0.017453292f * radius;
+			arcLength = arcAngle * Mathf.Deg2Rad * radius;
 
 			dotCount = arcLength * dotDensity;
 			if(dotCount > dotPool.Length)
 				dotCount = dotPool.Length;
-			angle = distance/dotCount;
+			angle = arcAngle/dotCount;
 			if((fromWorld.x < toWorld.x) == (fromWorld.y > toWorld.y)) {
 				angle *= 1;
 				radius *= -1;
@@ -210,9 +210,9 @@ using Boo.Lang;
 				}
 
 				if(fromWorld.x < toWorld.x)
-					drawHand(5 - elapsed, pivot, -distance, radius);
+					drawHand(5 - elapsed, pivot, -arcAngle, radius);
 				else
-					drawHand(5 - elapsed, pivot, distance, radius);
+					drawHand(5 - elapsed, pivot, arcAngle, radius);
 			} else {
 				for(int i = (int)(dotCount - 1); i > -1; i--) {
 					pos = Quaternion.AngleAxis(i*angle, Vector3.forward) * Vector3.left;
@@ -231,9 +231,9 @@ using Boo.Lang;
 					dotRenderers[i].material.color = dotColor;
 				}
 				if(fromWorld.x < toWorld.x)
-					drawHand(elapsed, pivot, distance, radius);
+					drawHand(elapsed, pivot, arcAngle, radius);
 				else
-					drawHand(elapsed, pivot, -distance, radius);
+					drawHand(elapsed, pivot, -arcAngle, radius);
 			}
 
 
