@@ -6,13 +6,11 @@ public class ButtonsGeneral : MonoBehaviour{
 	public virtual void OnFingerDown ()
 	{
 		Vector2 uv = ((Renderer)GetComponent(typeof(Renderer))).material.mainTextureOffset;
-		float a = 0.5f;
-		uv.x = a;
+		uv.x = 0.5f;
 		((Renderer)GetComponent(typeof(Renderer))).material.mainTextureOffset = uv;
 		
-		float b = transform.localPosition.y - 0.015f;
 		Vector3 localPosition = transform.localPosition;
-		localPosition.y = b;
+		localPosition.y -= 0.015f;
 		transform.localPosition = localPosition;
 		
 	}
@@ -20,13 +18,11 @@ public class ButtonsGeneral : MonoBehaviour{
 	public virtual void OnFingerUp ()
 	{
 		Vector2 uv = ((Renderer)GetComponent(typeof(Renderer))).material.mainTextureOffset;
-		float a = 0;
-		uv.x = a;
+		uv.x = 0;
 		((Renderer)GetComponent(typeof(Renderer))).material.mainTextureOffset = uv;
 		
-		float b = transform.localPosition.y + 0.015f;
 		Vector3 localPosition = transform.localPosition;
-		localPosition.y = b;
+		localPosition.y += 0.015f;
 		transform.localPosition = localPosition;
 	}
 }
