@@ -26,7 +26,6 @@ public static class ObjectFinding  {
 	public static GameObject[] FindGameObjectsWithLayer (int layer) {
 		GameObject[] goArray = (GameObject[])Object.FindObjectsOfType(typeof(GameObject));
 		List<GameObject> goList = new List<GameObject>();
-		GameObject[] gameObjectArray = null;
 		
 		
 		for (int i = 0; i < goArray.Length; i++) {
@@ -39,8 +38,7 @@ public static class ObjectFinding  {
 			return null;
 		}
 		
-		gameObjectArray = goList.ToArray () as GameObject[];
-		return gameObjectArray;
+		return goList.ToArray ();
 	}
 
 

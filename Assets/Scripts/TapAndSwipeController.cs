@@ -367,8 +367,7 @@ public class TapAndSwipeController : MonoBehaviour {
 
 	public virtual GameObject tappedOnButton ( int touchIndex  ){
 		GameObject retObj = null;
-		GameObject[] buttons = null;
-		buttons = GameObject.FindGameObjectsWithTag(buttonTagName);
+		GameObject[] buttons = GameObject.FindGameObjectsWithTag(buttonTagName);
 		foreach (GameObject button in buttons){
 		if( button.GetComponent<GUITexture>().HitTest(Input.GetTouch(touchIndex).position) ){
 				if (retObj!= null) {
@@ -383,8 +382,7 @@ public class TapAndSwipeController : MonoBehaviour {
 
 	public virtual GameObject clickedOnButton (  ){
 		GameObject retObj = null;
-		GameObject[] buttons = null;
-		buttons = GameObject.FindGameObjectsWithTag(buttonTagName);
+		GameObject[] buttons = GameObject.FindGameObjectsWithTag(buttonTagName);
 		foreach (GameObject button in buttons){
 		if( button.GetComponent<GUITexture>().HitTest(Input.mousePosition) ){
 				if (retObj != null) {

@@ -403,8 +403,7 @@ public class UIInputController : MonoBehaviour
 
 	    GameObject btnReturn = null;
 		//We find all Buttons and save their 
-		GameObject []buttonsGOs = null;
-		buttonsGOs = GameObject.FindGameObjectsWithTag(buttonTagName);
+		GameObject []buttonsGOs = GameObject.FindGameObjectsWithTag(buttonTagName);
 
 		foreach(GameObject buttonGO in buttonsGOs){
 
@@ -426,8 +425,7 @@ public class UIInputController : MonoBehaviour
 		
 		GameObject btnReturn = null;
 		//We find all Buttons and save their 
-		GameObject []buttonsGOs = null;
-		buttonsGOs = GameObject.FindGameObjectsWithTag(buttonTagName);
+		GameObject []buttonsGOs = GameObject.FindGameObjectsWithTag(buttonTagName);
 		
 		foreach(GameObject buttonGO in buttonsGOs){
 			
