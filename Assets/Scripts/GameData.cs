@@ -432,14 +432,10 @@ public class GameData : MonoBehaviour
 	{
 		if(butterflyiesBred > 0)
 			yield break;
-		GameObject toyBoxGO = null;
-		Transform fromTransform = null;
-		Transform toTransform = null;
-		GameObject lidGO = null;
-		toyBoxGO = GameObject.Find ("ToyBox");
-		fromTransform = ObjectFinding.FindTransformInChildren (toyBoxGO, "ToyboxHintA");
-		toTransform = ObjectFinding.FindTransformInChildren (toyBoxGO, "ToyboxHintB");
-		lidGO = GameObject.FindGameObjectWithTag ("ToyBox");
+		GameObject toyBoxGO = GameObject.Find ("ToyBox");
+		Transform fromTransform = ObjectFinding.FindTransformInChildren (toyBoxGO, "ToyboxHintA");
+		Transform toTransform = ObjectFinding.FindTransformInChildren (toyBoxGO, "ToyboxHintB");
+		GameObject lidGO = GameObject.FindGameObjectWithTag ("ToyBox");
 		HintsEngine hintEngineScript = (HintsEngine)GameObject.Find ("UICamera").GetComponent(typeof(HintsEngine));
 		while (!toyBoxOpened) {
 			StartCoroutine(hintEngineScript.drawDragHint (fromTransform.position, toTransform.position, lidGO));
@@ -537,8 +533,7 @@ public class GameData : MonoBehaviour
 	{
 		funHadToday ++;
 		// funSatisfaction corresponds to how stimulated the caterpillar is.
-		float funSatisfaction;
-		funSatisfaction = funHadToday / (amountOfFunNeededDaily [day] * 1.0f);
+		float funSatisfaction = funHadToday / (amountOfFunNeededDaily [day] * 1.0f);
 		funProgressBar.SendMessage ("pop");
 		funProgressBar.SendMessage ("animateToProgress", funSatisfaction);
 		// Check if the caterpillar can sleep now.
@@ -548,8 +543,7 @@ public class GameData : MonoBehaviour
 	public void caterpillarHadpartialFun (float p)
 	{
 		funHadToday += p;
-		float funSatisfaction;
-		funSatisfaction = funHadToday * 1.0f / (amountOfFunNeededDaily [day] * 1.0f);
+		float funSatisfaction = funHadToday * 1.0f / (amountOfFunNeededDaily [day] * 1.0f);
 		funProgressBar.SendMessage ("animateToProgress", funSatisfaction);
 		funProgressBar.SendMessage ("pop");
 		checkIfReadyToSleep ();
@@ -585,14 +579,14 @@ public class GameData : MonoBehaviour
 		fadeColor.a = 0;
 		fadeGuiTexture.color = fadeColor;
 		fadeGuiTexture.enabled = true;
-		float tmpTimer = Time.deltaTime;
-		float tmpDuration = 4.0f;
+		float time = Time.deltaTime;
+		float duration = 4.0f;
 		Camera.main.SendMessage ("fadeOutMusic", 4.0f);
-		while(tmpTimer < tmpDuration) {
+		while(time < duration) {
 			fadeColor = fadeGuiTexture.color;
-			fadeColor.a = Tween.Linear(tmpTimer, 0, 0.5f, tmpDuration);
+			fadeColor.a = Tween.Linear(time, 0, 0.5f, duration);
 			fadeGuiTexture.color = fadeColor;
-			tmpTimer += Time.deltaTime;
+			time += Time.deltaTime;
 			yield return null;
 		}
 		// Fade with a photo if there's a photo prob.
@@ -638,13 +632,13 @@ public class GameData : MonoBehaviour
 		fadeColor.a = 0.5f;
 		fadeGuiTexture.color = fadeColor;
 		yield return new WaitForSeconds(1);
-		float tmpTimer = Time.deltaTime;
-		float tmpDuration = 1.0f;
-		while(tmpTimer < tmpDuration) {
+		float time = Time.deltaTime;
+		float duration = 1.0f;
+		while(time < duration) {
 			fadeColor = fadeGuiTexture.color;
-			fadeColor.a = Tween.Linear(tmpTimer, 0.5f, -0.5f, tmpDuration);
+			fadeColor.a = Tween.Linear(time, 0.5f, -0.5f, duration);
 			fadeGuiTexture.color = fadeColor;
-			tmpTimer += Time.deltaTime;
+			time += Time.deltaTime;
 			yield return null;
 		}
 		fadeColor = fadeGuiTexture.color;
