@@ -95,12 +95,11 @@ public class DragonFly : MonoBehaviour
 			transform.position = 
 				Tween.QuadInOut(time, startPosition, targetPosition-startPosition, duration);
 			
-			float tmppos;
-			transform.position = new Vector3(transform.position.x, tmppos=Tween.QuadInOut( time, startPosition.y, (targetPosition-startPosition).y, duration),transform.position.z);
-			transform.eulerAngles = new Vector3(tmppos=0, transform.eulerAngles.y, transform.eulerAngles.z);
-			transform.eulerAngles = new Vector3(transform.eulerAngles.x, tmppos=Tween.QuadInOut(time, yRotInTreasureChest,
+			transform.position = new Vector3(transform.position.x, Tween.QuadInOut( time, startPosition.y, (targetPosition-startPosition).y, duration),transform.position.z);
+			transform.eulerAngles = new Vector3(0, transform.eulerAngles.y, transform.eulerAngles.z);
+			transform.eulerAngles = new Vector3(transform.eulerAngles.x, Tween.QuadInOut(time, yRotInTreasureChest,
 														-167 - yRotInTreasureChest, duration), transform.eulerAngles.z);
-			transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, tmppos=0);
+			transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, 0);
 			
 			time += Time.deltaTime;
 			yield return null;

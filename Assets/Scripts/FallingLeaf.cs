@@ -20,29 +20,25 @@ public class FallingLeaf : MonoBehaviour{
 		leafTransform = this.pivotTransform.GetChild(0);
 		leafRenderer = leafTransform.gameObject.GetComponent<Renderer>();
 
-		var y = (Camera.main.transform.position.z) - 70;
 		var initPos = transform.position;
-		initPos.z = y;
+		initPos.z = Camera.main.transform.position.z - 70;
 		transform.position = initPos;
 		
-		var a = Random.Range(0, 4) * 0.25f;
-		var b = leafRenderer.material.mainTextureOffset;
-		b.y = a;
-		leafRenderer.material.mainTextureOffset = b;
+		var textureOffset = leafRenderer.material.mainTextureOffset;
+		textureOffset.y = Random.Range(0, 4) * 0.25f;
+		leafRenderer.material.mainTextureOffset = textureOffset;
 
 		this.gameObject.hideFlags = HideFlags.HideInHierarchy;
 	}
 	
 	public virtual void RandomTextureOffset(){
 		leafRenderer = leafTransform.gameObject.GetComponent<Renderer>();
-		var a = 0.25f;
-		var b = leafRenderer.material.mainTextureScale;
-		b.y = a;
-		leafRenderer.material.mainTextureScale = b;
-		var c = Random.Range(0, 4) * 0.25f;
-		var d = leafRenderer.material.mainTextureOffset;
-		d.y = c;
-		leafRenderer.material.mainTextureOffset = d;
+		var textureScale = leafRenderer.material.mainTextureScale;
+		textureScale.y = 0.25f;
+		leafRenderer.material.mainTextureScale = textureScale;
+		var textureOffset = leafRenderer.material.mainTextureOffset;
+		textureOffset.y = Random.Range(0, 4) * 0.25f;
+		leafRenderer.material.mainTextureOffset = textureOffset;
 	}
 	
 	private int fallID = 0;
@@ -55,9 +51,8 @@ public class FallingLeaf : MonoBehaviour{
 		
 		transform.position = startPosition;
 				
-		var f = 1.0f;
 		var startColor = leafRenderer.material.color;
-		startColor.a = f;
+		startColor.a = 1.0f;
 		leafRenderer.material.color = startColor;
 		
 		var speed = Random.Range(fallingSpeed-0.6f, fallingSpeed+0.6f);
@@ -90,9 +85,8 @@ public class FallingLeaf : MonoBehaviour{
 			landingPosition.y = Tween.Linear(time, 0.5f, -0.5f, duration);
 			transform.position = landingPosition;
 			pivotTransform.Rotate(new Vector3(0,pivotRotationSpeed*tweenedValue,0) * Time.deltaTime);
-			f = Tween.QuadOut(time, startAngle, deltaAngle, duration);
 			var angles = leafTransform.localEulerAngles;
-			angles.x = f;
+			angles.x = Tween.QuadOut(time, startAngle, deltaAngle, duration);
 			leafTransform.localEulerAngles = angles;
 			time += Time.deltaTime;
 			yield return null;

@@ -24,9 +24,9 @@ public class Ice : MonoBehaviour
 
 	public virtual void OnFingerUp(ArgumentTouch argumentTouch)
 	{
-		float num = initScreenPos.x - argumentTouch.touch.position.x;
-		float num2 = initScreenPos.y - argumentTouch.touch.position.y;
-		if (!(num * num + num2 * num2 >= (float)Screen.height * 0.05f * ((float)Screen.height * 0.05f)))
+		float deltaX = initScreenPos.x - argumentTouch.touch.position.x;
+		float deltaY = initScreenPos.y - argumentTouch.touch.position.y;
+		if (deltaX * deltaX + deltaY * deltaY < Screen.height * 0.05f * (Screen.height * 0.05f))
 		{
 			StartCoroutine(caterpillarScript.tappedOnIce(argumentTouch.touch.worldPosition));
 			Camera.main.SendMessage("setCameraFollowUltimateTarget", argumentTouch.touch.worldPosition);

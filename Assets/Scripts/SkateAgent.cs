@@ -64,15 +64,15 @@ public class SkateAgent : UnityEngine.MonoBehaviour
 		navMeshAgent.Resume();
 		forceWalkAnim = true;
 		worldPoint.y = transform.position.y;
-		float ad = 0;
+		float turnSpeed = 0;
 		while ((transform.position - worldPoint).sqrMagnitude > navMeshAgent.stoppingDistance * navMeshAgent.stoppingDistance && skateToPointID == localCallID)
 		{
 			UnityEngine.Vector3 toDestination = worldPoint - transform.position;
 			UnityEngine.Vector3 forwardDirection = UnityEngine.Quaternion.AngleAxis(caterpillarTransform.eulerAngles.y, UnityEngine.Vector3.up) * UnityEngine.Vector3.forward;
 			float crossValue = -UnityEngine.Mathf.Sign(UnityEngine.Vector3.Cross(toDestination, forwardDirection).y);
-			ad += crossValue * 100f * UnityEngine.Time.deltaTime;
-			ad *= 0.99f;
-			caterpillarTransform.Rotate(0f, ad * UnityEngine.Time.deltaTime, 0f);
+			turnSpeed += crossValue * 100f * UnityEngine.Time.deltaTime;
+			turnSpeed *= 0.99f;
+			caterpillarTransform.Rotate(0f, turnSpeed * UnityEngine.Time.deltaTime, 0f);
 			yield return null;
 		}
 		if (skateToPointID == localCallID)
@@ -85,7 +85,7 @@ public class SkateAgent : UnityEngine.MonoBehaviour
 			}
 			else
 			{
-				StartCoroutine(rotationFollowThrough(ad * 2f));
+				StartCoroutine(rotationFollowThrough(turnSpeed * 2f));
 			}
 		}
 	}
@@ -104,9 +104,7 @@ public class SkateAgent : UnityEngine.MonoBehaviour
 
 	public virtual System.Collections.IEnumerator animationControl()
 	{
-		int num = animationControlID + 1;
-		animationControlID = num;
-		int localID = num;
+		int localID = ++animationControlID;
 		float prevVelocity = navMeshAgent.velocity.sqrMagnitude;
 		cAnimation["Walk"].speed = 4f;
 		while (localID == animationControlID)

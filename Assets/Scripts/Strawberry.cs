@@ -13,8 +13,6 @@ public class Strawberry : UnityEngine.MonoBehaviour
         UnityEngine.Vector2 initFingerPosition;
         float snappingDistance;
         float dropDistFromCamera;
-        float temp;
-        float temp2;
         UnityEngine.Vector3 dropPos;
 
         initFingerPosition = argumentTouch.touch.position;
@@ -23,29 +21,27 @@ public class Strawberry : UnityEngine.MonoBehaviour
 
         snappingDistance = UnityEngine.Screen.height * 0.175f;
 
-        UnityEngine.Vector3 transformtem;
+        UnityEngine.Vector3 eulerAngles;
 
-        temp = UnityEngine.Random.Range(0, 360f);
-        temp2 = temp;
-        transformtem = transform.eulerAngles; transformtem.y = temp2; transform.eulerAngles = transformtem;
+        eulerAngles = transform.eulerAngles; eulerAngles.y = UnityEngine.Random.Range(0, 360f); transform.eulerAngles = eulerAngles;
 
         dropDistFromCamera = 0.9f + UnityEngine.Random.Range(-1.15f, 1.15f) - UnityEngine.Camera.main.transform.position.z;
         StartCoroutine(pop(distFromCamera));
         while (argumentTouch.touch.phase != UnityEngine.TouchPhase.Ended)
         {
-            UnityEngine.Vector3 transformtem2;
+            UnityEngine.Vector3 position;
 
             transform.position = UnityEngine.Camera.main.ScreenToWorldPoint(new UnityEngine.Vector3(argumentTouch.touch.position.x, argumentTouch.touch.position.y, distFromCamera));
-            transformtem2 = transform.position; transformtem2.y = transform.position.y - 1; transform.position = transformtem2;
-            if (!(snapped || argumentTouch.touch.position.y - initFingerPosition.y <= snappingDistance))
+            position = transform.position; position.y = transform.position.y - 1; transform.position = position;
+            if (!snapped && argumentTouch.touch.position.y - initFingerPosition.y > snappingDistance)
             {
                 snapped = true;
                 StartCoroutine(animateDistFromCameraTo(dropDistFromCamera, 0.5f));
             }
             if (transform.position.y < 0)
             {
-                UnityEngine.Vector3 transformtem3;
-                transformtem3 = transform.position; transformtem3.y = 0; transform.position = transformtem3;
+                UnityEngine.Vector3 groundPosition;
+                groundPosition = transform.position; groundPosition.y = 0; transform.position = groundPosition;
 
             }
             yield return null;
@@ -104,7 +100,7 @@ public class Strawberry : UnityEngine.MonoBehaviour
 
     public virtual void snapFruitBack()
     {
-        if (!(parentPlantGO == null))
+        if (parentPlantGO != null)
         {
 
             parentPlantGO.SendMessage("strawberrySnappedBack");
