@@ -130,7 +130,7 @@ public class Food : MonoBehaviour {
 				}
 			}
 			if (colliding) {
-				pushPoint /= (pushPointCount*1f);
+				pushPoint /= pushPointCount;
 				Vector3 normPushDirVector = (targetValue-pushPoint).normalized;
 				targetValue += normPushDirVector*0.3f;
 				targetValue.y = 0;
@@ -157,9 +157,8 @@ public class Food : MonoBehaviour {
 			yield return null;
 		}
 
-		float posValue = 0;
 		Vector3 pos = transform.position;
-		pos.y = posValue;
+		pos.y = 0;
 		transform.position = pos;
 		NavMeshObstacle foodNavMeshObstacle = (NavMeshObstacle)GetComponent(typeof(NavMeshObstacle));
 		foodNavMeshObstacle.enabled = true;
@@ -312,7 +311,7 @@ public class Food : MonoBehaviour {
 
 		for (int i = 0; i < gos.Length; i++) {
 			float testValueLeft = pos.x - gos[i].transform.position.x;
-			if (!(Mathf.Abs(testValueLeft) >= closestLeftValue) && !(pos.x <= gos[i].transform.position.x)) {
+			if (Mathf.Abs(testValueLeft) < closestLeftValue && pos.x > gos[i].transform.position.x) {
 				closestLeftValue = testValueLeft;
 				chosenIndexLeft = i;
 			}
@@ -325,9 +324,9 @@ public class Food : MonoBehaviour {
 		int chosenIndexRight = -1;
 
 		for (int i = 0; i < gos.Length; i++) {
-			float testValueLeft = pos.x - gos[i].transform.position.x;
-			if (!(Mathf.Abs(testValueLeft) >= closestRightValue) && !(pos.x >= gos[i].transform.position.x)) {
-				closestRightValue = testValueLeft;
+			float testValueRight = pos.x - gos[i].transform.position.x;
+			if (Mathf.Abs(testValueRight) < closestRightValue && pos.x < gos[i].transform.position.x) {
+				closestRightValue = testValueRight;
 				chosenIndexRight = i;
 			}
 		}
@@ -404,11 +403,9 @@ public class Food : MonoBehaviour {
 		print("Min x pos: "+minXPos);
 		print("Max x pos: "+maxXPos);
 		//get objects on screen
-		GameObject[] foodOnFloor = null;
-		foodOnFloor = GameObject.FindGameObjectsWithTag("Food");
+		GameObject[] foodOnFloor = GameObject.FindGameObjectsWithTag("Food");
 
-		GameObject[] tempFoodLocations = null;
-		tempFoodLocations = GameObject.FindGameObjectsWithTag("FruitFloorPlaceHolder"); 
+		GameObject[] tempFoodLocations = GameObject.FindGameObjectsWithTag("FruitFloorPlaceHolder"); 
 
 		GameObject[] foodOnScreen = null;
 		Array dummyArray = new Array();

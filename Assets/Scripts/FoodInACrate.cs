@@ -21,20 +21,20 @@ public class FoodInACrate : MonoBehaviour
 	public virtual IEnumerator pickUp( ArgumentTouch argumentTouch )
 	{
 		transform.parent = null;
-		float dragDistFromCamera = -1.8f - UnityEngine.Random.Range((float)-1.15f, (float)1.15f) - ( (Component)UnityEngine.Camera.main ).transform.position.z;
-		float time = ((float)0);
+		float dragDistFromCamera = -1.8f - UnityEngine.Random.Range(-1.15f, 1.15f) - UnityEngine.Camera.main.transform.position.z;
+		float time = 0f;
 		float duration = 0.33f;
 		Vector3 targetPosition = default(Vector3);
 		Vector3 changeInValue = default(Vector3);
 		Vector3 startValue = transform.position;
 		Vector3 startAngle = Geometry.EulerAnglesToHumanAngles( transform.eulerAngles );
-		Vector3 changeInAngles = new Vector3( (float)0, startAngle.y, (float)0 ) - startAngle;
-		float yShift = ((float)0);
+		Vector3 changeInAngles = new Vector3( 0f, startAngle.y, 0f ) - startAngle;
+		float yShift = 0f;
 		gameObject.tag = "DraggedObject";
 		while ( argumentTouch.touch.phase != TouchPhase.Ended )
 		{
 			time += UnityEngine.Time.deltaTime;
-			if ( !( time <= duration ) )
+			if ( time > duration )
 			{
 				time = duration;
 			}
@@ -49,17 +49,17 @@ public class FoodInACrate : MonoBehaviour
 			transform.position = position;
 			transform.eulerAngles = Tween.QuadOut( time, startAngle, changeInAngles, duration );
 			position = transform.position;
-			position.y = transform.position.y - ((float)1);
+			position.y = transform.position.y - 1f;
 			transform.position = position;
-			if ( !( transform.position.y >= ((float)0) ) )
+			if ( transform.position.y < 0f )
 			{
 				position = transform.position;
-				position.y = ((float)0);
+				position.y = 0f;
 				transform.position = position;
 			}
 			yield return null;
 		}
-		transform.eulerAngles = new Vector3( (float)0, startAngle.y, (float)0 );
+		transform.eulerAngles = new Vector3( 0f, startAngle.y, 0f );
 		gameObject.SendMessage( "dropFruitInLine", targetPosition );
 	}
 	

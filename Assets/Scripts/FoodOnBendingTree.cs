@@ -30,10 +30,10 @@ public class FoodOnBendingTree : MonoBehaviour
 	public virtual void Start()
 	{
 		GameObject originObject = new GameObject();
-		( (UnityEngine.Object)originObject ).name = "Origin";
+		originObject.name = "Origin";
 		originTransform = originObject.transform;
 		originTransform.parent = transform;
-		originTransform.localPosition = new Vector3( (float)0, 1.8f, (float)0 );
+		originTransform.localPosition = new Vector3( 0f, 1.8f, 0f );
 		originTransform.parent = parentTreeSegment;
 		originTransform.LookAt( transform );
 		transform.parent = originTransform;
@@ -46,7 +46,7 @@ public class FoodOnBendingTree : MonoBehaviour
 	public virtual void notRipe()
 	{
 		ripe = false;
-		( (MeshFilter)( (Component)this ).GetComponent( typeof( MeshFilter ) ) ).mesh = notRipeMesh;
+		( (MeshFilter)GetComponent( typeof( MeshFilter ) ) ).mesh = notRipeMesh;
 		gameObject.tag = "Untagged";
 		SphereCollider sphereCollider = (SphereCollider)gameObject.GetComponent( typeof( SphereCollider ) );
 		sphereCollider.radius = 0.3f;
@@ -62,25 +62,25 @@ public class FoodOnBendingTree : MonoBehaviour
 		{
 			return;
 		}
-		if ( !( gameObject.tag == "FruitOnTree" ) )
+		if ( gameObject.tag != "FruitOnTree" )
 		{
 			return;
 		}
-		draggingDistance = ( ( (Component)Camera.main ).transform.position - originTransform.position ).magnitude;
+		draggingDistance = ( Camera.main.transform.position - originTransform.position ).magnitude;
 		draggingOffset = originTransform.position - Camera.main.ScreenToWorldPoint( new Vector3( argumentTouch.touch.position.x, argumentTouch.touch.position.y, draggingDistance ) );
 		gameObject.tag = "DraggedObject";
 		GameObject.FindGameObjectWithTag( "Caterpillar" ).SendMessage( "lookAtObjectOfInterest", transform );
 		bendingTreeScript.playShakeSound();
-		iTween.Stop( ( (Component)originTransform ).gameObject );
+		iTween.Stop( originTransform.gameObject );
 	}
 	
 	public virtual void OnFingerDrag( ArgumentTouch argumentTouch )
 	{
-		if ( !( gameObject.tag == "DraggedObject" ) )
+		if ( gameObject.tag != "DraggedObject" )
 		{
 			return;
 		}
-		if ( !( Time.time - tapTime >= 0.1f ) )
+		if ( Time.time - tapTime < 0.1f )
 		{
 			return;
 		}
@@ -98,11 +98,11 @@ public class FoodOnBendingTree : MonoBehaviour
 			{
 				return;
 			}
-			if ( Mathf.Abs( bendingTreeScript.bendAngle ) > 25f || !( Mathf.Abs( fingerWorldPos.y - transform.position.y ) <= 0.75f ) )
+			if ( Mathf.Abs( bendingTreeScript.bendAngle ) > 25f || Mathf.Abs( fingerWorldPos.y - transform.position.y ) > 0.75f )
 			{
 				fruitPicked = true;
 				bendingTreeScript.playPickSound();
-				draggingDistance = transform.position.z - 5f - ( (Component)Camera.main ).transform.position.z;
+				draggingDistance = transform.position.z - 5f - Camera.main.transform.position.z;
 				transform.parent = null;
 				transform.eulerAngles = Vector3.zero;
 				originTransform.localEulerAngles = originLocalAngles;
@@ -111,10 +111,10 @@ public class FoodOnBendingTree : MonoBehaviour
 		else
 		{
 			transform.position = fingerWorldPos - Vector3.up;
-			if ( !( transform.position.y >= ((float)0) ) )
+			if ( transform.position.y < 0f )
 			{
 				Vector3 position = transform.position;
-				position.y = ((float)0);
+				position.y = 0f;
 				transform.position = position;
 			}
 		}
@@ -139,7 +139,7 @@ public class FoodOnBendingTree : MonoBehaviour
 			}
 			else
 			{
-				iTween.PunchRotation( ( (Component)originTransform ).gameObject, new Hash
+				iTween.PunchRotation( originTransform.gameObject, new Hash
 				{
 					{ "x", 35 },
 					{ "time", 2f }
@@ -164,7 +164,7 @@ public class FoodOnBendingTree : MonoBehaviour
 		transform.localEulerAngles = initLocalEulerAngles;
 		gameObject.tag = "FruitOnTree";
 		fruitPicked = false;
-		( (Component)this ).GetComponent<Collider>().enabled = true;
+		GetComponent<Collider>().enabled = true;
 	}
 	
 	public virtual void inputDisabled()

@@ -40,8 +40,8 @@ public class FruitOnTree : MonoBehaviour
 	public virtual void notRipe()
 	{
 		ripe = false;
-		( (MeshFilter)( (Component)this ).GetComponent( typeof( MeshFilter ) ) ).mesh = notRipeMesh;
-		( (Component)this ).GetComponent<Renderer>().material.mainTexture = notRipeTexture;
+		( (MeshFilter)GetComponent( typeof( MeshFilter ) ) ).mesh = notRipeMesh;
+		GetComponent<Renderer>().material.mainTexture = notRipeTexture;
 		gameObject.tag = "Untagged";
 	}
 	
@@ -53,7 +53,7 @@ public class FruitOnTree : MonoBehaviour
 		initLocalEulerAngles = transform.localEulerAngles;
 		initLocalScale = transform.localScale;
 		treeTransform = ObjectFinding.FindTopParent( transform );
-		treeScript = (FruitTree)( (Component)treeTransform ).gameObject.GetComponent( typeof( FruitTree ) );
+		treeScript = (FruitTree)treeTransform.gameObject.GetComponent( typeof( FruitTree ) );
 	}
 	
 	public virtual void setInitWorldPosition( Vector3 p )
@@ -68,15 +68,15 @@ public class FruitOnTree : MonoBehaviour
 		{
 			return;
 		}
-		if ( !( gameObject.tag == "FruitOnTree" ) )
+		if ( gameObject.tag != "FruitOnTree" )
 		{
 			return;
 		}
 		posDifference = Vector3.zero;
 		treeScript.setBranchWeights( originTransform.position );
 		treeScript.resetBranches();
-		initDistFromCamera = ( ( (Component)Camera.main ).transform.position - transform.position ).magnitude;
-		Ray ray = Camera.main.ScreenPointToRay( new Vector3( argumentTouch.touch.position.x, argumentTouch.touch.position.y, ((float)0) ) );
+		initDistFromCamera = ( Camera.main.transform.position - transform.position ).magnitude;
+		Ray ray = Camera.main.ScreenPointToRay( new Vector3( argumentTouch.touch.position.x, argumentTouch.touch.position.y, 0f ) );
 		dragOffset = ray.GetPoint( initDistFromCamera ) - transform.position;
 		gameObject.tag = "DraggedObject";
 		GameObject.FindGameObjectWithTag( "Caterpillar" ).SendMessage( "lookAtObjectOfInterest", transform );
@@ -84,11 +84,11 @@ public class FruitOnTree : MonoBehaviour
 	
 	public virtual void OnFingerDrag( ArgumentTouch argumentTouch )
 	{
-		if ( !( gameObject.tag == "DraggedObject" ) )
+		if ( gameObject.tag != "DraggedObject" )
 		{
 			return;
 		}
-		if ( !( Time.time - tapTime >= 0.1f ) )
+		if ( Time.time - tapTime < 0.1f )
 		{
 			return;
 		}
@@ -96,26 +96,26 @@ public class FruitOnTree : MonoBehaviour
 		if ( !fruitPicked )
 		{
 			treeScript.fruitPulled = true;
-			Ray ray = Camera.main.ScreenPointToRay( new Vector3( argumentTouch.touch.position.x, argumentTouch.touch.position.y, ((float)0) ) );
+			Ray ray = Camera.main.ScreenPointToRay( new Vector3( argumentTouch.touch.position.x, argumentTouch.touch.position.y, 0f ) );
 			transform.position = ray.GetPoint( initDistFromCamera ) - dragOffset;
 			posDifference = transform.position - initWorldPos;
-			if ( !ripe && !( posDifference.sqrMagnitude <= 1f ) )
+			if ( !ripe && posDifference.sqrMagnitude > 1f )
 			{
 				posDifference.Normalize();
 				transform.position = initWorldPos + posDifference;
 			}
 			treeScript.followFruit( posDifference * 0.67f );
 			transform.LookAt( originTransform );
-			transform.Rotate( 90f, (float)0, (float)0 );
-			if ( !( posDifference.sqrMagnitude <= 1f ) && ripe )
+			transform.Rotate( 90f, 0f, 0f );
+			if ( posDifference.sqrMagnitude > 1f && ripe )
 			{
 				fruitLastPickTime = Time.time;
 				treeScript.fruitPulled = false;
 				fruitPicked = true;
 				StartCoroutine( treeScript.settle( posDifference ) );
 				treeScript.playPickSound();
-				transform.eulerAngles = new Vector3( (float)0, UnityEngine.Random.Range( (float)0, 360f ), (float)0 );
-				dragDistFromCamera = -1.8f + UnityEngine.Random.Range( (float)-1.15f, (float)1.15f ) - ( (Component)Camera.main ).transform.position.z;
+				transform.eulerAngles = new Vector3( 0f, UnityEngine.Random.Range( 0f, 360f ), 0f );
+				dragDistFromCamera = -1.8f + UnityEngine.Random.Range( -1.15f, 1.15f ) - Camera.main.transform.position.z;
 			}
 		}
 		else
@@ -124,10 +124,10 @@ public class FruitOnTree : MonoBehaviour
 			Vector3 position = transform.position;
 			position.y = transform.position.y - 1f;
 			transform.position = position;
-			if ( !( transform.position.y >= ((float)0) ) )
+			if ( transform.position.y < 0f )
 			{
 				position = transform.position;
-				position.y = ((float)0);
+				position.y = 0f;
 				transform.position = position;
 			}
 		}
@@ -144,15 +144,14 @@ public class FruitOnTree : MonoBehaviour
 			transform.localPosition = initLocalPos;
 			transform.localEulerAngles = initLocalEulerAngles;
 			MonoBehaviour.print( posDifference.magnitude );
-			if ( !( posDifference.magnitude >= 0.1f ) )
+			if ( posDifference.magnitude < 0.1f )
 			{
 				if ( pokeCount >= 3 && ripe )
 				{
-					Vector3 dropPos = default(Vector3);
-					dropPos = ( GameObject.FindWithTag( "Caterpillar" ).transform.position + transform.position * 2f ) * 0.333f;
-					dropPos.z = -1.8f + UnityEngine.Random.Range( (float)-1.15f, (float)1.15f );
+					Vector3 dropPos = ( GameObject.FindWithTag( "Caterpillar" ).transform.position + transform.position * 2f ) * 0.333f;
+					dropPos.z = -1.8f + UnityEngine.Random.Range( -1.15f, 1.15f );
 					transform.parent = null;
-					transform.eulerAngles = new Vector3( (float)0, UnityEngine.Random.Range( (float)0, 360f ), (float)0 );
+					transform.eulerAngles = new Vector3( 0f, UnityEngine.Random.Range( 0f, 360f ), 0f );
 					gameObject.SendMessage( "dropFruitInLine", dropPos );
 					treeTransform.SendMessage( "flickFruit" );
 				}
@@ -186,7 +185,7 @@ public class FruitOnTree : MonoBehaviour
 		transform.localEulerAngles = initLocalEulerAngles;
 		gameObject.tag = "FruitOnTree";
 		fruitPicked = false;
-		( (Component)this ).GetComponent<Collider>().enabled = true;
+		GetComponent<Collider>().enabled = true;
 	}
 	
 	public virtual void inputDisabled()

@@ -63,12 +63,12 @@ public class StrawberryPlant : UnityEngine.MonoBehaviour
         float d;
         float startV;
         float changeV;
-        if (!(fullyWateredToday))
+        if (!fullyWateredToday)
         {
-            if (!(refillTime < 0.1f))
+            if (refillTime >= 0.1f)
             {
 
-                if (!(growSound == null)) GetComponent<UnityEngine.AudioSource>().PlayOneShot(growSound, 0.5f);
+                if (growSound != null) GetComponent<UnityEngine.AudioSource>().PlayOneShot(growSound, 0.5f);
                 fullyWateredToday = true;
 
                 if (GameData.day > 0)
@@ -124,8 +124,7 @@ public class StrawberryPlant : UnityEngine.MonoBehaviour
         fullyWateredToday = false;
         fullyGrown = false;
         anim.CrossFade("Pluck", 0);
-        UnityEngine.GameObject go = null;
-        go = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(strawberryPrefab);
+        UnityEngine.GameObject go = UnityEngine.Object.Instantiate(strawberryPrefab);
         go.SendMessage("pickUp", argumentTouch);
         go.SendMessage("fillParentPlantVar", gameObject);
 
