@@ -121,9 +121,9 @@ public class Flower : MonoBehaviour
 		for (i = 0; i < floor; i++)
 			jointSequence [i].localScale = initLocalSizes [i];
 
-		float yy = (progress - floor * seqPart) / seqPart;
+		float partProgress = (progress - floor * seqPart) / seqPart;
 
-		jointSequence [floor].localScale = Tween.Linear (yy, Vector3.zero, initLocalSizes [floor], 1f);
+		jointSequence [floor].localScale = Tween.Linear (partProgress, Vector3.zero, initLocalSizes [floor], 1f);
 
 		erect (progress, 1);
 	}

@@ -242,9 +242,8 @@ public class Flower2 : MonoBehaviour
 	{
 		bendAngle += tailVelocity * Time.deltaTime * 0.67f;
 		
-		float f = bendAngle * bendStrength;
 		Vector3 angles = transform.localEulerAngles;
-		angles.z = f;
+		angles.z = bendAngle * bendStrength;
 		transform.localEulerAngles = angles;
 	}
 }

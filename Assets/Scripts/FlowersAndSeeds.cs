@@ -79,14 +79,14 @@ public class FlowersAndSeeds : MonoBehaviour {
 		var totalSeedTargets = seedTargets.Length;
 
 		while(loadNewFlowerIndex){
-			var index2 = index;
-			while(index2 < flowerLoaded.Length){
-				if(flowerLoaded[index2]){
+			var scanIndex = index;
+			while(scanIndex < flowerLoaded.Length){
+				if(flowerLoaded[scanIndex]){
 					index++;
 				}else{
-					index2 = flowerLoaded.Length;
+					scanIndex = flowerLoaded.Length;
 				}
-				index2++;
+				scanIndex++;
 			}
 			print("FlowerIndex: " + index);	
 			
@@ -99,19 +99,19 @@ public class FlowersAndSeeds : MonoBehaviour {
 					seedPlantingFiguredOut = true;
 				}
 
-				var index3 = PlayerPrefs.GetInt("Flower-" + index + "-PotIndex", 0);
+				var potIndex = PlayerPrefs.GetInt("Flower-" + index + "-PotIndex", 0);
 				string flowerType = PlayerPrefs.GetString("Flower-" + index + "-Type", "Flower-Sunflower");
 
 				//Sometimes, the tag isn't updated in the array. This will catch that (sometimes)
-				if(index3 < seedTargets.Length && seedTargets[index3].tag == "SeedTarget"){
+				if(potIndex < seedTargets.Length && seedTargets[potIndex].tag == "SeedTarget"){
 					var nFlower = Instantiate(Resources.Load("IAPObjects/" + flowerType, typeof(GameObject)) as GameObject);
-					nFlower.transform.parent = seedTargets[index3].transform; 
+					nFlower.transform.parent = seedTargets[potIndex].transform; 
 					nFlower.transform.localPosition = Vector3.zero;
 					nFlower.transform.localEulerAngles = Vector3.zero;
-					seedTargets[index3].tag = "Untagged";	//This will get reset to SeedTarget when fillGarden sets it
+					seedTargets[potIndex].tag = "Untagged";	//This will get reset to SeedTarget when fillGarden sets it
 					totalSeedTargets--;
 					nFlower.SendMessage("setPlantStateFromDay", dayWhenPlanted);
-					fillScriptVariable(seedTargets[index3], nFlower);	
+					fillScriptVariable(seedTargets[potIndex], nFlower);	
 				}	
 				flowerLoaded[index] = true;
 			}else{
@@ -124,7 +124,7 @@ public class FlowersAndSeeds : MonoBehaviour {
 				initSeed = Instantiate(initSeedPerfab);
 			}
 			if(seedTargets.Length > 1){
-				GameObject labamba = Instantiate(Resources.Load("IAPObjects/FlowerSeedsIAP", typeof(GameObject)) as GameObject);
+				GameObject flowerSeedsIAP = Instantiate(Resources.Load("IAPObjects/FlowerSeedsIAP", typeof(GameObject)) as GameObject);
 			}
 		}
 	

@@ -172,8 +172,7 @@ public class Seed : MonoBehaviour {
     transform.eulerAngles = new Vector3(transform.eulerAngles.x, tempEulerY, transform.eulerAngles.z);
 
     // Sets the Z angle to zero whenever the user's finger is on the screen
-    float tempEulerZ = 0;
-    transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, tempEulerZ);
+    transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, 0);
   }
 
   // Runs when the seed is released. If the snapPointIndex is empty, the seed falls back into the ground and resets itself.
@@ -244,14 +243,12 @@ public class Seed : MonoBehaviour {
     dropID += 1;
     int internalID = dropID;
 
-    float tempEulerX = 0;
     Vector3 tempEulers = transform.eulerAngles;
-    tempEulers.x = tempEulerX;
+    tempEulers.x = 0;
     transform.eulerAngles = tempEulers;
 
-    float tempEulerZ = 0;
     Vector3 tempEulers2 = transform.eulerAngles;
-    tempEulers2.z = tempEulerZ;
+    tempEulers2.z = 0;
     transform.eulerAngles = tempEulers2;
 
     gameObject.tag = "Seed";
@@ -298,9 +295,8 @@ public class Seed : MonoBehaviour {
       GameObject seedParent = new GameObject();
       seedParent.transform.position = transform.position;
 
-      float tempTransformY = 0;
       Vector3 tempTransformPosition = seedParent.transform.position;
-      tempTransformPosition.y = tempTransformY;
+      tempTransformPosition.y = 0;
       seedParent.transform.position = tempTransformPosition;
       transform.parent = seedParent.transform;
    
@@ -340,9 +336,8 @@ public class Seed : MonoBehaviour {
     shadow.SendMessage("makeReadParentAlpha");
     while(time < duration) {
       tweenedValue =Tween.Linear(time, 1f, -1f, duration);
-      float alpha = tweenedValue;
       Color col = rend.material.color;
-      col.a = alpha;
+      col.a = tweenedValue;
       rend.material.color = col;
       time += Time.deltaTime;
       yield return null;

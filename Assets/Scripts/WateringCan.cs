@@ -77,14 +77,14 @@ public class WateringCan : MonoBehaviour{
 		
 		float dist = -Camera.main.transform.position.z + 2f;
 		
-		float yValNormalised = (float)argumentTouch.touch.position.y / (float)Screen.height;
+		float yValNormalised = argumentTouch.touch.position.y / Screen.height;
 		float newDestinationZ = (yValNormalised-0.25f) * 10f * 2.86f - 6f;
 		newDestinationZ = Mathf.Clamp(newDestinationZ, -3f, 3f);
 		dist = newDestinationZ - Camera.main.transform.position.z;
 		
 		Vector3 turnGlobalCoords = Camera.main.ScreenToWorldPoint(new Vector3(argumentTouch.touch.position.x,argumentTouch.touch.position.y, dist));
 		
-		if(!(turnGlobalCoords.y >= 1.612f))
+		if(turnGlobalCoords.y < 1.612f)
 		turnGlobalCoords.y = 1.612f;
 		
 		currentEulerAngles = transform.eulerAngles;
@@ -114,7 +114,7 @@ public class WateringCan : MonoBehaviour{
 			transform.position = Vector3.SmoothDamp(initPos, transform.position, ref velocity, 0.1f);
 			
 			targetSnapPointYPosition = snapPoints[closestSnapPointIndex].transform.position.y;
-			if(!(Mathf.Abs(Mathf.DeltaAngle(transform.eulerAngles.y, targetEulerAngles.y)) >= 2.5f))
+			if(Mathf.Abs(Mathf.DeltaAngle(transform.eulerAngles.y, targetEulerAngles.y)) < 2.5f)
 			snapPoints[closestSnapPointIndex].SendMessage("wateringCanIsWateringMe",1f);
 			if(((lastSnapPoint != null) && (lastSnapPoint != snapPoints[closestSnapPointIndex])))
 			{
@@ -132,11 +132,10 @@ public class WateringCan : MonoBehaviour{
 	    transform.eulerAngles = new Vector3(transform.eulerAngles.x, currentRotationY, transform.eulerAngles.z);
 		
 		
-		var currentRotationZ= 0;
-	    transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, (float)currentRotationZ);
+	    transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, 0f);
 		
 		wateringTime = Mathf.Clamp(wateringTime, 0, 1);
-		if(!(wateringTime <= 0))
+		if(wateringTime > 0)
 		{
 			if(!aSource.isPlaying)
 			aSource.Play();
@@ -200,15 +199,13 @@ public class WateringCan : MonoBehaviour{
 		GameObject.FindGameObjectWithTag("GameData").SendMessage("introduceSleepingArea");
 		
 		
-		float a = 0;
 		Vector3 eulerAngles = transform.eulerAngles;
-		eulerAngles.x = a;
+		eulerAngles.x = 0;
 		transform.eulerAngles = eulerAngles;
 		
 		
-		float c = 0;
 		eulerAngles = transform.eulerAngles;
-		eulerAngles.z = c;
+		eulerAngles.z = 0;
 		transform.eulerAngles = eulerAngles;
 		
 		GetComponent<Collider>().enabled = true;
@@ -248,7 +245,7 @@ public class WateringCan : MonoBehaviour{
 		startYAngle = Geometry.EulerAngleToHumanAngle(transform.eulerAngles.y);
 		changeInYAngle = Geometry.EulerAngleToHumanAngle(canInitEulerAngles.y) - startYAngle;
 		
-		if(!(Mathf.Abs(changeInYAngle) <= 180f))
+		if(Mathf.Abs(changeInYAngle) > 180f)
 		changeInYAngle = Mathf.Sign(changeInYAngle) * (Mathf.Abs(changeInYAngle) - 360f);
 		
 		while((time < duration) && (dropID == internalID))
@@ -308,14 +305,14 @@ public class WateringCan : MonoBehaviour{
 			screenPos = Camera.main.WorldToScreenPoint(snapPoints[i].transform.position);
 			dist = (touchPos - screenPos).sqrMagnitude;
 			
-			if(!((dist >= smallestDist) || (dist >= snapSqrDistance))){
-				if(!(indexOf(snapPoints[i], snapPointsWithBottomForgiveness) == -1))
+			if(dist < smallestDist && dist < snapSqrDistance){
+				if(indexOf(snapPoints[i], snapPointsWithBottomForgiveness) != -1)
 				{
 					index = i;
 					smallestDist = dist;
 				}
 				else{
-					if(!(touchPos.y <= screenPos.y - (snapDistance * 0.5f)))
+					if(touchPos.y > screenPos.y - (snapDistance * 0.5f))
 					{
 						index = i;
 						smallestDist = dist;

@@ -14,13 +14,13 @@ public class WateringCanTarget : MonoBehaviour{
 	
 	public virtual void wateringCanIsWateringMe ( float dist  )
 	{
-		if(!(progressBarPointer == null))
+		if(progressBarPointer != null)
 		progressBarPointer.SendMessage("wateringInProgress",dist);
 	}
 	
 	public virtual void wateringCanFinishedWateringMe (  )
 	{
-		if(!(progressBarPointer == null))
+		if(progressBarPointer != null)
 		progressBarPointer.SendMessage("wateringFinished");
 	}
 	
