@@ -32,9 +32,8 @@ public class FireflyLight : MonoBehaviour
 		if(isLightTurnedOn)
 		{
 			lightTransform.LookAt(cameraTransform);
-			var yAngle = lightTransform.eulerAngles.y + 180;
 			var angles = lightTransform.eulerAngles;
-			angles.y = yAngle;
+			angles.y = lightTransform.eulerAngles.y + 180;
 			lightTransform.eulerAngles = angles;
 		}
 	}

@@ -178,7 +178,7 @@ public class Fish : MonoBehaviour
 		float time = Time.deltaTime;
 		float duration = 1;
 		
-		float upDuration = startPos.y + changeInPos.y;
+		float peakHeight = startPos.y + changeInPos.y;
 		
 		Color opaqueColor = fishRenderer.material.color;
 		opaqueColor.a = 1;
@@ -223,7 +223,7 @@ public class Fish : MonoBehaviour
 		changeInAngles = transform.eulerAngles - startAngles;
 		
 		time = Time.deltaTime;
-		duration = Mathf.Sqrt(Mathf.Abs(1 / (upDuration * 1.5f)));
+		duration = Mathf.Sqrt(Mathf.Abs(1 / (peakHeight * 1.5f)));
 		
 		anim["FishSwim"].speed = 2;	
 		

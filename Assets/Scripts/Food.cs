@@ -45,9 +45,9 @@ public class Food : MonoBehaviour {
 		float time;
 		float duration;
 
-		int ehb = 0;
+		int loopCount = 0;
 		while (wiggleID == internalID) {
-			ehb++;
+			loopCount++;
 			time = 0.0167f;
 			startValue = Geometry.EulerAnglesToHumanAngles(transform.eulerAngles);
 			randomCircleValue = Random.insideUnitCircle*wiggleAmount;
@@ -61,7 +61,7 @@ public class Food : MonoBehaviour {
 				time += Time.deltaTime;
 				yield return null;
 			}
-			if (ehb  > 100) {
+			if (loopCount  > 100) {
 				wiggleID++;
 			}
 		}

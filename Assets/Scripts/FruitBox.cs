@@ -25,7 +25,7 @@ public class FruitBox : MonoBehaviour
 		i = 0;
 		for ( ; i < fruits.Length; i++ )
 		{
-			if ( !( fruits[i] == null ) )
+			if ( fruits[i] != null )
 			{
 				fruits[i].SendMessage( "pickUp", argumentTouch );
 				draggedFruit = fruits[i];
@@ -37,7 +37,7 @@ public class FruitBox : MonoBehaviour
 		}
 		MonoBehaviour.print( "No more Fruits in Crate" );
 		draggedFruit = null;
-		( (Component)Camera.main ).SendMessage( "addGOToTouchGestureExceptions", gameObject );
+		Camera.main.SendMessage( "addGOToTouchGestureExceptions", gameObject );
 	}
 	
 	public virtual void OnFingerUp()
@@ -46,7 +46,7 @@ public class FruitBox : MonoBehaviour
 	
 	public virtual void snapFruitBack()
 	{
-		if ( !( i < fruits.Length ) || !( fruits[i] == null ) )
+		if ( i >= fruits.Length || fruits[i] != null )
 		{
 			return;
 		}

@@ -105,10 +105,9 @@ public class LeafBoat : MonoBehaviour
 
             target = findClosestDock(target);
 
-            float heightOffset = 0;
             Vector3 cursorPos = cursorTransform.position;
 
-            cursorPos.y = heightOffset;
+            cursorPos.y = 0;
 
             cursorTransform.position = cursorPos;
         }

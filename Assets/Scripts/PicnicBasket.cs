@@ -35,7 +35,7 @@ public class PicnicBasket : MonoBehaviour
 
 	public virtual IEnumerator OnFingerDown()
 	{
-		if (!(Time.time - lastTapTime < 0.16f))
+		if (Time.time - lastTapTime >= 0.16f)
 		{
 			lastTapTime = Time.time;
 			basketAnimation["Punch"].time = 0f;

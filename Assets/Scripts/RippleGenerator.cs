@@ -42,7 +42,7 @@ public class RippleGenerator : MonoBehaviour {
 		if(isGeneratingFingerRipples == true && isGeneratingRipples == false) {
 			ripples = new GameObject[numberOfRipples];
 			for(int i = 0; i < ripples.Length; i++) {
-				ripples[i] = (GameObject)Instantiate(ripplePrefab);
+				ripples[i] = Instantiate(ripplePrefab);
 				ripples[i].transform.localScale = Vector3.one * rippleScale;
 			}
 		}
@@ -52,7 +52,7 @@ public class RippleGenerator : MonoBehaviour {
 		ripples = new GameObject[numberOfRipples];
 		
 		for(int i = 0; i < ripples.Length; i++) {
-			ripples[i] = (GameObject)Instantiate(ripplePrefab);
+			ripples[i] = Instantiate(ripplePrefab);
 			ripples[i].transform.localScale = Vector3.one * rippleScale;
 		}
 		
@@ -91,7 +91,7 @@ public class RippleGenerator : MonoBehaviour {
 		
 		Mesh mesh = ((MeshFilter)wakeGameObject.GetComponent(typeof(MeshFilter))).mesh;
 		
-		float distUptoWakeQuality = wakeLength * 1.0f/(wakeQuality * 1.0f); //the distance frog should travel for one wake peice to be formed
+		float distUptoWakeQuality = (float)wakeLength / wakeQuality; //the distance frog should travel for one wake peice to be formed
 		
 		Vector3 lastframeFrogPos = transform.position;
 		Vector3[] vertices = new Vector3[wakeQuality+wakeQuality];
@@ -132,9 +132,9 @@ public class RippleGenerator : MonoBehaviour {
 					i++;
 				}
 				
-				float normal = 1.0f/((wakeQuality-1)*1.0f);
-				uv[uv.Length-2].x += normal;
-				uv[uv.Length-1].x += normal;
+				float uvStep = 1.0f/(wakeQuality-1);
+				uv[uv.Length-2].x += uvStep;
+				uv[uv.Length-1].x += uvStep;
 				
 				if(Mathf.Abs(uv[0].x - 1) < 0.001f) {
 					generateUVs(uv);
@@ -188,7 +188,7 @@ public class RippleGenerator : MonoBehaviour {
 	}
 	
 	public virtual void generateUVs(Vector2[] uv) {
-		float init = 0.5f/((wakeQuality - 1)*1.0f);
+		float init = 0.5f/(wakeQuality - 1);
 		for(int i = 0; i < uv.Length; i++) {
 			if(i%2 == 0) {
 				uv[i].x = i*init;

@@ -76,20 +76,17 @@ public class ShadowGeneric : MonoBehaviour {
       if(parentRenderer.enabled) {
         shadowStrength = maxStrength * (fadeOffHeight - parentTransform.position.y - heightOffset) / fadeOffHeight;
         if(readParentAlpha) shadowStrength = Mathf.Clamp(shadowStrength, 0, parentRenderer.material.color.a);
-        float tempColorA = Mathf.Clamp(shadowStrength, 0, maxStrength);
         Color tempColorLU = rend.material.color;
-        tempColorLU.a = tempColorA;
+        tempColorLU.a = Mathf.Clamp(shadowStrength, 0, maxStrength);
         rend.material.color = tempColorLU;
         transform.position = parentTransform.position;
-        float tempTransformY = yPos;
         Vector3 tempTransformPosition = transform.position;
-        tempTransformPosition.y = tempTransformY;
+        tempTransformPosition.y = yPos;
         transform.position = tempTransformPosition;
       }
       else {
-        float tempColorA = 0;
         Color tempColorLU = rend.material.color;
-        tempColorLU.a = tempColorA;
+        tempColorLU.a = 0;
         rend.material.color = tempColorLU;
       }
     }

@@ -8,7 +8,7 @@ public class TreasureChest : MonoBehaviour {
       public TreasureChest() {}
       public virtual void Start ()
       {
-    	      pondAreaContentManager = ((GameObject.Find("WaterbaseAndIsland") as GameObject).GetComponent(typeof(PondAreaContentManager)) as PondAreaContentManager);
+    	      pondAreaContentManager = (GameObject.Find("WaterbaseAndIsland").GetComponent(typeof(PondAreaContentManager)) as PondAreaContentManager);
       }
       
       public virtual void activate ()

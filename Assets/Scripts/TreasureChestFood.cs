@@ -10,8 +10,8 @@ public class TreasureChestFood : MonoBehaviour {
       public virtual void Start ()
       {
             foodScript.restrictions = new Transform[2];
-            foodScript.restrictions[0] = (GameObject.Find("FoodDropRestriction-Island1") as GameObject).transform;
-            foodScript.restrictions[1] = (GameObject.Find("FoodDropRestriction-Island2") as GameObject).transform;
+            foodScript.restrictions[0] = GameObject.Find("FoodDropRestriction-Island1").transform;
+            foodScript.restrictions[1] = GameObject.Find("FoodDropRestriction-Island2").transform;
       }
       
       public virtual void positionInBox (Transform treasureBoxTransfrom)

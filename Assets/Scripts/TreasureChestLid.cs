@@ -27,16 +27,15 @@ public class TreasureChestLid : MonoBehaviour {
 		setLocalEulerAngleX(initLidAngle);
 		
         Vector3 position = argumentTouch.touch.worldPosition;
-        Vector3 position1 = transform.InverseTransformPoint(position);
-        jointPoint = transform.TransformPoint(new Vector3(position1.x, 0, 0));
+        Vector3 localTouchPos = transform.InverseTransformPoint(position);
+        jointPoint = transform.TransformPoint(new Vector3(localTouchPos.x, 0, 0));
         jointScreenPos = Camera.main.WorldToScreenPoint(jointPoint);
         initScreenVector = argumentTouch.touch.position - jointScreenPos;
     }
     
     public virtual void OnFingerDrag(ArgumentTouch argumentTouch)  {
 		
-        Vector2 dragScreenVector = new Vector2();
-        dragScreenVector = argumentTouch.touch.position - jointScreenPos;
+        Vector2 dragScreenVector = argumentTouch.touch.position - jointScreenPos;
         setLocalEulerAngleY(0);
         setLocalEulerAngleZ(0);
         float dragAngle;
@@ -89,7 +88,7 @@ public class TreasureChestLid : MonoBehaviour {
 		
         float duration = Mathf.Abs(changeInAngle) / 100 * 0.5f;
         
-        while (!((time >= duration)) && internalID == openCloseID) {
+        while (time < duration && internalID == openCloseID) {
             setLocalEulerAngleY(0);
             setLocalEulerAngleZ(0);
             setLocalEulerAngleX(Tween.QuadOut(time, startAngle, changeInAngle, duration));
@@ -123,7 +122,7 @@ public class TreasureChestLid : MonoBehaviour {
 		
         float duration = Mathf.Abs(changeInAngle) / 100 * 1.5f;
         
-        while (!((time >= duration)) && internalID == openCloseID) {
+        while (time < duration && internalID == openCloseID) {
             setLocalEulerAngleY(0);
             setLocalEulerAngleZ(0);
             setLocalEulerAngleX(Tween.BounceOut(time, startAngle, changeInAngle, duration));

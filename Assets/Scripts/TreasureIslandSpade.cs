@@ -109,7 +109,7 @@ public class TreasureIslandSpade : MonoBehaviour {
 		float startPos = transform.position.y;
 		float changeInPos = minYPos - startPos;
 		
-		while (!((time >= duration)) && internalID == OnFingerUpID) {
+		while (time < duration && internalID == OnFingerUpID) {
 			
 			setPositionY(Tween.QuadIn(time, startPos, changeInPos, duration));
 			time += Time.deltaTime;

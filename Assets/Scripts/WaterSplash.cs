@@ -24,12 +24,12 @@ public class WaterSplash : MonoBehaviour {
 		anim.Play();
 		float time = 0;
 		float duration = anim["Splash"].length*0.95f;
-		float a = 0;
+		float alpha = 0;
 		splashParticles.Emit(20);
 		GetComponent<AudioSource>().PlayOneShot(splashSound);
 		while(time < 1 && (splashID == internalID)) {
-			a = Tween.Linear(time, 1.2f, -1.2f, 1);
-			splashRenderer.material.SetColor("_TintColor", new Color(0.5f, 0.5f, 0.5f, a));
+			alpha = Tween.Linear(time, 1.2f, -1.2f, 1);
+			splashRenderer.material.SetColor("_TintColor", new Color(0.5f, 0.5f, 0.5f, alpha));
 			time = anim["Splash"].time/duration;
 			yield return null;
 		}

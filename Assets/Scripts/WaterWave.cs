@@ -23,7 +23,7 @@ public class WaterWave : MonoBehaviour{
 		int i = 0;
 		while(i < halfRefPointsLength)
 		{
-			float yOffSet = (((float)i * 1f) / ((refPoints.Length * 1f))) * wavePeriod;
+			float yOffSet = ((float)i / refPoints.Length) * wavePeriod;
 			StartCoroutine(wave(i, yOffSet));
 			i+=1;
 		}

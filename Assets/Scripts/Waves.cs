@@ -18,9 +18,8 @@ public class Waves : MonoBehaviour {
 		// using the mainTextureScale x or y value, cant do it in inspector due to 
 		// mixing up z height of wave and y height in scene
 		if(yieldTime/2.0f%2.0f == 0) {
-			int t = -1;
 			Vector2 scale = rend.material.mainTextureScale;
-			scale.y = t;
+			scale.y = -1;
 			rend.material.mainTextureScale = scale;
 		}
 		
@@ -30,9 +29,9 @@ public class Waves : MonoBehaviour {
 	public virtual IEnumerator animateWave() {
 		
 		float time = 0;
-		float a = 0;
+		float alpha = 0;
 		
-		rend.material.SetColor("_TintColor", new Color(0.5f, 0.5f, 0.5f, a));
+		rend.material.SetColor("_TintColor", new Color(0.5f, 0.5f, 0.5f, alpha));
 		yield return new WaitForSeconds(yieldTime);
 		
 		while(true) {
@@ -41,8 +40,8 @@ public class Waves : MonoBehaviour {
 			while(time < waveDuration) {
 				float x = Tween.QuadOut(time, -3, 4, waveDuration);
 				rend.material.mainTextureOffset = new Vector2(x, rend.material.mainTextureOffset.y);
-				a = Tween.QuadInOut(time, -0.15f, 0.5f, waveDuration*0.33f);
-				rend.material.SetColor("_TintColor", new Color(0.5f, 0.5f, 0.5f, a));
+				alpha = Tween.QuadInOut(time, -0.15f, 0.5f, waveDuration*0.33f);
+				rend.material.SetColor("_TintColor", new Color(0.5f, 0.5f, 0.5f, alpha));
 				time += Time.deltaTime;
 				yield return null;
 			}
