@@ -405,7 +405,7 @@ public partial class CaterpillarAI : MonoBehaviour
 
     public virtual IEnumerator walkToPoint(Vector3 target, String walkOrRun)
     {
-        if (isInBed) //climb off the bed first, it walks on from there (as moveToPoint did)
+        if (isInBed) //climb off the bed first, it walks on from there (as moveToPoint does)
         {
             StartCoroutine(climbOffBedThentapOnFloor(target));
             yield break;
