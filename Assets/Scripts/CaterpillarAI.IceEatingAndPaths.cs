@@ -7,46 +7,46 @@ using UnityEngine.AI;
 #pragma warning disable 109
 
 
-public partial class @CaterpillarAI : MonoBehaviour {
+public partial class CaterpillarAI : MonoBehaviour {
 	
 	public virtual IEnumerator tappedOnIce ( Vector3 tapWorldPos   ){
-		if ( @currentActivity == "Sleeping"  )
+		if ( currentActivity == "Sleeping"  )
 		{
 			yield break;
 		}
-		if ( @currentActivity == "Eating"  )
+		if ( currentActivity == "Eating"  )
 		{
 			yield break;
 		}
-		if ( @currentActivity == "DND"  )
+		if ( currentActivity == "DND"  )
 		{
 			yield break;
 		}
-		if ( @currentActivity == "WalkingToFood"  )
+		if ( currentActivity == "WalkingToFood"  )
 		{
 			yield break;
 		}
-		if ( @currentActivity == "RotatingToFood"  )
+		if ( currentActivity == "RotatingToFood"  )
 		{
 			yield break;
 		}
-		if ( @currentActivity == "Eating"  )
+		if ( currentActivity == "Eating"  )
 		{
 			yield break;
 		}
-		if ( @currentActivity == "HangingOnVine"  )
+		if ( currentActivity == "HangingOnVine"  )
 		{
 			yield break;
 		}
-		if ( @currentActivity == "SittingOnChair"  )
+		if ( currentActivity == "SittingOnChair"  )
 		{
 			yield break;
 		}
-		if ( @currentActivity == "FloatingOnBaloons"  )
+		if ( currentActivity == "FloatingOnBaloons"  )
 		{
 			yield break;
 		}
-		if ( @currentActivity == "IceSkating"  )
+		if ( currentActivity == "IceSkating"  )
 		{
 			StartCoroutine(tappedOnFloor(tapWorldPos,true,false));
 			yield break;
@@ -55,18 +55,18 @@ public partial class @CaterpillarAI : MonoBehaviour {
 		{
 			skateAgent = GameObject.FindGameObjectWithTag("LeafBoat");
 		}
-		SkateAgent @skateAgentScript = ( SkateAgent )skateAgent.GetComponent(typeof( SkateAgent ));
+		SkateAgent skateAgentScript = ( SkateAgent )skateAgent.GetComponent(typeof( SkateAgent ));
 		activityChange("NavigatingToSkate");
 		skateAgentScript.resetPosition();
 		Vector3 targetPosition = skateAgent.transform.position;
 		Camera.main.SendMessage("setCameraFollowUltimateTarget",targetPosition);
 		runToPoint(targetPosition);
 		Camera.main.SendMessage("followCaterpillar");
-		while ((!@walkToDestinationReached && @currentActivity == "NavigatingToSkate"))
+		while ((!walkToDestinationReached && currentActivity == "NavigatingToSkate"))
 		{
 			yield return null;
 		}
-		if ( @currentActivity != "NavigatingToSkate"  )
+		if ( currentActivity != "NavigatingToSkate"  )
 		{
 			yield break;
 		}
@@ -83,13 +83,13 @@ public partial class @CaterpillarAI : MonoBehaviour {
 		transform.eulerAngles = new Vector3(0,transform.eulerAngles.y,transform.eulerAngles.z);
 		transform.eulerAngles = new Vector3(transform.eulerAngles.x,transform.eulerAngles.y,0);
 		float targetYAngle = transform.eulerAngles.y;
-		while ((time < duration && @currentActivity == "DND")){
+		while ((time < duration && currentActivity == "DND")){
 			transform.position = Tween.Linear(time, startValue, changeInValue, duration);
 			transform.eulerAngles = new Vector3(transform.eulerAngles.x,Tween.QuadOut(time, startYAngle, Mathf.DeltaAngle(startYAngle, targetYAngle), duration),transform.eulerAngles.z);
 			time += Time.deltaTime;
 			yield return null;
 		}
-		if ( @currentActivity != "DND"  )
+		if ( currentActivity != "DND"  )
 		{
 			yield break;
 		}
@@ -100,63 +100,63 @@ public partial class @CaterpillarAI : MonoBehaviour {
 	}
 	 
 	public virtual IEnumerator measureActivityTime ( string activityName   ){
-		while ((activityName == @currentActivity)){
+		while ((activityName == currentActivity)){
 			switch (activityName)
 			{
 				case "WalkingToFood":
-					@eatingTime += Time.deltaTime;
-					if ( @eatingTime > 15 )
+					eatingTime += Time.deltaTime;
+					if ( eatingTime > 15 )
 					{
 						sendEventTick("Eating");
-						@eatingTime = 0;
+						eatingTime = 0;
 					}
 					break;
 				case "RotatingToFood":
-					@eatingTime += Time.deltaTime;
-					if ( @eatingTime > 15 )
+					eatingTime += Time.deltaTime;
+					if ( eatingTime > 15 )
 					{
 						sendEventTick("Eating");
-						@eatingTime = 0;
+						eatingTime = 0;
 					}
 					break;
 				case "Eating":
-					@eatingTime += Time.deltaTime;
-					if ( @eatingTime > 15 )
+					eatingTime += Time.deltaTime;
+					if ( eatingTime > 15 )
 					{
 						sendEventTick("Eating");
-						@eatingTime = 0;
+						eatingTime = 0;
 					}
 					break;
 				case "ChasingBall":
-					@chasingBallTime += Time.deltaTime;
-					if ( @chasingBallTime > 15 )
+					chasingBallTime += Time.deltaTime;
+					if ( chasingBallTime > 15 )
 					{
 						sendEventTick(activityName);
-						@chasingBallTime = 0;
+						chasingBallTime = 0;
 					}
 					break;
 				case "ChasingBubbles":
-					@chasingBubblesTime += Time.deltaTime;
-					if ( @chasingBubblesTime > 15 )
+					chasingBubblesTime += Time.deltaTime;
+					if ( chasingBubblesTime > 15 )
 					{
 						sendEventTick(activityName);
-						@chasingBubblesTime = 0;
+						chasingBubblesTime = 0;
 					}
 					break;
 				case "HangingOnVine":
-					@hangingOnVineTime += Time.deltaTime;
-					if ( @hangingOnVineTime > 15 )
+					hangingOnVineTime += Time.deltaTime;
+					if ( hangingOnVineTime > 15 )
 					{
 						sendEventTick(activityName);
-						@hangingOnVineTime = 0;
+						hangingOnVineTime = 0;
 					}
 					break;
 				case "FloatingOnLeaf":
-					@floatingOnBoatTime += Time.deltaTime;
-					if ( @floatingOnBoatTime > 15 )
+					floatingOnBoatTime += Time.deltaTime;
+					if ( floatingOnBoatTime > 15 )
 					{
 						sendEventTick("FloatingOnBoat");
-						@floatingOnBoatTime = 0;
+						floatingOnBoatTime = 0;
 					}
 					break;
 				default:
@@ -174,7 +174,7 @@ public partial class @CaterpillarAI : MonoBehaviour {
 	
 	public virtual IEnumerator<WaitForSeconds> eatFood ( GameObject nearestFood   ){
 		activityChange("WalkingToFood");
-		int internalID = @eatID;
+		int internalID = eatID;
 		if ( nearestFood != null )
 		{
 			float offset = 2.305f;
@@ -200,11 +200,11 @@ public partial class @CaterpillarAI : MonoBehaviour {
 			float angle = Vector3.Angle(relPos,groundLeafTargetVector);
 			bool cameraIsInFrontOfLeaf = angle < 90;
 			walkToPoint(target);
-			while ((!@walkToDestinationReached && @eatID == internalID))
+			while ((!walkToDestinationReached && eatID == internalID))
 			{
 				yield return new WaitForSeconds(0.1f);
 			}
-			if ( @eatID != internalID )
+			if ( eatID != internalID )
 			{
 				yield break;
 			}
@@ -216,19 +216,19 @@ public partial class @CaterpillarAI : MonoBehaviour {
 			float duration = Mathf.Abs(changeInAngle) * 0.005f;
 			caterpillarAnimation["Walk"].speed = ( runSpeed + walkSpeed ) * 0.5f;
 			activityChange("RotatingToFood");
-			internalID = @eatID;
-			while ((time < duration && @eatID == internalID))
+			internalID = eatID;
+			while ((time < duration && eatID == internalID))
 			{
 				float currentYAngle = Tween.Linear(time, angleFrom, changeInAngle, duration);
 				transform.eulerAngles = new Vector3(transform.eulerAngles.x,currentYAngle,transform.eulerAngles.z);
 				time += Time.deltaTime;
 				yield return null;
 			}
-			if ( @eatID != internalID )
+			if ( eatID != internalID )
 			{
 				yield break;
 			}
-			if ( @eatID == internalID )
+			if ( eatID == internalID )
 			{
 				transform.eulerAngles = new Vector3(transform.eulerAngles.x,angleTo,transform.eulerAngles.z);
 				caterpillarAnimation.CrossFade("Eat");
@@ -240,7 +240,7 @@ public partial class @CaterpillarAI : MonoBehaviour {
 			duration = 3f;
 			Vector3 distanceToMove = targetFront - target;
 			activityChange("Eating");
-			internalID = @eatID;
+			internalID = eatID;
 			NavMeshObstacle navMeshObs = ( NavMeshObstacle )nearestFood.GetComponent(typeof( NavMeshObstacle ));
 			if ( navMeshObs == null )
 			{
@@ -248,13 +248,13 @@ public partial class @CaterpillarAI : MonoBehaviour {
 			}
 			navMeshObs.enabled = false;
 			nearestFood.SendMessage("startWiggle");
-			GetComponent<AudioSource>().PlayOneShot(munchingSounds[UnityEngine.Random.Range(0, @munchingSounds.Length)]);
+			GetComponent<AudioSource>().PlayOneShot(munchingSounds[UnityEngine.Random.Range(0, munchingSounds.Length)]);
 			headTransform.localEulerAngles = Vector3.zero;
 			float startDigging = !cameraIsInFrontOfLeaf ? 1.5f : 0.3f;
 			bool createdHole = false;
 			bool stoppedWiggling = false;
 			bool squeezedHeadBack = false;
-			while ((time < duration && @eatID == internalID))
+			while ((time < duration && eatID == internalID))
 			{
 				transform.position = Tween.Linear(time, target, distanceToMove, duration);
 				if ( !createdHole && (time > startDigging) )
@@ -279,11 +279,11 @@ public partial class @CaterpillarAI : MonoBehaviour {
 				yield return null;
 			}
 			gameObject.SendMessage("resetEars");
-			if ( @eatID == internalID )
+			if ( eatID == internalID )
 			{
 				nearestFood.tag = "Untagged";
 				nearestFood.SendMessage("fadeOut");
-				@currentActivity = "Nothing";
+				currentActivity = "Nothing";
 				checkForNextActivity();
 			}
 			nearestFood.SendMessage("stopWiggle");
@@ -292,30 +292,30 @@ public partial class @CaterpillarAI : MonoBehaviour {
 	}
 	
 	public virtual IEnumerator<object> moveToPoint ( Vector3 target, string walkOrRun   ){
-		if ( @isInBed )
+		if ( isInBed )
 		{
 			StartCoroutine(climbOffBedThentapOnFloor(target));
 			yield break;
 		}
-		if ( @currentActivity == "IceSkating"  )
+		if ( currentActivity == "IceSkating"  )
 		{
-			SkateAgent @skateAgentScript = ( SkateAgent )FindObjectOfType(typeof( SkateAgent ));
+			SkateAgent skateAgentScript = ( SkateAgent )FindObjectOfType(typeof( SkateAgent ));
 			StartCoroutine(skateAgentScript.skateToPoint(target));
 			yield break;
 		}
-		if ( @currentActivity == "FloatingOnLeaf"  )
+		if ( currentActivity == "FloatingOnLeaf"  )
 		{
 			leafBoat.SendMessage("floatToPoint",target);
 			yield break;
 		}
 		caterpillarAnimation.CrossFade("Walk");
-		@walkToDestinationReached = false;
+		walkToDestinationReached = false;
 		if ( target.y < 0.5f )
 		{
 			target.y = 0.5f;
 		}
 		walkToPointID++;
-		int internalID = @walkToPointID;
+		int internalID = walkToPointID;
 		int i = 0;
 		NavMeshPath path = new NavMeshPath();
 		if ( navMeshAgent.enabled )
@@ -356,20 +356,20 @@ public partial class @CaterpillarAI : MonoBehaviour {
 			}
 		}
 		i = 0;
-		while ((i < corners.Length && internalID == @walkToPointID))
+		while ((i < corners.Length && internalID == walkToPointID))
 		{
 			float speed = 0;
 			if ( walkOrRun == "Run" )
 			{
-				speed = @runSpeed;
+				speed = runSpeed;
 			}
 			else if ( currentPathLength > minRunDistance && i < corners.Length - 1 )
 			{
-				speed = @runSpeed;
+				speed = runSpeed;
 			}
 			else
 			{
-				speed = @walkSpeed;
+				speed = walkSpeed;
 			}
 			caterpillarAnimation["Walk"].speed = speed;
 			initialPos = transform.position;
@@ -382,7 +382,7 @@ public partial class @CaterpillarAI : MonoBehaviour {
 			toValue = transform.localEulerAngles.y;
 			transform.localEulerAngles = fromValue;
 			StartCoroutine(smoothTurn(toValue,speed));
-			while ((time < duration && internalID == @walkToPointID))
+			while ((time < duration && internalID == walkToPointID))
 			{
 				transform.position = Tween.Linear(time, initialPos, moveVector, duration);
 				smoothLookAt(target + moveVector.normalized);
@@ -391,9 +391,9 @@ public partial class @CaterpillarAI : MonoBehaviour {
 			}
 			i++;
 		}
-		if ( internalID == @walkToPointID )
+		if ( internalID == walkToPointID )
 		{
-			@walkToDestinationReached = true;
+			walkToDestinationReached = true;
 		}
 		yield break;
 	}
