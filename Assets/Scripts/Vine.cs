@@ -56,9 +56,9 @@ public class Vine : MonoBehaviour
 
 	public virtual void Start()
 	{
-		base.transform.parent = null;
-		positionInToyBox = base.transform.position;
-		rotationInBox = Geometry.EulerAnglesToHumanAngles(base.transform.eulerAngles);
+		transform.parent = null;
+		positionInToyBox = transform.position;
+		rotationInBox = Geometry.EulerAnglesToHumanAngles(transform.eulerAngles);
 		toyBoxlid = GameObject.FindGameObjectWithTag("ToyBox");
 		caterpillar = GameObject.FindGameObjectWithTag("Caterpillar");
 		caterpillarScript = (CaterpillarAI)caterpillar.GetComponent(typeof(CaterpillarAI));
@@ -110,17 +110,17 @@ public class Vine : MonoBehaviour
 				{
 					snapDistRange = 0f;
 				}
-				base.transform.position = Tween.QuadIn(snapDistRange, positionInToyBox, snapToCeilingRefTransform.position - positionInToyBox, 1f);
-				Vector3 position = base.transform.position;
+				transform.position = Tween.QuadIn(snapDistRange, positionInToyBox, snapToCeilingRefTransform.position - positionInToyBox, 1f);
+				Vector3 position = transform.position;
 				position.y = Tween.Linear(snapDistRange, positionInToyBox.y, draggingPosition.y - positionInToyBox.y, 1f);
-				base.transform.position = position;
+				transform.position = position;
 				if (snapDistRange <= 0.5f)
 				{
-					base.transform.eulerAngles = rotationInBox;
+					transform.eulerAngles = rotationInBox;
 				}
 				else
 				{
-					base.transform.eulerAngles = Tween.Linear(snapDistRange - 0.5f, rotationInBox, new Vector3(0f, 0f, -90f) - rotationInBox, 0.5f);
+					transform.eulerAngles = Tween.Linear(snapDistRange - 0.5f, rotationInBox, new Vector3(0f, 0f, -90f) - rotationInBox, 0.5f);
 				}
 				toyBoxlid.SendMessage("toyPointingAtToyBox");
 				isPastSnapDistance = false;
@@ -134,10 +134,10 @@ public class Vine : MonoBehaviour
 		}
 		if (!isPastSnapDistance)
 		{
-			base.transform.position = positionInToyBox;
-			base.transform.eulerAngles = rotationInBox;
+			transform.position = positionInToyBox;
+			transform.eulerAngles = rotationInBox;
 			isInBox = true;
-			base.gameObject.SendMessage("removeSnapTransform");
+			gameObject.SendMessage("removeSnapTransform");
 			caterpillarScript.vinePutToBox();
 		}
 	}
@@ -162,17 +162,17 @@ public class Vine : MonoBehaviour
 				{
 					snapDistRange = 0f;
 				}
-				base.transform.position = Tween.QuadIn(snapDistRange, positionInToyBox, dragPosition - positionInToyBox, 1f);
-				Vector3 position = base.transform.position;
+				transform.position = Tween.QuadIn(snapDistRange, positionInToyBox, dragPosition - positionInToyBox, 1f);
+				Vector3 position = transform.position;
 				position.y = Tween.Linear(snapDistRange, positionInToyBox.y, dragPosition.y - positionInToyBox.y, 1f);
-				base.transform.position = position;
-				base.transform.eulerAngles = Vector3.SmoothDamp(Geometry.EulerAnglesToHumanAngles(base.transform.eulerAngles), rotationInBox, ref velocity, smoothTime);
+				transform.position = position;
+				transform.eulerAngles = Vector3.SmoothDamp(Geometry.EulerAnglesToHumanAngles(transform.eulerAngles), rotationInBox, ref velocity, smoothTime);
 				toyBoxlid.SendMessage("toyPointingAtToyBox");
 			}
 			else
 			{
-				base.transform.position = dragPosition;
-				base.transform.eulerAngles = Vector3.SmoothDamp(Geometry.EulerAnglesToHumanAngles(base.transform.eulerAngles), new Vector3(0f, 0f, -90f), ref velocity, smoothTime);
+				transform.position = dragPosition;
+				transform.eulerAngles = Vector3.SmoothDamp(Geometry.EulerAnglesToHumanAngles(transform.eulerAngles), new Vector3(0f, 0f, -90f), ref velocity, smoothTime);
 			}
 			yield return null;
 		}
@@ -182,11 +182,11 @@ public class Vine : MonoBehaviour
 		}
 		else
 		{
-			base.transform.position = positionInToyBox;
-			base.transform.eulerAngles = rotationInBox;
+			transform.position = positionInToyBox;
+			transform.eulerAngles = rotationInBox;
 			draggingFrom = DraggingFrom.Box;
 			isInBox = true;
-			base.gameObject.SendMessage("removeSnapTransform");
+			gameObject.SendMessage("removeSnapTransform");
 			caterpillarScript.vinePutToBox();
 			Vector3 lidAngle = Geometry.EulerAnglesToHumanAngles(toyBoxlid.transform.localEulerAngles);
 			float lidAngleProgress = Mathf.Abs(lidAngle.x) > 1f ? 1f : 0f;
@@ -219,22 +219,22 @@ public class Vine : MonoBehaviour
 		int internalID = snapToCeilingID;
 		float time = Time.deltaTime;
 		float duration = 0.25f;
-		Vector3 startPosition = base.transform.position;
+		Vector3 startPosition = transform.position;
 		Vector3 changeInPosition = snapToCeilingRefTransform.position - startPosition;
 		while (time < duration && snapToCeilingID == internalID)
 		{
-			base.transform.position = Tween.QuadIn(time, startPosition, changeInPosition, duration);
+			transform.position = Tween.QuadIn(time, startPosition, changeInPosition, duration);
 			time += Time.deltaTime;
 			yield return null;
 		}
 		if (snapToCeilingID == internalID)
 		{
-			base.transform.position = snapToCeilingRefTransform.position;
-			Vector3 eulerAngles = base.transform.eulerAngles;
+			transform.position = snapToCeilingRefTransform.position;
+			Vector3 eulerAngles = transform.eulerAngles;
 			eulerAngles.z = 0f;
-			base.transform.eulerAngles = eulerAngles;
+			transform.eulerAngles = eulerAngles;
 			releaseToHang();
-			base.gameObject.SendMessage("addSnapTransform");
+			gameObject.SendMessage("addSnapTransform");
 		}
 	}
 
@@ -304,12 +304,12 @@ public class Vine : MonoBehaviour
 		draggingFrom = DraggingFrom.Ceiling;
 		for (int i = 1; i < chain.Length; i++)
 		{
-			chain[i].transform.parent = base.transform;
+			chain[i].transform.parent = transform;
 			chain[i].GetComponent<Rigidbody2D>().isKinematic = false;
 			chain[i].GetComponent<Rigidbody2D>().simulated = true;
 			chain[i].GetComponent<Collider2D>().enabled = true;
 		}
-		base.transform.eulerAngles = Vector3.zero;
+		transform.eulerAngles = Vector3.zero;
 		snapToTransform.parent = chain[4].transform;
 		snapToTransform.localPosition = snapToTransformLocalPosition;
 		snapToTransform.localEulerAngles = snapToTransformLocalEulerAngles;

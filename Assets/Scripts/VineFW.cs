@@ -15,9 +15,9 @@ public class VineFW : MonoBehaviour
 
 	public virtual void Start()
 	{
-		base.transform.parent = null;
-		positionInToyBox = base.transform.position;
-		rotationInBox = Geometry.EulerAnglesToHumanAngles(base.transform.eulerAngles);
+		transform.parent = null;
+		positionInToyBox = transform.position;
+		rotationInBox = Geometry.EulerAnglesToHumanAngles(transform.eulerAngles);
 		toyBoxlid = GameObject.FindGameObjectWithTag("ToyBox");
 	}
 
