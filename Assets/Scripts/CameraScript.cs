@@ -625,7 +625,7 @@ public class CameraScript : MonoBehaviour
 
 	public int indexOfClosestSnapPointToPoint(Vector3 point)
 	{
-		float indexOfSnapPointValue = Mathf.Infinity;
+		float closestDistance = Mathf.Infinity;
 		float diff;
 		int indexOfSnapPoint = -1; //This is what we are looking for!
 		
@@ -635,10 +635,10 @@ public class CameraScript : MonoBehaviour
 			diff = point.x - snapPoints[i].transform.position.x;
 			diff *= diff;
 			
-			if(diff < indexOfSnapPointValue)
+			if(diff < closestDistance)
 			{
 				indexOfSnapPoint = i;
-				indexOfSnapPointValue = diff;
+				closestDistance = diff;
 			}
 		}
 
@@ -943,7 +943,7 @@ public class CameraScript : MonoBehaviour
 
 	public int indexOfSnapPointClosestTo(Vector3 targetPos)
 	{
-		float indexOfSnapPointValue = Mathf.Infinity;
+		float closestDistance = Mathf.Infinity;
 		int indexOfSnapPoint = -1; //This is what we are looking for!
 		float diff = default(float);
 
@@ -951,9 +951,9 @@ public class CameraScript : MonoBehaviour
 		for(int i = 0; i < snapPoints.Length; i++)
 		{
 			diff = Mathf.Abs(targetPos.x - snapPoints[i].transform.position.x);
-			if(diff < indexOfSnapPointValue)
+			if(diff < closestDistance)
 			{
-				indexOfSnapPointValue = diff;
+				closestDistance = diff;
 				indexOfSnapPoint = i;
 			}
 		}
@@ -963,7 +963,7 @@ public class CameraScript : MonoBehaviour
 
 	public int indexOfSnapPoint(float sign) //If positive - closest snapPoint on the left, negative - closest snapPoint on the right
 	{
-		float indexOfSnapPointValue = Mathf.Infinity;
+		float closestDistance = Mathf.Infinity;
 		float diff = default(float);
 		int indexOfSnapPoint = -1; //This is what we are looking for!
 	
@@ -973,29 +973,29 @@ public class CameraScript : MonoBehaviour
 			{
 				diff = Mathf.Abs(pivotalPosition.x - snapPoints[i].transform.position.x);
 				
-				if(diff < indexOfSnapPointValue)
+				if(diff < closestDistance)
 				if(snapPoints[i].transform.position.x < pivotalPosition.x)
 				{
 					indexOfSnapPoint = i;
-					indexOfSnapPointValue = diff;
+					closestDistance = diff;
 				}
 			}
 
 			if(indexOfSnapPoint >= 0) return indexOfSnapPoint;
 			sign = 0;
 		}
-		indexOfSnapPointValue = Mathf.Infinity;
+		closestDistance = Mathf.Infinity;
 		if(sign < 0)
 		{
 			for(var i = 0; i < snapPoints.Length; i++)
 			{
 				diff = Mathf.Abs(pivotalPosition.x - snapPoints[i].transform.position.x);
 				
-				if(diff < indexOfSnapPointValue)
+				if(diff < closestDistance)
 				if(snapPoints[i].transform.position.x > pivotalPosition.x)
 				{
 					indexOfSnapPoint = i;
-					indexOfSnapPointValue = diff;
+					closestDistance = diff;
 				}
 			}
 
@@ -1003,7 +1003,7 @@ public class CameraScript : MonoBehaviour
 			sign = 0;
 		}
 
-		indexOfSnapPointValue = Mathf.Infinity;
+		closestDistance = Mathf.Infinity;
 
 		if(sign == 0)
 		{
@@ -1011,10 +1011,10 @@ public class CameraScript : MonoBehaviour
 			{
 				diff = Mathf.Abs(pivotalPosition.x - snapPoints[i].transform.position.x);
 				
-				if(diff < indexOfSnapPointValue)
+				if(diff < closestDistance)
 				{
 					indexOfSnapPoint = i;
-					indexOfSnapPointValue = diff;
+					closestDistance = diff;
 				}
 			}
 		}
@@ -1024,7 +1024,7 @@ public class CameraScript : MonoBehaviour
 
 	public int indexOfSnapPointRelativeTo(float sign, Vector3 pos) //If positive - closest snapPoint on the left, negative - closest snapPoint on the right
 	{
-		float indexOfSnapPointValue = Mathf.Infinity;
+		float closestDistance = Mathf.Infinity;
 		float diff = default(float);
 		int indexOfSnapPoint = -1; //This is what we are looking for!
 		
@@ -1034,36 +1034,36 @@ public class CameraScript : MonoBehaviour
 			{
 				diff = Mathf.Abs(pos.x - snapPoints[i].transform.position.x);
 				
-				if(diff < indexOfSnapPointValue)
+				if(diff < closestDistance)
 					if(snapPoints[i].transform.position.x < pos.x)
 					{
 						indexOfSnapPoint = i;
-						indexOfSnapPointValue = diff;
+						closestDistance = diff;
 					}
 			}
 			
 			if(indexOfSnapPoint >= 0) return indexOfSnapPoint;
 			sign = 0;
 		}
-		indexOfSnapPointValue = Mathf.Infinity;
+		closestDistance = Mathf.Infinity;
 		if(sign < 0)
 		{
 			for(var i = 0; i < snapPoints.Length; i++)
 			{
 				diff = Mathf.Abs(pos.x - snapPoints[i].transform.position.x);
 				
-				if(diff < indexOfSnapPointValue)
+				if(diff < closestDistance)
 					if(snapPoints[i].transform.position.x > pos.x)
 					{
 						indexOfSnapPoint = i;
-						indexOfSnapPointValue = diff;
+						closestDistance = diff;
 					}
 			}
 			if(indexOfSnapPoint >= 0) return indexOfSnapPoint;
 			sign = 0;
 		}
 		
-		indexOfSnapPointValue = Mathf.Infinity;
+		closestDistance = Mathf.Infinity;
 		
 		if(sign == 0)
 		{
@@ -1071,10 +1071,10 @@ public class CameraScript : MonoBehaviour
 			{
 				diff = Mathf.Abs(pos.x - snapPoints[i].transform.position.x);
 				
-				if(diff < indexOfSnapPointValue)
+				if(diff < closestDistance)
 				{
 					indexOfSnapPoint = i;
-					indexOfSnapPointValue = diff;
+					closestDistance = diff;
 				}
 			}
 		}

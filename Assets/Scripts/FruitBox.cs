@@ -6,7 +6,7 @@ using UnityEngine;
 public class FruitBox : MonoBehaviour
 {
 	public GameObject[] fruits;
-	private int i;
+	private int draggedFruitIndex;
 	private GameObject draggedFruit;
 	private Vector3 draggedFruitRot;
 	private Vector3 draggedFruitPos;
@@ -22,16 +22,16 @@ public class FruitBox : MonoBehaviour
 	
 	public virtual void OnFingerDown( ArgumentTouch argumentTouch )
 	{
-		i = 0;
-		for ( ; i < fruits.Length; i++ )
+		draggedFruitIndex = 0;
+		for ( ; draggedFruitIndex < fruits.Length; draggedFruitIndex++ )
 		{
-			if ( fruits[i] != null )
+			if ( fruits[draggedFruitIndex] != null )
 			{
-				fruits[i].SendMessage( "pickUp", argumentTouch );
-				draggedFruit = fruits[i];
-				draggedFruitRot = fruits[i].transform.eulerAngles;
-				draggedFruitPos = fruits[i].transform.position;
-				fruits[i] = null;
+				fruits[draggedFruitIndex].SendMessage( "pickUp", argumentTouch );
+				draggedFruit = fruits[draggedFruitIndex];
+				draggedFruitRot = fruits[draggedFruitIndex].transform.eulerAngles;
+				draggedFruitPos = fruits[draggedFruitIndex].transform.position;
+				fruits[draggedFruitIndex] = null;
 				return;
 			}
 		}
@@ -46,15 +46,15 @@ public class FruitBox : MonoBehaviour
 	
 	public virtual void snapFruitBack()
 	{
-		if ( i >= fruits.Length || fruits[i] != null )
+		if ( draggedFruitIndex >= fruits.Length || fruits[draggedFruitIndex] != null )
 		{
 			return;
 		}
-		fruits[i] = draggedFruit;
-		fruits[i].transform.parent = transform;
-		fruits[i].transform.eulerAngles = draggedFruitRot;
-		fruits[i].transform.position = draggedFruitPos;
-		fruits[i].tag = "Untagged";
+		fruits[draggedFruitIndex] = draggedFruit;
+		fruits[draggedFruitIndex].transform.parent = transform;
+		fruits[draggedFruitIndex].transform.eulerAngles = draggedFruitRot;
+		fruits[draggedFruitIndex].transform.position = draggedFruitPos;
+		fruits[draggedFruitIndex].tag = "Untagged";
 	}
 	
 	public virtual void Main()

@@ -284,10 +284,10 @@ public class FruitTree : MonoBehaviour {
 			leafPoolPointer %= leafPoolSize;
 			Vector3 randomOffset = Random.insideUnitSphere * 4;
 			randomOffset.y = randomOffset.y * 0.2f;
-			Vector3 spawPos = (refPos + refPos + transform.position)*0.33f;
-			spawPos.y = refPos.y;
-			spawPos += randomOffset;
-			leafs[leafPoolPointer].SendMessage("fallFrom", spawPos);
+			Vector3 spawnPos = (refPos + refPos + transform.position)*0.33f;
+			spawnPos.y = refPos.y;
+			spawnPos += randomOffset;
+			leafs[leafPoolPointer].SendMessage("fallFrom", spawnPos);
 			yield return new WaitForSeconds(0.2f);
 			i++;
 		}

@@ -10,9 +10,9 @@ public class ReloadLevel : MonoBehaviour
         pixInset.y = newY;
         GetComponent<GUITexture>().pixelInset = pixInset;
         var newX = Screen.width - GetComponent<GUITexture>().pixelInset.width;
-        Rect pixInset2 = GetComponent<GUITexture>().pixelInset;
-        pixInset2.x = newX;
-        GetComponent<GUITexture>().pixelInset = pixInset2;
+        pixInset = GetComponent<GUITexture>().pixelInset;
+        pixInset.x = newX;
+        GetComponent<GUITexture>().pixelInset = pixInset;
     }
 		
     public void OnFingerUpAsButton()

@@ -73,7 +73,7 @@ public class StrawberryPlant : UnityEngine.MonoBehaviour
 
                 if (GameData.day > 0)
                 {
-                    newGrow = dailyGrow[UnityEngine.Mathf.Clamp(GameData.day - 1, 0, UnityScript.Lang.Extensions.get_length(dailyGrow) - 2)];
+                    newGrow = dailyGrow[UnityEngine.Mathf.Clamp(GameData.day - 1, 0, dailyGrow.Length - 2)];
 
                 }
                 else
@@ -84,7 +84,7 @@ public class StrawberryPlant : UnityEngine.MonoBehaviour
                 time = UnityEngine.Time.deltaTime;
                 d = 1f;
                 startV = newGrow;
-                changeV = dailyGrow[UnityEngine.Mathf.Clamp(GameData.day, 0, UnityScript.Lang.Extensions.get_length(dailyGrow) - 1)] - newGrow;
+                changeV = dailyGrow[UnityEngine.Mathf.Clamp(GameData.day, 0, dailyGrow.Length - 1)] - newGrow;
                 while (time < d)
                 {
                     anim.Play();
@@ -97,7 +97,7 @@ public class StrawberryPlant : UnityEngine.MonoBehaviour
                     yield return null;
                 }
                 anim.Play();
-                anim["StrawberryGrow"].time = animLength * dailyGrow[UnityEngine.Mathf.Clamp(GameData.day, 0, (UnityScript.Lang.Extensions.get_length(dailyGrow) - 1))];
+                anim["StrawberryGrow"].time = animLength * dailyGrow[UnityEngine.Mathf.Clamp(GameData.day, 0, (dailyGrow.Length - 1))];
                 anim["StrawberryGrow"].enabled = true;
                 anim.Sample();
                 anim["StrawberryGrow"].enabled = false;
@@ -116,7 +116,7 @@ public class StrawberryPlant : UnityEngine.MonoBehaviour
         strawberry.GetComponent<UnityEngine.Collider>().enabled = false;
         anim.Play();
 
-        anim["StrawberryGrow"].time = animLength * dailyGrow[UnityScript.Lang.Extensions.get_length(dailyGrow) - 2];
+        anim["StrawberryGrow"].time = animLength * dailyGrow[dailyGrow.Length - 2];
 
         anim["StrawberryGrow"].enabled = true;
         anim.Sample();
